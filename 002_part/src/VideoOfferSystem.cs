@@ -1,0 +1,32 @@
+using UnityEngine;
+
+using Any.RepSys;
+using System;
+
+/// <summary>
+/// Base provider does nothing: never available, Show never invokes the callback.
+/// </summary>
+[System.Serializable]
+public class VideoOfferSystem
+{
+	protected Boo.Lang.ICallable cf;
+	public VideoOfferSystem()
+	{
+	}
+
+	public virtual void Init()
+	{
+	}
+
+	/// <summary>
+	/// Subclasses override this; the default false keeps callers from showing ads.
+	/// </summary>
+	public virtual bool IsAvailable()
+	{
+		return false;
+	}
+
+	public virtual void Show(Boo.Lang.ICallable callback)
+	{
+	}
+}

@@ -1,0 +1,80 @@
+using System.Collections.Generic;
+using UnityEngine;
+using Boo.Lang;
+using System;
+
+
+[Serializable]
+public class WindowStacker
+{
+    [NonSerialized]
+    public static bool opened;
+    [NonSerialized]
+    public static ICallable modal_on_close;
+    [NonSerialized]
+    public static bool paused;
+    [NonSerialized]
+    static Stack<ICallable> stack = new Stack<ICallable>();
+
+    public static void OpenWindow(ICallable open_function)
+    {
+        Debug.Log("<color=\"#88ff88\">WindowStacker.OpenWindow</color>, stack.Count = " + (object) stack.Count + ", opened = " + (object) opened + ", f = " + GJCommons.GetFunctionName(open_function as Delegate));
+
+        if (MainGame.player.GetCurrentMap() != null && MainGame.player.GetCurrentMap().road_builder != null)
+            GameGUI.OnCancelRoad();
+
+        Debug.Log("GameGUI.cinematic_view_value = " + GameGUI.cinematic_view_value + ", BackgroundPictureCS.visible = " + (object) BackgroundPictureCS.visible + ", CloudStorageDialog.visible = " + (object) CloudStorageDialog.visible);
+        // During a cinematic view the window is queued instead of opened, and a flag asks for
+        // OnClosed once the fade ends.
+        if (!opened && GameGUI.cinematic_view_value != 0)
+        {
+            opened = true;
+            GameGUI.need_call_windowstacker_close_on_cinematic_fade_off = true;
+        }
+        // While the background picture or cloud storage dialog is visible, new windows are always
+        // queued.
+        if (BackgroundPictureCS.visible || CloudStorageDialog.visible)
+            opened = true;
+
+        if (!opened)
+        {
+            Debug.Log("modal_on_close = " + (object) modal_on_close);
+            if (modal_on_close != null)
+            {
+                // The pending close callback runs once, before the next window opens, then is
+                // cleared.
+                modal_on_close.Call(new object[0]);
+                modal_on_close = null;
+            }
+
+            opened = true;
+            Debug.Log("Open Window");
+            open_function.Call(new object[0]);
+        }
+        else stack.Push(open_function);
+    }
+
+    public static void OnClosedBackground()
+    {
+        // Closing the background only advances the queue when no window is open.
+        if (!opened) OnClosed();
+    }
+
+    public static void OnClosed()
+    {
+        // While paused, closes neither pop the queue nor clear opened.
+        if (paused) return;
+        Debug.Log("<color=\"#88ff88\">WindowStacker.OnClosed</color>, stack.Count = " + (object) stack.Count);
+        if (stack.Count == 0) opened = false;
+        else
+        {
+            // A window stays open after a queued one starts, so opened remains true and the next
+            // OnClosed pops the following entry.
+            ICallable f = stack.Pop();
+            Debug.Log("Processing windows stacker function: " + f);
+            // Queued windows are opened through a short timer rather than directly, so they open
+            // after the current close finishes.
+            GJTimer.AddTimer(0.01f, f);
+        }
+    }
+}
