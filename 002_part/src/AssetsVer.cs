@@ -402,7 +402,7 @@ public class AssetsVer {
         Debug.Log("CheckForUpdate, MainGame.show_daily_bonus = " + MainGame.show_daily_bonus);
         if ((BUILD_VERSION < LAST_BUILD_VERSION) && !MainGame.player.tutorial_active) {
             if (SimpleWindow.me != null)
-                GJTimer.AddTimer(5, ShowUpdateAvailableWindowOnTime);
+                GJTimer.AddTimer(5, new CallableAction(ShowUpdateAvailableWindowOnTime));
             else
                 ShowUpdateAvailableWindowOnTime();
                 
@@ -415,7 +415,7 @@ public class AssetsVer {
     }
 
     private static void ShowUpdateAvailableWindowOnTime() {
-        WindowStacker.OpenWindow(ShowUpdateAvailableWindow);
+        WindowStacker.OpenWindow(new CallableAction(ShowUpdateAvailableWindow));
     }
     private static void ShowUpdateAvailableWindow(){
         new NewVersionWindow();

@@ -70,17 +70,17 @@ public class AtomDonatePrice {
         }
     }
 
-    private static void ShowBuySuccessWindow(string str) {
-        new SimpleWindow(GJL.L("BUY_SUCCESS"), str, "OK", null, false, true, ReOpenOffer);
+    public static void ShowBuySuccessWindow(string str) {
+        new SimpleWindow(GJL.L("BUY_SUCCESS"), str, "OK", null, false, true, new CallableAction(ReOpenOffer));
     }
     
-    private void ShowBuySuccessWindowAndDropOnClose(string str, string paymentId)
+    public virtual void ShowBuySuccessWindowAndDropOnClose(string str, string paymentId)
     {
         string paymentIdFromFieldToStrings = paymentId;
         Debug.Log("ShowBuySuccessWindowAndDropOnClose");
-        new SimpleWindow(GJL.L("BUY_SUCCESS"), str, "OK", null, false, true, delegate {
+        new SimpleWindow(GJL.L("BUY_SUCCESS"), str, "OK", null, false, true, new CallableAction(delegate {
             GiveItToPlayerOnDialogClose(paymentIdFromFieldToStrings);
-        });
+        }));
     }
 
     public virtual void GiveItToPlayerOnDialogClose(string paymentId){

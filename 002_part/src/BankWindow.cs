@@ -443,7 +443,7 @@ public class BankWindow : BigDialog
         Close();
     }
 
-    protected override void Close()
+    public override void Close()
     {
         // The circle belongs to MainGame rather than to this scene, so it is hidden before the
         // scene closes.

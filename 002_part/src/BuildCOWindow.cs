@@ -25,8 +25,8 @@ public partial class BuildCOWindow
 		res = gameres;
 		scene = SOLRADOREngine.DrawScene("build_co", 0f, 0f, 1f);
 		BigDialog.cur_scene = scene;
-		scene.AddListener("close", OnClosePressed, true);
-		scene.AddListener("build", OnBuildClick);
+		scene.AddListener("close", new CallableAction(OnClosePressed), true);
+		scene.AddListener("build", new CallableAction(OnBuildClick));
 		scene.GetElementByName("txt_header").SetText(GJL.L(co.data.all_name));
 		scene.GetElementByName("btn_txt").SetText(GJL.L(co.data.all_finish_build_locale));
 		// An empty all_build_title falls back to the generic BUILD_CO_REQUIRED text.
@@ -47,9 +47,9 @@ public partial class BuildCOWindow
 			scene.GetElementByName("buy_3").SetText(GJL.L("BUY"));
 		}
 		Redraw();
-		scene.AddListener("dbtn_1", OnDonateButtonClicked_1);
-		scene.AddListener("dbtn_2", OnDonateButtonClicked_2);
-		scene.AddListener("dbtn_3", OnDonateButtonClicked_3);
+		scene.AddListener("dbtn_1", new CallableAction(OnDonateButtonClicked_1));
+		scene.AddListener("dbtn_2", new CallableAction(OnDonateButtonClicked_2));
+		scene.AddListener("dbtn_3", new CallableAction(OnDonateButtonClicked_3));
 		GameScriptEngine.OpenedBuildCOWindow(co.id);
 		scene.AnimateFX(SOLRADORScene.FX_ZOOM_IN, GameGUI.APPEAR_HINT_ZOOM_ANIMATION_TIME);
 		Sound.Play(Sound.SND_OPEN_DIALOG);
@@ -175,7 +175,7 @@ public partial class BuildCOWindow
 		if (!(scene == null))
 		{
 			BuildCOWindow.me = null;
-			scene.AnimateFX(SOLRADORScene.FX_ZOOM_OUT, GameGUI.APPEAR_HINT_ZOOM_OUT_ANIMATION_TIME, CloseImmidiate);
+			scene.AnimateFX(SOLRADORScene.FX_ZOOM_OUT, GameGUI.APPEAR_HINT_ZOOM_OUT_ANIMATION_TIME, new CallableAction(CloseImmidiate));
 			Sound.Play(Sound.SND_CLOSE_DIALOG_DOWN);
 		}
 	}

@@ -3,7 +3,7 @@ using Boo.Lang;
 using Boo.Lang.Runtime;
 
 [System.Serializable]
-public class BuyResBubble : SideFairyBubble
+public partial class BuyResBubble : SideFairyBubble
 {
 	public GameRes res_to_buy;
 	public GameRes res_needed;

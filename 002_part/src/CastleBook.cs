@@ -43,8 +43,8 @@ public class CastleBook : BigDialog
 			tax_fx_prefab_l = GJCommons.LoadResource("CoinsLarge") as GameObject;
 		}
 		DrawScene("castle_book");
-		scene.AddListener("expansion", UpgradeStorage);
-		scene.AddListener("improve", UpgradeCastle);
+		scene.AddListener("expansion", new CallableAction(UpgradeStorage));
+		scene.AddListener("improve", new CallableAction(UpgradeCastle));
 		scene.GetElementByName("txt_header_L").SetText(GJL.L("CBOOK_STORAGE"));
 		scene.GetElementByName("txt_header_R").SetText(GJL.L("CBOOK_KINGDOM"));
 		scene.GetElementByName("txt_ic_1").SetText(GJL.L("RES_WOOD"));
@@ -155,10 +155,10 @@ public class CastleBook : BigDialog
 		scene.GetElementByName("txt_pr_bar_L2").SetText("?");
 		// DrawStorageUpdate clears this listener while the next storage level is locked, and it
 		// always runs before this. This line registers the tax button again.
-		scene.AddListener("take_away", OnTaxCollect);
+		scene.AddListener("take_away", new CallableAction(OnTaxCollect));
 		// Removed before being added, because UpdateStats runs more than once per dialog.
 		SOLRADOREngine.RemoveAutoupdate(scene.GetElementByName("txt_time_2b"));
-		SOLRADOREngine.AddAutoupdate(scene.GetElementByName("txt_time_2b"), UpdateTaxInfo);
+		SOLRADOREngine.AddAutoupdate(scene.GetElementByName("txt_time_2b"), new CallableFunc(a => UpdateTaxInfo()));
 		// The negated test is true at 1 or more, and also when the ratio is NaN.
 		scene.GetElementByName("take_away").blinking = !(GetTaxFillPart() < 1f);
 		scene.GetElementByName("improve").blinking = CastleBook.castle_upgrade_available;
@@ -304,7 +304,7 @@ public class CastleBook : BigDialog
 		scene.GetElementByName("lock_storage").visible = !visible;
 		if (!visible)
 		{
-			scene.AddListener("lock_storage", ArrowToCastleUp);
+			scene.AddListener("lock_storage", new CallableAction(ArrowToCastleUp));
 		}
 		if (!visible)
 		{
@@ -322,7 +322,7 @@ public class CastleBook : BigDialog
 		GameGUI.ShowTutorialArrowGUI("castle_up_button");
 	}
 
-	protected override void Close()
+	public override void Close()
 	{
 		base.Close();
 		KillCoins();
@@ -386,7 +386,7 @@ public class CastleBook : BigDialog
 		if (fo != null)
 		{
 			me.Close();
-			WindowStacker.OpenWindow(() => new UpgradeCastleDialog(fo));
+			WindowStacker.OpenWindow(new CallableAction(() => new UpgradeCastleDialog(fo)));
 		}
 	}
 

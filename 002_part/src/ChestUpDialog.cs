@@ -15,8 +15,8 @@ public class ChestUpDialog : BigDialog
 		scene.GetElementByName("close").visible = false;
 		// The share button only closes here; posting goes through the separate callback registered
 		// below.
-		scene.AddListener("btn_share", Close);
-		base.InitSharFbButtons(OnFbShare);
+		scene.AddListener("btn_share", new CallableAction(Close));
+		base.InitSharFbButtons(new CallableAction(OnFbShare));
 		scene.GetElementByName("txt_share").SetText(GJL.L("DONE"));
 		scene.GetElementByName("header").SetText(GJL.L("CHESTUP_HDR"));
 		scene.GetElementByName("txt").SetText(GJL.L("CHESTUP_TXT", MainGame.player.cur_chest_lvl));

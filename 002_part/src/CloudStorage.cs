@@ -114,11 +114,11 @@ public class CloudStorage
 			{
 				// The factory reads storage_data when it runs, not when it is passed here, while
 				// localData is the captured snapshot.
-				WindowStacker.OpenWindow(() => new CloudStorageDialog(localData, CloudStorage.storage_data, false, GJL.L("GG_SAVE_TXT")));
+				WindowStacker.OpenWindow(new CallableAction(() => new CloudStorageDialog(localData, CloudStorage.storage_data, false, GJL.L("GG_SAVE_TXT"))));
 			}
 			else
 			{
-				WindowStacker.OpenWindow(() => new CloudStorageDialog(localData, CloudStorage.storage_data, false, GJL.L("GOOGLE_SAVE_TXT")));
+				WindowStacker.OpenWindow(new CallableAction(() => new CloudStorageDialog(localData, CloudStorage.storage_data, false, GJL.L("GOOGLE_SAVE_TXT"))));
 			}
 		}
 	}
@@ -200,11 +200,11 @@ public class CloudStorage
 				UnityEngine.Debug.Log("[CloudStorage] [gpgs] OnMyStorageGet2: open CloudStorageDialog");
 				if (CloudStorage.isGGStorage)
 				{
-					WindowStacker.OpenWindow(() => new CloudStorageDialog(localData, CloudStorage.storage_data, true, GJL.L("GG_SAVE_TXT")));
+					WindowStacker.OpenWindow(new CallableAction(() => new CloudStorageDialog(localData, CloudStorage.storage_data, true, GJL.L("GG_SAVE_TXT"))));
 				}
 				else
 				{
-					WindowStacker.OpenWindow(() => new CloudStorageDialog(localData, CloudStorage.storage_data, true, GJL.L("GOOGLE_SAVE_TXT")));
+					WindowStacker.OpenWindow(new CallableAction(() => new CloudStorageDialog(localData, CloudStorage.storage_data, true, GJL.L("GOOGLE_SAVE_TXT"))));
 				}
 			}
 		}

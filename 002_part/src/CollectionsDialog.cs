@@ -216,7 +216,7 @@ public partial class CollectionsDialog : BigDialog
 	{
 		Close();				
 	}
-	protected override void Close()
+	public override void Close()
 	{
 		closing = true;
 		base.Close();

@@ -148,4 +148,17 @@ public partial class DonatePrices
 	{
 		ProcessProduct(first, second);
 	}
+
+	/// <summary>
+	/// The store's answer for one product: its id and its price as the store shows it. Known
+	/// products get the price text, and the catalogue then has data.
+	/// </summary>
+	public virtual void ProcessProduct(string prod_id, string price)
+	{
+		AtomDonatePrice adp = GetProd(prod_id);
+		if (adp == null)
+			return;
+		adp.price_str = price;
+		has_data = true;
+	}
 }

@@ -72,11 +72,11 @@ public class ExitApplicationDialog
             scene.GetElementByName("button").visible = true;
         }
         
-        scene.AddListener("button", ExitGame);
+        scene.AddListener("button", new CallableAction(ExitGame));
 
-        scene.AddListener("button_no", OnExitGameDialogClose);
+        scene.AddListener("button_no", new CallableAction(OnExitGameDialogClose));
 
-        scene.AddListener("close", OnExitGameDialogClose);
+        scene.AddListener("close", new CallableAction(OnExitGameDialogClose));
 
         scene.GetElementByName("header").SetText(GJL.L("HDR_EXIT_GAME"));
         scene.GetElementByName("text").SetText(GJL.L("TEXT_EXIT_GAME"));
@@ -84,14 +84,14 @@ public class ExitApplicationDialog
         scene.GetElementByName("txt_button_no").SetText(GJL.L("NO"));
 
         // A modal outside tap is treated like No, running the same zoom-out close.
-        SOLRADOREngine.SetModal(OnExitGameDialogClose);
+        SOLRADOREngine.SetModal(new CallableAction(OnExitGameDialogClose));
             
         scene.AnimateFX(SOLRADORScene.FX_ZOOM_IN, GameGUI.APPEAR_HINT_ZOOM_ANIMATION_TIME);
     }
 
     private static void OnExitGameDialogClose()
     {
-        scene.AnimateFX(SOLRADORScene.FX_ZOOM_OUT, GameGUI.APPEAR_HINT_ZOOM_OUT_ANIMATION_TIME, OnCloseDone);
+        scene.AnimateFX(SOLRADORScene.FX_ZOOM_OUT, GameGUI.APPEAR_HINT_ZOOM_OUT_ANIMATION_TIME, new CallableAction(OnCloseDone));
     }
 
     /// <summary>

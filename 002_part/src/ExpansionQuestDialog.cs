@@ -5,6 +5,10 @@ using Boo.Lang.Runtime;
 [Serializable]
 public class ExpansionQuestDialog : QuestDialog
 {
+	public ExpansionQuestDialog(Quest q) : base(q)
+	{
+	}
+
 	protected override void Refresh() 
 	{
 		// The bottom button is shown only while the player meets the quest's conditions.

@@ -52,8 +52,8 @@ public class FBLoginDialog : BigDialog
 		scene.GetElementByName("btn_connect_txt").SetText(GJL.L("FB_LOGIN_DLG_CONNECT"));
 		scene.GetElementByName("btn_later_txt").SetText(GJL.L("FB_LOGIN_DLG_LATER"));
 		
-		scene.AddListener("btn_later", Close);
-		scene.AddListener("btn_connect", OnConnectBtn);
+		scene.AddListener("btn_later", new CallableAction(Close));
+		scene.AddListener("btn_connect", new CallableAction(OnConnectBtn));
 	}
 
 	/// <summary>
@@ -142,7 +142,7 @@ public class FBLoginDialog : BigDialog
 		return result;
 	}
 
-	protected override void Close() 
+	public override void Close() 
 	{
 		closing = true;
 		base.Close();

@@ -310,6 +310,26 @@ public class FBRequest
 	}
 
 	/// <summary>
+	/// Offers the next incoming request (not banned) in its confirm dialog, one at a time; the
+	/// dialog calls this again when it closes.
+	/// </summary>
+	public static void ProcessIncomingRequests()
+	{
+		if (FriendsRequestConfirmDialog.me != null)
+			return;
+		foreach (FBRequest r in incoming_request.list.ToArray())
+		{
+			if (banned_request.Contains(r.request_id))
+			{
+				incoming_request.list.Remove(r);
+				continue;
+			}
+			new FriendsRequestConfirmDialog(r);
+			return;
+		}
+	}
+
+	/// <summary>
 	/// req_time starts the REQUEST_LIFETIME countdown. The player is saved before
 	/// AcceptSocialRequestFB is called.
 	/// </summary>

@@ -15,7 +15,7 @@ public class FacebookFriendDialog : BigDialog
 	{
 		ldr = WWWIconLoader.Create(url, 
 		                           scene.GetElementByName("picture"), 
-		                           UpdateLoadingCirclePos,
+		                           new CallableAction(UpdateLoadingCirclePos),
 		                           0);
 	}
 

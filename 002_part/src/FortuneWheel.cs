@@ -79,8 +79,8 @@ public class FortuneWheel : BigDialog
 		ring_pos.SetQuant((float)FortuneWheel.RING_POS_STEP);
 		ring_pos.SetPosImmidiate((float)UnityEngine.Random.Range(0, 360));
 		ring_pos.decay = 0.98f;
-		scene.AddListener("icon", OnSpinPressed);
-		scene.AddListener("btn_left", BuyTotalFreeSpin);
+		scene.AddListener("icon", new CallableAction(OnSpinPressed));
+		scene.AddListener("btn_left", new CallableAction(BuyTotalFreeSpin));
 		scene.GetElementByName("txt_spin").SetText(GJL.L("FW_SPIN"));
 		UpdateSpinPriceText();
 		circle = scene.GetElementByName("circle");
@@ -123,7 +123,7 @@ public class FortuneWheel : BigDialog
 	{
 		if (!spin_started)
 		{
-			new SimpleWindow(GJL.L("BUY_FW_TOTALSPIN_HDR"), GJL.L("BUY_FW_TOTALSPIN_TXT"), GJL.L("BUY_FW_TOTALSPIN_BTN"), DoBuyTotalFreeSpinSpendRes, true, false, GameGUI.ShowFortuneWheel);
+			new SimpleWindow(GJL.L("BUY_FW_TOTALSPIN_HDR"), GJL.L("BUY_FW_TOTALSPIN_TXT"), GJL.L("BUY_FW_TOTALSPIN_BTN"), new CallableAction(DoBuyTotalFreeSpinSpendRes), true, false, new CallableAction(GameGUI.ShowFortuneWheel));
 			SimpleWindow.me.SetCri(GetTotalFreeSpinPrice(), GJL.L("BUY_FW_TOTALSPIN_B_HDR"));
 		}
 	}
@@ -242,7 +242,7 @@ public class FortuneWheel : BigDialog
 		CloseDone();
 	}
 
-	protected override void Close()
+	public override void Close()
 	{
 		FortuneWheel fortuneWheel = this;
 		// Closing is ignored while the wheel turns, so a result is never dropped unpaid.

@@ -1,10 +1,10 @@
 using UnityEngine;
 using System.Collections.Generic;
-using GJCommons;
+using static GJCommons;
 
 
 [System.Serializable]
-public class FriendSelectDialog : BigDialog
+public partial class FriendSelectDialog : BigDialog
 {
 	public  static FriendSelectDialog me;
 	private SOLRADORElement           back;
@@ -131,7 +131,7 @@ public class FriendSelectDialog : BigDialog
 		all_items.SetClipRect(new Rect(0,0,1,1));
 
 		OnWindowMoved();
-		scene.SetOnPositionChangedListener(OnWindowMoved);
+		scene.SetOnPositionChangedListener(new CallableAction(OnWindowMoved));
 
 
 		StartAppearAnimation();
@@ -316,7 +316,7 @@ public class FriendSelectDialog : BigDialog
 		}
 
 		// аватарка 
-		WWWIconLoader l = WWWIconLoader.Create(p.pic_url, ft,UpdateLoadingCirclePos, 0);
+		WWWIconLoader l = WWWIconLoader.Create(p.pic_url, ft,new CallableAction(UpdateLoadingCirclePos), 0);
 		SOLRADORElement spinner = l.GetGUIElement();
 		ft.visible = false;
 
@@ -324,7 +324,7 @@ public class FriendSelectDialog : BigDialog
 
 		// When loading finishes, the spinner's texture is copied onto the icon's material, and the
 		// spinner sprite is registered for clipping again.
-		l.on_loaded = delegate()
+		l.on_loaded = new CallableAction(delegate()
 		{
 			ft.visible=true;
 			Material m = spinner.spr.gameObject.GetComponent<Renderer>().material; //Do not Change it
@@ -338,7 +338,7 @@ public class FriendSelectDialog : BigDialog
 			
 			Material gm = ft.spr.gameObject.GetComponent<Renderer>().material as Material; // Do not Change it
 			gm.mainTexture = t1;
-		};
+		});
 
 	}
 	
@@ -510,7 +510,7 @@ public class FriendSelectDialog : BigDialog
 		Close();
 	}
 
-	protected override void Close()
+	public override void Close()
 	{
 		// Removes the invite entry inserted at open time, so it does not pile up in the shared
 		// list.

@@ -3,7 +3,7 @@ using Boo.Lang.Runtime;
 using UnityEngine;
 
 [Serializable]
-public class FriendsBuyRequestDialog : FacebookFriendDialog
+public partial class FriendsBuyRequestDialog : FacebookFriendDialog
 {
 	[NonSerialized]
 	public static FriendsBuyRequestDialog me;

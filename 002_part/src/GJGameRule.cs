@@ -43,4 +43,15 @@ public class GJGameRule
 	public virtual void Update()
 	{
 	}
+	
+	/// <summary>
+	/// Removal and move requests on a city object; the rules that handle them override these.
+	/// </summary>
+	public virtual void TryToRemove(CityObject cur_co)
+	{
+	}
+	
+	public virtual void TryToMove(CityObject cur_co)
+	{
+	}
 }

@@ -4,7 +4,7 @@ using UnityEngine;
 using Boo.Lang.Runtime;
 
 [Serializable]
-public class GJIsoCityObject : GJGameObject
+public class GJIsoCityObject : GJIsoGameObject
 {
 	[NonSerialized]
 	public GameObject bubble_go;

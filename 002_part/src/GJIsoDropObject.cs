@@ -1,7 +1,7 @@
 using UnityEngine;
 
 [System.Serializable]
-public class GJIsoDropObject : GJGameObject {
+public class GJIsoDropObject : GJIsoGameObject {
 	[System.NonSerialized] public GameObject go;
 	[System.NonSerialized] public exSprite spr;
 
@@ -64,7 +64,7 @@ public class GJIsoDropObject : GJGameObject {
 		}
 	}
 	
-	protected 
+	public 
 	override void Init ()
 	{
 		// Random z in 1.0..1.0999 keeps overlapping drops from sharing a depth.

@@ -3,9 +3,10 @@ using Boo.Lang.Runtime;
 using System.Collections.Generic;
 using UnityScript.Lang;
 using UnityEngine;
+using ICallable = Boo.Lang.ICallable;
 
 [Serializable]
-public class GJIsoEngine : ScriptableObject
+public class GJIsoEngine : GJIsoEngineBase
 {
 	[NonSerialized]
 	public static bool _invisible_houses_mode ;

@@ -123,7 +123,7 @@ mouse_moved = false;
 pinch_started = false;
 mouse_last_pos = Input.mousePosition;
 // Down coordinates are normalised by screen size and camera divider, while click and move
-// coordinates stay in raw pixels.
+// coordinates stay in raw pixels (OnMouseClick normalises them for the GUI engine).
 if (!ignore_mouse_up) OnMouseDown(Input.mousePosition.x/GlobalPrefs.screen_width/MainGame.prefs.cam_size_divider, Input.mousePosition.y/GlobalPrefs.screen_height/MainGame.prefs.cam_size_divider);
 }
 }
@@ -149,8 +149,9 @@ if (!Input.GetButton("Fire1")) ignore_mouse_up = false;
 protected virtual void OnMouseDidntMove() {
 }
 protected virtual bool OnMouseClick(float x, float y) {
-// While waiting_for_tap is set, clicks do not reach the GUI engine and report false.
-return waiting_for_tap ? false : SOLRADOREngine.OnMouseClick(x, y);
+// While waiting_for_tap is set, clicks do not reach the GUI engine and report false. The GUI engine
+// takes fractions of the screen, like OnMouseDown gets them.
+return waiting_for_tap ? false : SOLRADOREngine.OnMouseClick(x/GlobalPrefs.screen_width/MainGame.prefs.cam_size_divider, y/GlobalPrefs.screen_height/MainGame.prefs.cam_size_divider);
 }
 protected virtual void OnMouseUp() {
 }

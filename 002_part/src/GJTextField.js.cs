@@ -110,12 +110,12 @@ return txt;
 }
 // The unwrapped value is stored, so the getter returns what was assigned, not what is displayed.
 set {
-var field = this;
-spr.text = field.WrapText(value);
+var @field = this;
+spr.text = @field.WrapText(value);
 txt = value;
-field.SetColorForChar(GJL.CHAR_COINS, new Color(0.5f,0.5f,0.5f,1));
-field.SetColorForChar(GJL.CHAR_CRI, new Color(0.5f,0.5f,0.5f,1));
-field.SetColorForChar(GJL.CHAR_LB_TOKEN, new Color(0.5f,0.5f,0.5f,1));
+@field.SetColorForChar(GJL.CHAR_COINS, new Color(0.5f,0.5f,0.5f,1));
+@field.SetColorForChar(GJL.CHAR_CRI, new Color(0.5f,0.5f,0.5f,1));
+@field.SetColorForChar(GJL.CHAR_LB_TOKEN, new Color(0.5f,0.5f,0.5f,1));
 }
 }
 }

@@ -406,8 +406,8 @@ public class GameData : ScriptableObject
 		GamePresets.TryAddPresetNotification();
 		
 		// Both calls are deferred, so they run after the rest of startup.
-		GJTimer.AddTimer(20,GamePresets.TryShowPresetRateWindow);
-		GJTimer.AddTimer(10,GamePresets.TryGiveQuest);
+		GJTimer.AddTimer(20,new CallableAction(GamePresets.TryShowPresetRateWindow));
+		GJTimer.AddTimer(10,new CallableAction(GamePresets.TryGiveQuest));
 		
 	}
 

@@ -25,10 +25,10 @@ using UnityEngine;
 
 		scene.GetElementByName("saving_text").visible = false;
 
-		scene.AddListener("button", delegate { OnYes(); });
-		scene.AddListener("button_no", delegate { OnNo(); });
+		scene.AddListener("button", new CallableAction(delegate { OnYes(); }));
+		scene.AddListener("button_no", new CallableAction(delegate { OnNo(); }));
 		scene.AddListener("close",
-		                  delegate { OnNo(); });
+		                  new CallableAction(delegate { OnNo(); }));
 
 		scene.GetElementByName("header")
 		     .SetText(GJL.L("HDR_RELOAD_PLAYER_DATA"));
@@ -75,7 +75,7 @@ using UnityEngine;
 	{
 		scene.AnimateFX(SOLRADORScene.FX_ZOOM_OUT,
 		                GameGUI.APPEAR_HINT_ZOOM_OUT_ANIMATION_TIME,
-		                delegate { OnCloseDone(); });
+		                new CallableAction(delegate { OnCloseDone(); }));
 	}
 }
 
@@ -97,9 +97,9 @@ using UnityEngine;
 
 		scene = SOLRADOREngine.DrawScene("build_co", 0, 0, 1);
 
-		scene.AddListener("close", delegate { OnClose(); }, true);
+		scene.AddListener("close", new CallableAction(delegate { OnClose(); }), true);
 		scene.AddListener("build",
-		                  delegate { OnBuildClick(); });
+		                  new CallableAction(delegate { OnBuildClick(); }));
 
 		scene.GetElementByName("sub_txt").visible = false;
 
@@ -118,20 +118,20 @@ using UnityEngine;
 		Redraw();
 
 		scene.AddListener("dbtn_1",
-		                  delegate
+		                  new CallableAction(delegate
 		                  {
 			                  OnDonateButtonClicked_1();
-		                  });
+		                  }));
 		scene.AddListener("dbtn_2",
-		                  delegate
+		                  new CallableAction(delegate
 		                  {
 			                  OnDonateButtonClicked_2();
-		                  });
+		                  }));
 		scene.AddListener("dbtn_3",
-		                  delegate
+		                  new CallableAction(delegate
 		                  {
 			                  OnDonateButtonClicked_3();
-		                  });
+		                  }));
 
 		scene.AnimateFX(SOLRADORScene.FX_ZOOM_IN,
 		                GameGUI.APPEAR_HINT_ZOOM_ANIMATION_TIME);
@@ -225,10 +225,10 @@ using UnityEngine;
 
 		scene.AnimateFX(SOLRADORScene.FX_ZOOM_OUT,
 		                GameGUI.APPEAR_HINT_ZOOM_OUT_ANIMATION_TIME,
-		                delegate
+		                new CallableAction(delegate
 			                {
 				                CloseImmidiate();
-			                });
+			                }));
 		Sound     .Play(Sound.SND_CLOSE_DIALOG_DOWN);
 	}
 
@@ -311,7 +311,7 @@ using UnityEngine;
 
 		scene.
 			AddListener("b_res_btn",
-						delegate { OnShowCollectionWindow(); },
+						new CallableAction(delegate { OnShowCollectionWindow(); }),
 						true);
                
 
@@ -320,9 +320,9 @@ using UnityEngine;
 		scene.GetElementByName("b_res_cri_txt") .visible = show_netto;		
 
 		// A tap anywhere outside the listened elements also closes the bubble.
-		scene.AddLeftoverListener(delegate { OnClosePressed(); });
+		scene.AddLeftoverListener(new CallableAction(delegate { OnClosePressed(); }));
 
-		scene.AddListener("back", delegate { OnClosePressed(); });
+		scene.AddListener("back", new CallableAction(delegate { OnClosePressed(); }));
 	}
 
 	virtual protected void OnShowCollectionWindow()
@@ -406,7 +406,7 @@ using UnityEngine;
 		listener = button_listener;
 		// With no listener given, the button just closes the bubble.
 		if (button_listener == null)
-			scene.AddListener("button", delegate { OnClosePressed(); });
+			scene.AddListener("button", new CallableAction(delegate { OnClosePressed(); }));
 		else
 			scene.AddListener("button", button_listener);
 
@@ -427,7 +427,7 @@ using UnityEngine;
 	virtual protected void HideWindow()
 	{
 		scene.PlayAnimationByName("hide",
-								  delegate { DestroyImmidiate(); }
+								  new CallableAction(delegate { DestroyImmidiate(); })
 								 );
 		Debug.Log("hide side fairy");
 	}

@@ -72,10 +72,10 @@ public class GameGUI
 
         InitHUD();
         QuestBar.Redraw();
-        scene_main.AddListener("quest_bar", QuestBar.OnClicked);
-        scene_main.AddListenerMouseDown("quest_bar", QuestBar.OnMouseDown);
+        scene_main.AddListener("quest_bar", new CallableAction(QuestBar.OnClicked));
+        scene_main.AddListenerMouseDown("quest_bar", new CallableAction(QuestBar.OnMouseDown));
 
-        scene_main.SetOnPositionChangedListener(OnMainInterfaceMoved);
+        scene_main.SetOnPositionChangedListener(new CallableAction(OnMainInterfaceMoved));
         
         GameObject go = (GameObject) GameObject.Instantiate(GJIsoEngine.bubble_prefab, new Vector3(0, 0, -20), Quaternion.Euler(Vector3.zero));
         if(go == null)
@@ -242,15 +242,15 @@ public class GameGUI
         // The tutorial arrow on the rotate button must wait for the appear animation, because it
         // is placed from where the button is.
         if(edit_and_rotate_coid != -1)
-        	obj_move_s.PlayAnimationByName("appear", ShowTutuorialArrowOnRotateButton);
+        	obj_move_s.PlayAnimationByName("appear", new CallableAction(ShowTutuorialArrowOnRotateButton));
         else
         	obj_move_s.PlayAnimationByName("appear");
         	
-        obj_move_s.AddListener("remove", OnDelObjectPressed);
-        obj_move_s.AddListener("move", OnMoveObjectPressed);
-        obj_move_s.AddListener("inv", OnInvObjectPressed);
-        obj_move_s.AddListener("close", OnMovePanelClosePressed, true);
-        obj_move_s.AddListener("zzzOrbEnabled", OnzzzOrbEnabledPressed);
+        obj_move_s.AddListener("remove", new CallableAction(OnDelObjectPressed));
+        obj_move_s.AddListener("move", new CallableAction(OnMoveObjectPressed));
+        obj_move_s.AddListener("inv", new CallableAction(OnInvObjectPressed));
+        obj_move_s.AddListener("close", new CallableAction(OnMovePanelClosePressed), true);
+        obj_move_s.AddListener("zzzOrbEnabled", new CallableAction(OnzzzOrbEnabledPressed));
         
 		// The menu always opens in move mode.
 		OnMoveObjectPressed();
@@ -311,7 +311,7 @@ public class GameGUI
         if(!hud_visible)
         {
             hud_visible = true;
-            scene_main.PlayAnimationByName("show", OnHUDShown);
+            scene_main.PlayAnimationByName("show", new CallableAction(OnHUDShown));
         }
         // This runs even when the HUD was already visible, so calling ShowHUD again refreshes the
         // offer icon.
@@ -326,7 +326,7 @@ public class GameGUI
 	        	Debug.LogError("HideHUD error: scene_main is null");
 	        else
 	        {
-	            scene_main.PlayAnimationByName("hide", OnHUDHidden);
+	            scene_main.PlayAnimationByName("hide", new CallableAction(OnHUDHidden));
 	            hud_visible = false;
 	            // Both flags drop at the start of the hide, so listeners queue from this moment,
 	            // not from the end of the animation.
@@ -376,7 +376,7 @@ public class GameGUI
         // only writes it.
         MainGame.old_building_position = new Vector3(-777.77f,0,0);
         
-        obj_move_s.PlayAnimationByName("remove", OnMovePanelDisappeared);
+        obj_move_s.PlayAnimationByName("remove", new CallableAction(OnMovePanelDisappeared));
         
         ShowHUD();
     }
@@ -414,7 +414,7 @@ public class GameGUI
         closing_move_panel = true;
         
         MainGame.SetGlobalState(MainGame.GSTATE_MAIN);
-        obj_move_s.PlayAnimationByName("remove", OnMovePanelDisappeared);
+        obj_move_s.PlayAnimationByName("remove", new CallableAction(OnMovePanelDisappeared));
 
         ShowHUD();        
     }
@@ -515,7 +515,7 @@ public class GameGUI
         if(scene_expand == null)
             return;
         
-        scene_expand.AnimateFX(SOLRADORScene.FX_ZOOM_OUT, APPEAR_ZOOM_OUT_ANIMATION_TIME, CloseExpansionDialogDone);
+        scene_expand.AnimateFX(SOLRADORScene.FX_ZOOM_OUT, APPEAR_ZOOM_OUT_ANIMATION_TIME, new CallableAction(CloseExpansionDialogDone));
     }
 
     public static void ShowStorage()
@@ -564,15 +564,15 @@ public class GameGUI
 
     public static void  ShowDeleteCODialog (CityObject city_obj){
         scene_delete_co = SOLRADOREngine.DrawScene("delete_co_dlg");
-        scene_delete_co.AddListener("button", OnDeleteCO);
-        scene_delete_co.AddListener("button_no", OnDeleteCOClose);
-        scene_delete_co.AddListener("close", OnDeleteCOClose);
+        scene_delete_co.AddListener("button", new CallableAction(OnDeleteCO));
+        scene_delete_co.AddListener("button_no", new CallableAction(OnDeleteCOClose));
+        scene_delete_co.AddListener("close", new CallableAction(OnDeleteCOClose));
         scene_delete_co.GetElementByName("header").SetText(GJL.L("HDR_DEL_CO"));
         scene_delete_co.GetElementByName("text").SetText(GJL.L("TEXT_DEL_CO"));
         scene_delete_co.GetElementByName("txt_button").SetText(GJL.L("DEL_YES"));
         scene_delete_co.GetElementByName("txt_button_no").SetText(GJL.L("DEL_NO"));
         scene_delete_co.GetElementByName("saving_text").visible = false;
-        SOLRADOREngine.SetModal(OnDeleteCOCloseDone);
+        SOLRADOREngine.SetModal(new CallableAction(OnDeleteCOCloseDone));
         scene_delete_co.AnimateFX(SOLRADORScene.FX_ZOOM_IN, APPEAR_HINT_ZOOM_ANIMATION_TIME);
     }
     public static void ShowYesNoDialog(string header, string message, string yesButton, string noButton, Boo.Lang.ICallable yesFunction, Boo.Lang.ICallable noFunction)
@@ -589,7 +589,7 @@ public class GameGUI
         scene_delete_co.GetElementByName("text").SetText(message);
         scene_delete_co.GetElementByName("txt_button").SetText(yesButton);
         scene_delete_co.GetElementByName("txt_button_no").SetText(noButton);
-        SOLRADOREngine.SetModal(OnDeleteCOCloseDone);
+        SOLRADOREngine.SetModal(new CallableAction(OnDeleteCOCloseDone));
         scene_delete_co.AnimateFX(SOLRADORScene.FX_ZOOM_IN, APPEAR_HINT_ZOOM_ANIMATION_TIME);
     }
     public static void ShowSpendCriConfirm(Boo.Lang.ICallable on_func, Boo.Lang.ICallable on_cansel)
@@ -600,9 +600,9 @@ public class GameGUI
         scene_confirm.GetElementByName("saving_text").visible = false;
         // The confirm button assumes on_func is not null. Both paths run their callback first,
         // then close the dialog.
-        scene_confirm.AddListener("button",    delegate(){ on_func.Call(new object[0]); OnConirmCriClose(); } );
-        scene_confirm.AddListener("button_no", delegate(){ if(on_cansel != null) on_cansel.Call(new object[0]); OnConirmCriClose(); } );
-        scene_confirm.AddListener("close",     delegate(){ if(on_cansel != null) on_cansel.Call(new object[0]); OnConirmCriClose(); } );
+        scene_confirm.AddListener("button",    new CallableAction(delegate(){ on_func.Call(new object[0]); OnConirmCriClose(); }) );
+        scene_confirm.AddListener("button_no", new CallableAction(delegate(){ if(on_cansel != null) on_cansel.Call(new object[0]); OnConirmCriClose(); }) );
+        scene_confirm.AddListener("close",     new CallableAction(delegate(){ if(on_cansel != null) on_cansel.Call(new object[0]); OnConirmCriClose(); }) );
         scene_confirm.GetElementByName("header").SetText(GJL.L("CRI_CHECK_HDR"));
         scene_confirm.GetElementByName("text").SetText(GJL.L("CRI_CHECK_TXT"));
         scene_confirm.GetElementByName("txt_button").SetText(GJL.L("YES"));
@@ -639,13 +639,13 @@ public class GameGUI
 
     static void  OnDeleteCOClose (){
         MainGame.SetBuildingObject(null);
-        scene_delete_co.AnimateFX(SOLRADORScene.FX_ZOOM_OUT, APPEAR_HINT_ZOOM_OUT_ANIMATION_TIME, OnDeleteCOCloseDone);
+        scene_delete_co.AnimateFX(SOLRADORScene.FX_ZOOM_OUT, APPEAR_HINT_ZOOM_OUT_ANIMATION_TIME, new CallableAction(OnDeleteCOCloseDone));
     }
     
     static void  OnConirmCriClose (){
         // Closing the confirmation always cancels building, whichever button was pressed.
         MainGame.me.CancelBuilding();
-        scene_confirm.AnimateFX(SOLRADORScene.FX_ZOOM_OUT, APPEAR_HINT_ZOOM_OUT_ANIMATION_TIME, OnCriConfCloseDone);
+        scene_confirm.AnimateFX(SOLRADORScene.FX_ZOOM_OUT, APPEAR_HINT_ZOOM_OUT_ANIMATION_TIME, new CallableAction(OnCriConfCloseDone));
     }
 
     static void  OnDeleteCOCloseDone (){
@@ -753,9 +753,9 @@ public class GameGUI
 
     public static void  DrawObjectManipulationInterface (){
         obj_move_buttons = SOLRADOREngine.DrawScene("move_co");
-        obj_move_buttons.AddListener("ok", MainGame.me.FinishBuilding);
-        obj_move_buttons.AddListener("cancel", MainGame.me.CancelBuilding);
-        obj_move_buttons.AddListener("rotate", MainGame.me.RotateBuilding);
+        obj_move_buttons.AddListener("ok", new CallableAction(MainGame.me.FinishBuilding));
+        obj_move_buttons.AddListener("cancel", new CallableAction(MainGame.me.CancelBuilding));
+        obj_move_buttons.AddListener("rotate", new CallableAction(MainGame.me.RotateBuilding));
     }
 
     public static void  DrawRoadManipulationInterface (){
@@ -773,8 +773,8 @@ public class GameGUI
         obj_move_s.GetElementByName("move").SetSprite("hud_icon_road_accept");
         obj_move_s.GetElementByName("remove").SetSprite("hud_icon_road_delete");
         
-        obj_move_s.AddListener("move", OnApproveRoad);
-        obj_move_s.AddListener("remove", OnCancelRoad);
+        obj_move_s.AddListener("move", new CallableAction(OnApproveRoad));
+        obj_move_s.AddListener("remove", new CallableAction(OnCancelRoad));
     }
     
     public static void OnApproveRoad()
@@ -821,7 +821,7 @@ public class GameGUI
     public static void  ShowBuildCOWindow (CityObject co, GameRes gameres){
         SOLRADOREngine.CheckModal();
         BuildCOWindow cow = new BuildCOWindow(co, gameres);
-        SOLRADOREngine.SetModal(cow.OnClose);
+        SOLRADOREngine.SetModal(new CallableAction(cow.OnClose));
     }
     
     public static string FormatTime(int secs)
@@ -1045,7 +1045,7 @@ public class GameGUI
         tutorial_arrow_hud_y = true;
         // Outside the tutorial, a hint arrow hides itself after 10 seconds.
         if (!MainGame.player.tutorial_active)
-            GJTimer.AddTimer(10, HideAllTutorialArrows);
+            GJTimer.AddTimer(10, new CallableAction(HideAllTutorialArrows));
         
         tutorial_arrow_spr.transform.position = pos;
         
@@ -1124,7 +1124,7 @@ public class GameGUI
         tutorial_arrow_hud_y = true;
         
         if (!MainGame.player.tutorial_active)
-            GJTimer.AddTimer(10, HideAllTutorialArrows);
+            GJTimer.AddTimer(10, new CallableAction(HideAllTutorialArrows));
         
         switch (element)
         {
@@ -1511,7 +1511,7 @@ public class GameGUI
     public static void  OptionsShowHide (){
         if (hud_visible)
         {
-            scene_main.PlayAnimationByName(options_visible ? "hide_srv" : "show_srv", UpdateOptionsHitzones);
+            scene_main.PlayAnimationByName(options_visible ? "hide_srv" : "show_srv", new CallableAction(UpdateOptionsHitzones));
             options_visible = !options_visible;
         }
     }
@@ -1645,7 +1645,7 @@ public class GameGUI
         bool should_show = true;
         // Every call sets another 10-second timer, so each outside call starts an extra repeating
         // chain.
-        GJTimer.AddTimer(10, UpdateSpecialOfferVisibility);
+        GJTimer.AddTimer(10, new CallableAction(UpdateSpecialOfferVisibility));
 
         if(MainGame.game_data.offers == null || MainGame.game_data.offers.Count == 0)
             ShowSpecialOffer(false, null);
@@ -1707,7 +1707,7 @@ public class GameGUI
 		// Below level 62, the check repeats every 15 seconds until the player reaches that level.
 		if (MainGame.player.level < 62)
 		{
-            GJTimer.AddTimer(15, delegate { CheckShowFreeCrystallsReminderWindow(); });
+            GJTimer.AddTimer(15, new CallableAction(delegate { CheckShowFreeCrystallsReminderWindow(); }));
             return;
         }
 
@@ -1717,13 +1717,13 @@ public class GameGUI
             return;
         
         if (!RefFactory.internet_connevtion_ok && !GJPing.internet_available){
-            GJTimer.AddTimer(15, delegate { CheckShowFreeCrystallsReminderWindow(); });
+            GJTimer.AddTimer(15, new CallableAction(delegate { CheckShowFreeCrystallsReminderWindow(); }));
             return;
         }
         
         // While another simple window is open, the check tries again in 5 seconds.
         if (SimpleWindow.me != null){
-            GJTimer.AddTimer(5, delegate { CheckShowFreeCrystallsReminderWindow(); });
+            GJTimer.AddTimer(5, new CallableAction(delegate { CheckShowFreeCrystallsReminderWindow(); }));
             return;            
         }
         
@@ -1731,12 +1731,12 @@ public class GameGUI
     }
     private static void ShowFreeCrystallsReminderWindowOnTime()
     {
-        WindowStacker.OpenWindow( ShowFreeCrystallsReminderWindow );
+        WindowStacker.OpenWindow( new CallableAction(ShowFreeCrystallsReminderWindow) );
     }
     private static void ShowFreeCrystallsReminderWindow()
     {
         Debug.Log("last_free_cry_reminder_time = " + MainGame.me.game_options.last_free_cry_reminder_time + ", now = " + GJCommon.current_timestamp);
-        new SimpleWindow("cry_reminder", GJL.L("FREE_CRY_REMINDER_HDR"), GJL.L("FREE_CRY_REMINDER_TXT"), GJL.L("FREE_CRY_REMINDER_BTN"), ShowNotEnoughResDialog, false, true);
+        new SimpleWindow("cry_reminder", GJL.L("FREE_CRY_REMINDER_HDR"), GJL.L("FREE_CRY_REMINDER_TXT"), GJL.L("FREE_CRY_REMINDER_BTN"), new CallableAction(ShowNotEnoughResDialog), false, true);
         
         // The time is saved when the window is shown, so the 48-hour gap counts from the showing.
         MainGame.me.game_options.last_free_cry_reminder_time = GJCommon.current_timestamp;

@@ -31,6 +31,10 @@ public class GamePreferences {
 	public static float IPHONE_SHOPICONS_GUI_MODIFIER = 1.3f;
 	
 	public float cam_size_divider = 1.0f;
+	/// <summary>
+	/// The device's retina factor, kept in GlobalPrefs.
+	/// </summary>
+	public float retina_factor { get { return GlobalPrefs.retina_factor; } }
 	
 	public float world_zoom_factor = 1;
 	

@@ -586,13 +586,35 @@ public class GamePresets{
     /// no live give-quest preset remains. A quest is added only if it is not active, not complete
     /// and not IsQuestExp.
     /// </summary>
+    /// <summary>
+    /// Shows the rate-us window of the newest live rate preset once per preset (kept in the
+    /// player's unistorage), when the player's screen is free; otherwise it tries again later.
+    /// </summary>
+    public static void TryShowPresetRateWindow(){
+        GamePresets preset = null;
+        foreach (int t in new int[] { PRESET_TYPE_RATE_5STAR, PRESET_TYPE_RATE_VERSION, PRESET_TYPE_RATE }) {
+            preset = MainGame.game_data.GetLivePresetOfType(t);
+            if (preset != null) break;
+        }
+        if (preset == null || !preset.IsTargetLocaleOk() || !preset.IsOk()) return;
+        string key = "rate_preset_" + preset.id;
+        if (MainGame.player.unistorage.GetIntValueOrDefault(key, 0) == 1) return;
+        if (WindowStacker.opened || GameScriptEngine.running.Count > 0 || MainGame.player.tutorial_active) {
+            GJTimer.AddTimer(20, new CallableAction(TryShowPresetRateWindow));
+            return;
+        }
+        MainGame.player.unistorage.SetValue(key, "1");
+        MainGame.player.SetDirty();
+        WindowStacker.OpenWindow(new CallableAction(delegate { RateUs.ShowRateUs(preset); }));
+    }
+
     public static void TryGiveQuest(){
         
         var presets = MainGame.game_data.GetAllLivePresetOfType(PRESET_TYPE_GIVEQUEST);
         var QuestBarWasRedrawn = false;
         if (presets.Count > 0) {
             if (MainGame.player.level < 2) {
-                GJTimer.AddTimer(10, TryGiveQuest);
+                GJTimer.AddTimer(10, new CallableAction(TryGiveQuest));
             } else {
                 foreach (GamePresets preset in BRISATRO.GetArray(presets)) {
                     if (!MainGame.player.quests.IsQuestActive(preset.quest_id) && 
@@ -606,7 +628,7 @@ public class GamePresets{
                 }
                 // The quest bar is redrawn once after the loop, not once per added quest.
                 if (QuestBarWasRedrawn) QuestBar.Redraw();
-                GJTimer.AddTimer(5, TryGiveQuest);
+                GJTimer.AddTimer(5, new CallableAction(TryGiveQuest));
             }
         }
     }
@@ -622,7 +644,7 @@ public class GamePresets{
         Debug.Log("presets count ="+presets.Count);
         if(presets.Count > 0){
             if (MainGame.player.level < 2) {
-                if(presets.Count > 0) GJTimer.AddTimer(10, TryGiveDateQuest);
+                if(presets.Count > 0) GJTimer.AddTimer(10, new CallableAction(TryGiveDateQuest));
             } else {
                 MainGame.player.nb_quests.AddFromPresets(presets);
                 
@@ -783,7 +805,7 @@ public class GamePresets{
             if (banner_www == null) return false;
             if (!banner_www.isDone) return false;
             if (banner_www.error != null) {
-                GJTimer.AddTimer(60, LoadBannerIcon);
+                GJTimer.AddTimer(60, new CallableAction(LoadBannerIcon));
                 Debug.LogWarning("ERROR : " + banner_www.error);
                 banner_www = null;
 

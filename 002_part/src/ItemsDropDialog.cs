@@ -215,7 +215,7 @@ public class GiftItemsDialog:BigDialog
 		if((object)me != (object)null)
 			me.Close();
 	}
-	protected override  void Close()
+	public override  void Close()
 	{
 		base.Close();
 	}

@@ -5,7 +5,7 @@ using UnityEngine;
 using UnityScript.Lang;
 
 [Serializable]
-public class LeaderboardDialog : BigDialog
+public partial class LeaderboardDialog : BigDialog
 {
 	[NonSerialized]
 	public static int ITEMS_X = 50;

@@ -93,7 +93,7 @@ public class LeaderboardRewardDialog : BigDialog
 	/// <summary>
 	/// The reward is granted on close, not on open, and res is cleared so it is granted only once.
 	/// </summary>
-	protected override void Close()
+	public override void Close()
 	{
 		base.Close();
 		Particles.KillTempParticles();

@@ -21,6 +21,9 @@ public class LeadreBordRew
         this.start_place = table.GetInt("sp",start_place);
         this.end_place = table.GetInt("ep",end_place);
         this.score_count = table.GetInt("sc", score_count);
+        int rew_id = table.GetInt("rid", -1);
+        if (rew_id != -1)
+            this.rew = MainGame.game_data.GetLeaderRew(rew_id);
     }
 
     public static LeadreBordRew ParceRewFromStr(string s)
@@ -77,6 +80,8 @@ public class LeadreBordRew
         }
         else
             table.Add("sc", score_count);
+        if (rew != null)
+            table.Add("rid", rew.id);
         
         return table;
     }
@@ -87,13 +92,13 @@ public class LeadreBordRew
         if (score_count == -1)
         {
             code.Append(start_place.ToString());
-            code.Append("b");
+            code.Append(":");
             code.Append(end_place.ToString());
         }
         else
             code.Append(score_count.ToString());
 
-        code.Append("a");
+        code.Append(",");
         code.Append(rew.id.ToString());
         return code.ToString();
     }

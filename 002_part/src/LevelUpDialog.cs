@@ -46,7 +46,7 @@ public class LevelUpDialog : BigDialog
 			}
 		}
 		this.CommonInit();
-		StatEngine.OnLevelStatus(status: false);
+		StatEngine.OnLevelStatus(false);
 		GJStats.LogNewLevel(MainGame.player.level);
 		int frameNum = (int)Mathf.Floor(UnityEngine.Random.Range(1f, 6.99f));
 		this.scene.GetElementByName("picture").SetSprite(RuntimeServices.op_Addition("lvl_", frameNum));
@@ -74,8 +74,8 @@ public class LevelUpDialog : BigDialog
 		expr_28.visible = flag;
 		this.scene.GetElementByName("txt_share").SetText(GJL.L("GET_REW"));
 		this.scene.GetElementByName("close").visible = false;
-		this.scene.AddListener("btn_share", Close);
-		this.InitSharFbButtons(OnFbShare);
+		this.scene.AddListener("btn_share", new CallableAction(Close));
+		this.InitSharFbButtons(new CallableAction(OnFbShare));
 	}
 	public virtual void OnFbShare()
 	{
@@ -103,7 +103,7 @@ public class LevelUpDialog : BigDialog
 	/// <summary>
 	/// The level-up income is added here, so any path that closes the dialog pays it.
 	/// </summary>
-	protected override void Close()
+	public override void Close()
 	{
 		base.Close();
 		Particles.KillTempParticles();

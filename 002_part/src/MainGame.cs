@@ -329,6 +329,77 @@ public class MainGame : GJGameEngine {
 	}
 
 	/// <summary>
+	/// The frame: the start-up steps (MainStartInit once, then the logo phases, each waiting for
+	/// its fade or its hold), the castle-upgrade animation, the product-list poll, the engine's
+	/// timers, rules and objects, and the per-frame work of the static game systems.
+	/// </summary>
+	public override void Update ()
+	{
+		GJCommon.UpdateTicks ();
+		if (waiting_for_first_start_init) {
+			if (!waiting_for_download_pack)
+				MainStartInit ();
+			return;
+		}
+		frame_counter++;
+		update_counter++;
+		benchmark_frames++;
+		if (fading_black_square)
+			BlackSquareFadeUpdate ();
+		else if (showing_logo)
+			ShowLogoStartUpdate ();
+		else if (logo_phase <= 6) {
+			OnLogoPhase ();
+			logo_phase++;
+		}
+		if (castle_upgrade_animating)
+			DoCastleUpgradeAnimation ();
+		if (need_prod_update)
+			GetProdIdFromServer ();
+		base.Update ();
+		AssetsVer.Update ();
+		FKAssetBundles.Update ();
+		Preloader.Update ();
+		RefFactory.Update ();
+		PushFactory.Update ();
+		Leaderboards.Update ();
+		ItemTimes.Update ();
+		GameScriptEngine.Update ();
+		GJIsoEngine.Update ();
+		WalkingChars.Update ();
+		SOLRADOREngine.Update ();
+		GameGUI.Update ();
+		QuestBar.Update ();
+		QuestIconTag.Update ();
+		CityObjectHint.Update ();
+		ProgressBar.Update ();
+		PopupText.Update ();
+		BackgroundPicture.Update ();
+		Sound.Update ();
+		BankWindowNew.UpdateBank ();
+		OrdersWindow.Update ();
+		CastleBook.Update ();
+		FortuneWheel.Update ();
+		CollectionsDialog.Update ();
+		Achievements.Update ();
+		GiftItemsDialog.Update ();
+		FriendSelectDialog.Update ();
+		FriendsBuyRequestDialog.Update ();
+		FriendsRequestConfirmDialog.Update ();
+		GameShop.Update ();
+		InventoryDialog.Update ();
+		CraftWindow.Update ();
+		SocialWindow.Update ();
+		SpecialOfferDialog.Update ();
+	}
+
+	public void LateUpdate ()
+	{
+		OnLateUpdate ();
+		Sound.OnLateUpdate ();
+	}
+
+	/// <summary>
 	/// Initialises the engine, the GUI root and the cameras. It must run before DoMainLoad, because
 	/// that coroutine uses prefs, atlas_fonts and the iso engine.
 	/// </summary>
@@ -453,8 +524,8 @@ public class MainGame : GJGameEngine {
 	protected override IEnumerator DoMainLoad ()
 	{
 		StatEngine.OnStartLoading ();
-		GJIsoPack.SetDynamicAtlasListener (OnSetDynamicAtlasListener);
-		GJIsoEngine.SetOnObjectClickedListener (OnGlobalCOClicked);
+		GJIsoPack.SetDynamicAtlasListener (new CallableFunc(a => OnSetDynamicAtlasListener ((string)a[0], (GJIsoPack)a[1])));
+		GJIsoEngine.SetOnObjectClickedListener (new CallableFunc(a => { OnGlobalCOClicked ((GJIsoCityObject)a[0]); return null; }));
 		Sound.Init ();
 		float black_square_z;
 		Vector3 v = black_square.transform.position;
@@ -654,46 +725,46 @@ public class MainGame : GJGameEngine {
 		yield return null;
 		game_starting = false;
 		GameGUI.InitMainScene ();
-		GameGUI.scene_main.AddListener ("b_music", Sound.SwitchMusic);
-		GameGUI.scene_main.AddListener ("b_snd", Sound.SwitchSound);
-		GameGUI.scene_main.AddListener ("music_off", Sound.SwitchMusic);
-		GameGUI.scene_main.AddListener ("sound_off", Sound.SwitchSound);
+		GameGUI.scene_main.AddListener ("b_music", new CallableAction(Sound.SwitchMusic));
+		GameGUI.scene_main.AddListener ("b_snd", new CallableAction(Sound.SwitchSound));
+		GameGUI.scene_main.AddListener ("music_off", new CallableAction(Sound.SwitchMusic));
+		GameGUI.scene_main.AddListener ("sound_off", new CallableAction(Sound.SwitchSound));
 		if (!prefs.minimalistic_hud) {
-			GameGUI.scene_main.AddListener ("b_l1", GJIsoMouseInput.me.ZoomIn);
-			GameGUI.scene_main.AddListener ("b_l2", GJIsoMouseInput.me.ZoomOut);
+			GameGUI.scene_main.AddListener ("b_l1", new CallableAction(GJIsoMouseInput.me.ZoomIn));
+			GameGUI.scene_main.AddListener ("b_l2", new CallableAction(GJIsoMouseInput.me.ZoomOut));
 
-			GameGUI.scene_main.AddListener ("ingr_1", GameGUI.ShowStorage);
-			GameGUI.scene_main.AddListener ("ingr_2", GameGUI.ShowStorage);
-			GameGUI.scene_main.AddListener ("ingr_3", GameGUI.ShowStorage);
+			GameGUI.scene_main.AddListener ("ingr_1", new CallableAction(GameGUI.ShowStorage));
+			GameGUI.scene_main.AddListener ("ingr_2", new CallableAction(GameGUI.ShowStorage));
+			GameGUI.scene_main.AddListener ("ingr_3", new CallableAction(GameGUI.ShowStorage));
 
 		}
-		GameGUI.scene_main.AddListener ("main_3", GameGUI.ShowFortuneWheel);
-		GameGUI.scene_main.AddListener ("main_2", OnMain2);
-		GameGUI.scene_main.AddListener ("shop", GameGUI.ShowShop);
-		GameGUI.scene_main.AddListener ("inventory", GameGUI.ShowInventory);
-		GameGUI.scene_main.AddListener ("edit", OnObjModifyClicked);
-		GameGUI.scene_main.AddListener ("castle", GameGUI.ShowStorage);
-		GameGUI.scene_main.AddListener ("chest", GameGUI.ShowCollections);
-		GameGUI.scene_main.AddListener ("ach", GameGUI.ShowAch);
-		GameGUI.scene_main.AddListener ("options", GameGUI.OptionsShowHide);
-		GameGUI.scene_main.AddListener ("btn_money", BankWindowNew.ShowCoinBank);
+		GameGUI.scene_main.AddListener ("main_3", new CallableAction(GameGUI.ShowFortuneWheel));
+		GameGUI.scene_main.AddListener ("main_2", new CallableAction(OnMain2));
+		GameGUI.scene_main.AddListener ("shop", new CallableAction(GameGUI.ShowShop));
+		GameGUI.scene_main.AddListener ("inventory", new CallableAction(GameGUI.ShowInventory));
+		GameGUI.scene_main.AddListener ("edit", new CallableAction(OnObjModifyClicked));
+		GameGUI.scene_main.AddListener ("castle", new CallableAction(GameGUI.ShowStorage));
+		GameGUI.scene_main.AddListener ("chest", new CallableAction(GameGUI.ShowCollections));
+		GameGUI.scene_main.AddListener ("ach", new CallableAction(GameGUI.ShowAch));
+		GameGUI.scene_main.AddListener ("options", new CallableAction(GameGUI.OptionsShowHide));
+		GameGUI.scene_main.AddListener ("btn_money", new CallableAction(BankWindowNew.ShowCoinBank));
 		if (GameGUI.scene_main.IsElementPresent ("bar_money"))
-			GameGUI.scene_main.AddListener ("bar_money", BankWindowNew.ShowCoinBank);
-		GameGUI.scene_main.AddListener ("btn_cri", BankWindowNew.ShowCriBank);
+			GameGUI.scene_main.AddListener ("bar_money", new CallableAction(BankWindowNew.ShowCoinBank));
+		GameGUI.scene_main.AddListener ("btn_cri", new CallableAction(BankWindowNew.ShowCriBank));
 		if (GameGUI.scene_main.IsElementPresent ("bar_cri"))
-			GameGUI.scene_main.AddListener ("bar_cri", BankWindowNew.ShowCriBank);
+			GameGUI.scene_main.AddListener ("bar_cri", new CallableAction(BankWindowNew.ShowCriBank));
 		if (GameGUI.scene_main.IsElementPresent ("btn_cr2")) {
-			GameGUI.scene_main.AddListener ("btn_cr2", BankWindowNew.ShowCriBank);
-			GameGUI.scene_main.AddListener ("btn_cr3", BankWindowNew.ShowCriBank);
-			GameGUI.scene_main.AddListener ("btn_cr4", BankWindowNew.ShowCriBank);
-			GameGUI.scene_main.AddListener ("btn_cr5", BankWindowNew.ShowCriBank);
+			GameGUI.scene_main.AddListener ("btn_cr2", new CallableAction(BankWindowNew.ShowCriBank));
+			GameGUI.scene_main.AddListener ("btn_cr3", new CallableAction(BankWindowNew.ShowCriBank));
+			GameGUI.scene_main.AddListener ("btn_cr4", new CallableAction(BankWindowNew.ShowCriBank));
+			GameGUI.scene_main.AddListener ("btn_cr5", new CallableAction(BankWindowNew.ShowCriBank));
 		}
-		GameGUI.scene_main.AddListener ("btn_nrg", GameGUI.OnBuyFoodPressed);
-		GameGUI.scene_main.AddListener ("bar_nrg", GameGUI.OnBuyFoodPressed);
-		GameGUI.scene_main.AddListener ("so_back_1", GameGUI.OnClickedRightIcon_1);
-        GameGUI.scene_main.AddListener ("so_up", GameGUI.OnClickedSpecialOfferUp);
-        GameGUI.scene_main.AddListener ("so_down", GameGUI.OnClickedSpecialOfferDown);
-		GameGUI.scene_main.AddListener ("so_back_2", GameGUI.OnClickedRightIcon_2);
+		GameGUI.scene_main.AddListener ("btn_nrg", new CallableAction(GameGUI.OnBuyFoodPressed));
+		GameGUI.scene_main.AddListener ("bar_nrg", new CallableAction(GameGUI.OnBuyFoodPressed));
+		GameGUI.scene_main.AddListener ("so_back_1", new CallableAction(GameGUI.OnClickedRightIcon_1));
+        GameGUI.scene_main.AddListener ("so_up", new CallableAction(GameGUI.OnClickedSpecialOfferUp));
+        GameGUI.scene_main.AddListener ("so_down", new CallableAction(GameGUI.OnClickedSpecialOfferDown));
+		GameGUI.scene_main.AddListener ("so_back_2", new CallableAction(GameGUI.OnClickedRightIcon_2));
 
 		GetProdIdFromServer ();
 		GameGUI.UpdateHeaderStats ();
@@ -769,7 +840,7 @@ public class MainGame : GJGameEngine {
 			// grant path and the deny path.
 			if (!saveManager.IsSaveFileExists () && !PermissionHelper.CheckGetAccounts ()) {
 				UnityEngine.Debug.Log ("[gpgs] First launch");
-				new SimpleWindow (GJL.L ("PERMISSION_GOOGLE_HDR"), GJL.L ("PERMISSION_GOOGLE_TXT"), GJL.L ("OK"), null, false, true, delegate {
+				new SimpleWindow (GJL.L ("PERMISSION_GOOGLE_HDR"), GJL.L ("PERMISSION_GOOGLE_TXT"), GJL.L ("OK"), null, false, true, new CallableAction(delegate {
 					UnityEngine.Debug.Log ("[==] Permission google close 2");
 					PlatformMagic.AskForPermission (PlatformMagic.Permission.GetAccounts, delegate {
 						GpgsHelper.Authenticate (()=>saveManager.GpgsGetSave ());
@@ -777,13 +848,13 @@ public class MainGame : GJGameEngine {
 						GameScriptEngine.ExecuteScriptByID (1000);
 						RefFactory.OnInit ();
 					}, () => {
-						new SimpleWindow (GJL.L ("PERMISSION_DENIED_GOOGLE_HDR"), GJL.L ("PERMISSION_DENIED_GOOGLE_TXT"), string.Empty, null, false, true, delegate {
+						new SimpleWindow (GJL.L ("PERMISSION_DENIED_GOOGLE_HDR"), GJL.L ("PERMISSION_DENIED_GOOGLE_TXT"), string.Empty, null, false, true, new CallableAction(delegate {
 							UnityEngine.Debug.Log ("[==] tutorial start 2.2");
 							GameScriptEngine.ExecuteScriptByID (1000);
 							RefFactory.OnInit ();
-						});
+						}));
 					});
-				});
+				}));
 			} else {
 				UnityEngine.Debug.Log ("[gpgs] Second launch");
 				GpgsHelper.Authenticate (() => {
@@ -974,7 +1045,7 @@ public class MainGame : GJGameEngine {
 				new SimpleWindow (GJL.L ("SW_NOINTERNET_HDR"), GJL.L ("SW_NOINTERNET_TXT"), string.Empty, null);
 			} else if (!social_try_to_open) {
 				social_try_to_open = true;
-				WindowStacker.OpenWindow (SocialWindow.ShowSocialWindow);
+				WindowStacker.OpenWindow (new CallableAction(SocialWindow.ShowSocialWindow));
 			}
 		} else {
 			GameScriptEngine.ExecuteScriptByID (1004);
@@ -1079,7 +1150,7 @@ public class MainGame : GJGameEngine {
 			UnityEngine.Debug.LogWarning (pos.x + "," + pos.y);
 			if (building_object.x != pos.x || building_object.y != pos.y) {
 				MouseInput.OnBuildingMovedIsoCoords (pos);
-				building_object.ScrollMapToMe (MoveInterfaceToMe);
+				building_object.ScrollMapToMe (new CallableAction(MoveInterfaceToMe));
 			}
 		}
 	}

@@ -154,9 +154,11 @@ public partial class MarketDialog : BigDialog
 				MainGame.player.BuyProduct(order.GetRealPrice(), new StatMarketSell(order.order.item_id + order.rew.items));
 				Sound.Play(Sound.SND_PLAYER_SOLD);
 				new GJFastPopup("ok", GJL.L("MRKT_BTN_SOLD"), element.x, element.y, 1f, 0.5f, 70, 15, 25f, 25f, GJCommons.RGB(28, 99, 19), Color.white, 3);
-				Particles.AddAnimatedObject(order.GetRealPrice(), "particle_sprite", element.Center, 0.6f, new Vector2(50f, 50f));
+				Particles.AddAnimatedObject(order.GetRealPrice(), "particle_sprite", element.GetCenterPoint(), 0.6f, new Vector2(50f, 50f));
 				MainGame.player.quests.CheckQuestObjective(QuestObjective.ACT_MARKET_SALE, order.order);
 				StatEngine.OnGameAttribute("market", order.order.item_id, 1);
+				this.co.OnOrderSold(order);
+				this.RedrawOrders();
 			}
 			else
 			{

@@ -23,7 +23,7 @@ public class MaskotWindow : BigDialog
 		this.scene.GetElementByName("txt_main").SetText(GJL.L(text));
 		if (this.using_maskot)
 		{
-			this.pic = new DynamicPicture(RuntimeServices.op_Addition("MaskotWindow/maskot_window_hero", maskot_id), string.Empty, _is_enabled: true, new Vector2(512f, 512f) * GlobalPrefs.retina_int_factor);
+			this.pic = new DynamicPicture(RuntimeServices.op_Addition("MaskotWindow/maskot_window_hero", maskot_id), string.Empty, true, new Vector2(512f, 512f) * GlobalPrefs.retina_int_factor);
 			this.pic.scale = GlobalPrefs.retina_factor;
 			this.UpdateMaskotPosition();
 		}

@@ -83,15 +83,15 @@ public class NewAchievement : BigDialog
 		expr_25B.visible = flag;
 		this.scene.GetElementByName("txt_share").SetText(GJL.L("GET_REW"));
 		this.scene.GetElementByName("close").visible = false;
-		this.scene.AddListener("btn_share", Close);
-		this.InitSharFbButtons(OnFbShare);
+		this.scene.AddListener("btn_share", new CallableAction(Close));
+		this.InitSharFbButtons(new CallableAction(OnFbShare));
 		// The reward is paid while opening, not on close, unlike the level-up and leaderboard
 		// dialogs.
 		MainGame.player.AddRes(questObjective.obj_reward, false);
 		MainGame.player.achievment_progress.SetAchievementProgress(ach.id, state, 1f);
 		Debug.Log(RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition("[gpgs] Report achievements: ", ach.description.name), "; id: "), ach.description.gpgs_id));
 		// Progress is reported as the number of objectives in the achievement.
-		GpgsAchievements.SetAchievementProgress(ach.description.gpgs_id, ach.description.objectives.Count, _silent: false);
+		GpgsAchievements.SetAchievementProgress(ach.description.gpgs_id, ach.description.objectives.Count, false);
 		StatEngine.OnGameAttribute("achievement", RuntimeServices.op_Addition(ach.id, string.Empty), 1, true);
 	}
 	[NonSerialized]
@@ -107,7 +107,7 @@ public class NewAchievement : BigDialog
 	{
 		new NewAchievement(ach, grade);
 	}
-	protected override void Close()
+	public override void Close()
 	{
 		this.closing = true;
 		base.Close();

@@ -11,7 +11,7 @@ public class NewVersionWindow
 	public NewVersionWindow()
 	{
 		SimpleWindow.disable_close = NewVersionWindow.DISABLE_CLOSE;
-		SimpleWindow simpleWindow = new SimpleWindow(GJL.L("NEW_VERSION"), GJL.L("NEW_VERSION_AVAILABLE"), GJL.L("NEW_VERSION_DOWNLOAD"), AssetsVer.DownloadNewVersion, false, true);
+		SimpleWindow simpleWindow = new SimpleWindow(GJL.L("NEW_VERSION"), GJL.L("NEW_VERSION_AVAILABLE"), GJL.L("NEW_VERSION_DOWNLOAD"), new CallableAction(AssetsVer.DownloadNewVersion), false, true);
 		GameGUI.HideHUD();
 		// With DISABLE_CLOSE the window cannot be closed and no other window may open over it.
 		if (NewVersionWindow.DISABLE_CLOSE)

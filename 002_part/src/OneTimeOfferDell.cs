@@ -28,21 +28,21 @@ public class OneTimeOfferDell
 		GameGUI.HideHUD();
 		OneTimeOfferDell.scene = SOLRADOREngine.DrawScene("delete_co_dlg", 0f, 0f, 1f);
 		OneTimeOfferDell.scene.GetElementByName("saving_text").visible = false;
-		OneTimeOfferDell.scene.AddListener("button", ExitOffer);
-		OneTimeOfferDell.scene.AddListener("button_no", ReturnToOffer);
-		OneTimeOfferDell.scene.AddListener("close", ReturnToOffer);
+		OneTimeOfferDell.scene.AddListener("button", new CallableAction(ExitOffer));
+		OneTimeOfferDell.scene.AddListener("button_no", new CallableAction(ReturnToOffer));
+		OneTimeOfferDell.scene.AddListener("close", new CallableAction(ReturnToOffer));
 		OneTimeOfferDell.scene.GetElementByName("header").SetText(GJL.L("HDR_ONE_TIME_OFFER_CANCLE"));
 		OneTimeOfferDell.scene.GetElementByName("text").SetText(GJL.L("TEXT_ONE_TIME_OFFER_CANCLE"));
 		OneTimeOfferDell.scene.GetElementByName("txt_button").SetText(GJL.L("YES"));
 		OneTimeOfferDell.scene.GetElementByName("txt_button_no").SetText(GJL.L("NO"));
 		// Tapping outside counts as No and returns to the offer.
-		SOLRADOREngine.SetModal(ReturnToOffer);
+		SOLRADOREngine.SetModal(new CallableAction(ReturnToOffer));
 		OneTimeOfferDell.scene.AnimateFX(SOLRADORScene.FX_ZOOM_IN, GameGUI.APPEAR_HINT_ZOOM_ANIMATION_TIME);
 	}
 	private static void ReturnToOffer()
 	{
 		OneTimeOfferDell.show_offer = true;
-		OneTimeOfferDell.scene.AnimateFX(SOLRADORScene.FX_ZOOM_OUT, GameGUI.APPEAR_HINT_ZOOM_OUT_ANIMATION_TIME, OnCloseDone);
+		OneTimeOfferDell.scene.AnimateFX(SOLRADORScene.FX_ZOOM_OUT, GameGUI.APPEAR_HINT_ZOOM_OUT_ANIMATION_TIME, new CallableAction(OnCloseDone));
 	}
 	private static void OnCloseDone()
 	{
@@ -68,6 +68,6 @@ public class OneTimeOfferDell
 	private static void ExitOffer()
 	{
 		OneTimeOfferDell.show_offer = false;
-		OneTimeOfferDell.scene.AnimateFX(SOLRADORScene.FX_ZOOM_OUT, GameGUI.APPEAR_HINT_ZOOM_OUT_ANIMATION_TIME, OnCloseDone);
+		OneTimeOfferDell.scene.AnimateFX(SOLRADORScene.FX_ZOOM_OUT, GameGUI.APPEAR_HINT_ZOOM_OUT_ANIMATION_TIME, new CallableAction(OnCloseDone));
 	}
 }

@@ -88,7 +88,7 @@ public partial class OneTimeOfferDialog : BigDialog
 			MainGame.player.quests.ProcessRemoveQuestExpired(offer_quest);
 		}
 	}
-	protected override void Close()
+	public override void Close()
 	{
 		if (!do_not_remove)
 		{
@@ -98,7 +98,7 @@ public partial class OneTimeOfferDialog : BigDialog
 		// dialog.
 		if (!close_anyway)
 		{
-			WindowStacker.OpenWindow(OneTimeOfferDell.Show);
+			WindowStacker.OpenWindow(new CallableAction(OneTimeOfferDell.Show));
 		}
 		else
 		{

@@ -240,7 +240,7 @@ public virtual void ShowLockHint(int n, object o) {
 int type = ud.last_lock_case.type;
 // Type 0 has no lock reason to explain, so the arrow points at the order instead of opening a hint
 // bubble.
-if (type==LockDesc.T_CASTLE_LVL) new SideFairyBubble(GJL.L("ORDER_LOCK_HINT_TXT"),string.Empty,GJL.L("FAIRY_BTN_CASTLE_UP"), this.ShowCastle, false); else if (type==LockDesc.T_LVL) new SideFairyBubble(GJL.L("ORDER_LOCK_LVL_HINT_TXT",ud.last_lock_case.need_amount),string.Empty,GJL.L("OK"), null, false); else if (type==0) GameGUI.ShowTutorialArrowGUI(("order_"+n));
+if (type==LockDesc.T_CASTLE_LVL) new SideFairyBubble(GJL.L("ORDER_LOCK_HINT_TXT"),string.Empty,GJL.L("FAIRY_BTN_CASTLE_UP"), new CallableAction(this.ShowCastle), false); else if (type==LockDesc.T_LVL) new SideFairyBubble(GJL.L("ORDER_LOCK_LVL_HINT_TXT",ud.last_lock_case.need_amount),string.Empty,GJL.L("OK"), null, false); else if (type==0) GameGUI.ShowTutorialArrowGUI(("order_"+n));
 }
 
 // --------------
@@ -427,7 +427,7 @@ public static void SetOrderOnlyMode(int id) {
 	me.order_only = id;
 }
 
-protected override void Close() {
+public override void Close() {
 
 // In order-only mode closing is blocked until OnOrderStart clears the id.
 if (order_only!=-1) return;

@@ -2035,10 +2035,10 @@ public class PlayerMap {
 			}
 		}
 
-        if (use_fx) GJTimer.AddTimer(3.5f, delegate
+        if (use_fx) GJTimer.AddTimer(3.5f, new CallableAction(delegate
         {
             ChangeCO(from_id, new_id, new_build_phase, old_build_phase, max_count, more_or_eq, false);
-        });
+        }));
         else GJIsoEngine.Sort();
     }
 
@@ -2097,11 +2097,11 @@ public class PlayerMap {
     /// </summary>
     public virtual void ShowJunkRemoveDialog() {
         if (WindowStacker.opened || GameScriptEngine.running.Count > 0 || BackgroundPictureCS.visible || SimpleWindow.me != null) {
-            GJTimer.AddTimer(15, ShowJunkRemoveDialog);
+            GJTimer.AddTimer(15, new CallableAction(ShowJunkRemoveDialog));
             return;
         }
         if (MainGame.player.level < 3) return;
-        WindowStacker.OpenWindow(DoShowJunkRemoveDialog);
+        WindowStacker.OpenWindow(new CallableAction(DoShowJunkRemoveDialog));
     }
     
 
@@ -2330,17 +2330,17 @@ public class PlayerMap {
 
 	public virtual void ShowUncarmTotemeDialog() {
 		if(!R_COCharm.charming_checked) {
-			GJTimer.AddTimer(2, ShowUncarmTotemeDialog);
+			GJTimer.AddTimer(2, new CallableAction(ShowUncarmTotemeDialog));
 			return;
 		}
         int num_totems = CharmedTotemCount();
         if (num_totems < 5) return;
         if (WindowStacker.opened || GameScriptEngine.running.Count > 0 || BackgroundPictureCS.visible || SimpleWindow.me != null) {
-            GJTimer.AddTimer(2, ShowUncarmTotemeDialog);
+            GJTimer.AddTimer(2, new CallableAction(ShowUncarmTotemeDialog));
             return;
         }
         if (MainGame.player.level < 3) return;
-        WindowStacker.OpenWindow(DoShowUncarmTotemeDialog);
+        WindowStacker.OpenWindow(new CallableAction(DoShowUncarmTotemeDialog));
     }
 
 

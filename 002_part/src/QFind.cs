@@ -26,7 +26,7 @@ public class QFind
 			{
 				int minieventId = RuntimeServices.UnboxInt32(enumerator.Current);
 				// The static field carries the current minievent id into CheckForCOsWithMinievent,
-				// which is passed as a Func and takes no extra argument; it must be set before
+				// which is passed as a callable and takes no extra argument; it must be set before
 				// each FindObjectOfType call.
 				searching_minievent_id = minieventId;
 				UnityRuntimeServices.Update(enumerator, minieventId);
@@ -42,7 +42,7 @@ public class QFind
 						UnityEngine.Debug.LogError("You can't mix minievent CO hints with other types!");
 						return;
 					}
-					cityObject = currentMap.FindObjectOfType(CityObject.T_POPHOUSE, hint.hint_on_co, (Func<CityObject, bool>)CheckForCOsWithMinievent);
+					cityObject = currentMap.FindObjectOfType(CityObject.T_POPHOUSE, hint.hint_on_co, new CallableFunc(a => CheckForCOsWithMinievent((CityObject)a[0])));
 					UnityRuntimeServices.Update(enumerator2, hint);
 					if (!RuntimeServices.EqualityOperator(cityObject, null))
 					{
@@ -174,7 +174,7 @@ public class QFind
 			}
 			else if (type == QuestObjective.ACT_REMOVE_JUNK)
 			{
-				cityObject = currentMap.FindObjectOfType(CityObject.T_JUNK, target_id, (Func<CityObject, bool>)CheckForOnlyUnlockedCOs);
+				cityObject = currentMap.FindObjectOfType(CityObject.T_JUNK, target_id, new CallableFunc(a => CheckForOnlyUnlockedCOs((CityObject)a[0])));
 			}
 			else if (type == QuestObjective.ACT_SUPPLY_BUSINESS)
 			{
@@ -199,11 +199,11 @@ public class QFind
 			}
 			else if (type == QuestObjective.ACT_UNCHARM)
 			{
-				cityObject = currentMap.FindObjectOfType(CityObject.T_ANY_TYPE, target_id, (Func<CityObject, bool>)CheckForOnlyCharmedCOs);
+				cityObject = currentMap.FindObjectOfType(CityObject.T_ANY_TYPE, target_id, new CallableFunc(a => CheckForOnlyCharmedCOs((CityObject)a[0])));
 			}
 			else if (type == QuestObjective.ACT_FINISH_BUILD)
 			{
-				cityObject = currentMap.FindObjectOfType(CityObject.T_ANY_TYPE, target_id, (Func<CityObject, bool>)CheckForOnlyNotFinishedCOs);
+				cityObject = currentMap.FindObjectOfType(CityObject.T_ANY_TYPE, target_id, new CallableFunc(a => CheckForOnlyNotFinishedCOs((CityObject)a[0])));
 				if (RuntimeServices.EqualityOperator(cityObject, null))
 				{
 					GameGUI.ShowTutorialArrowShop(target_id[0]);

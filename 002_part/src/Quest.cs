@@ -683,7 +683,7 @@ public class Quest
             if (description.one_time_offers != -1)
             {
                 // Queued through WindowStacker, not opened at once.
-                WindowStacker.OpenWindow(ShowOneOfferDialog);
+                WindowStacker.OpenWindow(new CallableAction(ShowOneOfferDialog));
             }
         }
     }

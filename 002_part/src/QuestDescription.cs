@@ -202,6 +202,11 @@ public class QuestDescription
 		return (num <= 0) ? 0 : num;
 	}
 
+	public virtual string GetQuestIconName()
+	{
+		return this.icon_tid;
+	}
+
 	public virtual void OnQuestCompleteDialogClosed()
 	{
 		// -1 means no closing script.

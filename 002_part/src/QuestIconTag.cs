@@ -210,4 +210,10 @@ public class QuestIconTag {
 		SOLRADOREngine.atlas_dict.SetSprite(spr, "quest_complete_task");
 		ResetPosAndShow();
 	}
+
+	public virtual void ShowNewQuest ()
+	{
+		SOLRADOREngine.atlas_dict.SetSprite(spr, "quest_new_task");
+		ResetPosAndShow();
+	}
 }

@@ -126,6 +126,8 @@ public class QuestObjective
 	public static int ACT_GET_INCOME= 89;
 	public static int ACT_GET_INCOME_2= 90;
 	
+	public static int ACT_MARKET_SALE = 91;
+	
 	public static int SR_SPEND_OBJ_RES = 1; // будем для обтектов брать количество ресурсов	
 	
 	
@@ -271,6 +273,7 @@ public class QuestObjective
 			|| type == ACT_SEE_VIDEOOFFER
 			|| type == ACT_GET_INCOME
 			|| type == ACT_GET_INCOME_2
+			|| type == ACT_MARKET_SALE
 			)
 			
 			a = progress;

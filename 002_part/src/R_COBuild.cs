@@ -68,6 +68,18 @@ public partial class R_COBuild : GJGameRule
 		}
 	}
 
+	/// <summary>
+	/// A construction phase whose time has run out ends (its phase_time from the balance data);
+	/// an upgrade likewise.
+	/// </summary>
+	public virtual void CheckBuild(CityObject cur_co, int now)
+	{
+		if (cur_co.build_is_in_progress && now - cur_co.build_start_time >= cur_co.GetCurBuildPhase().phase_time)
+			OnCheckBuildSuccessed(cur_co);
+		else if (cur_co.upgrading && cur_co.is_upgrade_ready && !(cur_co is COProduct))
+			cur_co.FinishUpgrade();
+	}
+
 	private void OnCheckBuildSuccessed(object obj)
 	{
 		var cur_co = obj as CityObject;

@@ -49,7 +49,7 @@ public class R_COCharm : GJGameRule
 			if (cur_obj.uncharm_processing == true && cur_obj.IsUncharmFinished() == true && cur_obj.pb_uncharm_processing == false)
 			{
 				cur_obj.pb_uncharm_processing = true;
-				ProgressBar.Create( cur_obj, 1.2f , cur_obj.DoForcedUncharm);
+				ProgressBar.Create( cur_obj, 1.2f , new CallableAction(cur_obj.DoForcedUncharm));
 			}
 			
 			// -1 means this phase never becomes charmed.

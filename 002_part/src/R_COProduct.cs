@@ -82,4 +82,22 @@ public partial class R_COProduct : GJGameRule {
                     if (orb_is_enabled == 1) cur_prod.SetBubble("orb_sleep");
                     else cur_prod.SetBubble(String.Empty);
     }
+
+    /// <summary>
+    /// A tap on a working building: a finished order is collected, otherwise its orders window
+    /// (or, while it produces, its hint) opens.
+    /// </summary>
+    private void TryCollectProduct(COProduct cur_prod, int now) {
+        if (!MainGame.IfGlobalStateIs(MainGame.GSTATE_MAIN)) {
+            cur_prod.UnClick();
+            return;
+        }
+        if (!cur_prod.is_clicked || !cur_prod.is_build) return;
+        cur_prod.UnClick();
+        if (!cur_prod.IsObjectAvailable()) return;
+        if (cur_prod.product_is_ready) cur_prod.CollectProduct();
+        else if (cur_prod.is_craft && cur_prod.CollectReadyCraftOrders()) { }
+        else if (cur_prod.upgrading || cur_prod.product_in_progress) new CityObjectHint(cur_prod);
+        else new OrdersWindow(cur_prod);
+    }
 }

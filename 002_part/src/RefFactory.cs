@@ -538,7 +538,7 @@ public partial class RefFactory
 	public static void RequestIncomeList()
 	{
 		if (cur_state!=OK)
-			GJTimer.AddTimer(3,() => RequestIncomeList() );
+			GJTimer.AddTimer(3,new CallableAction(() => RequestIncomeList()));
 		else
 			GetIncomeList();
 	}
@@ -576,6 +576,104 @@ public partial class RefFactory
 		acceptIncome( id);
 	}
 	
+	/// <summary>
+	/// Accepts a friend's gift income; the gift itself was given when the player took it.
+	/// </summary>
+	public static void IcomeGiftAccept(string id)
+	{
+		if (cur_state != OK)
+		{
+			GJTimer.AddTimer(1, new CallableAction(() => IcomeGiftAccept(id)));
+			return;
+		}
+		cur_state = WAIT_INCOME_ACCEPT_GIFT;
+		acceptIncome(id);
+	}
+
+	/// <summary>
+	/// Shows the gifts friends have sent, once the income list has brought them.
+	/// </summary>
+	public static void ShowGift()
+	{
+		if (PlayerIncome.frieends_with_gift.friends.Count == 0)
+			return;
+		WindowStacker.OpenWindow(new CallableAction(() => FriendSelectDialog.ShowFriendSelectDialog(-1, PlayerIncome.frieends_with_gift)));
+	}
+
+	/// <summary>
+	/// Buys a server offer as soon as the channel is free.
+	/// </summary>
+	public static void BuyOffer(int offer_id)
+	{
+		if (cur_state != OK)
+		{
+			GJTimer.AddTimer(1, new CallableAction(() => BuyOffer(offer_id)));
+			return;
+		}
+		BuyOfferTrully(offer_id);
+	}
+
+	/// <summary>
+	/// Reports the player's state (/report/state) once logged in.
+	/// </summary>
+	public static void TrySendStats()
+	{
+		if (cur_state != OK)
+		{
+			GJTimer.AddTimer(5, new CallableAction(TrySendStats));
+			return;
+		}
+		SendStats();
+	}
+
+	/// <summary>
+	/// Uses a ref code that came with a deep link, once logged in.
+	/// </summary>
+	public static void UseDeepLinkRefCode(string code)
+	{
+		if (cur_state != OK)
+		{
+			GJTimer.AddTimer(1, new CallableAction(() => UseDeepLinkRefCode(code)));
+			return;
+		}
+		PlayerPrefs.DeleteKey("deep_link");
+		UseRef(code);
+	}
+
+	/// <summary>
+	/// Tells the server a friend's help request was accepted (/request/accept).
+	/// </summary>
+	public static void AcceptSocialRequestFB(string request_id)
+	{
+		if (cur_state != OK)
+		{
+			GJTimer.AddTimer(1, new CallableAction(() => AcceptSocialRequestFB(request_id)));
+			return;
+		}
+		cur_state = WAIT_TO_ACCEPT_REQUEST;
+		var pl = new Dictionary<string,object>();
+		pl["requestId"] = request_id;
+		pl["socialId"] = GJSocial.fb_id;
+		ConstructRequest("/request/accept",pl);
+	}
+
+	/// <summary>
+	/// Removes a handled help request from the server (/request/delete).
+	/// </summary>
+	public static void DeletSocialRequestFB(string request_id, string social_id)
+	{
+		if (cur_state != OK)
+		{
+			GJTimer.AddTimer(1, new CallableAction(() => DeletSocialRequestFB(request_id, social_id)));
+			return;
+		}
+		cur_state = WAIT_TO_REQUEST_DELET;
+		var pl = new Dictionary<string,object>();
+		pl["requestId"] = request_id;
+		pl["socialId"] = social_id;
+		ConstructRequest("/request/delete",pl);
+	}
+
 	private static void acceptIncome(string id)
 	{
 		var pl = new Dictionary<string,object>();
@@ -655,7 +753,7 @@ public partial class RefFactory
 		
 		reward = sumrew;
 		
-		new SimpleWindow(GJL.L("REF_REV_HDR"), GJL.L("REF_REV_TXT"),GJL.L("OK"),null,false, true,() => GiveReward());
+		new SimpleWindow(GJL.L("REF_REV_HDR"), GJL.L("REF_REV_TXT"),GJL.L("OK"),null,false, true,new CallableAction(() => GiveReward()));
 		
 		SetRefAccept();
 	}
@@ -666,7 +764,7 @@ public partial class RefFactory
 		RefData rftype = MainGame.game_data.GetRefType(ref_type);
 		string hdr = (rftype.txt_title==string.Empty)?GJL.L("GIFT"):rftype.txt_title;
 		string txt = (rftype.txt_description==string.Empty)?GJL.L("DEEP_LINK_REW"):rftype.txt_description;
-		new SimpleWindow(hdr,txt,GJL.L("OK"), null, true,true,() => GiveReward());
+		new SimpleWindow(hdr,txt,GJL.L("OK"), null, true,true,new CallableAction(() => GiveReward()));
 		
 		SimpleWindow.me.SetGameRes(reward,txt);
 		
@@ -707,7 +805,7 @@ public partial class RefFactory
 			return;
 		
 		auto_ping_on = true;
-		GJTimer.AddTimer( AUTO_PING_PERIOD, ()=> AutoPing() );
+		GJTimer.AddTimer( AUTO_PING_PERIOD, new CallableAction(()=> AutoPing()));
 		
 	}
 	
@@ -800,7 +898,7 @@ public partial class RefFactory
 	public static void GetAcceptedFbRequests()
 	{
 		if (cur_state!=OK)
-			GJTimer.AddTimer(3,() => GetAcceptedFbRequests() );
+			GJTimer.AddTimer(3,new CallableAction(() => GetAcceptedFbRequests()));
 		else
 		{
 			cur_state = WAIT_ACCEPTED_REQUESTS;
@@ -815,7 +913,7 @@ public partial class RefFactory
 	public static void SendSocialPut()
 	{
 		if (cur_state!=OK || !was_linked )
-			GJTimer.AddTimer(1,() => SendSocialPut() );
+			GJTimer.AddTimer(1,new CallableAction(() => SendSocialPut()));
 		else
 		{
 			cur_state = WAIT_SOCIAL_PUT;
@@ -831,7 +929,7 @@ public partial class RefFactory
 	public static void GetSocialFriends()
 	{
 		if (cur_state!=OK || !was_linked )
-			GJTimer.AddTimer(1,() => GetSocialFriends() );
+			GJTimer.AddTimer(1,new CallableAction(() => GetSocialFriends()));
 		else
 		{
 			if(GJSocial.fb_playing_friends.friends.Count>0)
@@ -859,7 +957,7 @@ public partial class RefFactory
 		isStorageGetWaiting = true;
 		if(GpgsHelper.IsAuthenticated && PlayerPrefs.GetInt("gpgs_enabled")==1 && !MainGame.me.saveManager.IsGpgsSavedGameLoaded)
 		{
-			GJTimer.AddTimer(0.3f,()=>{OnStorageGetWait(response, www); });
+			GJTimer.AddTimer(0.3f,new CallableAction(()=>{OnStorageGetWait(response, www); }));
 		}
 		
 		else 
@@ -1155,7 +1253,7 @@ public partial class RefFactory
 					{
 						Debug.Log(www.text);
 						FBRequest.ParseRequestFromServer(response.GetArray("payload"), FBRequest.outgoing_request.list);
-						GJTimer.AddTimer(120,() => GetAcceptedFbRequests() );						
+						GJTimer.AddTimer(120,new CallableAction(() => GetAcceptedFbRequests()));
 					}
 					cur_state = OK;
 				}

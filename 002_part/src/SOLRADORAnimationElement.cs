@@ -72,9 +72,8 @@ public class SOLRADORAnimationElement {
 			}
 
 			SOLRADORElement el = scene.GetElementByID(element_id);
-			// The element is tested with Unity's bool conversion, so a destroyed object also falls
-			// back to the placeholder name.
-			return el ? el.name : "[animation element]";
+			// A missing element falls back to the placeholder name.
+			return el != null ? el.name : "[animation element]";
         }
 	}
 

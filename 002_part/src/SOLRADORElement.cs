@@ -124,6 +124,13 @@ public class SOLRADORElement
 	[NonSerialized()]	public bool reuse = true;								// Use cached texture if it was already loaded
 						
 	
+	// What part of the element answers taps (hitzone_type): none, the sprite's rectangle, the
+	// custom rectangle hitzone_x/y/w/h, or the circle of radius hitzone_h around hitzone_x/y.
+	public const int HITZONE_NONE = 0;
+	public const int HITZONE_INHERIT_SPRITE = 1;
+	public const int HITZONE_CUSTOM = 2;
+	public const int HITZONE_ROUND = 3;
+	
 	// text may be placed based on center or left or right boundary or align
 	[NonSerialized()] public static int TXT_ALIGN_LEFT = 0;				// left
 	[NonSerialized()] public static int TXT_ALIGN_CENTER = 1;				// center

@@ -22,6 +22,16 @@ public class SOLRADOREngine
     [NonSerialized]
     private static Boo.Lang.ICallable modal_close_function;
 
+    // Element alignment to the screen or to the parent element (SOLRADORElement.align_hor and
+    // align_vert), and the parent_id of an element with no parent.
+    public const int ALIGN_HOR_LEFT = 0;
+    public const int ALIGN_HOR_CENTER = 1;
+    public const int ALIGN_HOR_RIGHT = 2;
+    public const int ALIGN_VERT_TOP = 0;
+    public const int ALIGN_VERT_MIDDLE = 1;
+    public const int ALIGN_VERT_BOTTOM = 2;
+    public const int GUIITEM_NO_PARENT = -1;
+
     public static void LoadScene(string res_name)
     {
         SOLRADORScene loaded = GJCommons.LoadResource<SOLRADORScene>(res_name);
@@ -110,6 +120,10 @@ public class SOLRADOREngine
         }
         
         return SOLRADOREngine.DrawScene(scene:  found, x:  x, y:  y, z:  z);
+    }
+    public static SOLRADORScene DrawScene(string scene_name)
+    {
+        return SOLRADOREngine.DrawScene(scene_name, 0f, 0f, 0f);
     }
     /// <summary>
     /// Shared by OnMouseDown and OnMouseClick. Input x and y are fractions of the screen (0..1),

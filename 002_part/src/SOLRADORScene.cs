@@ -39,6 +39,20 @@ public class SOLRADORScene: ScriptableObject {
 	[NonSerialized]
 	public static GameObject prefab;
 
+	/// <summary>
+	/// A parameterless method given as a listener (AddListener and the like).
+	/// </summary>
+	public class Listener : ICallable {
+		private Action action;
+		public Listener(Action action) {
+			this.action = action;
+		}
+		public object Call(object[] args) {
+			action();
+			return null;
+		}
+	}
+
 	[NonSerialized]
 	protected bool is_on_screen = false;
 	[NonSerialized]

@@ -47,6 +47,9 @@ public class Sound
     public static int SND_WHEEL_CLICK = 29;
 
     public static int SND_MUSIC = 30;
+
+    public static int SND_PLAYER_SOLD = 31;
+    public static int SND_PLAYER_FAILED = 32;
 	
 	public static int SND_COLLECT_DROP_COINS = 50;
 	public static int SND_COLLECT_DROP_XP = 51;
@@ -241,6 +244,8 @@ public class Sound
         LoadSound("spell_break", SND_UNCHARM);
         LoadSound("wheel_main", SND_WHEEL_SOUND);
         LoadSound("wheel_swoosh", SND_WHEEL_CLICK);
+        CloneSound(SND_COLLECT_DROP_COINS, SND_PLAYER_SOLD);
+        CloneSound(SND_CLICK, SND_PLAYER_FAILED);
     }
 
     static AudioSource ambient_as;

@@ -315,7 +315,7 @@ public class SpecialOffer
             {
                 Debug.LogWarning("ERROR : " + www.error);
                 www = null;
-                GJTimer.AddTimer(60, LoadIcon);
+                GJTimer.AddTimer(60, new CallableAction(LoadIcon));
                 return false;
             }
             icon_img = GJCommonJS.LoadSpriteFromWWWToAtlas(www);
@@ -346,14 +346,14 @@ public class SpecialOffer
                 {
                     Debug.LogWarning("ERROR : " + soi.www.error + ", URL: " + soi.www.url);
                     soi.www = null;
-                    GJTimer.AddTimer(60, soi.LoadIcon);
+                    GJTimer.AddTimer(60, new CallableAction(soi.LoadIcon));
                     return false;
                 }
                 if (!Equals(soi.www_sale, null) && soi.www_sale.error != null)
                 {
                     Debug.LogWarning("ERROR : " + soi.www_sale.error + ", URL: " + soi.www_sale.url);
                     soi.www_sale = null;
-                    GJTimer.AddTimer(60, soi.LoadIcon);
+                    GJTimer.AddTimer(60, new CallableAction(soi.LoadIcon));
                     return false;
                 }
                 soi.icon_img = GJCommonJS.LoadSpriteFromWWWToAtlas(soi.www);

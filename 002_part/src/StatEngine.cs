@@ -236,6 +236,10 @@ public class StatEngine {
 			GJStats.LogCriSpend (cri, classificator, "none");
 	}
 
+	public static void OnGameAttribute(string attr, int classificator, int value) {
+		OnGameAttribute(attr, classificator.ToString(), value, false);
+	}
+
 	public static void OnGameAttribute(string attr, string classificator, int value, bool do_flush) {
 		if (me == null) {
 			Debug.LogError("me is NULL!");

@@ -1,7 +1,7 @@
 using System;
 
 [Serializable]
-public class StorageUp : BigDialog
+public partial class StorageUp : BigDialog
 {
     [NonSerialized]
     public static StorageUp me;

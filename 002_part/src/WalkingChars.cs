@@ -32,7 +32,7 @@ public class WalkingChars
 		// Charmed and unfinished houses add no quota and cannot be spawn sources.
 		for(int i = plm.map_pophouse.Count - 1; i >= 0; --i)
 		{
-			COPopHouse pop_cop = plm.map_pophouse[i];
+			COPopHouse pop_cop = (COPopHouse)plm.map_pophouse[i];
 			if(pop_cop.is_charmed || !pop_cop.is_build_ready)
 				continue;
 

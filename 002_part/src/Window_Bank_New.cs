@@ -311,7 +311,7 @@ public partial class BankWindowNew : BigDialog
 			if (need_show_bank)
 			{
 				need_show_bank = false;
-				WindowStacker.OpenWindow(ShowBankImid);
+				WindowStacker.OpenWindow(new CallableAction(ShowBankImid));
 			}
 			return;
 		}
@@ -469,7 +469,7 @@ public partial class BankWindowNew : BigDialog
 	
 	[System.NonSerialized]	public static bool no_trigger_on_close = false;
 	
-	protected override void Close()
+	public override void Close()
 	{
 		ShowWaitingCircle(false);
 		// me is cleared before base.Close so UpdateBank stops touching this window, even if
@@ -595,7 +595,7 @@ public class Banner : BigDialog
 			else if (type == GamePresets.PRESET_TYPE_LEADER_BANNER)
 				GameGUI.ShowLeaderboard();
 			else if (type == GamePresets.PRESET_TYPE_BANNER_BANK)
-				WindowStacker.OpenWindow(BankWindowNew.ShowBank);
+				WindowStacker.OpenWindow(new CallableAction(BankWindowNew.ShowBank));
 			else if (type == GamePresets.PRESET_TYPE_URLBANNER || type == GamePresets.PRESET_TYPE_EXITBANNER || type == GamePresets.PRESET_TYPE_IDLEBANNER)
 				Application.OpenURL(preset.banner_url);
 			else if (type == GamePresets.PRESET_TYPE_SPBANNER)
@@ -730,7 +730,7 @@ public class BigDialog
 		GameGUI.current_window_close = scene.GetElementByName("close");
 		
 		if (using_windows_stacker)
-			SOLRADOREngine.SetModal(this.CloseDone);
+			SOLRADOREngine.SetModal(new CallableAction(this.CloseDone));
 		
 		if (auto_start_appear_animation)
 			StartAppearAnimation();
@@ -761,7 +761,7 @@ public class BigDialog
 		OnEveryFrameDuringAnimation();
 	}
 	
-	protected virtual void Close()
+	public virtual void Close()
 	{
 		Debug.Log("Big dialog close: "+scene+", closing = "+closing_window+", d_shown = "+dialog_shown+", close_enabled = "+GameGUI.close_enabled);
 		// Close is ignored until the appear animation ends, while already closing, or when closing
@@ -903,24 +903,5 @@ public class BigDialog
 		// The stacker is notified last, after scene removal and listeners.
 		if (using_windows_stacker)
 			WindowStacker.OnClosed();
-	}
-}
-
-/// <summary>
-/// Adapts a System.Action to Boo's ICallable. Call ignores its arguments and always returns null.
-/// </summary>
-public sealed class CallableAction : Boo.Lang.ICallable
-{
-	private readonly System.Action action;
-
-	public CallableAction(System.Action action)
-	{
-		this.action = action;
-	}
-
-	public object Call(object[] args)
-	{
-		action();
-		return null;
 	}
 }

@@ -325,7 +325,7 @@ public class Leaderboards
 			{
 				LeaderboardDialog.me.Close();
 			}
-			WindowStacker.OpenWindow(LeaderboardRewardDialog.OpenWindow);
+			WindowStacker.OpenWindow(new CallableAction(LeaderboardRewardDialog.OpenWindow));
 		}
 	}
 
@@ -515,7 +515,7 @@ public class Leaderboards
 		{
 			LeaderboardDialog.me.Close();
 		}
-		WindowStacker.OpenWindow(LeaderboardRewardDialog.OpenWindow);
+		WindowStacker.OpenWindow(new CallableAction(LeaderboardRewardDialog.OpenWindow));
 	}
 
 	/// <summary>
@@ -996,7 +996,7 @@ public class Leaderboards
 	{
 		if (MainGame.player.level < 5)
 		{
-			GJTimer.AddTimer(3, Leaderboards.TryShowLeaderboardBanner);
+			GJTimer.AddTimer(3, new CallableAction(Leaderboards.TryShowLeaderboardBanner));
 			return;
 		}
 		GamePresets leader_bord_p = MainGame.game_data.GetLivePresetOfType(GamePresets.PRESET_TYPE_LEADER_BANNER);

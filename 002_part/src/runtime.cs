@@ -291,7 +291,7 @@ public class Achievements : BigDialog
 		scene.UpdatePosition();
 	}
 	
-	protected override void Close()
+	public override void Close()
 	{
 		// This is set before base.Close so the mouse handlers stop reacting during the closing
 		// animation.

@@ -48,7 +48,7 @@ public class BackgroundPictureCS
     public static bool maskot_2_flipped = true;
     
     public DynamicPicture pic = null;
-    protected float last_time = 0;
+    protected internal float last_time = 0;
 
     public void SetAllMaskotsScale(float s)
     {

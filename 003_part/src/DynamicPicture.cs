@@ -49,7 +49,7 @@ public class DynamicPicture
             }
         }
 
-        second_texture = null;
+        this.second_texture = null;
         // The rotation lays the prefab quad flat facing the camera; Z of -10 is the starting
         // depth.
         go = GameObject.Instantiate(prefab, new Vector3(0, 0, -10), Quaternion.Euler(new Vector3(90f, -180f, 0f))) as GameObject;

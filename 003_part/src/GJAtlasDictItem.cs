@@ -1,9 +1,9 @@
 using UnityEngine;
 
 /// <summary>
-/// This is a struct, so changing a field on a copy leaves the stored item as it was.
+/// A sprite's atlas and index. A class, so a lookup that finds nothing can answer null.
 /// </summary>
-public struct GJAtlasDictItem {
+public class GJAtlasDictItem {
 	public exAtlas atlas;
 	public int index;
 	

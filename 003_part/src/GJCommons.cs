@@ -143,4 +143,11 @@ public static class GJCommons
 		return a.LoadAsset<T>(name);
 	}	
 	#endregion
+
+	/// <summary>
+	/// An opaque colour from 0..255 components.
+	/// </summary>
+	public static Color RGB(int r, int g, int b) {
+		return new Color(r / 255f, g / 255f, b / 255f, 1);
+	}
 }

@@ -1,4 +1,5 @@
 using System;
+using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -13,6 +14,7 @@ public class GJGameEngine : MonoBehaviour
 	public static float time_elapsed;
 	
 	public delegate void FloatParamDelegate(float p);
+	public delegate void BoolParamDelegate(bool p);
 	
 	protected List<GJGameRule> rules = new List<GJGameRule>();
 	public static List<GJGameObject> objects = new List<GJGameObject>();
@@ -111,12 +113,9 @@ public class GJGameEngine : MonoBehaviour
 			if(last_update_obj == null)
 			{
 				last_update_obj = object_need_update.First;
-				// Only a pass that began at the head stops on wrap-around. A resumed pass wraps
-				// and continues from the head until the cap is reached.
-				if(round)
-				{
-					break;
-				}
+				// A pass stops at the end of the list, so each object is updated at most once a
+				// frame; a list longer than the cap is finished on the next frames.
+				break;
 			}
 			
 		}
@@ -223,6 +222,64 @@ public class GJGameEngine : MonoBehaviour
 			f();
 		}
 	}
+	
+	static Dictionary<string, GJCommon.Function> exit_handlers = new Dictionary<string, GJCommon.Function>();
+	static Dictionary<string, BoolParamDelegate> pause_handlers = new Dictionary<string, BoolParamDelegate>();
+	
+	/// <summary>
+	/// Handlers are kept by name: adding one under a name already used replaces the old one.
+	/// </summary>
+	public static void AddExitHandler(string name, GJCommon.Function handler)
+	{
+		exit_handlers[name] = handler;
+	}
+	
+	public static void AddPauseHandler(string name, BoolParamDelegate handler)
+	{
+		pause_handlers[name] = handler;
+	}
+	
+	/// <summary>
+	/// Sent by the engine when the application quits: every exit handler runs.
+	/// </summary>
+	public void OnApplicationQuit()
+	{
+		foreach(GJCommon.Function f in new List<GJCommon.Function>(exit_handlers.Values))
+			f();
+	}
+	
+	/// <summary>
+	/// Sent by the engine when the application is paused (true) or resumed (false): every pause
+	/// handler runs with that flag.
+	/// </summary>
+	public void OnApplicationPause(bool pause)
+	{
+		foreach(BoolParamDelegate f in new List<BoolParamDelegate>(pause_handlers.Values))
+			f(pause);
+	}
+	
+	// Hooks of the game built on the engine. The engine itself does nothing in them.
+	protected virtual IEnumerator DoMainLoad() { yield break; }
+	public virtual void RestartGame() {}
+	public virtual void OnFinishBuildTestHouse() {}
+	public virtual void BuildCO(int co_id) {}
+	public virtual void BuildRoad(int co_id) {}
+	public virtual void StartMoving() {}
+	public virtual void RotateBuilding() {}
+	public virtual void FinishBuilding() {}
+	public virtual void CancelBuilding() {}
+	public virtual void OnAddRoad() {}
+	public virtual void StartCastleUpgrade(int from_level, int to_level) {}
+	public virtual void MyOnAppClosed() {}
+	public virtual void CreateLocalNotification(int type, string body, string button, int seconds_shift) {}
+	public virtual void OnApplicationExit() {}
+	public virtual void OnPauseApplication(bool pause) {}
+	public virtual void OnApplicationFocus() {}
+	public virtual void StartFadeIn() {}
+	public virtual void StartFadeOut() {}
+	public virtual void SetBlackSquareAlpha(float a) {}
+	public virtual void BenchmarkStart() {}
+	public virtual void BenchmarkEnd() {}
 	
 	public static GJGameEngine GetMe() { return _me; }
 }

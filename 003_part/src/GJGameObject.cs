@@ -185,7 +185,8 @@ public class GJGameObject
 	public virtual void FromGJCode(string s)
 	{
 		int n = 0;
-		foreach(string ss in new GJStringSplitter(s, ':'))
+		// The splitter yields one reused builder; each segment is read as a string when passed on.
+		foreach(GJStringBuilder ss in new GJStringSplitter(s, ':'))
 		{
 			FromGJCodeParameter(n, ss);
 			n++;

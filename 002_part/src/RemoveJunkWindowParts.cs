@@ -1,0 +1,61 @@
+using System.Collections.Generic;
+using UnityEngine;
+
+/// <summary>
+/// The resource slots of the junk window, as in the build window: slot N (1..3) shows one thing
+/// the clearing needs ("iback_N", "icon_N", "txt_N", "ok_N"); while it is missing, "dbtn_N" shows
+/// the crystal price ("dtxt_N") and buys the missing part.
+/// </summary>
+public partial class RemoveJunkWindow
+{
+	[System.NonSerialized] public static int SLOTS = 3;
+
+	private void Redraw()
+	{
+		if (scene == null)
+			return;
+		reslist = res != null ? res.GetResourcesDescription() : new List<GameResDescription>();
+		donate_prices = new List<int>();
+		for (int i = 1; i <= SLOTS; i++)
+		{
+			bool used = i <= reslist.Count;
+			scene.SetItemsVisible(new string[] {"iback_" + i, "icon_" + i, "txt_" + i}, used);
+			if (!used)
+			{
+				scene.SetItemsVisible(new string[] {"ok_" + i, "dbtn_" + i, "dtxt_" + i, "buy_" + i}, false);
+				donate_prices.Add(0);
+				continue;
+			}
+			GameResDescription d = reslist[i - 1];
+			int price = (int)Mathf.Ceil(d.buy_need_price);
+			donate_prices.Add(price);
+			bool enough = d.is_enough;
+			scene.GetElementByName("icon_" + i).SetIcon(d);
+			scene.GetElementByName("txt_" + i).SetText(Mathf.Min(d.cur_amount, d.need_amount) + "/" + d.need_amount);
+			scene.GetElementByName("txt_" + i).SetTextEnoughColor(d.ToGameRes());
+			scene.GetElementByName("ok_" + i).visible = enough;
+			scene.SetItemsVisible(new string[] {"dbtn_" + i, "dtxt_" + i, "buy_" + i}, !enough);
+			if (!enough)
+				scene.GetElementByName("dtxt_" + i).SetText(GJL.CHAR_CRI + " " + price);
+		}
+	}
+
+	/// <summary>
+	/// Buys what slot n (1-based) lacks with crystals.
+	/// </summary>
+	private void OnDonateButtonClicked(int n)
+	{
+		if (reslist == null || n < 1 || n > reslist.Count)
+			return;
+		GameResDescription d = reslist[n - 1];
+		if (d.is_enough)
+			return;
+		GameRes price = new GameRes(0, 0, 0, 0, 0, donate_prices[n - 1]);
+		StatCriSpend stat = new StatCriSpend("removejunk_buyres_" + d.GetStatClassificator(), d.need_amount - d.cur_amount);
+		GameResDescription missing = new GameResDescription(d.type);
+		missing.item_id = d.item_id;
+		missing.need_amount = d.need_amount - d.cur_amount;
+		GameRes bought = missing.ToGameRes();
+		MainGame.player.SpendRes(stat, price, new CallableAction(delegate { OnDonate(bought); }));
+	}
+}

@@ -1,0 +1,144 @@
+// Stand-in for the Facebook SDK's FB entry point (namespace Facebook): init, login, Graph API
+// calls, app requests, link sharing and app events. Login signs in a local test user at once;
+// the test user has no friends and no incoming requests. Every call is logged.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using Facebook.MiniJSON;
+using Debug = UnityEngine.Debug;
+
+namespace Facebook
+{
+	public delegate void InitDelegate();
+
+	public delegate void HideUnityDelegate(bool isGameShown);
+
+	public delegate void FacebookDelegate<T>(T result) where T : IResult;
+
+	public enum HttpMethod { GET, POST, DELETE }
+
+	public static class FB
+	{
+		public const string TEST_USER_ID = "100000000000001";
+		public const string TEST_USER_NAME = "Test User";
+
+		static int last_id;
+
+		public static bool IsInitialized { get; private set; }
+
+		public static bool IsLoggedIn
+		{
+			get { return AccessToken.CurrentAccessToken != null; }
+		}
+
+		public static void Init(InitDelegate onInitComplete, HideUnityDelegate onHideUnity = null)
+		{
+			Debug.Log("Facebook: Init");
+			IsInitialized = true;
+			if (onInitComplete != null)
+				onInitComplete();
+		}
+
+		public static void ActivateApp()
+		{
+			Debug.Log("Facebook: ActivateApp");
+		}
+
+		public static void LogInWithReadPermissions(IEnumerable<string> permissions, FacebookDelegate<ILoginResult> callback)
+		{
+			LogIn("read", permissions, callback);
+		}
+
+		public static void LogInWithPublishPermissions(IEnumerable<string> permissions, FacebookDelegate<ILoginResult> callback)
+		{
+			LogIn("publish", permissions, callback);
+		}
+
+		static void LogIn(string kind, IEnumerable<string> permissions, FacebookDelegate<ILoginResult> callback)
+		{
+			var granted = new List<string>();
+			if (AccessToken.CurrentAccessToken != null)
+				granted.AddRange(AccessToken.CurrentAccessToken.Permissions);
+			if (permissions != null)
+				granted.AddRange(permissions.Except(granted).ToList());
+			AccessToken.CurrentAccessToken = new AccessToken("local-test-token", TEST_USER_ID, DateTime.Now.AddDays(60), granted);
+			Debug.Log("Facebook: login (" + kind + ": " + string.Join(",", granted) + ") as the local test user " + TEST_USER_ID);
+			var token = new Dictionary<string, object>();
+			token["user_id"] = TEST_USER_ID;
+			token["access_token"] = AccessToken.CurrentAccessToken.TokenString;
+			Answer(callback, new FBResult(token, null) { AccessToken = AccessToken.CurrentAccessToken });
+		}
+
+		public static void LogOut()
+		{
+			Debug.Log("Facebook: LogOut");
+			AccessToken.CurrentAccessToken = null;
+		}
+
+		/// <summary>
+		/// "me" gives the test user's id and name; any "me/..." edge (friends, invitable friends,
+		/// apprequests) gives an empty "data" list; a DELETE succeeds. Other paths, and any call
+		/// while logged out, answer with an error.
+		/// </summary>
+		public static void API(string query, HttpMethod method, FacebookDelegate<IGraphResult> callback, IDictionary<string, string> formData = null)
+		{
+			Debug.Log("Facebook: API " + method + " " + query);
+			string path = query.Split('?')[0].Trim('/');
+			var res = new Dictionary<string, object>();
+			string error = null;
+			if (!IsLoggedIn)
+				error = "not logged in";
+			else if (method == HttpMethod.DELETE)
+				res["success"] = true;
+			else if (path == "me")
+			{
+				res["id"] = TEST_USER_ID;
+				res["name"] = TEST_USER_NAME;
+			}
+			else if (path.StartsWith("me/"))
+				res["data"] = new List<object>();
+			else
+				error = "unknown path " + path;
+			Answer(callback, new FBResult(error == null ? res : null, error));
+		}
+
+		/// <summary>
+		/// Sends the request to the friends in to. With no one in to the player would pick from
+		/// the friend list, which is empty for the test user, so the dialog is cancelled.
+		/// </summary>
+		public static void AppRequest(string message, IEnumerable<string> to, IEnumerable<object> filters, IEnumerable<string> excludeIds, int? maxRecipients, string data, string title, FacebookDelegate<IAppRequestResult> callback)
+		{
+			List<string> receivers = to == null ? new List<string>() : to.ToList();
+			Debug.Log("Facebook: AppRequest \"" + title + "\" \"" + message + "\" data = " + data + " to " + string.Join(",", receivers));
+			var res = new Dictionary<string, object>();
+			if (receivers.Count == 0)
+			{
+				res["cancelled"] = true;
+				Answer(callback, new FBResult(res, null) { Cancelled = true });
+				return;
+			}
+			res["request"] = "req" + (++last_id);
+			res["to"] = string.Join(",", receivers);
+			Answer(callback, new FBResult(res, null) { RequestID = (string)res["request"], To = receivers });
+		}
+
+		public static void ShareLink(Uri contentURL = null, string contentTitle = "", string contentDescription = "", Uri photoURL = null, FacebookDelegate<IShareResult> callback = null)
+		{
+			Debug.Log("Facebook: ShareLink " + contentURL + " \"" + contentTitle + "\" \"" + contentDescription + "\" " + photoURL);
+			var res = new Dictionary<string, object>();
+			res["postId"] = TEST_USER_ID + "_" + (++last_id);
+			Answer(callback, new FBResult(res, null) { PostId = (string)res["postId"] });
+		}
+
+		public static void LogAppEvent(string logEvent, float? valueToSum = null, Dictionary<string, object> parameters = null)
+		{
+			Debug.Log("Facebook: app event " + logEvent + " " + valueToSum + " " + Json.Serialize(parameters));
+		}
+
+		static void Answer<T>(FacebookDelegate<T> callback, FBResult result) where T : class, IResult
+		{
+			if (callback != null)
+				callback(result as T);
+		}
+	}
+}

@@ -1,0 +1,19 @@
+// Stand-in for the Facebook SDK's Facebook.MiniJSON.Json: real JSON through Newtonsoft.Json.
+// Objects decode to Dictionary<string, object>, arrays to List<object>, whole numbers to long and
+// other numbers to double.
+namespace Facebook.MiniJSON
+{
+	public static class Json
+	{
+		/// <summary>Returns null for malformed text.</summary>
+		public static object Deserialize(string json)
+		{
+			return Plugins.JsonTree.Parse(json, false, false);
+		}
+
+		public static string Serialize(object obj)
+		{
+			return Plugins.JsonTree.Write(obj);
+		}
+	}
+}

@@ -1,0 +1,38 @@
+// Stand-in for the Unity engine's Java bridge (AndroidJavaClass/AndroidJavaObject): every call is logged and
+// returns the type's default value (an AndroidJavaObject for object results), as if the Java side said nothing.
+using System;
+
+namespace UnityEngine
+{
+	public class AndroidJavaObject : IDisposable
+	{
+		readonly string m_ClassName;
+
+		public AndroidJavaObject(string className, params object[] args) { m_ClassName = className; Debug.Log("AndroidJavaObject: new " + className); }
+
+		protected static T Default<T>(string what)
+		{
+			Debug.Log("AndroidJava: " + what);
+			if (typeof(T) == typeof(AndroidJavaObject)) return (T)(object)new AndroidJavaObject("java.lang.Object");
+			if (typeof(T) == typeof(string)) return (T)(object)"";
+			return default;
+		}
+
+		public void Call(string methodName, params object[] args) => Debug.Log("AndroidJava: " + m_ClassName + "." + methodName);
+		public T Call<T>(string methodName, params object[] args) => Default<T>(m_ClassName + "." + methodName);
+		public void CallStatic(string methodName, params object[] args) => Debug.Log("AndroidJava: " + m_ClassName + "." + methodName);
+		public T CallStatic<T>(string methodName, params object[] args) => Default<T>(m_ClassName + "." + methodName);
+		public T Get<T>(string fieldName) => Default<T>(m_ClassName + "." + fieldName);
+		public void Set<T>(string fieldName, T val) { }
+		public T GetStatic<T>(string fieldName) => Default<T>(m_ClassName + "." + fieldName);
+		public void SetStatic<T>(string fieldName, T val) { }
+		public IntPtr GetRawObject() => IntPtr.Zero;
+		public IntPtr GetRawClass() => IntPtr.Zero;
+		public void Dispose() { }
+	}
+
+	public class AndroidJavaClass : AndroidJavaObject
+	{
+		public AndroidJavaClass(string className) : base(className) { }
+	}
+}
