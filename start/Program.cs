@@ -83,9 +83,8 @@ public static class StartProgram
 		}
 		else
 			go.AddComponent<exSprite>();
-		var spr = go.AddComponent<GJSprite>();
-		go.SetActive(false);
-		return spr;
+		go.transform.position = new Vector3(-99999, -99999, 0);
+		return go.AddComponent<GJSprite>();
 	}
 
 	static WaitingCircle Circle(string name)
@@ -101,8 +100,8 @@ public static class StartProgram
 	public static MainGame BuildScene()
 	{
 		Screen.SetSize(SCREEN_W, SCREEN_H);
-		Camera("Movable Items Camera", ~(1 << 10), 0);
-		Camera("GUI Camera", 1 << 10, 10).transform.position = new Vector3(SCREEN_W / 2f, -SCREEN_H / 2f, -100);
+		Camera("Movable Items Camera", ~(1 << 10), 0).tag = "MainCamera";
+		Camera("GUI Camera", 1 << 10, 10);
 		Camera("GUI Particles Camera (no retina scale)", 1 << 11, 11);
 		Camera("Weather Camera", 1 << 12, 5);
 		Square("Black Plane Build Dimmer");
@@ -122,17 +121,36 @@ public static class StartProgram
 		game.waiting_circle_2 = Circle("Waiting Circle 2");
 		game.grid_cell_prefab = new GameObject("Grid Cell");
 		game.grid_cell_prefab.AddComponent<exSprite>();
-		game.grid_cell_prefab.SetActive(false);
+		game.grid_cell_prefab.transform.position = new Vector3(-99999, -99999, 0);
 		game.black_hole = new GameObject("Black Hole").AddComponent<BlackHole>();
 		game.bin_cfg = new BinarySplitConfig();
 		main.SetActive(true);
 		return game;
 	}
 
+	static System.Diagnostics.Stopwatch clock;
+	static float clock_start, clock_last;
+
+	/// <summary>
+	/// Runs frames at the engine's pace (a frame's step of wall-clock time each), as a device does:
+	/// some of the game's animations read the real clock.
+	/// </summary>
 	public static void Frames(int n)
 	{
+		// The engine's clock starts again after a reset (a test's new start).
+		if (clock == null || Time.realtimeSinceStartup < clock_last)
+		{
+			clock = System.Diagnostics.Stopwatch.StartNew();
+			clock_start = Time.realtimeSinceStartup;
+		}
 		for (int i = 0; i < n && !EngineLoop.QuitRequested; i++)
+		{
 			EngineLoop.RunFrame();
+			clock_last = Time.realtimeSinceStartup;
+			int ahead = (int)((clock_last - clock_start - clock.Elapsed.TotalSeconds) * 1000);
+			if (ahead > 0)
+				System.Threading.Thread.Sleep(ahead);
+		}
 	}
 
 	public static bool Run(string line)
@@ -203,16 +221,37 @@ public static class StartProgram
 			.OrderByDescending(c => c.depth).FirstOrDefault();
 	}
 
+	// The screen rectangle of a world rectangle, or null when none of it is on screen.
 	static string ScreenRect(Camera cam, Rect world)
 	{
 		Vector3 a = cam.WorldToScreenPoint(new Vector3(world.xMin, world.yMin, 0));
 		Vector3 b = cam.WorldToScreenPoint(new Vector3(world.xMax, world.yMax, 0));
-		return string.Format("[{0:0} {1:0} {2:0} {3:0}]", Mathf.Min(a.x, b.x), Mathf.Min(a.y, b.y), Mathf.Abs(b.x - a.x), Mathf.Abs(b.y - a.y));
+		float x = Mathf.Min(a.x, b.x), y = Mathf.Min(a.y, b.y), w = Mathf.Abs(b.x - a.x), h = Mathf.Abs(b.y - a.y);
+		if (w <= 0 || h <= 0 || x >= Screen.width || y >= Screen.height || x + w <= 0 || y + h <= 0)
+			return null;
+		return string.Format("[{0:0} {1:0} {2:0} {3:0}]", x, y, w, h);
+	}
+
+	// A textured mesh (the game's full-screen pictures: logos, loading screen, mascots). A prefab's
+	// mesh with no vertices is the engine's built-in plane: 10 x 10 units in X-Z around the centre.
+	static Rect MeshWorldRect(GameObject go)
+	{
+		Mesh mesh = go.GetComponent<MeshFilter>().sharedMesh;
+		Vector3[] v = mesh != null && mesh.vertexCount > 0 ? mesh.vertices
+			: new[] { new Vector3(-5, 0, -5), new Vector3(5, 0, 5) };
+		float x0 = float.MaxValue, y0 = float.MaxValue, x1 = float.MinValue, y1 = float.MinValue;
+		foreach (Vector3 p in v)
+		{
+			Vector3 w = go.transform.TransformPoint(p);
+			x0 = Mathf.Min(x0, w.x); y0 = Mathf.Min(y0, w.y); x1 = Mathf.Max(x1, w.x); y1 = Mathf.Max(y1, w.y);
+		}
+		return Rect.MinMaxRect(x0, y0, x1, y1);
 	}
 
 	/// <summary>
-	/// The renderer's stand-in: the GUI scenes on screen by name, then each shown sprite and text
-	/// with its screen rectangle, front-most first.
+	/// The renderer's stand-in: the GUI scenes on screen by name, then each shown sprite, text and
+	/// picture that lies on screen, with its screen rectangle [x y w h] (origin bottom left),
+	/// front-most first.
 	/// </summary>
 	public static string Screenshot()
 	{
@@ -221,6 +260,12 @@ public static class StartProgram
 			.GetValue(null) as List<SOLRADORScene>;
 		sb.AppendLine("scenes: " + string.Join(", ", on_screen.Select(s => s.scene_name)));
 		var items = new List<KeyValuePair<float, string>>();
+		void Add(GameObject go, Camera cam, string what, Rect world)
+		{
+			string r = ScreenRect(cam, world);
+			if (r != null)
+				items.Add(new KeyValuePair<float, string>(go.transform.position.z - cam.depth * 10000, what + " " + r + " (" + go.name + ")"));
+		}
 		foreach (GameObject go in EngineLoop.AllObjects)
 		{
 			if (!go.activeInHierarchy)
@@ -228,24 +273,31 @@ public static class StartProgram
 			Camera cam = CameraFor(go);
 			if (cam == null)
 				continue;
+			bool drawn = false;
 			foreach (exPlane p in go.GetComponents<exPlane>())
 			{
+				drawn = true;
 				if (!p.isShown)
 					continue;
 				string what = p is exSpriteFont f ? "text \"" + f.text + "\"" : p is exSprite s ? "sprite " + s.spriteName : null;
 				if (what == null || (p is exSprite sp && sp.atlas == null))
 					continue;
-				Rect r = p.GetVisibleWorldRect();
-				if (r.width <= 0 || r.height <= 0)
-					continue;
-				items.Add(new KeyValuePair<float, string>(go.transform.position.z - cam.depth * 10000, what + " " + ScreenRect(cam, r) + " (" + go.name + ")"));
+				Add(go, cam, what, p.GetVisibleWorldRect());
 			}
 			foreach (tk2dBaseSprite t in go.GetComponents<tk2dBaseSprite>())
 			{
+				drawn = true;
 				Renderer ren = t.GetComponent<Renderer>();
 				if (!t.enabled || (ren != null && !ren.enabled) || t.Collection == null)
 					continue;
-				items.Add(new KeyValuePair<float, string>(go.transform.position.z - cam.depth * 10000, "map " + t.spriteName + " " + ScreenRect(cam, t.GetWorldRect()) + " (" + go.name + ")"));
+				Add(go, cam, "map " + t.spriteName, t.GetWorldRect());
+			}
+			MeshRenderer mr = drawn ? null : go.GetComponent<MeshRenderer>();
+			if (mr != null && mr.enabled && go.GetComponent<MeshFilter>() != null && mr.sharedMaterial != null
+				&& mr.sharedMaterial.mainTexture != null && mr.sharedMaterial.GetColor("_TintColor").a > 0)
+			{
+				Texture tex = mr.sharedMaterial.mainTexture;
+				Add(go, cam, "picture " + (tex.name != "" ? tex.name : tex.width + "x" + tex.height), MeshWorldRect(go));
 			}
 		}
 		foreach (var i in items.OrderBy(i => i.Key))

@@ -314,6 +314,8 @@ public class CityObject : GJIsoCityObject
 			MakeLinks();
 		Init();
 		UpdatePhaseAnimation();
+		// The sprites are made where the prefab lies; the screen engine moves them to the cell.
+		Redraw();
 		MainGame.me.AddObject(this);
 	}
 

@@ -356,17 +356,23 @@ public class MainGame : GJGameEngine {
 			DoCastleUpgradeAnimation ();
 		if (need_prod_update)
 			GetProdIdFromServer ();
-		base.Update ();
-		AssetsVer.Update ();
-		FKAssetBundles.Update ();
+		// The engine's objects exist from InitPlayer on; the asset check runs until it is done.
+		if (game_init_done)
+			base.Update ();
+		if (AssetsVer.need_update)
+			AssetsVer.Update ();
+		if (FKAssetBundles.need_update)
+			FKAssetBundles.Update ();
 		Preloader.Update ();
 		RefFactory.Update ();
 		PushFactory.Update ();
-		Leaderboards.Update ();
+		if (game_init_done) {
+			Leaderboards.Update ();
+			WalkingChars.Update ();
+			CastleBook.Update ();
+		}
 		ItemTimes.Update ();
 		GameScriptEngine.Update ();
-		GJIsoEngine.Update ();
-		WalkingChars.Update ();
 		SOLRADOREngine.Update ();
 		GameGUI.Update ();
 		QuestBar.Update ();
@@ -378,7 +384,6 @@ public class MainGame : GJGameEngine {
 		Sound.Update ();
 		BankWindowNew.UpdateBank ();
 		OrdersWindow.Update ();
-		CastleBook.Update ();
 		FortuneWheel.Update ();
 		CollectionsDialog.Update ();
 		Achievements.Update ();

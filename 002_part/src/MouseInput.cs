@@ -33,13 +33,44 @@ public class MouseInput : GJIsoMouseInput
 		click_on_moving_interface = false;
 		dragging_building = false;
 		drawing_road = false;
-		return base.OnMouseDown(x, y);
+		bool on_gui = base.OnMouseDown(x, y);
+		GameGUI.OnMouseDown();
+		return on_gui;
 	}
 
+	/// <summary>
+	/// Ends a drag: the scrolling lists (quest bar, open dialogs) stop following the pointer.
+	/// </summary>
 	protected override void OnMouseUp()
 	{
 		dragging_building = false;
 		drawing_road = false;
+		QuestBar.OnMouseUp();
+		if (GameShop.shop_visible) GameShop.me.OnMouseUp();
+		if (InventoryDialog.visible) InventoryDialog.me.OnMouseUp();
+		if (CollectionsDialog.visible) CollectionsDialog.me.OnMouseUp();
+		if (FriendSelectDialog.visible) FriendSelectDialog.me.OnMouseUp();
+		if (GiftItemsDialog.visible) GiftItemsDialog.me.OnMouseUp();
+		if (LeaderboardDialog.visible) LeaderboardDialog.me.OnMouseUp();
+		if (OrdersWindow.visible) OrdersWindow.me.OnMouseUp();
+		if (Achievements.visible) Achievements.me.OnMouseUp();
+	}
+
+	/// <summary>
+	/// A drag scrolls the list it began on (pixels of the pointer).
+	/// </summary>
+	public override void OnMouseMove(float x, float y)
+	{
+		base.OnMouseMove(x, y);
+		QuestBar.OnMouseMove(x, y);
+		if (GameShop.shop_visible) GameShop.me.OnMouseMove(x, y);
+		if (InventoryDialog.visible) InventoryDialog.me.OnMouseMove(x, y);
+		if (CollectionsDialog.visible) CollectionsDialog.me.OnMouseMove(x, y);
+		if (FriendSelectDialog.visible) FriendSelectDialog.me.OnMouseMove(x, y);
+		if (GiftItemsDialog.visible) GiftItemsDialog.me.OnMouseMove(x, y);
+		if (LeaderboardDialog.visible) LeaderboardDialog.me.OnMouseMove(x, y);
+		if (OrdersWindow.visible) OrdersWindow.me.OnMouseMove(x, y);
+		if (Achievements.visible) Achievements.me.OnMouseMove(x, y);
 	}
 
 	protected override void OnMapMouseDown(float px, float py)

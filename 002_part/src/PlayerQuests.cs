@@ -109,7 +109,7 @@ public class PlayerQuests
 		Player p = MainGame.player;
 		foreach (QuestDescription qd in BRISATRO.GetArray(MainGame.game_data.quest_description))
 			p.triggers.TryToAddTrigerIfItAlreadyExistThenJustLink(qd);
-		foreach (Quest q in BRISATRO.GetArray(quests))
+		foreach (Quest q in new List<Quest>(quests))
 		{
 			if (q.description == null)
 				quests.Remove(q);
@@ -123,7 +123,7 @@ public class PlayerQuests
 	/// </summary>
 	public virtual void DoFinalQuestsInit()
 	{
-		foreach (Quest q in BRISATRO.GetArray(quests))
+		foreach (Quest q in new List<Quest>(quests))
 		{
 			if (q.description != null)
 				q.CheckStartObjectives();
@@ -263,7 +263,7 @@ public class PlayerQuests
 		completing = true;
 		try
 		{
-			foreach (Quest q in BRISATRO.GetArray(quests))
+			foreach (Quest q in new List<Quest>(quests))
 			{
 				if (q.description == null || q.is_finished)
 					continue;

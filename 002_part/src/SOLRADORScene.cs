@@ -511,6 +511,10 @@ public class SOLRADORScene: ScriptableObject {
 				playing_fx = FX_NONE;
 				if (scene_anim_listener != null)
 					scene_anim_listener.Call(new object[]{});
+				// A listener that removed this scene (a dialog's close) gave its objects back for
+				// reuse: they are no longer this scene's to move.
+				if (!is_on_screen)
+					return;
 			}
 
 			if (dim_square_enabled) {
@@ -769,6 +773,7 @@ public class SOLRADORScene: ScriptableObject {
 
 	public virtual void OnRemovedFromScreen () {
 		_is_playing = false;
+		is_on_screen = false;
 		if (elements != null) {
 			foreach (SOLRADORElement e in BRISATRO.GetArray<SOLRADORElement>(elements)) {
 				SOLRADOREngine.elements_on_screen.Remove(e);

@@ -18,7 +18,7 @@ public class WindowStacker
 
     public static void OpenWindow(ICallable open_function)
     {
-        Debug.Log("<color=\"#88ff88\">WindowStacker.OpenWindow</color>, stack.Count = " + (object) stack.Count + ", opened = " + (object) opened + ", f = " + GJCommons.GetFunctionName(open_function as Delegate));
+        Debug.Log("<color=\"#88ff88\">WindowStacker.OpenWindow</color>, stack.Count = " + (object) stack.Count + ", opened = " + (object) opened + ", f = " + open_function);
 
         if (MainGame.player.GetCurrentMap() != null && MainGame.player.GetCurrentMap().road_builder != null)
             GameGUI.OnCancelRoad();

@@ -1,9 +1,10 @@
 // Stand-in for the game's servers, on 127.0.0.1: the ref server that RefFactory posts to (see
 // RefServer), the stats collector that StatEngine posts to (http://collect.stats.example/batch/),
 // and the payment server's text files that MainGame and AssetsVer download
-// (products_new2.txt, versions_new_2.txt). A minimal HTTP/1.1 server: the game reaches its fixed
-// hosts through HTTP_PROXY, so requests come in proxy form (GET http://host/path HTTP/1.1); origin
-// form (GET /path, Host header) is taken too. Each request is logged in one line.
+// (products_new2.txt, versions_new_2.txt) and the asset bundle that list names (main_bundle.bdl).
+// A minimal HTTP/1.1 server: the game reaches its fixed hosts through HTTP_PROXY, so requests come
+// in proxy form (GET http://host/path HTTP/1.1); origin form (GET /path, Host header) is taken too.
+// Each request is logged in one line.
 //
 //   dotnet run --project stubs/Server -- [--port N] [--data DIR]
 //

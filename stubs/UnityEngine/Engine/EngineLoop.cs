@@ -132,18 +132,19 @@ namespace UnityEngine
 			}
 		}
 
+		// Types by name among the assemblies loaded beside this engine (a host may load the game twice, apart).
 		internal static Type FindType(string name)
 		{
 			lock (s_Types)
 			{
 				if (s_Types.TryGetValue(name, out Type t)) return t;
-				foreach (Assembly a in AppDomain.CurrentDomain.GetAssemblies())
+				foreach (Assembly a in System.Runtime.Loader.AssemblyLoadContext.GetLoadContext(typeof(EngineLoop).Assembly).Assemblies)
 				{
 					t = a.GetType(name, false);
 					if (t != null) break;
 				}
 				if (t == null)
-					foreach (Assembly a in AppDomain.CurrentDomain.GetAssemblies())
+					foreach (Assembly a in System.Runtime.Loader.AssemblyLoadContext.GetLoadContext(typeof(EngineLoop).Assembly).Assemblies)
 					{
 						Type[] ts;
 						try { ts = a.GetTypes(); } catch (ReflectionTypeLoadException e) { ts = e.Types; }
