@@ -193,13 +193,14 @@ public static class StartProgram
 				TouchScreenKeyboard.Type(line.Trim().Substring(4).Trim());
 				Frames(2);
 				break;
+			// As Android sends them: the focus goes before the pause, and comes back after it.
 			case "pause":
-				EngineLoop.Pause(true);
 				EngineLoop.Focus(false);
+				EngineLoop.Pause(true);
 				break;
 			case "resume":
-				EngineLoop.Focus(true);
 				EngineLoop.Pause(false);
+				EngineLoop.Focus(true);
 				Frames(1);
 				break;
 			case "quit":

@@ -4,7 +4,7 @@ using UnityEngine;
 /// <summary>
 /// The bank's window (scene "bank_new"): two tabs, crystals ("tab_cri") and coins ("tab_coins"),
 /// each listing the packs of the payment server's price list (DonatePrices) in the rows
-/// "prod_name_N", "prod_price_N", "prod_ic_N", "btn_N" and the bonus mark "x_N" (N = 0..4, group
+/// "prod_name_N", "prod_price_N", "btn_N" and the bonus mark "x_N" (N = 0..4, group
 /// "prod_desc"); a row's button buys its pack through the billing. Until the prices are known the
 /// window shows its loading text and waits for the connectivity check (InternetChecked).
 /// </summary>
@@ -47,9 +47,10 @@ public partial class BankWindowNew
 			DrawBank(open_on_tab);
 		else
 		{
-			// The prices come with the server's answer; InternetChecked draws the bank then.
+			// The ping's answer (InternetChecked) draws the bank, or shows the internet problem.
 			wait_internet_check = true;
 			SetBankWaiting();
+			RefFactory.Ping();
 		}
 
 		StartAppearAnimation();
@@ -93,7 +94,7 @@ public partial class BankWindowNew
 		for (int i = 0; i < PROD_ROWS; i++)
 		{
 			bool used = i < prod_list.Count;
-			scene.SetItemsVisible(new string[] {"prod_name_" + i, "prod_price_" + i, "prod_ic_" + i, "btn_" + i}, used);
+			scene.SetItemsVisible(new string[] {"prod_name_" + i, "prod_price_" + i, "btn_" + i}, used);
 			scene.GetElementByName("x_" + i).visible = used && prod_list[i].bonus > 0;
 			if (!used)
 				continue;

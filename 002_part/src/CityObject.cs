@@ -749,11 +749,12 @@ public class CityObject : GJIsoCityObject
 	}
 
 	/// <summary>
-	/// Shows the object under construction: the animation of the phase it is building towards.
+	/// Shows the object under construction: the animation of its construction phase, or of the
+	/// phase an upgrade is building towards.
 	/// </summary>
 	public virtual void SwitchToBuildingAnimation()
 	{
-		CityObjectPhase p = upgrading || build_is_in_progress ? GetNextBuildPhase() : null;
+		CityObjectPhase p = upgrading ? GetNextBuildPhase() : null;
 		if (p == null)
 			p = GetCurBuildPhase();
 		if (p != null && !string.IsNullOrEmpty(p.animation_name))

@@ -33,7 +33,7 @@ public partial class CityObjectHint
 		else
 			DrawTimeHint(co);
 
-		scene.AnimateFX(SOLRADORScene.FX_ZOOM_IN, GameGUI.APPEAR_HINT_ZOOM_ANIMATION_TIME);
+		scene.AnimateFX(SOLRADORScene.FX_ZOOM_IN, GameGUI.APPEAR_HINT_ZOOM_ANIMATION_TIME, null, false);
 		Sound.Play(Sound.SND_OPEN_PAPER_DIALOG);
 	}
 

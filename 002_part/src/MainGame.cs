@@ -371,6 +371,14 @@ public class MainGame : GJGameEngine {
 			WalkingChars.Update ();
 			CastleBook.Update ();
 		}
+		// The phone's back key: the exit banner when one has loaded (its close opens the exit
+		// dialog), else the exit dialog.
+		if (game_fully_started && Input.GetKeyDown (KeyCode.Escape)) {
+			if (GamePresets.exitbanner != null && GamePresets.exitbanner.BannerCheckLoaded ())
+				Banner.ShowBanner (GamePresets.exitbanner);
+			else
+				ExitApplicationDialog.Show ();
+		}
 		ItemTimes.Update ();
 		GameScriptEngine.Update ();
 		SOLRADOREngine.Update ();

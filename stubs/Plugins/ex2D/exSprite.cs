@@ -39,13 +39,14 @@ public class exSprite : exSpriteBase
 	}
 
 	/// <summary>
-	/// Shows element newIndex of newAtlas and takes its size; with keepSize the current
+	/// Shows element newIndex of newAtlas (drawn with the atlas's material) and takes its size; with keepSize the current
 	/// width/height stay.
 	/// </summary>
 	public void SetSprite(exAtlas newAtlas, int newIndex, bool keepSize)
 	{
 		atlas = newAtlas;
 		index = newIndex;
+		if (newAtlas != null) GetComponent<Renderer>().sharedMaterial = newAtlas.material;
 		if (keepSize) return;
 		exAtlas.Element e = element;
 		if (e == null) return;
