@@ -139,7 +139,11 @@ public class FortuneWheel : BigDialog
 		// Buying also grants one spin at once, besides raising the daily total.
 		MainGame.player.unistorage.SetValue("total_freespins", intValueOrDefault + 1 + string.Empty);
 		MainGame.player.unistorage.SetValue("free_spins", checked(MainGame.player.unistorage.GetIntValueOrDefault("free_spins", 1) + 1) + string.Empty);
-		GameGUI.ShowFortuneWheel();
+		// Closing the confirm window opens the wheel again (its close function).
+		if (SimpleWindow.me != null)
+			SimpleWindow.me.CloseImmidiate();
+		else
+			GameGUI.ShowFortuneWheel();
 	}
 
 	private void UpdateSpinPriceText()

@@ -761,9 +761,7 @@ public class GameGUI
     public static void  DrawRoadManipulationInterface (){
         SOLRADOREngine.DrawScene("move_menu");
         obj_move_s = SOLRADOREngine.GetSceneByName("move_menu");
-        // The main scene hide animation runs directly here. hud_visible is not changed, so ShowHUD
-        // at close may not play "show" again.
-        scene_main.PlayAnimationByName("hide");
+        HideHUD();
         obj_move_s.PlayAnimationByName("appear");
         
         //disable unneeded buttons
@@ -777,11 +775,23 @@ public class GameGUI
         obj_move_s.AddListener("remove", new CallableAction(OnCancelRoad));
     }
     
+    /// <summary>
+    /// Each new road cell costs the road's road_price; the roads are built once it is paid.
+    /// </summary>
     public static void OnApproveRoad()
     {
-        MainGame.player.GetCurrentMap().road_builder.BuildAllRoads();
-        OnRoadPanelClosePressed();
-        BuildGrid.Hide();
+        RoadBuilder rb = MainGame.player.GetCurrentMap().road_builder;
+        GameRes price = new GameRes();
+        foreach (BuildingRoad road in rb.building_roads)
+            foreach (CORoad cell in road.road_way)
+                if (road.map.IsItNeedToPlaceNewRoadAtCoord((int)cell.x, (int)cell.y))
+                    price.Add(MainGame.game_data.GetCOD(rb.road_id).road_price);
+        MainGame.player.SpendRes(null, price, new CallableAction(delegate
+        {
+            rb.BuildAllRoads();
+            OnRoadPanelClosePressed();
+            BuildGrid.Hide();
+        }));
     }
     public static void OnCancelRoad()
     {

@@ -6,8 +6,8 @@ using UnityEngine;
 /// The building shop (scene "scene_shop", one "shop_item" tile per building): the buildings of the
 /// balance data that are sold in the shop, in GameData.shop_order, ITEM_COLS tiles a row, scrolled
 /// up and down. A tile shows the name, the icon and the price of the building, or its lock. Tapping
-/// an open tile closes the shop and starts placing the building (MainGame.BuildCO); the price is
-/// paid when the player approves the place.
+/// an open tile closes the shop and starts placing the building (MainGame.BuildCO), or drawing a
+/// road (MainGame.BuildRoad); the price is paid when the player approves the place.
 /// </summary>
 [Serializable]
 public class GameShop : BigDialog
@@ -256,7 +256,11 @@ public class GameShop : BigDialog
 		{
 			int id = build_after_close;
 			build_after_close = -1;
-			MainGame.me.BuildCO(id);
+			// A road is drawn by a drag (the road panel); any other building is placed.
+			if (MainGame.game_data.GetCOD(id).all_type == CityObject.T_ROAD)
+				MainGame.me.BuildRoad(id);
+			else
+				MainGame.me.BuildCO(id);
 		}
 	}
 }

@@ -381,6 +381,8 @@ public class MainGame : GJGameEngine {
 		}
 		ItemTimes.Update ();
 		GameScriptEngine.Update ();
+		if (Fairy.me != null)
+			Fairy.me.Update ();
 		SOLRADOREngine.Update ();
 		GameGUI.Update ();
 		QuestBar.Update ();

@@ -608,14 +608,11 @@ public class Player
 				on_ok();
 			return;
 		}
-		new SimpleWindow(GJL.L("STORAGE_FULL_HDR"), GJL.L("STORAGE_FULL_TXT"), GJL.L("OK"),
-			new CallableAction(delegate
+		GetOverStorageDlg.Show(new CallableAction(delegate
 			{
-				if (SimpleWindow.me != null)
-					SimpleWindow.me.OnClosePressed();
 				if (on_ok != null)
 					on_ok();
-			}), false, true, on_cancel != null ? new CallableAction(on_cancel) : null);
+			}), on_cancel != null ? new CallableAction(on_cancel) : null);
 	}
 
 	//----------------------------------------------------------------------------------------------

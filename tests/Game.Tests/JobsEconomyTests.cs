@@ -1,0 +1,401 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Runtime.ExceptionServices;
+using System.Runtime.Loader;
+using UnityEngine;
+using Xunit;
+
+/// <summary>
+/// The economy as a player runs it on the main screen of a started game (start/Program.cs):
+/// production orders, rent, decorations, charms, mini events, the castle book, the market and
+/// buying what is missing, by taps on what the screen shows.
+/// </summary>
+public class JobsEconomyTests : IClassFixture<JobsEconomyTests.Town>, IDisposable
+{
+	/// <summary>
+	/// One started game for the tests here (a new player's town, the welcome window closed), in a
+	/// load context of its own as DialogTests' town: the game keeps its state in statics.
+	/// </summary>
+	public class Town : AssemblyLoadContext, IDisposable
+	{
+		static readonly string[] Own = { "start", "Game", "UnityEngine", "UnityScriptRuntime", "Plugins", "ex2D", "Game.Tests" };
+		readonly string device_dir = Path.Combine(Path.GetTempPath(), "economy-tests-device-" + Guid.NewGuid().ToString("N").Substring(0, 8));
+
+		protected override Assembly Load(AssemblyName name)
+		{
+			return Own.Contains(name.Name) ? LoadFromAssemblyPath(Path.Combine(AppContext.BaseDirectory, name.Name + ".dll")) : null;
+		}
+
+		public Town()
+		{
+			// One server a process: HTTP_PROXY is read once, so the one ServerSyncTests starts is used.
+			System.Runtime.CompilerServices.RuntimeHelpers.RunClassConstructor(typeof(ServerSyncTests).TypeHandle);
+			Run(nameof(StartSteps), device_dir);
+		}
+
+		/// <summary>Runs one of the static steps below on this town's game.</summary>
+		public void Run(string step, params object[] args)
+		{
+			try
+			{
+				LoadFromAssemblyName(new AssemblyName("Game.Tests")).GetType(nameof(JobsEconomyTests)).GetMethod(step).Invoke(null, args);
+			}
+			catch (TargetInvocationException e)
+			{
+				ExceptionDispatchInfo.Capture(e.InnerException).Throw();
+			}
+		}
+
+		public void Dispose()
+		{
+			Run(nameof(Reset));
+			try { Directory.Delete(device_dir, true); } catch (IOException) { }
+		}
+	}
+
+	readonly Town town;
+
+	public JobsEconomyTests(Town town)
+	{
+		this.town = town;
+	}
+
+	public void Dispose()
+	{
+		town.Run(nameof(BackToMainScreen));
+	}
+
+	[Fact]
+	public void OrderStartedInItsWindowIsSpedUpWithACrystalCollectedByATapAndRefusedWithoutFood() { town.Run(nameof(Production)); }
+
+	[Fact]
+	public void RentRipensAndIsCollectedDecorShowsItsHintCharmIsLiftedAndTheMiniEventPaid() { town.Run(nameof(RentDecorCharmMiniEvent)); }
+
+	[Fact]
+	public void CastleBookCollectsTaxUpgradesStorageAndTheCastleQuestUpgradesTheCastle() { town.Run(nameof(CastleBookAndUpgrade)); }
+
+	[Fact]
+	public void MarketBubbleCountsOrdersRefreshChargesACrystalAndALackingSaleIsRefused() { town.Run(nameof(Market)); }
+
+	// The steps below run on the town's game, in its load context (Town.Run).
+
+	public static void StartSteps(string device_dir)
+	{
+		Application.SetPersistentDataPath(device_dir);
+		StartProgram.BuildScene();
+		FramesUntil(() => MainGame.game_fully_started && RefFactory.cur_state == RefFactory.OK, 1200, "main screen");
+		SOLRADORScene welcome = OnScreen("maskot_window").FirstOrDefault();
+		if (welcome != null)
+			Tap(welcome.GetElementByName("close"));
+		FramesUntil(() => GameGUI.hud_really_visible && !OnScreen("maskot_window").Any(), 120, "HUD");
+	}
+
+	/// <summary>What a failed test left: open windows and hints are closed.</summary>
+	public static void BackToMainScreen()
+	{
+		foreach (BigDialog d in new BigDialog[] { OrdersWindow.me, MarketDialog.me, CastleBook.me })
+		{
+			SOLRADORScene scene = d != null ? d.scene : null;
+			if (scene == null || !OnScreen(scene.scene_name).Contains(scene))
+				continue;
+			WaitForAnimation(scene);
+			d.Close();
+			WaitForAnimation(scene);
+		}
+		if (SimpleWindow.me != null)
+			SimpleWindow.me.OnClosePressed();
+		if (SideFairyBubble.me != null)
+			SideFairyBubble.CloseAny();
+		CityObjectHint.HideImmidiate();
+		StartProgram.Frames(30);
+	}
+
+	public static void Reset()
+	{
+		EngineLoop.Reset();
+	}
+
+	static void FramesUntil(Func<bool> done, int max, string what)
+	{
+		for (int i = 0; i < max && !done(); i += 5)
+			StartProgram.Frames(5);
+		Assert.True(done(), what + ": not reached in " + max + " frames");
+	}
+
+	static IEnumerable<SOLRADORScene> OnScreen(string name)
+	{
+		var on_screen = (List<SOLRADORScene>)typeof(SOLRADOREngine)
+			.GetField("scenes_on_screen", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null);
+		return on_screen.Where(s => s.scene_name == name).ToList();
+	}
+
+	static SOLRADORScene Scene(string name)
+	{
+		return OnScreen(name).Single();
+	}
+
+	static Vector2 ScreenPoint(SOLRADORElement e)
+	{
+		Camera cam = Camera.allCameras.Where(c => (c.cullingMask & (1 << e.go.layer)) != 0).OrderByDescending(c => c.depth).First();
+		return cam.WorldToScreenPoint(e.spr.GetVisibleWorldRect().center);
+	}
+
+	/// <summary>A player's tap at the screen centre of a GUI element.</summary>
+	static void Tap(SOLRADORElement e)
+	{
+		Assert.True(e.visible, e.name + " is hidden");
+		Vector2 p = ScreenPoint(e);
+		TapAt(p.x, p.y);
+	}
+
+	static void TapAt(float x, float y)
+	{
+		StartProgram.Run(string.Format("tap {0:0} {1:0}", x, y));
+	}
+
+	/// <summary>A tap on a building on the map.</summary>
+	static void TapBuilding(CityObject co)
+	{
+		Rect r = co.GetBoundingRect();
+		Vector3 p = Camera.main.WorldToScreenPoint(new Vector3(r.center.x, r.center.y, 0));
+		TapAt(p.x, p.y);
+	}
+
+	static void WaitForAnimation(SOLRADORScene scene)
+	{
+		FramesUntil(() => !scene.is_animating_window, 120, scene.scene_name + " animation");
+	}
+
+	/// <summary>Frames until the drops of a collect have flown and been picked up.</summary>
+	static void DropsLand()
+	{
+		FramesUntil(() => GJIsoEngine.drop_on_scene.Count == 0 && DropObject.total_drops.IsResEmpty(), 300, "drops picked up");
+	}
+
+	public static void Production()
+	{
+		Player p = MainGame.player;
+		p.resources.food = 30;
+		COProduct bakery = (COProduct)p.GetCurrentMap().GetObjectsOnMap(201)[0];
+		int coins = p.coins, cri = p.resources.cri, bread = p.resources.GetItemsCount(1);
+
+		// A tap opens its orders window; the bread tile's button pays and starts it.
+		TapBuilding(bakery);
+		FramesUntil(() => OrdersWindow.me != null, 30, "orders window");
+		WaitForAnimation(OrdersWindow.me.scene);
+		SOLRADORScene tile = OnScreen("co_order_item_").Single(t => t.visible && t.temp_id == 1);
+		Tap(tile.GetElementByName("button_order"));
+		Assert.True(bakery.product_in_progress);
+		Assert.Equal(28, p.food);
+		FramesUntil(() => OrdersWindow.me == null, 60, "orders window closed");
+
+		// While it bakes a tap shows its hint; the crystal button finishes it at once.
+		TapBuilding(bakery);
+		FramesUntil(() => CityObjectHint.scene != null, 30, "hint");
+		WaitForAnimation(CityObjectHint.scene);
+		Assert.Equal(GJL.CHAR_CRI + " 1", CityObjectHint.scene.GetElementByName("txt_crist").txt.text);
+		Tap(CityObjectHint.scene.GetElementByName("btn_fasten"));
+		Assert.Equal(cri - 1, p.resources.cri);
+		FramesUntil(() => bakery.product_is_ready && CityObjectHint.scene == null, 60, "order ready");
+
+		// The ready bubble's tap collects: the drops fly and the order's yield lands.
+		TapBuilding(bakery);
+		DropsLand();
+		Assert.False(bakery.product_is_ready);
+		Assert.Equal(coins + 10, p.coins);
+		Assert.Equal(bread + 1, p.resources.GetItemsCount(1));
+
+		// Without the food for it the order is refused; the bubble buys what is missing.
+		p.resources.food = 1;
+		TapBuilding(bakery);
+		FramesUntil(() => OrdersWindow.me != null, 30, "orders window");
+		WaitForAnimation(OrdersWindow.me.scene);
+		Tap(OnScreen("co_order_item_").Single(t => t.visible && t.temp_id == 1).GetElementByName("button_order"));
+		Assert.False(bakery.product_in_progress);
+		Assert.Equal(1, p.food);
+		var bubble = Assert.IsType<BuyResBubble>(SideFairyBubble.me);
+		Assert.Equal(1, bubble.res_to_buy.food);
+		Tap(Scene("sp_bubble_1").GetElementByName("b_res_btn"));
+		Assert.True(bakery.product_in_progress);
+		Assert.Equal(0, p.food);
+		Assert.Equal(cri - 1 - bubble.price.cri, p.resources.cri);
+		Assert.Null(EngineLoop.LastException);
+	}
+
+	public static void RentDecorCharmMiniEvent()
+	{
+		Player p = MainGame.player;
+		p.resources.food = 30;
+		PlayerMap map = p.GetCurrentMap();
+		COHouse house = (COHouse)map.map_house[0];
+		CityObjectPhase phase = house.GetCurBuildPhase();
+		phase.house_rent_time = 3;
+		phase.all_uncharm_time = 1;
+		house.rent_start_time = GJCommon.current_timestamp;
+		int coins = p.coins, xp = p.xp, food = p.food;
+
+		// Still ripening: the hint tells so; when the rent is ripe the hint goes and the orb shows.
+		TapBuilding(house);
+		FramesUntil(() => CityObjectHint.scene != null, 30, "hint");
+		Assert.Equal(GJL.L("HINT_RENT"), CityObjectHint.scene.GetElementByName("txt_hint_desc").txt.text.Replace("\n", " "));
+		FramesUntil(() => house.rent_ready && CityObjectHint.scene == null, 150, "rent ripe");
+		TapBuilding(house);
+		Assert.False(house.rent_ready);
+		phase.house_rent_time = 1000;                     // no new orb over the flower bed
+		DropsLand();
+		Assert.Equal(coins + 15, p.coins);
+		Assert.Equal(xp + 2, p.xp);
+
+		// The flower bed tells its bonus.
+		TapBuilding(map.map_decor.Single(d => d.data.all_id == 401));
+		FramesUntil(() => SimpleWindow.me != null, 30, "decoration hint");
+		Assert.Equal(GJL.L("HINT_DECOR"), Scene("simple_window").GetElementByName("text").txt.text.Replace("\n", " "));
+		SimpleWindow.me.OnClosePressed();
+		FramesUntil(() => !OnScreen("simple_window").Any(), 60, "hint closed");
+
+		// Left idle the house falls asleep; its dialog pays the food and a ring wakes it up.
+		house.last_action_time -= 1000;
+		FramesUntil(() => house.is_charmed, 10, "charmed");
+		TapBuilding(house);
+		FramesUntil(() => UncharmDialog.me != null, 30, "uncharm dialog");
+		WaitForAnimation(UncharmDialog.scene_uncharm);
+		Tap(UncharmDialog.scene_uncharm.GetElementByName("button"));
+		Assert.Equal(food - 5, p.food);
+		Assert.True(house.uncharm_processing);
+		FramesUntil(() => !house.is_charmed, 150, "awake");
+		DropsLand();
+		Assert.Equal(xp + 2 + 5, p.xp);
+
+		// The village hall's mini event: its window takes the food and pays its reward.
+		COPopHouse hall = (COPopHouse)map.map_pophouse[0];
+		if (hall.cur_minievent == null)
+			hall.next_event_time = GJCommon.current_timestamp;
+		FramesUntil(() => hall.cur_minievent != null, 10, "mini event");
+		TapBuilding(hall);
+		FramesUntil(() => SimpleWindow.me != null, 30, "mini event window");
+		WaitForAnimation(Scene("simple_window"));
+		Tap(Scene("simple_window").GetElementByName("button"));
+		Assert.Equal(food - 5 - 3, p.food);
+		DropsLand();
+		Assert.Equal(coins + 15 + 20, p.coins);
+		Assert.Null(EngineLoop.LastException);
+	}
+
+	public static void CastleBookAndUpgrade()
+	{
+		Player p = MainGame.player;
+		p.resources.coins = Math.Max(p.coins, 400);
+		p.resources.wood = 20;
+		int coins = p.coins;
+
+		// The book shows the kingdom's figures; a full treasury's tax is paid in gold.
+		p.tax_start_time -= 1000;
+		Tap(GameGUI.scene_main.GetElementByName("castle"));
+		FramesUntil(() => CastleBook.me != null, 30, "castle book");
+		SOLRADORScene book = CastleBook.me.scene;
+		WaitForAnimation(book);
+		Assert.Equal("1", book.GetElementByName("txt_L_1_2").txt.text);
+		Assert.Equal(p.GetNumberOfBuildings().ToString(), book.GetElementByName("txt_L_2_2").txt.text);
+		Assert.True(p.is_tax_ready);
+		Tap(book.GetElementByName("take_away"));
+		Assert.False(p.is_tax_ready);
+		CastleBook.me.Close();
+		FramesUntil(() => !OnScreen("castle_book").Any(), 120, "book closed");
+		DropsLand();                                      // the map waits while the book is open
+		Assert.Equal(coins + p.castle_chest.income.coins, p.coins);
+
+		// At level 2 the storage can grow: its dialog charges its price and raises the level.
+		p.cur_level = 2;
+		coins = p.coins;
+		Tap(GameGUI.scene_main.GetElementByName("castle"));
+		FramesUntil(() => CastleBook.me != null && !CastleBook.me.scene.is_animating_window, 60, "castle book");
+		Tap(CastleBook.me.scene.GetElementByName("expansion"));
+		FramesUntil(() => StorageUp.me != null, 30, "storage up");
+		WaitForAnimation(StorageUp.me.scene);
+		Tap(StorageUp.me.scene.GetElementByName("button"));
+		Assert.Equal(1, p.cur_storage_lvl);
+		Assert.Equal(coins - 100, p.coins);
+		Assert.Equal(20 - 10, p.wood);
+		BackToMainScreen();
+
+		// More than the storage holds asks first; "take anyway" takes it.
+		bool taken = false;
+		p.TryStorage(new GameRes(0, 1000, 0, 0, 0, 0), () => taken = true, null);
+		FramesUntil(() => GetOverStorageDlg.shown && !Scene("delete_co_dlg").is_animating_window, 60, "storage full");
+		Assert.False(taken);
+		Tap(Scene("delete_co_dlg").GetElementByName("button_no"));
+		Assert.True(taken);
+		Assert.False(GetOverStorageDlg.shown);
+
+		// The castle quest done: its cinematic, the castle-up window and the next castle.
+		Quest q = p.quests.IsQuestActive(7) ? p.quests.GetQuest(7) : p.quests.AddQuestByID(7);
+		Assert.NotNull(q);
+		// A second village hall (built at once) brings the people it asks for.
+		p.PlaceObjectForBuild(102, new Vector2(82, 82));
+		p.FinishObjectForBuild();
+		CityObject hall = p.GetCurrentMap().GetObjectsOnMap(102).Last();
+		p.SpendRes(null, hall.GetBuildPhase1Price(), hall.StartBuildPhase);
+		hall.FastBuild();
+		FramesUntil(() => hall.is_build_ready && p.population >= 5, 60, "second hall");
+		Assert.True(p.coins >= 200);
+		// (The new hall may have reached an achievement: its window is closed first.)
+		StartProgram.Frames(30);
+		foreach (SOLRADORScene ach in OnScreen("achievement_new"))
+		{
+			WaitForAnimation(ach);
+			Tap(ach.GetElementByName("btn_share"));
+		}
+		FramesUntil(() => !OnScreen("achievement_new").Any() && !SOLRADOREngine.IsModal(), 120, "achievement window closed");
+		Tap(GameGUI.scene_main.GetElementByName("castle"));
+		FramesUntil(() => CastleBook.me != null && !CastleBook.me.scene.is_animating_window, 60, "castle book");
+		Tap(CastleBook.me.scene.GetElementByName("improve"));
+		FramesUntil(() => BigDialog.current is UpgradeCastleDialog && !BigDialog.current.scene.is_animating_window, 120, "castle quest window");
+		Tap(BigDialog.current.scene.GetElementByName("bottom_btn"));
+		FramesUntil(() => p.quests.IsQuestComplete(7), 60, "castle quest done");
+		FramesUntil(() => { QuestCompleteDialog.me?.Close(); return QuestCompleteDialog.me == null; }, 120, "quest complete closed");
+		FramesUntil(() => OnScreen("level_up").Any(), 600, "castle-up window");
+		Assert.Equal(1, p.cur_castle_lvl);
+		Assert.Contains("map castle_2 ", StartProgram.Screenshot());
+	}
+
+	public static void Market()
+	{
+		Player p = MainGame.player;
+		COMarket market = (COMarket)p.GetCurrentMap().map_market.Single();
+		foreach (MarketOrder o in market.orders_list)
+			p.resources.RemoveItem(o.order.item_id, p.resources.GetItemsCount(o.order.item_id), false);
+
+		// The bubble counts the orders the player can fill.
+		MarketOrder first = market.orders_list[0];
+		p.resources.AddItem(first.order.item_id, first.count);
+		FieldInfo bubble = typeof(GJIsoCityObject).GetField("_bubble_spr_name", BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public);
+		StartProgram.Frames(2);
+		int fillable = market.orders_list.Count(o => o.GetRefreshTime() == -1 && o.order.item_id == first.order.item_id && o.count <= first.count);
+		Assert.Equal(fillable, market.GetOrderCount());
+		Assert.Equal("orb_market_" + fillable, bubble.GetValue(market));
+		p.resources.RemoveItem(first.order.item_id, first.count, false);
+		StartProgram.Frames(2);
+		Assert.Equal(string.Empty, bubble.GetValue(market));
+
+		TapBuilding(market);
+		FramesUntil(() => MarketDialog.me != null, 30, "market dialog");
+		WaitForAnimation(MarketDialog.me.scene);
+		int coins = p.coins, cri = p.resources.cri;
+
+		// An order the player lacks the items for is not sold.
+		SOLRADORScene tile = OnScreen("marketplace_item_").First(t => t.GetElementByName("button").visible);
+		Tap(tile.GetElementByName("button"));
+		Assert.Equal(coins, p.coins);
+		Assert.Equal(cri, p.resources.cri);
+		Assert.True(market.orders_list.All(o => o.GetRefreshTime() == -1));
+
+		// Refreshing the orders charges their price in crystals.
+		int refreshed = market.refresh_time;
+		Tap(MarketDialog.me.scene.GetElementByName("btn_refresh"));
+		Assert.Equal(cri - market.data.market_refresh_price.cri, p.resources.cri);
+		Assert.NotEqual(refreshed, market.refresh_time);
+	}
+}
