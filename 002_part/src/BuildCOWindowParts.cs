@@ -30,7 +30,16 @@ public partial class BuildCOWindow
 			}
 		}
 
-		donate_prices = new List<int>();
+		donate_prices = DrawResSlots(scene, reslist);
+	}
+
+	/// <summary>
+	/// Draws the resource slots of a build-like window (this one and the junk window) and gives
+	/// each slot's crystal price, 0 for an unused slot.
+	/// </summary>
+	public static List<int> DrawResSlots(SOLRADORScene scene, List<GameResDescription> reslist)
+	{
+		List<int> donate_prices = new List<int>();
 		for (int i = 1; i <= SLOTS; i++)
 		{
 			bool used = i <= reslist.Count;
@@ -53,6 +62,7 @@ public partial class BuildCOWindow
 			if (!enough)
 				scene.GetElementByName("dtxt_" + i).SetText(GJL.CHAR_CRI + " " + price);
 		}
+		return donate_prices;
 	}
 
 	/// <summary>

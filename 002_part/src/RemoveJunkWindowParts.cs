@@ -8,36 +8,12 @@ using UnityEngine;
 /// </summary>
 public partial class RemoveJunkWindow
 {
-	[System.NonSerialized] public static int SLOTS = 3;
-
 	private void Redraw()
 	{
 		if (scene == null)
 			return;
 		reslist = res != null ? res.GetResourcesDescription() : new List<GameResDescription>();
-		donate_prices = new List<int>();
-		for (int i = 1; i <= SLOTS; i++)
-		{
-			bool used = i <= reslist.Count;
-			scene.SetItemsVisible(new string[] {"iback_" + i, "icon_" + i, "txt_" + i}, used);
-			if (!used)
-			{
-				scene.SetItemsVisible(new string[] {"ok_" + i, "dbtn_" + i, "dtxt_" + i, "buy_" + i}, false);
-				donate_prices.Add(0);
-				continue;
-			}
-			GameResDescription d = reslist[i - 1];
-			int price = (int)Mathf.Ceil(d.buy_need_price);
-			donate_prices.Add(price);
-			bool enough = d.is_enough;
-			scene.GetElementByName("icon_" + i).SetIcon(d);
-			scene.GetElementByName("txt_" + i).SetText(Mathf.Min(d.cur_amount, d.need_amount) + "/" + d.need_amount);
-			scene.GetElementByName("txt_" + i).SetTextEnoughColor(d.ToGameRes());
-			scene.GetElementByName("ok_" + i).visible = enough;
-			scene.SetItemsVisible(new string[] {"dbtn_" + i, "dtxt_" + i, "buy_" + i}, !enough);
-			if (!enough)
-				scene.GetElementByName("dtxt_" + i).SetText(GJL.CHAR_CRI + " " + price);
-		}
+		donate_prices = BuildCOWindow.DrawResSlots(scene, reslist);
 	}
 
 	/// <summary>
