@@ -100,11 +100,19 @@ public partial class BankWindowNew
 				continue;
 			AtomDonatePrice p = prod_list[i];
 			string what = tab == TAB_CRI ? GJL.CHAR_CRI : GJL.CHAR_COINS;
-			scene.GetElementByName("prod_name_" + i).SetText(GJCommon.FormatInt(p.count) + " " + what);
+			// A timed bank sale multiplies a modifiable pack, as BillingManager gives it.
+			int mod = p.modifing ? GamePresets.GetBestBankModifier(p.prod_id) : 1;
+			scene.GetElementByName("prod_name_" + i).SetText(GJCommon.FormatInt(p.count * mod) + " " + what);
 			scene.GetElementByName("prod_price_" + i).SetText(FixPriceString(p.price_str));
 			string prod_id = p.prod_id;
 			scene.AddListener("btn_" + i, new CallableAction(delegate { OnProductPressed(prod_id); }));
 		}
+
+		// The sale on the tab's packs that ends first: its multiplier and time left (UpdateBank).
+		timer_preset = GamePresets.GetBestLowestTimeLeftPreset(prod_list.ConvertAll(p => p.prod_id));
+		scene.SetItemsVisible(new string[] {"act", "act_x", "act_txt", "act_timer"}, timer_preset != null);
+		if (timer_preset != null)
+			scene.GetElementByName("act_txt").SetText("x" + timer_preset.bank_multiplyer);
 	}
 
 	private void OnProductPressed(string prod_id)

@@ -164,9 +164,8 @@ public class GJIsoCityObjectList
         int s2 = (int)(b._y + b._x + b.size_x);
         if (s1 != s2)
             return (s1>s2)?1:-1;
-        // Ties never return 0, so two objects on the same diagonal always get a fixed order based
-        // on y minus x.
-        return ((a._y-a._x)>(b._y-b._x))?1:-1;
+        // Ties are ordered by y minus x; only the same place compares equal.
+        return (a._y-a._x).CompareTo(b._y-b._x);
     }
 
     private static int CompareObjectsByPos(GJIsoCityObject a, GJIsoCityObject b)

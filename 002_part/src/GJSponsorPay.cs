@@ -335,6 +335,8 @@ public class GJSponsorPay
 	{
 		need_check_coins = false;
 		UnityEngine.Debug.Log("RequestNewCoins");
+		// The answer comes to OnCurrencyResponse (VirtualCurrencySuccess), which credits it.
+		VirtualCurrencyRequester.Create().Request();
 	}
 
 	private void OnNativeExceptionReceivedFromSDK(string message)

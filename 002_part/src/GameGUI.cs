@@ -724,6 +724,7 @@ public class GameGUI
         LoadGUIScene("achievement_new");
         LoadGUIScene("special_offer");
         LoadGUIScene("special_offer_item");
+        LoadGUIScene("one_time_offer");
         LoadGUIScene("collection");
         LoadGUIScene("collection_obj");
         LoadGUIScene("fortune_wheel");

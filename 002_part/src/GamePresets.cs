@@ -835,6 +835,23 @@ public class GamePresets{
         return GJCommon.current_timestamp - baner_last_show_time > BANER_DELAY;
     }
 
+    /// <summary>
+    /// Shows the first banner not shown yet whose icon has loaded and whose triggers are on, when
+    /// the screen is free and the banner delay has passed. Idle banners wait for an idle time that
+    /// nothing counts here, so they are passed over.
+    /// </summary>
+    public static void TryShowBanner() {
+        if (!ReadyToShowBanner() || WindowStacker.opened || GameScriptEngine.running.Count > 0) return;
+        foreach (GamePresets b in BRISATRO.GetArray(banners)) {
+            if (b == null || b.baner_was_shown || b.type == PRESET_TYPE_IDLEBANNER || b.type == PRESET_TYPE_IDLEOFFER) continue;
+            if (!b.IsOk() || !b.BannerCheckLoaded()) continue;
+            b.baner_was_shown = true;
+            baner_last_show_time = GJCommon.current_timestamp;
+            Banner.ShowBanner(b);
+            return;
+        }
+    }
+
     public static void UpdateExitBanner() {
         if (exitbanner == null) return;
         if (exitbanner.banner_load_started) exitbanner.BannerCheckLoaded();

@@ -142,6 +142,7 @@ public static class GameScriptEngine
 		{
 			MainGame.player.tutorial_active = false;
 			MainGame.player.SetDirty();
+			GJStats.LogTutorial();
 		}
 		else if (c == GameScriptItem.CMD_ONLY_BUILD)
 			GameGUI.only_build_id = it.int_param;
@@ -160,6 +161,28 @@ public static class GameScriptEngine
 			OrdersWindow.SetOrderOnlyMode(it.int_param);
 		else if (c == GameScriptItem.CMD_SAVE)
 			MainGame.player.SerializeAndSave(false);
+		else if (c == GameScriptItem.CMD_BACKGROUND)
+		{
+			BackgroundPicture.Show(it.param);
+			BackgroundPicture.ShowSkipButton(new CallableAction(() => SkipBackground(s)));
+		}
+		else if (c == GameScriptItem.CMD_BACK_TEXT)
+			BackgroundPicture.SetText(it.header, it.int_param == 1, it.param);
+		else if (c == GameScriptItem.CMD_BACK_HIDE)
+			BackgroundPicture.BackgroundFinalHide();
+	}
+
+	/// <summary>
+	/// The cut-scene's skip button: the script goes on from the cut-scene's end.
+	/// </summary>
+	private static void SkipBackground(GameScript s)
+	{
+		int end = s.items.FindIndex(s.cur, i => i.cmd == GameScriptItem.CMD_BACK_HIDE);
+		if (!running.Contains(s) || end == -1)
+			return;
+		s.cur = end - 1;
+		s.state = GameScript.STATE_RUNNING;
+		Advance(s);
 	}
 
 	/// <summary>

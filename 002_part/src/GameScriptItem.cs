@@ -48,6 +48,12 @@ public class GameScriptItem
 	/// <summary>The orders window only lets order int_param start.</summary>
 	[NonSerialized] public static int CMD_ORDER_ONLY = 20;
 	[NonSerialized] public static int CMD_SAVE = 21;
+	/// <summary>Cut-scene: the picture param fades in (then the text id event "back"), with its skip button.</summary>
+	[NonSerialized] public static int CMD_BACKGROUND = 22;
+	/// <summary>A cut-scene line: text param said by mascot header, on the right when int_param is 1.</summary>
+	[NonSerialized] public static int CMD_BACK_TEXT = 23;
+	/// <summary>The cut-scene's end, where its skip button leads.</summary>
+	[NonSerialized] public static int CMD_BACK_HIDE = 24;
 
 	// Waits.
 	[NonSerialized] public static int WAIT_NONE = 0;

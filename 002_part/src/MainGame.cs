@@ -368,9 +368,14 @@ public class MainGame : GJGameEngine {
 		PushFactory.Update ();
 		if (game_init_done) {
 			Leaderboards.Update ();
+			if (frame_counter % 10 == 0)
+				Leaderboards.Every10FramesUpdate ();
 			WalkingChars.Update ();
 			CastleBook.Update ();
 		}
+		DailyBonusDialog.Update ();
+		if (game_fully_started)
+			GamePresets.TryShowBanner ();
 		// The phone's back key: the exit banner when one has loaded (its close opens the exit
 		// dialog), else the exit dialog.
 		if (game_fully_started && Input.GetKeyDown (KeyCode.Escape)) {
@@ -401,6 +406,8 @@ public class MainGame : GJGameEngine {
 		FriendSelectDialog.Update ();
 		FriendsBuyRequestDialog.Update ();
 		FriendsRequestConfirmDialog.Update ();
+		if (LeaderboardDialog.me != null)
+			LeaderboardDialog.me.Update ();
 		GameShop.Update ();
 		InventoryDialog.Update ();
 		CraftWindow.Update ();
@@ -818,6 +825,13 @@ public class MainGame : GJGameEngine {
 			}
 		}
 		PlayerMap.CreateGrassPlane ();
+		// Junk grows on the opened land over the time since the last session; too much of it
+		// brings the offer to clear it all.
+		PlayerMap session_map = player.GetCurrentMap ();
+		session_map.GenerateJunk (player.unistorage.GetIntValueOrDefault ("junk_time", GJCommon.current_timestamp));
+		player.unistorage.SetValue ("junk_time", GJCommon.current_timestamp.ToString ());
+		if (session_map.ask_for_junk_remove)
+			session_map.ShowJunkRemoveDialog ();
 		player.session_count++;
 		// From level 3 on the tutorial is always off, whatever was saved. The social init is
 		// deferred by 60 seconds.
@@ -838,7 +852,9 @@ public class MainGame : GJGameEngine {
 		yield return null;
 		yield return null;
 		DeepLinking.Init ();
+		player.CheckNewDay ();
 		AssetsVer.CheckForUpdate ();
+		WindowStacker.OpenWindow (new CallableAction (DepCrystal.CreateDialog));
 		Preloader.Destroy ();
 		start_session_time = GJCommon.GetNowTimestamp ();
 		game_fully_started = true;
@@ -1234,7 +1250,12 @@ public class MainGame : GJGameEngine {
 					else
 						price = building_object.data.shop_data.price;
 					UnityEngine.Debug.Log ("FinishBuilding 1.5");
-					player.SpendRes (new StatCriSpend ("CrystalsSpent", "buildco_" + building_object.data.all_id, 1), price, OnFinishBuildSucceed);
+					StatCriSpend stat = new StatCriSpend ("CrystalsSpent", "buildco_" + building_object.data.all_id, 1);
+					// A price in crystals is spent once the player confirms it.
+					if (price != null && price.cri > 0)
+						GameGUI.ShowSpendCriConfirm (new CallableAction (() => player.SpendRes (stat, price, OnFinishBuildSucceed)), null);
+					else
+						player.SpendRes (stat, price, OnFinishBuildSucceed);
 				} else if (IfGlobalStateIs (GSTATE_INV_BUILDING)) {
 					// Inventory items are ids offset by ID_CITY_OBJECT times (phase + 1). With
 					// all_id 5, phase 0 gives 5 + ID_CITY_OBJECT, and phase 1 gives 5 + 2 *

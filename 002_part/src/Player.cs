@@ -186,7 +186,8 @@ public class Player
 		sb.Append(weeks_in_row); sb.Append(',');
 		sb.Append(last_day_bonus_time); sb.Append(',');
 		sb.Append(bank_tutorial); sb.Append(',');
-		sb.Append(bank_first_exit); sb.Append(';');
+		sb.Append(bank_first_exit); sb.Append(',');
+		sb.Append(DepCrystal.ListToGJCode()); sb.Append(';');
 		sb.Append(last_build_version.ToString(System.Globalization.CultureInfo.InvariantCulture)); sb.Append(';'); // 27
 		sb.Append(cur_level); sb.Append(';');                                      // 28
 		nb_quests.ToGJCode(sb);                                                    // 29: the rest
@@ -250,6 +251,9 @@ public class Player
 			p.last_day_bonus_time = int.Parse(m[4]);
 			p.bank_tutorial = int.Parse(m[5]);
 			p.bank_first_exit = int.Parse(m[6]);
+			DepCrystal.cri_deposit.Clear();
+			if (m.Length > 7)
+				DepCrystal.FromGJCodeToList(m[7]);
 			p.last_build_version = float.Parse(f[27], System.Globalization.CultureInfo.InvariantCulture);
 			p.cur_level = int.Parse(f[28]);
 			p.nb_quests.FromGJCode(string.Join(";", f, F_NB_QUESTS, f.Length - F_NB_QUESTS));
@@ -349,6 +353,37 @@ public class Player
 	public virtual void InitMapGrid()
 	{
 		GetCurrentMap().InitMap();
+	}
+
+	/// <summary>
+	/// At start: on a new local day since the last one marked, the streak of days in a row goes on
+	/// (or starts again after a missed day; a new week every DAY_IN_ROW days), the fortune wheel's
+	/// free spins come back to the daily total, and the day's bonus is due.
+	/// </summary>
+	public virtual void CheckNewDay()
+	{
+		DateTime today = DateTime.Now.Date;
+		if (last_day_bonus_time != -1)
+		{
+			DateTime last = DateTimeOffset.FromUnixTimeSeconds(last_day_bonus_time).LocalDateTime.Date;
+			if (last == today)
+				return;
+			if (last == today.AddDays(-1))
+				days_in_row++;
+			else
+			{
+				days_in_row = 1;
+				weeks_in_row = 0;
+			}
+		}
+		else
+			days_in_row = 1;
+		if (days_in_row % DailyBonusData.DAY_IN_ROW == 1)
+			weeks_in_row++;
+		last_day_bonus_time = GJCommon.current_timestamp;
+		unistorage.SetValue("free_spins", unistorage.GetIntValueOrDefault("total_freespins", 1) + string.Empty);
+		MainGame.show_daily_bonus = true;
+		SetDirty();
 	}
 
 	//----------------------------------------------------------------------------------------------
@@ -747,7 +782,10 @@ public class Player
 		int old = population;
 		population = GetCurrentMap().GetPopulation();
 		if (population != old)
+		{
 			OnPopulationChange();
+			IsChestLevelUp(old);
+		}
 	}
 
 	public virtual void OnPopulationChange()

@@ -6,7 +6,8 @@ using UnityEngine;
 /// A special offer (scene "special_offer"): its header and time left, and one "special_offer_item"
 /// card per product, ITEMS_INTERVAL apart. A product priced in crystals or coins is paid from the
 /// player's resources and given at once; a store product goes through the billing, which gives
-/// it when the payment comes back (AtomDonatePrice.GiveItToPlayerOnDialogClose). Opened from the
+/// it when the payment comes back (AtomDonatePrice.GiveItToPlayerOnDialogClose); the video offer
+/// plays a rewarded video and gives its drop when it was watched to the end. Opened from the
 /// bank, the bank opens again when this closes.
 /// </summary>
 [Serializable]
@@ -109,10 +110,12 @@ public class SpecialOfferDialog : BigDialog
 			s.GetElementByName("icon").SetSpriteFromAtlas(item.icon_img);
 
 		string price;
-		if (item.type == SpecialOfferItem.CUST_TYPE_CRI_PRICE)
+		if (item.custom_type == SpecialOfferItem.CUST_TYPE_CRI_PRICE)
 			price = GJL.CHAR_CRI + " " + item.price;
-		else if (item.type == SpecialOfferItem.CUST_TYPE_COIN_PRICE)
+		else if (item.custom_type == SpecialOfferItem.CUST_TYPE_COIN_PRICE)
 			price = GJL.CHAR_COINS + " " + item.price;
+		else if (item.custom_type == SpecialOfferItem.CUST_TYPE_BRANDENGAGE)
+			price = GJL.L("FREE");
 		else
 		{
 			AtomDonatePrice p = MainGame.prices.GetProd(item.offer_id);
@@ -127,12 +130,18 @@ public class SpecialOfferDialog : BigDialog
 	{
 		if (!dialog_shown)
 			return;
-		if (item.type == SpecialOfferItem.CUST_TYPE_CRI_PRICE || item.type == SpecialOfferItem.CUST_TYPE_COIN_PRICE)
+		if (item.custom_type == SpecialOfferItem.CUST_TYPE_CRI_PRICE || item.custom_type == SpecialOfferItem.CUST_TYPE_COIN_PRICE)
 		{
-			GameRes price = item.type == SpecialOfferItem.CUST_TYPE_CRI_PRICE
+			GameRes price = item.custom_type == SpecialOfferItem.CUST_TYPE_CRI_PRICE
 				? new GameRes(0, 0, 0, 0, 0, item.price)
 				: new GameRes(item.price, 0, 0, 0, 0, 0);
 			MainGame.player.SpendRes(new StatCriSpend("soffer_" + item.id, 1), price, new CallableAction(delegate { GiveBought(item); }));
+		}
+		else if (item.custom_type == SpecialOfferItem.CUST_TYPE_BRANDENGAGE)
+		{
+			VideoOfferSystem vo = VideoOffers.GetAvailable();
+			if (vo != null && item.use_count < item.total_count)
+				vo.Show(new CallableAction(delegate { GiveVideoReward(item); }));
 		}
 		else
 		{
@@ -150,6 +159,18 @@ public class SpecialOfferDialog : BigDialog
 		MainGame.player.triggers.CheckGameTrigger(GameTrigger.TR_OFFER_BOUGHT, offer.id);
 		MainGame.player.SetDirty();
 		Close();
+	}
+
+	/// <summary>
+	/// A video watched to the end: its drop, and one more of the day's videos seen ("shown_vo").
+	/// </summary>
+	private void GiveVideoReward(SpecialOfferItem item)
+	{
+		item.GiveReward(MainGame.player);
+		item.use_count++;
+		MainGame.player.unistorage.SetValue("shown_vo", (MainGame.player.unistorage.GetIntValueOrDefault("shown_vo", 0) + 1).ToString());
+		MainGame.player.quests.CheckQuestObjective(QuestObjective.ACT_SEE_VIDEOOFFER, -1);
+		MainGame.player.SetDirty();
 	}
 
 	private void UpdateTimer()

@@ -57,9 +57,23 @@ public class SpecialOfferItem
 
     public DepCrystal dep = new DepCrystal();
 
+	/// <summary>
+	/// The video offer of the server's side offers: a rewarded video (VideoOffers) watched to the
+	/// end gives its drop. None while no network has a video ready.
+	/// </summary>
 	public static SpecialOfferItem CreateSponsorpaySpecialOfferItem()
 	{
-		return null;
+		if (VideoOffers.GetAvailable() == null)
+			return null;
+		SpecialOfferItem vo = new SpecialOfferItem();
+		vo.id = "video";
+		vo.name = "VIDEO_OFFER";
+		vo.description = "VIDEO_OFFER_TXT";
+		vo.icon = "res_coin2";
+		vo.icon_in_atlas = true;
+		vo.custom_type = CUST_TYPE_BRANDENGAGE;
+		vo.ParseDrop("1,1");
+		return vo;
 	}
 
 	[NonSerialized]

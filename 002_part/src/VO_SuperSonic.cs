@@ -10,4 +10,20 @@ using System;
 public class VO_SuperSonic :  VideoOfferSystem
 {
 	static string appKey = "YOUR_SUPERSONIC_APP_KEY";
+
+	public override void Init()
+	{
+		VideoAds.Init(appKey);
+	}
+
+	public override bool IsAvailable()
+	{
+		return VideoAds.IsReady(appKey);
+	}
+
+	public override void Show(Boo.Lang.ICallable callback)
+	{
+		cf = callback;
+		VideoAds.Show(appKey, string.Empty, OnVideoFinished);
+	}
 }

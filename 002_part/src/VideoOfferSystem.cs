@@ -29,4 +29,15 @@ public class VideoOfferSystem
 	public virtual void Show(Boo.Lang.ICallable callback)
 	{
 	}
+
+	/// <summary>
+	/// A video watched to the end calls back once: the callback is dropped before it runs.
+	/// </summary>
+	protected void OnVideoFinished(bool watched)
+	{
+		Boo.Lang.ICallable done = cf;
+		cf = null;
+		if (watched && done != null)
+			done.Call(new object[0]);
+	}
 }

@@ -90,7 +90,7 @@ public partial class BankWindowNew : BigDialog
 		
 		if (offer != null)
 		{
-			int type = item.type;
+			int type = item.custom_type;
 			if (type == SpecialOfferItem.CUST_TYPE_NORMAL)
 				prod_str = FixPriceString(offer.price_str);
 			else if (type == SpecialOfferItem.CUST_TYPE_CRI_PRICE)

@@ -382,6 +382,40 @@ public class BackgroundPicture : BackgroundPictureCS
         scene.PlayAnimationByName("show");
     }
 
+    /// <summary>
+    /// Opens a cut-scene: the picture Backgrounds/pic_name fades in over the town (then the script
+    /// hears the text id "back"), under the text panel (GUI scene "back_maskot_text") whose next
+    /// button is a tap for the script; the map and the other scenes take no taps meanwhile.
+    /// </summary>
+    public static void Show(string pic_name)
+    {
+        if (me != null)
+            return;
+        BackgroundPicture bp = new BackgroundPicture();
+        me = bp;
+        visible = true;
+        map_enabled_before = GJIsoMouseInput.map_clicks_enabled;
+        GJIsoMouseInput.map_clicks_enabled = false;
+        SOLRADOREngine.SetAllOnscreenScenesInteraction(false);
+        scene = SOLRADOREngine.DrawScene("back_maskot_text");
+        text = scene.GetElementByName("text");
+        scene.GetElementByName("skip_txt").SetText(GJL.L("SKIP"));
+        scene.AddListener("next_btn", new CallableAction(GameScriptEngine.Tap));
+        HideSkipButton();
+        bp.pic = new DynamicPicture("Backgrounds/" + pic_name, string.Empty, true, txtr_size);
+        bp.ResetTime();
+        GJGameEngine.GetMe().AddTimer(0.3f, bp.pic.OnFadeIn, OnFadeInDone);
+    }
+
+    /// <summary>
+    /// A line of the cut-scene: its speaker's portrait (on the right when flipped) and its text.
+    /// </summary>
+    public static void SetText(string maskot, bool flipped, string text_id)
+    {
+        ShowMaskot(maskot, flipped);
+        DoSetText(GJL.L(text_id));
+    }
+
     public static new void Hide()
     {
         Debug.Log("Hide");

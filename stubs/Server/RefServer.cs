@@ -471,7 +471,7 @@ namespace Server
 			return new JObject();
 		}
 
-		/// <summary>Of the social ids given, those linked to a player: socialId to {userId, socialData}.</summary>
+		/// <summary>Of the social ids given, those linked to a player: socialId to the player's id.</summary>
 		JToken SocialFriends(User u, JObject p, out int code, out string msg)
 		{
 			code = 0; msg = "OK";
@@ -479,10 +479,7 @@ namespace Server
 			var res = new JObject();
 			foreach (string sid in (p["socialIds"] as JArray ?? new JArray()).Select(t => (string)t))
 				if (state.Links.TryGetValue(type + ":" + sid, out string owner))
-				{
-					state.Users[owner].SocialData.TryGetValue(type, out string data);
-					res[sid] = new JObject { ["userId"] = owner, ["socialData"] = data ?? "" };
-				}
+					res[sid] = owner;
 			return res;
 		}
 

@@ -1,11 +1,8 @@
 using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
-using System.Reflection;
-using System.Runtime.ExceptionServices;
-using System.Runtime.Loader;
 using UnityEngine;
+using static Play;
 using Xunit;
 
 /// <summary>
@@ -13,54 +10,11 @@ using Xunit;
 /// shop, the inventory and the market opened as the game opens them, a tap on a tile's button
 /// doing the dialog's work, and the dialog's close.
 /// </summary>
-public class DialogTests : IClassFixture<DialogTests.Town>, IDisposable
+public class DialogTests : IClassFixture<GameOnDevice<DialogTests>>, IDisposable
 {
-	/// <summary>
-	/// One started game for the tests here: a new player's town on the main screen, the welcome
-	/// window closed; each test leaves it there. The game keeps its state in statics, once a process
-	/// as on a device, so the game, the start program, the engine stand-in and these steps are
-	/// loaded afresh in a load context of their own (as StartTests does), apart from other tests.
-	/// </summary>
-	public class Town : AssemblyLoadContext, IDisposable
-	{
-		static readonly string[] Own = { "start", "Game", "UnityEngine", "UnityScriptRuntime", "Plugins", "ex2D", "Game.Tests" };
-		readonly string device_dir = Path.Combine(Path.GetTempPath(), "dialog-tests-device-" + Guid.NewGuid().ToString("N").Substring(0, 8));
+	readonly GameOnDevice<DialogTests> town;
 
-		protected override Assembly Load(AssemblyName name)
-		{
-			return Own.Contains(name.Name) ? LoadFromAssemblyPath(Path.Combine(AppContext.BaseDirectory, name.Name + ".dll")) : null;
-		}
-
-		public Town()
-		{
-			// One server a process: HTTP_PROXY is read once, so the one ServerSyncTests starts is used.
-			System.Runtime.CompilerServices.RuntimeHelpers.RunClassConstructor(typeof(ServerSyncTests).TypeHandle);
-			Run(nameof(StartSteps), device_dir);
-		}
-
-		/// <summary>Runs one of the static steps below on this town's game.</summary>
-		public void Run(string step, params object[] args)
-		{
-			try
-			{
-				LoadFromAssemblyName(new AssemblyName("Game.Tests")).GetType(nameof(DialogTests)).GetMethod(step).Invoke(null, args);
-			}
-			catch (TargetInvocationException e)
-			{
-				ExceptionDispatchInfo.Capture(e.InnerException).Throw();
-			}
-		}
-
-		public void Dispose()
-		{
-			Run(nameof(DialogTests.Reset));
-			try { Directory.Delete(device_dir, true); } catch (IOException) { }
-		}
-	}
-
-	readonly Town town;
-
-	public DialogTests(Town town)
+	public DialogTests(GameOnDevice<DialogTests> town)
 	{
 		this.town = town;
 	}
@@ -70,19 +24,7 @@ public class DialogTests : IClassFixture<DialogTests.Town>, IDisposable
 		town.Run(nameof(BackToMainScreen));
 	}
 
-	// The steps below run on the town's game, in its load context (Town.Run).
-
-	/// <summary>The start as the start program plays it, up to the HUD.</summary>
-	public static void StartSteps(string device_dir)
-	{
-		Application.SetPersistentDataPath(device_dir);
-		StartProgram.BuildScene();
-		FramesUntil(() => MainGame.game_fully_started && RefFactory.cur_state == RefFactory.OK, 1200, "main screen");
-		SOLRADORScene welcome = OnScreen("maskot_window").FirstOrDefault();
-		if (welcome != null)
-			Tap(welcome.GetElementByName("close"));
-		FramesUntil(() => GameGUI.hud_really_visible && !OnScreen("maskot_window").Any(), 120, "HUD");
-	}
+	// The steps below run on the town's game, in its load context (GameOnDevice.Run).
 
 	/// <summary>What a failed test left: an open dialog is closed, a placing cancelled.</summary>
 	public static void BackToMainScreen()
@@ -98,57 +40,6 @@ public class DialogTests : IClassFixture<DialogTests.Town>, IDisposable
 		if (MainGame.building_object != null)
 			MainGame.me.CancelBuilding();
 		StartProgram.Frames(5);
-	}
-
-	public static void Reset()
-	{
-		EngineLoop.Reset();
-	}
-
-	static void FramesUntil(Func<bool> done, int max, string what)
-	{
-		for (int i = 0; i < max && !done(); i += 5)
-			StartProgram.Frames(5);
-		Assert.True(done(), what + ": not reached in " + max + " frames");
-	}
-
-	/// <summary>The GUI scenes on screen by name, as the screen listing finds them.</summary>
-	static IEnumerable<SOLRADORScene> OnScreen(string name)
-	{
-		var on_screen = (List<SOLRADORScene>)typeof(SOLRADOREngine)
-			.GetField("scenes_on_screen", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null);
-		return on_screen.Where(s => s.scene_name == name).ToList();
-	}
-
-	/// <summary>A player's tap at the screen centre of a GUI element (origin bottom left).</summary>
-	static void Tap(SOLRADORElement e)
-	{
-		Assert.True(e.visible, e.name + " is hidden");
-		Vector2 p = ScreenPoint(e);
-		TapAt(p.x, p.y);
-	}
-
-	static Vector2 ScreenPoint(SOLRADORElement e)
-	{
-		Camera cam = Camera.allCameras.Where(c => (c.cullingMask & (1 << e.go.layer)) != 0).OrderByDescending(c => c.depth).First();
-		return cam.WorldToScreenPoint(e.spr.GetVisibleWorldRect().center);
-	}
-
-	static bool OnScreen(SOLRADORElement e)
-	{
-		Vector2 p = ScreenPoint(e);
-		return p.x > 0 && p.y > 0 && p.x < Screen.width && p.y < Screen.height;
-	}
-
-	static void TapAt(float x, float y)
-	{
-		StartProgram.Run(string.Format("tap {0:0} {1:0}", x, y));
-	}
-
-	/// <summary>Waits, in real time, for a dialog's slide-in or slide-out to end.</summary>
-	static void WaitForAnimation(SOLRADORScene scene)
-	{
-		FramesUntil(() => !scene.is_animating_window, 120, scene.scene_name + " animation");
 	}
 
 	/// <summary>Tiles as a player reads them: rows from the top, left to right.</summary>
@@ -274,9 +165,7 @@ public class DialogTests : IClassFixture<DialogTests.Town>, IDisposable
 		COMarket market = (COMarket)MainGame.player.GetCurrentMap().map_market.Single();
 
 		// A tap on the market on the map opens its dialog (R_COMarket).
-		Rect r = market.GetBoundingRect();
-		Vector3 p = Camera.main.WorldToScreenPoint(new Vector3(r.center.x, r.center.y, 0));
-		TapAt(p.x, p.y);
+		TapBuilding(market);
 		FramesUntil(() => MarketDialog.me != null, 30, "market dialog");
 		WaitForAnimation(MarketDialog.me.scene);
 		List<SOLRADORScene> tiles = OnScreen("marketplace_item_").ToList();

@@ -1,11 +1,8 @@
 using System;
-using System.Collections.Generic;
-using System.IO;
 using System.Linq;
 using System.Reflection;
-using System.Runtime.ExceptionServices;
-using System.Runtime.Loader;
 using UnityEngine;
+using static Play;
 using Xunit;
 
 /// <summary>
@@ -13,52 +10,11 @@ using Xunit;
 /// production orders, rent, decorations, charms, mini events, the castle book, the market and
 /// buying what is missing, by taps on what the screen shows.
 /// </summary>
-public class JobsEconomyTests : IClassFixture<JobsEconomyTests.Town>, IDisposable
+public class JobsEconomyTests : IClassFixture<GameOnDevice<JobsEconomyTests>>, IDisposable
 {
-	/// <summary>
-	/// One started game for the tests here (a new player's town, the welcome window closed), in a
-	/// load context of its own as DialogTests' town: the game keeps its state in statics.
-	/// </summary>
-	public class Town : AssemblyLoadContext, IDisposable
-	{
-		static readonly string[] Own = { "start", "Game", "UnityEngine", "UnityScriptRuntime", "Plugins", "ex2D", "Game.Tests" };
-		readonly string device_dir = Path.Combine(Path.GetTempPath(), "economy-tests-device-" + Guid.NewGuid().ToString("N").Substring(0, 8));
+	readonly GameOnDevice<JobsEconomyTests> town;
 
-		protected override Assembly Load(AssemblyName name)
-		{
-			return Own.Contains(name.Name) ? LoadFromAssemblyPath(Path.Combine(AppContext.BaseDirectory, name.Name + ".dll")) : null;
-		}
-
-		public Town()
-		{
-			// One server a process: HTTP_PROXY is read once, so the one ServerSyncTests starts is used.
-			System.Runtime.CompilerServices.RuntimeHelpers.RunClassConstructor(typeof(ServerSyncTests).TypeHandle);
-			Run(nameof(StartSteps), device_dir);
-		}
-
-		/// <summary>Runs one of the static steps below on this town's game.</summary>
-		public void Run(string step, params object[] args)
-		{
-			try
-			{
-				LoadFromAssemblyName(new AssemblyName("Game.Tests")).GetType(nameof(JobsEconomyTests)).GetMethod(step).Invoke(null, args);
-			}
-			catch (TargetInvocationException e)
-			{
-				ExceptionDispatchInfo.Capture(e.InnerException).Throw();
-			}
-		}
-
-		public void Dispose()
-		{
-			Run(nameof(Reset));
-			try { Directory.Delete(device_dir, true); } catch (IOException) { }
-		}
-	}
-
-	readonly Town town;
-
-	public JobsEconomyTests(Town town)
+	public JobsEconomyTests(GameOnDevice<JobsEconomyTests> town)
 	{
 		this.town = town;
 	}
@@ -80,18 +36,10 @@ public class JobsEconomyTests : IClassFixture<JobsEconomyTests.Town>, IDisposabl
 	[Fact]
 	public void MarketBubbleCountsOrdersRefreshChargesACrystalAndALackingSaleIsRefused() { town.Run(nameof(Market)); }
 
-	// The steps below run on the town's game, in its load context (Town.Run).
+	[Fact]
+	public void APlacingShortOfCoinsBuysThemWithCrystalsAndACrystalPriceIsPaidOnceConfirmed() { town.Run(nameof(CrystalSpend)); }
 
-	public static void StartSteps(string device_dir)
-	{
-		Application.SetPersistentDataPath(device_dir);
-		StartProgram.BuildScene();
-		FramesUntil(() => MainGame.game_fully_started && RefFactory.cur_state == RefFactory.OK, 1200, "main screen");
-		SOLRADORScene welcome = OnScreen("maskot_window").FirstOrDefault();
-		if (welcome != null)
-			Tap(welcome.GetElementByName("close"));
-		FramesUntil(() => GameGUI.hud_really_visible && !OnScreen("maskot_window").Any(), 120, "HUD");
-	}
+	// The steps below run on the town's game, in its load context (GameOnDevice.Run).
 
 	/// <summary>What a failed test left: open windows and hints are closed.</summary>
 	public static void BackToMainScreen()
@@ -113,60 +61,9 @@ public class JobsEconomyTests : IClassFixture<JobsEconomyTests.Town>, IDisposabl
 		StartProgram.Frames(30);
 	}
 
-	public static void Reset()
-	{
-		EngineLoop.Reset();
-	}
-
-	static void FramesUntil(Func<bool> done, int max, string what)
-	{
-		for (int i = 0; i < max && !done(); i += 5)
-			StartProgram.Frames(5);
-		Assert.True(done(), what + ": not reached in " + max + " frames");
-	}
-
-	static IEnumerable<SOLRADORScene> OnScreen(string name)
-	{
-		var on_screen = (List<SOLRADORScene>)typeof(SOLRADOREngine)
-			.GetField("scenes_on_screen", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null);
-		return on_screen.Where(s => s.scene_name == name).ToList();
-	}
-
 	static SOLRADORScene Scene(string name)
 	{
 		return OnScreen(name).Single();
-	}
-
-	static Vector2 ScreenPoint(SOLRADORElement e)
-	{
-		Camera cam = Camera.allCameras.Where(c => (c.cullingMask & (1 << e.go.layer)) != 0).OrderByDescending(c => c.depth).First();
-		return cam.WorldToScreenPoint(e.spr.GetVisibleWorldRect().center);
-	}
-
-	/// <summary>A player's tap at the screen centre of a GUI element.</summary>
-	static void Tap(SOLRADORElement e)
-	{
-		Assert.True(e.visible, e.name + " is hidden");
-		Vector2 p = ScreenPoint(e);
-		TapAt(p.x, p.y);
-	}
-
-	static void TapAt(float x, float y)
-	{
-		StartProgram.Run(string.Format("tap {0:0} {1:0}", x, y));
-	}
-
-	/// <summary>A tap on a building on the map.</summary>
-	static void TapBuilding(CityObject co)
-	{
-		Rect r = co.GetBoundingRect();
-		Vector3 p = Camera.main.WorldToScreenPoint(new Vector3(r.center.x, r.center.y, 0));
-		TapAt(p.x, p.y);
-	}
-
-	static void WaitForAnimation(SOLRADORScene scene)
-	{
-		FramesUntil(() => !scene.is_animating_window, 120, scene.scene_name + " animation");
 	}
 
 	/// <summary>Frames until the drops of a collect have flown and been picked up.</summary>
@@ -341,14 +238,16 @@ public class JobsEconomyTests : IClassFixture<JobsEconomyTests.Town>, IDisposabl
 		hall.FastBuild();
 		FramesUntil(() => hall.is_build_ready && p.population >= 5, 60, "second hall");
 		Assert.True(p.coins >= 200);
-		// (The new hall may have reached an achievement: its window is closed first.)
+		// (The new hall may have reached an achievement and the chest a level: their windows are closed first.)
 		StartProgram.Frames(30);
-		foreach (SOLRADORScene ach in OnScreen("achievement_new"))
-		{
-			WaitForAnimation(ach);
-			Tap(ach.GetElementByName("btn_share"));
-		}
-		FramesUntil(() => !OnScreen("achievement_new").Any() && !SOLRADOREngine.IsModal(), 120, "achievement window closed");
+		foreach (string window in new[] { "achievement_new", "chest_up" })
+			foreach (SOLRADORScene w in OnScreen(window))
+			{
+				WaitForAnimation(w);
+				Tap(w.GetElementByName("btn_share"));
+				StartProgram.Frames(30);
+			}
+		FramesUntil(() => !OnScreen("achievement_new").Any() && !OnScreen("chest_up").Any() && !SOLRADOREngine.IsModal(), 120, "achievement window closed");
 		Tap(GameGUI.scene_main.GetElementByName("castle"));
 		FramesUntil(() => CastleBook.me != null && !CastleBook.me.scene.is_animating_window, 60, "castle book");
 		Tap(CastleBook.me.scene.GetElementByName("improve"));
@@ -397,5 +296,60 @@ public class JobsEconomyTests : IClassFixture<JobsEconomyTests.Town>, IDisposabl
 		Tap(MarketDialog.me.scene.GetElementByName("btn_refresh"));
 		Assert.Equal(cri - market.data.market_refresh_price.cri, p.resources.cri);
 		Assert.NotEqual(refreshed, market.refresh_time);
+	}
+
+	/// <summary>A wheat field bought as the shop buys it, OK tapped where it comes.</summary>
+	static void PlaceFarm()
+	{
+		MainGame.me.BuildCO(202);
+		SOLRADORScene move = Scene("move_co");
+		FramesUntil(() => OnScreen(move.GetElementByName("ok")), 300, "placing buttons on screen");
+		Tap(move.GetElementByName("ok"));
+	}
+
+	public static void CrystalSpend()
+	{
+		Player p = MainGame.player;
+		PlayerMap map = p.GetCurrentMap();
+		CityObjectPhase shop = MainGame.game_data.GetCOD(202).shop_data;
+		GameRes coins_price = shop.price;
+		int farms = map.map_farm.Count;
+
+		// Short of coins: the bubble buys the rest with crystals and the farm is placed for it all.
+		p.resources.coins = coins_price.coins - 20;
+		p.resources.cri = 10;
+		PlaceFarm();
+		var bubble = Assert.IsType<BuyResBubble>(SideFairyBubble.me);
+		Assert.Equal(20, bubble.res_to_buy.coins);
+		Assert.Equal(farms, map.map_farm.Count);
+		Tap(Scene("sp_bubble_1").GetElementByName("b_res_btn"));
+		Assert.Equal(farms + 1, map.map_farm.Count);
+		Assert.Equal(0, p.coins);
+		Assert.Equal(10 - bubble.price.cri, p.cri);
+		FramesUntil(() => !OnScreen("sp_bubble_1").Any() && GameGUI.hud_really_visible, 120, "bubble closed");
+
+		// A price in crystals asks first: "no" places nothing and takes nothing, "yes" pays it.
+		shop.price = new GameRes(0, 0, 0, 0, 0, 2);
+		try
+		{
+			int cri = p.cri;
+			PlaceFarm();
+			Tap(Shown("delete_co_dlg").GetElementByName("button_no"));
+			Assert.Null(MainGame.building_object);
+			Assert.Equal(farms + 1, map.map_farm.Count);
+			Assert.Equal(cri, p.cri);
+			FramesUntil(() => !OnScreen("delete_co_dlg").Any() && GameGUI.hud_really_visible, 120, "confirmation closed");
+			PlaceFarm();
+			Tap(Shown("delete_co_dlg").GetElementByName("button"));
+			Assert.Null(MainGame.building_object);
+			Assert.Equal(farms + 2, map.map_farm.Count);
+			Assert.Equal(cri - 2, p.cri);
+			FramesUntil(() => !OnScreen("delete_co_dlg").Any() && GameGUI.hud_really_visible, 120, "confirmation closed");
+		}
+		finally
+		{
+			shop.price = coins_price;
+		}
+		Assert.Null(EngineLoop.LastException);
 	}
 }

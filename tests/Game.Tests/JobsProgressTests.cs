@@ -1,11 +1,9 @@
 using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
 using System.Reflection;
-using System.Runtime.ExceptionServices;
-using System.Runtime.Loader;
 using UnityEngine;
+using static Play;
 using Xunit;
 
 /// <summary>
@@ -15,117 +13,11 @@ using Xunit;
 /// </summary>
 public class JobsProgressTests
 {
-	/// <summary>
-	/// A process of its own for one test's game: the game keeps its state in statics, once a
-	/// process as on a device, so the game, the start program, the engine stand-in and the test's
-	/// steps are loaded afresh (as StartTests and DialogTests do), on a device folder of their own.
-	/// </summary>
-	class Device : AssemblyLoadContext
-	{
-		static readonly string[] Own = { "start", "Game", "UnityEngine", "UnityScriptRuntime", "Plugins", "ex2D", "Game.Tests" };
-
-		protected override Assembly Load(AssemblyName name)
-		{
-			return Own.Contains(name.Name) ? LoadFromAssemblyPath(Path.Combine(AppContext.BaseDirectory, name.Name + ".dll")) : null;
-		}
-
-		/// <summary>Runs the static steps of this class on a new device.</summary>
-		public static void Run(string steps)
-		{
-			// One server a process: HTTP_PROXY is read once, so the one ServerSyncTests starts is used.
-			System.Runtime.CompilerServices.RuntimeHelpers.RunClassConstructor(typeof(ServerSyncTests).TypeHandle);
-			string dir = Path.Combine(Path.GetTempPath(), "jobs-progress-tests-device-" + Guid.NewGuid().ToString("N").Substring(0, 8));
-			try
-			{
-				Type t = new Device().LoadFromAssemblyName(new AssemblyName("Game.Tests")).GetType(nameof(JobsProgressTests));
-				t.GetMethod(nameof(OnDevice)).Invoke(null, new object[] { dir, steps });
-			}
-			catch (TargetInvocationException e)
-			{
-				ExceptionDispatchInfo.Capture(e.InnerException).Throw();
-			}
-			finally
-			{
-				try { Directory.Delete(dir, true); } catch (IOException) { }
-			}
-		}
-	}
-
-	public static void OnDevice(string dir, string steps)
-	{
-		Application.SetPersistentDataPath(dir);
-		try
-		{
-			typeof(JobsProgressTests).GetMethod(steps).Invoke(null, null);
-		}
-		catch (TargetInvocationException e)
-		{
-			ExceptionDispatchInfo.Capture(e.InnerException).Throw();
-		}
-		finally
-		{
-			EngineLoop.Reset();
-		}
-	}
-
-	static void FramesUntil(Func<bool> done, int max, string what)
-	{
-		for (int i = 0; i < max && !done(); i += 5)
-			StartProgram.Frames(5);
-		Assert.True(done(), what + ": not reached in " + max + " frames");
-	}
-
 	/// <summary>A new player's town after the start, the tutorial's welcome window over it.</summary>
 	static void Start()
 	{
 		StartProgram.BuildScene();
 		FramesUntil(() => MainGame.game_fully_started && RefFactory.cur_state == RefFactory.OK, 1200, "main screen");
-	}
-
-	/// <summary>The start, then the welcome window closed: the HUD is back.</summary>
-	static void StartToMainScreen()
-	{
-		Start();
-		SOLRADORScene welcome = OnScreen("maskot_window").FirstOrDefault();
-		if (welcome != null)
-			Tap(welcome.GetElementByName("close"));
-		FramesUntil(() => GameGUI.hud_really_visible && !OnScreen("maskot_window").Any(), 120, "HUD");
-	}
-
-	static IEnumerable<SOLRADORScene> OnScreen(string name)
-	{
-		var on_screen = (List<SOLRADORScene>)typeof(SOLRADOREngine)
-			.GetField("scenes_on_screen", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null);
-		return on_screen.Where(s => s.scene_name == name).ToList();
-	}
-
-	static SOLRADORScene Shown(string name)
-	{
-		FramesUntil(() => OnScreen(name).Any(s => !s.is_animating_window), 150, name);
-		return OnScreen(name).First();
-	}
-
-	static Vector2 ScreenPoint(exSprite spr)
-	{
-		Camera cam = Camera.allCameras.Where(c => (c.cullingMask & (1 << spr.gameObject.layer)) != 0).OrderByDescending(c => c.depth).First();
-		return cam.WorldToScreenPoint(spr.GetVisibleWorldRect().center);
-	}
-
-	static void TapAt(Vector2 p)
-	{
-		StartProgram.Run(string.Format("tap {0:0} {1:0}", p.x, p.y));
-	}
-
-	/// <summary>A player's tap at the screen centre of a GUI element.</summary>
-	static void Tap(SOLRADORElement e)
-	{
-		Assert.True(e.visible, e.name + " is hidden");
-		TapAt(ScreenPoint(e.spr));
-	}
-
-	static string Text(SOLRADORScene s, string element)
-	{
-		return s.GetElementByName(element).txt.text;
 	}
 
 	/// <summary>The shop from the HUD (or already open), the building's tile, then OK where it is put.</summary>
@@ -144,12 +36,12 @@ public class JobsProgressTests
 	[Fact]
 	public void QuestBarOpensTheQuestWhoseFindLeadsToTheShopAndPlacingShowsItsReward()
 	{
-		Device.Run(nameof(QuestBarOpensTheQuestWhoseFindLeadsToTheShopAndPlacingShowsItsRewardSteps));
+		using (var device = new GameOnDevice<JobsProgressTests>())
+			device.Run(nameof(QuestBarOpensTheQuestWhoseFindLeadsToTheShopAndPlacingShowsItsRewardSteps));
 	}
 
 	public static void QuestBarOpensTheQuestWhoseFindLeadsToTheShopAndPlacingShowsItsRewardSteps()
 	{
-		StartToMainScreen();
 		Player p = MainGame.player;
 		Quest q = p.quests.GetQuest(1);
 		TapAt(ScreenPoint(QuestBar.icons.Single(i => i.quest == q).spr));
@@ -185,7 +77,8 @@ public class JobsProgressTests
 	[Fact]
 	public void TheTutorialOnANewPlayerAdvancesOnTheTapsItAsks()
 	{
-		Device.Run(nameof(TheTutorialOnANewPlayerAdvancesOnTheTapsItAsksSteps));
+		using (var device = GameOnDevice<JobsProgressTests>.NotStarted())
+			device.Run(nameof(TheTutorialOnANewPlayerAdvancesOnTheTapsItAsksSteps));
 	}
 
 	public static void TheTutorialOnANewPlayerAdvancesOnTheTapsItAsksSteps()
@@ -218,12 +111,12 @@ public class JobsProgressTests
 	[Fact]
 	public void LevelUpPaysItsIncomeAndAnAchievementReachedGoesToPlayGames()
 	{
-		Device.Run(nameof(LevelUpPaysItsIncomeAndAnAchievementReachedGoesToPlayGamesSteps));
+		using (var device = new GameOnDevice<JobsProgressTests>())
+			device.Run(nameof(LevelUpPaysItsIncomeAndAnAchievementReachedGoesToPlayGamesSteps));
 	}
 
 	public static void LevelUpPaysItsIncomeAndAnAchievementReachedGoesToPlayGamesSteps()
 	{
-		StartToMainScreen();
 		GpgsHelper.Authenticate(null);                    // the Play Games sign-in
 		Player p = MainGame.player;
 		int coins = p.coins, cri = p.cri;
@@ -260,12 +153,12 @@ public class JobsProgressTests
 	[Fact]
 	public void AFoundCollectionItemOpensItsBubbleAFullSetIsExchangedAndATimedItemExpires()
 	{
-		Device.Run(nameof(AFoundCollectionItemOpensItsBubbleAFullSetIsExchangedAndATimedItemExpiresSteps));
+		using (var device = new GameOnDevice<JobsProgressTests>())
+			device.Run(nameof(AFoundCollectionItemOpensItsBubbleAFullSetIsExchangedAndATimedItemExpiresSteps));
 	}
 
 	public static void AFoundCollectionItemOpensItsBubbleAFullSetIsExchangedAndATimedItemExpiresSteps()
 	{
-		StartToMainScreen();
 		Player p = MainGame.player;
 		int coins = p.coins, cri = p.cri;
 
@@ -306,7 +199,8 @@ public class JobsProgressTests
 	[Fact]
 	public void FortuneWheelSpinsFreeOrForCrystalsAndIsRefusedWithoutThem()
 	{
-		Device.Run(nameof(FortuneWheelSpinsFreeOrForCrystalsAndIsRefusedWithoutThemSteps));
+		using (var device = new GameOnDevice<JobsProgressTests>())
+			device.Run(nameof(FortuneWheelSpinsFreeOrForCrystalsAndIsRefusedWithoutThemSteps));
 	}
 
 	/// <summary>What a spin can pay: the wheel's items, coins (an item used at once) and the crown line.</summary>
@@ -327,13 +221,18 @@ public class JobsProgressTests
 
 	public static void FortuneWheelSpinsFreeOrForCrystalsAndIsRefusedWithoutThemSteps()
 	{
-		StartToMainScreen();
 		Player p = MainGame.player;
 		Assert.Equal(10, p.cri);
 
-		// No free spin yet: a spin costs its balance price.
+		// The day's free spin (the daily total: one) costs nothing.
+		Assert.Equal(1, p.unistorage.GetIntValueOrDefault("free_spins", 0));
 		Tap(GameGUI.scene_main.GetElementByName("main_3"));
 		SOLRADORScene wheel = Shown("fortune_wheel");
+		SpinAndWaitForThePrize(wheel);
+		Assert.Equal(10, p.cri);
+		Assert.Equal(0, p.unistorage.GetIntValueOrDefault("free_spins", 0));
+
+		// No free spin left: a spin costs its balance price.
 		SpinAndWaitForThePrize(wheel);
 		Assert.Equal(10 - MainGame.game_data.fortune_price, p.cri);
 
@@ -358,6 +257,160 @@ public class JobsProgressTests
 		StartProgram.Frames(60);
 		Assert.Equal(before, Winnings(p));
 		Assert.Equal(0, p.cri);
+		Assert.Null(EngineLoop.LastException);
+	}
+
+	[Fact]
+	public void TheChestLevelUpDialogShowsTheIncomeBeforeAndAfterWhenANewHallBringsThePeopleItNeeds()
+	{
+		using (var device = new GameOnDevice<JobsProgressTests>())
+			device.Run(nameof(TheChestLevelUpDialogShowsTheIncomeBeforeAndAfterWhenANewHallBringsThePeopleItNeedsSteps));
+	}
+
+	public static void TheChestLevelUpDialogShowsTheIncomeBeforeAndAfterWhenANewHallBringsThePeopleItNeedsSteps()
+	{
+		Player p = MainGame.player;
+		Assert.Equal(0, p.cur_chest_lvl);
+		Assert.InRange(p.population, 0, 4);
+
+		// A village hall bought, placed and built from its window: its people reach chest level 1.
+		BuyAndPlace(102);
+		CityObject hall = p.GetCurrentMap().GetObjectsOnMap(102).Last();
+		TapBuilding(hall);
+		Tap(Shown("build_co").GetElementByName("build"));
+		FramesUntil(() => p.population >= 5, 600, "the hall built");
+		Assert.Equal(1, p.cur_chest_lvl);
+
+		// The builder's achievement shows first; the chest's window comes next, closed by its button.
+		Tap(Shown("achievement_new").GetElementByName("btn_share"));
+		SOLRADORScene chest = Shown("chest_up");
+		Assert.Equal("Treasury", Text(chest, "header"));
+		Assert.Equal("20", Text(chest, "n_1"));
+		Assert.Equal("40", Text(chest, "n_2"));
+		Tap(chest.GetElementByName("btn_share"));
+		FramesUntil(() => !OnScreen("chest_up").Any(), 120, "the chest window closed");
+		Assert.Null(EngineLoop.LastException);
+	}
+
+	[Fact]
+	public void ANewDayGivesTheDailyBonusOnceAndADepositPaymentAndRefillsTheFreeSpins()
+	{
+		using (var first_day = new GameOnDevice<JobsProgressTests>())
+		{
+			first_day.Run(nameof(APlayerBuysADepositReachesLevel2AndLeaves));
+			using (var next_day = GameOnDevice<JobsProgressTests>.NotStarted())
+				next_day.Run(nameof(TheNextDayTheDepositPaysAndTheDailyBonusIsTaken), first_day.device_dir);
+			using (var same_day = GameOnDevice<JobsProgressTests>.NotStarted())
+				same_day.Run(nameof(LaterThatDayNothingIsGivenAgain), first_day.device_dir);
+		}
+	}
+
+	public static void APlayerBuysADepositReachesLevel2AndLeaves()
+	{
+		Player p = MainGame.player;
+		Assert.Equal(1, p.days_in_row);
+		StartProgram.Frames(30);
+		Assert.Empty(OnScreen("daily_bonus"));           // not below level 2
+
+		// A bought crystal deposit: 300 crystals, 100 a day.
+		SpecialOfferItem offer = new SpecialOfferItem();
+		offer.is_deposit = true;
+		offer.dep.total = 300;
+		offer.dep.per_day = 100;
+		offer.item_ids.Add(0);
+		offer.item_num.Add(1);
+		offer.GiveReward(p);
+
+		// Level 2 with the tutorial over and the day's free spin used; then a day goes by.
+		p.xp = 30;
+		p.tutorial_active = false;
+		p.unistorage.SetValue("free_spins", "0");
+		p.last_day_bonus_time -= 86400;
+		StartProgram.Run("quit");
+	}
+
+	public static void TheNextDayTheDepositPaysAndTheDailyBonusIsTaken(string device_dir)
+	{
+		OnDevice(device_dir);
+		Start();
+		Player p = MainGame.player;
+		Assert.Equal(2, p.level);
+		Assert.Equal(2, p.days_in_row);
+		Assert.Equal(1, p.unistorage.GetIntValueOrDefault("free_spins", 0));
+		int coins = p.coins, cri = p.cri;
+
+		// The deposit's window pays the day's crystals.
+		SOLRADORScene deposit = Shown("simple_window");
+		Assert.Equal(GJL.L("DEPOSIT_INCOME_HDR"), Text(deposit, "header"));
+		Assert.Equal(GJL.L("DEPOSIT_DAY", 2), Text(deposit, "text"));   // two more payouts after this one
+		Assert.Equal("100", Text(deposit, "item_name"));
+		Tap(deposit.GetElementByName("button"));
+
+		// The daily bonus of day 2 follows; its button takes it.
+		SOLRADORScene bonus = Shown("daily_bonus");
+		Assert.Equal("Day 2", Text(bonus, "txt"));
+		Assert.Equal("+40 Coins", Text(bonus, "txt_ic_1"));
+		Tap(bonus.GetElementByName("btn_take"));
+		// (A preset's banner may show next: it is closed, so that the drops are picked up.)
+		FramesUntil(() =>
+		{
+			SOLRADORScene banner = OnScreen("banner").FirstOrDefault(s => !s.is_animating_window);
+			if (banner != null)
+				Tap(banner.GetElementByName("close"));
+			return p.coins == coins + 40 && p.cri == cri + 100;
+		}, 900, "the bonus and the deposit's crystals");
+		Assert.Equal(200, DepCrystal.cri_deposit.Single().total);
+		Assert.Null(EngineLoop.LastException);
+		StartProgram.Run("quit");
+	}
+
+	public static void LaterThatDayNothingIsGivenAgain(string device_dir)
+	{
+		OnDevice(device_dir);
+		Start();
+		Player p = MainGame.player;
+		int coins = p.coins, cri = p.cri;
+		StartProgram.Frames(150);
+		Assert.Empty(OnScreen("daily_bonus"));
+		Assert.Empty(OnScreen("simple_window"));
+		Assert.Equal(2, p.days_in_row);
+		Assert.Equal(200, DepCrystal.cri_deposit.Single().total);
+		Assert.Equal(coins, p.coins);
+		Assert.Equal(cri, p.cri);
+		Assert.Null(EngineLoop.LastException);
+	}
+
+	[Fact]
+	public void ACutSceneAfterAQuestShowsItsLinesOnTheNextButtonAndSkipsToItsEnd()
+	{
+		using (var device = new GameOnDevice<JobsProgressTests>())
+			device.Run(nameof(ACutSceneAfterAQuestShowsItsLinesOnTheNextButtonAndSkipsToItsEndSteps));
+	}
+
+	public static void ACutSceneAfterAQuestShowsItsLinesOnTheNextButtonAndSkipsToItsEndSteps()
+	{
+		Player p = MainGame.player;
+		// Quest 9, the one-time offer that follows the market's quest, is done by buying the offer.
+		p.quests.AddQuestByID(8);
+		p.quests.CheckQuestObjective(QuestObjective.ACT_PLACE_BUILDING, 301);
+		Tap(Shown("quest_complete").GetElementByName("close"));
+		Tap(Shown("one_time_offer").GetElementByName("btn_buy"));
+		FramesUntil(() => p.quests.quest_done.Contains(9), 300, "the offer's quest done");
+
+		// Closing its quest-complete window starts its cut-scene: the picture fades in, the first line shows.
+		Tap(Shown("quest_complete").GetElementByName("close"));
+		FramesUntil(() => BackgroundPictureCS.visible && OnScreen("back_maskot_text").Any(), 120, "the cut-scene");
+		SOLRADORScene cut = OnScreen("back_maskot_text").Single();
+		FramesUntil(() => Text(cut, "text") == GJL.L("CUT_1_TXT"), 60, "the first line");
+		GameScript script = GameScriptEngine.running.Single(s => s.id == 1001);
+		Assert.True(cut.GetElementByName("skip_btn").visible);
+
+		// The next button brings the next line; skip ends it: the picture goes and the script ends.
+		Tap(cut.GetElementByName("next_btn"));
+		Assert.Equal(GJL.L("CUT_2_TXT"), Text(cut, "text"));
+		Tap(cut.GetElementByName("skip_btn"));
+		FramesUntil(() => !BackgroundPictureCS.visible && !OnScreen("back_maskot_text").Any(), 120, "the cut-scene's end");
+		Assert.DoesNotContain(script, GameScriptEngine.running);
 		Assert.Null(EngineLoop.LastException);
 	}
 }

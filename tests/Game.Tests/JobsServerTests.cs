@@ -4,6 +4,7 @@ using System.IO;
 using System.Linq;
 using System.Reflection;
 using UnityEngine;
+using static Play;
 using Xunit;
 
 /// <summary>
@@ -12,78 +13,50 @@ using Xunit;
 /// referral codes, the game going on when the server is out of reach, the cloud save carried to
 /// another device through the Facebook login.
 /// </summary>
-public class JobsServerTests : IClassFixture<JobsServerTests.Town>, IDisposable
+public class JobsServerTests : IClassFixture<GameOnDevice<JobsServerTests>>, IDisposable
 {
-	/// <summary>One started game for the tests here: a new player's town, the welcome window closed.</summary>
-	public class Town : IDisposable
-	{
-		public readonly string device_dir = Path.Combine(Path.GetTempPath(), "jobs-server-device-" + Guid.NewGuid().ToString("N").Substring(0, 8));
+	readonly GameOnDevice<JobsServerTests> town;
 
-		public Town()
-		{
-			// One server a process: HTTP_PROXY is read once, so the one ServerSyncTests starts is used.
-			System.Runtime.CompilerServices.RuntimeHelpers.RunClassConstructor(typeof(ServerSyncTests).TypeHandle);
-			EngineLoop.Reset();
-			Application.SetPersistentDataPath(device_dir);
-			StartProgram.BuildScene();
-			FramesUntil(() => MainGame.game_fully_started && RefFactory.cur_state == RefFactory.OK && CloudStorage.finished, 1200, "main screen");
-			SOLRADORScene welcome = OnScreen("maskot_window").FirstOrDefault();
-			if (welcome != null)
-				Tap(welcome.GetElementByName("close"));
-			FramesUntil(() => GameGUI.hud_really_visible && !OnScreen("maskot_window").Any(), 120, "HUD");
-		}
-
-		public void Dispose()
-		{
-			// The windows' statics outlive the engine: nothing is left open for the next tests.
-			BankWindowNew.me = null;
-			BankWindowNew.visible = false;
-			SocialWindow.me = null;
-			SpecialOfferDialog.me = null;
-			SpecialOfferDialog.visible = false;
-			CloudStorageDialog.visible = false;
-			WindowStacker.opened = false;
-			WindowStacker.modal_on_close = null;
-			Facebook.FB.LogOut();
-			GJSocial.fb_id = string.Empty;
-			SOLRADOREngine.UnsetModal();
-			QuestBar.icons.Clear();
-			MainGame.player = null;
-			MainGame.me = null;
-			MainGame.game_init_done = false;
-			MainGame.game_fully_started = false;
-			EngineLoop.Reset();
-			Application.SetPersistentDataPath(Path.Combine(Path.GetTempPath(), "unity-standin", "persistent"));
-			try { Directory.Delete(device_dir, true); } catch (IOException) { }
-		}
-	}
-
-	readonly string server_url = RefFactory.SERVER_URL;
-	readonly string payment_url = BillingManager.PAYMENT_SERVER_URL;
-
-	readonly Town town;
-
-	public JobsServerTests(Town town)
+	public JobsServerTests(GameOnDevice<JobsServerTests> town)
 	{
 		this.town = town;
 	}
 
-	/// <summary>Back to the main screen with the server in reach: windows a test left open are closed.</summary>
 	public void Dispose()
 	{
-		RefFactory.SERVER_URL = server_url;
-		BillingManager.PAYMENT_SERVER_URL = payment_url;
+		town.Run(nameof(BackToMainScreen), town.device_dir);
+	}
+
+	[Fact]
+	public void BankShowsTheServersPricesOnItsTabsAndAnUnpaidPurchaseGivesNothing() { town.Run(nameof(Bank)); }
+
+	[Fact]
+	public void ServersExclusiveOfferShowsInTheBankAndOpensItsDialogWithItsTimeLeft() { town.Run(nameof(ExclusiveOffer)); }
+
+	[Fact]
+	public void ServerOutOfReachTheGameGoesOnAndTheBankSaysItCannotConnect() { town.Run(nameof(ServerOutOfReach)); }
+
+	[Fact]
+	public void ReferralCodeOfAnotherPlayerPaysBothAndADeepLinkUsesItsCode() { town.Run(nameof(Referral), town.device_dir); }
+
+	[Fact]
+	public void CloudSaveOfOneDeviceIsOfferedOnAnotherThroughFacebookAndTheChoiceIsKept() { town.Run(nameof(CloudSave), town.device_dir); }
+
+	// The steps below run on the town's game, in its load context (GameOnDevice.Run).
+
+	/// <summary>Back to the main screen with the server in reach: windows a test left open are closed.</summary>
+	public static void BackToMainScreen(string device_dir)
+	{
 		InAppBilling.SetPaidForTests(false);
 		Player.player_save_disabled = false;
 		NoRestart();
-		if (Application.persistentDataPath != town.device_dir)
-			Application.SetPersistentDataPath(town.device_dir);
-		// A closed offer dialog opens the bank again: windows are closed until none is left.
+		if (Application.persistentDataPath != device_dir)
+			Application.SetPersistentDataPath(device_dir);
+		// A closed offer dialog opens the bank again: windows are closed until none is left; a
+		// message shown over a dialog after it.
 		for (int i = 0; i < 3; i++)
 		{
-			foreach (SOLRADORScene w in OnScreen("simple_window"))
-				CloseSimpleWindow(w);
-			foreach (BigDialog d in new BigDialog[] { SpecialOfferDialog.me, BankWindowNew.me, SocialWindow.me })
+			foreach (BigDialog d in new BigDialog[] { SpecialOfferDialog.me, BankWindowNew.me, SocialWindow.me, QuestCompleteDialog.me })
 			{
 				if (d == null || d.scene == null)
 					continue;
@@ -91,6 +64,8 @@ public class JobsServerTests : IClassFixture<JobsServerTests.Town>, IDisposable
 				d.Close();
 				WaitForAnimation(d.scene);
 			}
+			if (SimpleWindow.me != null)
+				SimpleWindow.me.OnClosePressed();
 			StartProgram.Frames(10);
 		}
 		FramesUntil(() => RefFactory.cur_state == RefFactory.OK || RefFactory.cur_state == RefFactory.BAD_INTERNET, 300, "server idle");
@@ -102,40 +77,6 @@ public class JobsServerTests : IClassFixture<JobsServerTests.Town>, IDisposable
 	{
 		if (SimpleWindow.me != null)
 			typeof(SimpleWindow).GetField("on_close_function", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(SimpleWindow.me, null);
-	}
-
-	static void FramesUntil(Func<bool> done, int max, string what)
-	{
-		for (int i = 0; i < max && !done(); i += 5)
-			StartProgram.Frames(5);
-		Assert.True(done(), what + ": not reached in " + max + " frames");
-	}
-
-	/// <summary>The GUI scenes on screen by name, as the screen listing finds them.</summary>
-	static IEnumerable<SOLRADORScene> OnScreen(string name)
-	{
-		var on_screen = (List<SOLRADORScene>)typeof(SOLRADOREngine)
-			.GetField("scenes_on_screen", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null);
-		return on_screen.Where(s => s.scene_name == name).ToList();
-	}
-
-	/// <summary>A player's tap at the screen centre of a GUI element (origin bottom left).</summary>
-	static void Tap(SOLRADORElement e)
-	{
-		Assert.True(e.visible, e.name + " is hidden");
-		Camera cam = Camera.allCameras.Where(c => (c.cullingMask & (1 << e.go.layer)) != 0).OrderByDescending(c => c.depth).First();
-		Vector2 p = cam.WorldToScreenPoint(e.spr.GetVisibleWorldRect().center);
-		StartProgram.Run(string.Format("tap {0:0} {1:0}", p.x, p.y));
-	}
-
-	static void WaitForAnimation(SOLRADORScene scene)
-	{
-		FramesUntil(() => !scene.is_animating_window, 120, scene.scene_name + " animation");
-	}
-
-	static string Text(SOLRADORScene scene, string element)
-	{
-		return scene.GetElementByName(element).txt.text;
 	}
 
 	/// <summary>The simple window the code opened, shown and still; null when none.</summary>
@@ -153,8 +94,7 @@ public class JobsServerTests : IClassFixture<JobsServerTests.Town>, IDisposable
 		FramesUntil(() => !OnScreen("simple_window").Any(), 120, "simple window closed");
 	}
 
-	[Fact]
-	public void BankShowsTheServersPricesOnItsTabsAndAnUnpaidPurchaseGivesNothing()
+	public static void Bank()
 	{
 		Tap(GameGUI.scene_main.GetElementByName("btn_cri"));
 		FramesUntil(() => BankWindowNew.me != null, 60, "bank");
@@ -187,8 +127,7 @@ public class JobsServerTests : IClassFixture<JobsServerTests.Town>, IDisposable
 		Assert.False(BankWindowNew.me.wait_purchase);
 	}
 
-	[Fact]
-	public void ServersExclusiveOfferShowsInTheBankAndOpensItsDialogWithItsTimeLeft()
+	public static void ExclusiveOffer()
 	{
 		// stubs/Server's exclusive list: offer 2 ("both": bank and HUD), one product sold for offer_pack_1.
 		SpecialOffer offer = MainGame.game_data.GetSpecialOfferByID(2);
@@ -218,9 +157,9 @@ public class JobsServerTests : IClassFixture<JobsServerTests.Town>, IDisposable
 		Assert.Equal(0, offer.products[0].use_count);
 	}
 
-	[Fact]
-	public void ServerOutOfReachTheGameGoesOnAndTheBankSaysItCannotConnect()
+	public static void ServerOutOfReach()
 	{
+		string server_url = RefFactory.SERVER_URL, payment_url = BillingManager.PAYMENT_SERVER_URL;
 		// No network: neither the game server nor the payment server answers, no prices are known.
 		RefFactory.SERVER_URL = "http://offline.example";
 		BillingManager.PAYMENT_SERVER_URL = "http://offline.example/";
@@ -242,12 +181,13 @@ public class JobsServerTests : IClassFixture<JobsServerTests.Town>, IDisposable
 		}
 		finally
 		{
+			// The server back.
 			MainGame.prices = prices;
+			RefFactory.SERVER_URL = server_url;
+			BillingManager.PAYMENT_SERVER_URL = payment_url;
 		}
 
-		// The server back: the next ping finds it.
-		RefFactory.SERVER_URL = server_url;
-		BillingManager.PAYMENT_SERVER_URL = payment_url;
+		// The next ping finds it.
 		RefFactory.Ping();
 		FramesUntil(() => RefFactory.internet_connevtion_ok, 300, "server found again");
 	}
@@ -266,8 +206,7 @@ public class JobsServerTests : IClassFixture<JobsServerTests.Town>, IDisposable
 		RefFactory.OnInit();
 	}
 
-	[Fact]
-	public void ReferralCodeOfAnotherPlayerPaysBothAndADeepLinkUsesItsCode()
+	public static void Referral(string device_dir)
 	{
 		Player p = MainGame.player;
 		string a_id = p.unique_id, a_pass = p.ref_password, a_code = p.ref_code;
@@ -283,7 +222,7 @@ public class JobsServerTests : IClassFixture<JobsServerTests.Town>, IDisposable
 
 		// Another player: it enters the first one's code in its social window.
 		int a_xp = p.xp;
-		AnotherDevice();
+		AnotherDevice(device_dir);
 		Assert.NotEqual(a_code, p.ref_code);
 		int coins = p.resources.coins, cri = p.resources.cri;
 		Tap(GameGUI.scene_main.GetElementByName("main_2"));
@@ -307,7 +246,7 @@ public class JobsServerTests : IClassFixture<JobsServerTests.Town>, IDisposable
 		CloseSimpleWindow(w);
 
 		// The first player's next start: the server tells of the code's use, the owner's reward is paid.
-		Application.SetPersistentDataPath(town.device_dir);
+		Application.SetPersistentDataPath(device_dir);
 		p.xp = a_xp;
 		SyncAs(a_id, a_pass, a_code);
 		cri = p.resources.cri;
@@ -336,9 +275,9 @@ public class JobsServerTests : IClassFixture<JobsServerTests.Town>, IDisposable
 	}
 
 	/// <summary>Another device (its own storage and device id) with a new player on it, synced as its first start.</summary>
-	void AnotherDevice()
+	static void AnotherDevice(string device_dir)
 	{
-		Application.SetPersistentDataPath(Path.Combine(town.device_dir, "device-" + Guid.NewGuid().ToString("N").Substring(0, 8)));
+		Application.SetPersistentDataPath(Path.Combine(device_dir, "device-" + Guid.NewGuid().ToString("N").Substring(0, 8)));
 		Facebook.FB.LogOut();
 		GJSocial.fb_id = string.Empty;
 		MainGame.player.xp = 0;
@@ -346,8 +285,7 @@ public class JobsServerTests : IClassFixture<JobsServerTests.Town>, IDisposable
 		FramesUntil(() => RefFactory.cur_state == RefFactory.OK && MainGame.player.ref_code != string.Empty && CloudStorage.finished, 600, "new player synced");
 	}
 
-	[Fact]
-	public void CloudSaveOfOneDeviceIsOfferedOnAnotherThroughFacebookAndTheChoiceIsKept()
+	public static void CloudSave(string device_dir)
 	{
 		Player p = MainGame.player;
 		string a_id = p.unique_id, a_pass = p.ref_password, a_code = p.ref_code;
@@ -362,7 +300,7 @@ public class JobsServerTests : IClassFixture<JobsServerTests.Town>, IDisposable
 			Assert.False(CloudStorageDialog.visible);
 
 			// Device 2: its new player logs in with the same Facebook account: device 1's save is offered.
-			AnotherDevice();
+			AnotherDevice(device_dir);
 			FacebookLogin();
 			FramesUntil(() => OnScreen("storage_dialog").Any(), 600, "cloud save offered");
 			SOLRADORScene dlg = OnScreen("storage_dialog").Single();
@@ -380,7 +318,7 @@ public class JobsServerTests : IClassFixture<JobsServerTests.Town>, IDisposable
 			FramesUntil(() => RefFactory.cur_state == RefFactory.OK, 300, "save put");
 
 			// Device 3: device 2's save is offered; the cloud save is taken: it is what the next start loads.
-			AnotherDevice();
+			AnotherDevice(device_dir);
 			FacebookLogin();
 			FramesUntil(() => OnScreen("storage_dialog").Any(), 600, "cloud save offered");
 			dlg = OnScreen("storage_dialog").Single();
@@ -397,10 +335,161 @@ public class JobsServerTests : IClassFixture<JobsServerTests.Town>, IDisposable
 		{
 			NoRestart();
 			Player.player_save_disabled = false;
-			Application.SetPersistentDataPath(town.device_dir);
+			Application.SetPersistentDataPath(device_dir);
 			p.xp = a_xp + 10;                       // the first player's saved progress
 			SyncAs(a_id, a_pass, a_code);
 		}
 		FramesUntil(() => RefFactory.cur_state == RefFactory.OK && CloudStorage.finished, 600, "first player synced");
+	}
+}
+
+/// <summary>
+/// The offers as a player meets them, each on a new player's town of its own (start/Program.cs,
+/// against the server stand-in): the offer wall's free crystals, a preset banner and the bank's
+/// timed sale, a one-time offer given by a quest, a video offer.
+/// </summary>
+public class JobsOffersTests
+{
+	[Fact]
+	public void FreeCrystalsOpenTheOfferWallAndTheRewardItReportsIsCreditedOnce() { OnNewTown(nameof(OfferWall)); }
+
+	[Fact]
+	public void PresetBannerLeadsToTheBankWhoseTimedSaleDoublesItsPacks() { OnNewTown(nameof(BannerAndSale)); }
+
+	[Fact]
+	public void OneTimeOfferOpensWhenItsQuestStartsAndIsBoughtWithCrystals() { OnNewTown(nameof(OneTimeOffer)); }
+
+	[Fact]
+	public void VideoOfferPlaysThroughTheAdNetworkAndPaysItsRewardOnce() { OnNewTown(nameof(VideoOffer)); }
+
+	static void OnNewTown(string step)
+	{
+		using (var town = new GameOnDevice<JobsOffersTests>())
+			town.Run(step);
+	}
+
+	// The steps below run on the town's game, in its load context (GameOnDevice.Run).
+
+	static void CollectedUntil(Func<bool> done, int max, string what)
+	{
+		FramesUntil(() => { MainGame.CollectAllDrop(); return done(); }, max, what);
+	}
+
+	/// <summary>A scene shown and still, once the quest-complete and level-up windows before it are closed.</summary>
+	static SOLRADORScene ShownPast(string name)
+	{
+		FramesUntil(() =>
+		{
+			foreach (SOLRADORScene w in new[] { "quest_complete", "level_up" }.SelectMany(n => OnScreen(n)).Where(w => !w.is_animating_window).ToList())
+				Tap(w.GetElementByName(w.scene_name == "level_up" ? "btn_share" : "close"));
+			return OnScreen(name).Any(w => !w.is_animating_window);
+		}, 300, name);
+		return OnScreen(name).First(w => !w.is_animating_window);
+	}
+
+	/// <summary>The tutorial played to its end: a cottage bought in the shop and placed.</summary>
+	static void EndTutorial()
+	{
+		if (!GameScriptEngine.running.Any(t => t.id == 1000))
+			return;
+		Tap(GameGUI.scene_main.GetElementByName("shop"));
+		FramesUntil(() => GameShop.me != null && !GameShop.me.scene.is_animating_window, 120, "shop");
+		Tap(OnScreen("shop_item_").Single(i => i.temp_id == 101).GetElementByName("button"));
+		FramesUntil(() => GameGUI.shop == null && MainGame.building_object != null, 120, "placing");
+		SOLRADORElement ok = Shown("move_co").GetElementByName("ok");
+		FramesUntil(() => ScreenPoint(ok.spr).y > 0, 300, "placing buttons on screen");
+		Tap(ok);
+		FramesUntil(() => GameScriptEngine.running.Count == 0, 120, "the tutorial's end");
+		Tap(Shown("quest_complete").GetElementByName("close"));   // the cottage's quest
+		FramesUntil(() => !OnScreen("quest_complete").Any() && !WindowStacker.opened, 120, "quest complete closed");
+	}
+
+	public static void OfferWall()
+	{
+		Player p = MainGame.player;
+		p.cur_level = 62;                            // the bank offers free crystals from level 62
+		Tap(GameGUI.scene_main.GetElementByName("btn_cri"));
+		SOLRADORScene bank = Shown("bank_new");
+		Tap(bank.GetElementByName("sp_offer"));     // the wall is shown and closed at once
+
+		// Offers completed on the wall: the wall's poll, 20 s after it opened, credits them once.
+		int cri = p.resources.cri;
+		FyberPlugin.Fyber.EarnForTests(7);
+		CollectedUntil(() => p.resources.cri != cri, 900, "the wall's reward credited");
+		StartProgram.Frames(30);
+		MainGame.CollectAllDrop();
+		Assert.Equal(cri + 7, p.resources.cri);
+	}
+
+	public static void BannerAndSale()
+	{
+		Player p = MainGame.player;
+		List<AtomDonatePrice> cri = MainGame.prices.cri_price;
+		// stubs/Server's presets: a bank banner from level 2, and a 2x sale on crystal packs 2 and 3
+		// for an hour of the player's time.
+		Assert.Empty(OnScreen("banner"));
+		EndTutorial();                               // no banner over the tutorial
+		p.cur_level = 2;
+		SOLRADORScene banner = Shown("banner");
+		Tap(banner.GetElementByName("back"));
+		SOLRADORScene bank = Shown("bank_new");
+		Assert.Equal(GJCommon.FormatInt(cri[1].count * 2) + " " + GJL.CHAR_CRI, Text(bank, "prod_name_1"));
+		Assert.Equal(GJCommon.FormatInt(cri[2].count * 2) + " " + GJL.CHAR_CRI, Text(bank, "prod_name_2"));
+		Assert.Equal(GJCommon.FormatInt(cri[3].count) + " " + GJL.CHAR_CRI, Text(bank, "prod_name_3"));
+		Assert.Equal("x2", Text(bank, "act_txt"));
+		GamePresets sale = BankWindowNew.me.timer_preset;
+		int left = sale.time_left_for_bank;
+		Assert.InRange(left, 1, 3600);
+		Assert.Contains(Text(bank, "act_timer"), new[] { GameGUI.FormatTime(left + 1), GameGUI.FormatTime(left + 2) });
+
+		// A pack on sale, paid: it gives twice its crystals and bonus.
+		int had = p.resources.cri;
+		InAppBilling.SetPaidForTests(true);
+		Tap(bank.GetElementByName("btn_1"));
+		CollectedUntil(() => p.resources.cri != had, 120, "the pack given");
+		Assert.Equal(had + (cri[1].count + cri[1].bonus) * 2, p.resources.cri);
+	}
+
+	public static void OneTimeOffer()
+	{
+		Player p = MainGame.player;
+		// Quest 9, a one-time offer, follows quest 8 (build a market): placing one completes it.
+		p.quests.AddQuestByID(8);
+		p.quests.CheckQuestObjective(QuestObjective.ACT_PLACE_BUILDING, 301);
+		SOLRADORScene offer = ShownPast("one_time_offer");
+		Assert.True(p.quests.IsQuestActive(9));
+		Assert.Equal(GJL.L("Q_OO_COINS"), Text(offer, "txt_header"));
+		Assert.Equal(GJL.CHAR_CRI + " 5", Text(offer, "txt_price"));
+		Assert.Equal(GameGUI.FormatTime(p.quests.GetQuest(9).time_left), Text(offer, "txt_timer"));
+
+		// Its button pays its price in crystals and gives what it holds.
+		MainGame.CollectAllDrop();
+		int coins = p.resources.coins, cri = p.resources.cri;
+		Tap(offer.GetElementByName("btn_buy"));
+		CollectedUntil(() => p.quests.quest_done.Contains(9) && p.resources.coins == coins + 500, 300, "offer bought");
+		Assert.Equal(cri - 5, p.resources.cri);
+		FramesUntil(() => !OnScreen("one_time_offer").Any(), 120, "offer closed");
+	}
+
+	public static void VideoOffer()
+	{
+		Player p = MainGame.player;
+		// stubs/Server's side offer 3 carries the video offer: a video watched gives a loaf of bread.
+		SpecialOffer side = MainGame.game_data.GetSpecialOfferByID(3);
+		SpecialOfferItem video = side.products.Single(i => i.custom_type == SpecialOfferItem.CUST_TYPE_BRANDENGAGE);
+		Assert.Equal(VideoOffers.MAX_DAILY_VIDEO_OFFERS, video.total_count);
+		SpecialOfferDialog.OpenSpecificOffer(3, -1);
+		Shown("special_offer");
+		SOLRADORScene card = OnScreen("special_offer_item_").Single(s => Text(s, "txt_name") == GJL.L("VIDEO_OFFER"));
+		Assert.Equal(GJL.L("FREE"), Text(card, "txt_price"));
+
+		int bread = p.resources.GetItemsCount(1);
+		Tap(card.GetElementByName("button"));
+		CollectedUntil(() => p.resources.GetItemsCount(1) != bread, 120, "video reward");
+		StartProgram.Frames(30);
+		MainGame.CollectAllDrop();
+		Assert.Equal(bread + 1, p.resources.GetItemsCount(1));
+		Assert.Equal(1, video.use_count);
+		Assert.Equal(1, p.unistorage.GetIntValueOrDefault("shown_vo", 0));
 	}
 }

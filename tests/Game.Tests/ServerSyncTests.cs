@@ -242,10 +242,11 @@ public class ServerSyncTests : IDisposable
 		Assert.Equal(cri, MainGame.player.cri);
 		Assert.Empty(MainGame.cache_purchases.order_ids);
 
-		// Paid: the pack and its bonus are given once, and the order is consumed.
+		// Paid: the pack and its bonus are given once, doubled by the server's timed bank sale
+		// (presets.json), and the order is consumed.
 		InAppBilling.SetPaidForTests(true);
 		MainGame.billing.PurchaseProduct(pack.prod_id);
-		Assert.Equal(cri + pack.count + pack.bonus, MainGame.player.cri);
+		Assert.Equal(cri + (pack.count + pack.bonus) * 2, MainGame.player.cri);
 		Assert.Empty(MainGame.cache_purchases.order_ids);
 		Assert.Equal(GJL.L("BUY_SUCCESS"), ShownText("header"));
 	}

@@ -1,6 +1,8 @@
 // Stand-in for the Facebook SDK's FB entry point (namespace Facebook): init, login, Graph API
-// calls, app requests, link sharing and app events. Login signs in a local test user at once;
-// the test user has no friends and no incoming requests. Every call is logged.
+// calls, app requests, link sharing and app events. Login signs in a local test user at once: the
+// app's test users (TestUsers) are friends of one another, as an app's test users are set up; the
+// one signed in is TEST_USER_ID unless the FACEBOOK_TEST_USER setting or a test (SetTestUser) names
+// another. No incoming requests. The links shared are kept (Shared). Every call is logged.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -21,6 +23,22 @@ namespace Facebook
 	{
 		public const string TEST_USER_ID = "100000000000001";
 		public const string TEST_USER_NAME = "Test User";
+
+		/// <summary>The app's test users, by id: all friends of one another.</summary>
+		public static readonly Dictionary<string, string> TestUsers = new Dictionary<string, string> {
+			{ TEST_USER_ID, TEST_USER_NAME }, { "100000000000002", "Test Friend A" }, { "100000000000003", "Test Friend B" }
+		};
+
+		/// <summary>What each share handed over: "url|title|description".</summary>
+		public static readonly List<string> Shared = new List<string>();
+
+		static string test_user = Environment.GetEnvironmentVariable("FACEBOOK_TEST_USER") ?? TEST_USER_ID;
+
+		/// <summary>The test user the next login signs in.</summary>
+		public static void SetTestUser(string id)
+		{
+			test_user = id;
+		}
 
 		static int last_id;
 
@@ -61,10 +79,10 @@ namespace Facebook
 				granted.AddRange(AccessToken.CurrentAccessToken.Permissions);
 			if (permissions != null)
 				granted.AddRange(permissions.Except(granted).ToList());
-			AccessToken.CurrentAccessToken = new AccessToken("local-test-token", TEST_USER_ID, DateTime.Now.AddDays(60), granted);
-			Debug.Log("Facebook: login (" + kind + ": " + string.Join(",", granted) + ") as the local test user " + TEST_USER_ID);
+			AccessToken.CurrentAccessToken = new AccessToken("local-test-token-" + test_user, test_user, DateTime.Now.AddDays(60), granted);
+			Debug.Log("Facebook: login (" + kind + ": " + string.Join(",", granted) + ") as the local test user " + test_user);
 			var token = new Dictionary<string, object>();
-			token["user_id"] = TEST_USER_ID;
+			token["user_id"] = test_user;
 			token["access_token"] = AccessToken.CurrentAccessToken.TokenString;
 			Answer(callback, new FBResult(token, null) { AccessToken = AccessToken.CurrentAccessToken });
 		}
@@ -76,9 +94,9 @@ namespace Facebook
 		}
 
 		/// <summary>
-		/// "me" gives the test user's id and name; any "me/..." edge (friends, invitable friends,
-		/// apprequests) gives an empty "data" list; a DELETE succeeds. Other paths, and any call
-		/// while logged out, answer with an error.
+		/// "me" gives the test user's id and name; "me/friends" the other test users; any other
+		/// "me/..." edge (invitable friends, apprequests, feed) an empty "data" list; a DELETE
+		/// succeeds. Other paths, and any call while logged out, answer with an error.
 		/// </summary>
 		public static void API(string query, HttpMethod method, FacebookDelegate<IGraphResult> callback, IDictionary<string, string> formData = null)
 		{
@@ -92,8 +110,16 @@ namespace Facebook
 				res["success"] = true;
 			else if (path == "me")
 			{
-				res["id"] = TEST_USER_ID;
-				res["name"] = TEST_USER_NAME;
+				res["id"] = AccessToken.CurrentAccessToken.UserId;
+				res["name"] = TestUsers.TryGetValue(AccessToken.CurrentAccessToken.UserId, out string name) ? name : TEST_USER_NAME;
+			}
+			else if (path == "me/friends")
+			{
+				var friends = new List<object>();
+				foreach (var u in TestUsers)
+					if (u.Key != AccessToken.CurrentAccessToken.UserId)
+						friends.Add(new Dictionary<string, object> { { "id", u.Key }, { "name", u.Value } });
+				res["data"] = friends;
 			}
 			else if (path.StartsWith("me/"))
 				res["data"] = new List<object>();
@@ -125,8 +151,9 @@ namespace Facebook
 		public static void ShareLink(Uri contentURL = null, string contentTitle = "", string contentDescription = "", Uri photoURL = null, FacebookDelegate<IShareResult> callback = null)
 		{
 			Debug.Log("Facebook: ShareLink " + contentURL + " \"" + contentTitle + "\" \"" + contentDescription + "\" " + photoURL);
+			Shared.Add(contentURL + "|" + contentTitle + "|" + contentDescription);
 			var res = new Dictionary<string, object>();
-			res["postId"] = TEST_USER_ID + "_" + (++last_id);
+			res["postId"] = (AccessToken.CurrentAccessToken != null ? AccessToken.CurrentAccessToken.UserId : test_user) + "_" + (++last_id);
 			Answer(callback, new FBResult(res, null) { PostId = (string)res["postId"] });
 		}
 

@@ -1,6 +1,7 @@
 // Stand-in for the OneSignal push SDK (OneSignal, OSNotification, OSNotificationOpenedResult):
 // logs what it is given; registration answers at once with a local player id and no push token.
-// No push ever arrives, so the handlers are never called.
+// The tags sent are kept for the player (Tags), as the push service keeps them. No push ever
+// arrives, so the handlers are never called.
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -30,6 +31,9 @@ public static class OneSignal
 	public delegate void NotificationOpened(OSNotificationOpenedResult result);
 
 	public delegate void IdsAvailableCallback(string playerID, string pushToken);
+
+	/// <summary>The tags sent for the player, by key: the last value sent wins.</summary>
+	public static readonly Dictionary<string, string> Tags = new Dictionary<string, string>();
 
 	public class Builder
 	{
@@ -64,5 +68,6 @@ public static class OneSignal
 	public static void SendTag(string key, string value)
 	{
 		Debug.Log("OneSignal: tag " + key + " = " + value);
+		Tags[key] = value;
 	}
 }

@@ -1,0 +1,228 @@
+using System;
+using System.Linq;
+using System.Reflection;
+using UnityEngine;
+using static Play;
+using Xunit;
+
+/// <summary>
+/// The social and server jobs as a player runs them on a started game (start/Program.cs, against
+/// the server stand-in): the leaderboard, push tags and the Play Games sign-in with its
+/// achievements, Facebook gifts.
+/// </summary>
+public class JobsSocialTests : IClassFixture<GameOnDevice<JobsSocialTests>>
+{
+	readonly GameOnDevice<JobsSocialTests> town;
+
+	public JobsSocialTests(GameOnDevice<JobsSocialTests> town)
+	{
+		this.town = town;
+	}
+
+	[Fact]
+	public void LeaderboardAtLevel5RefusesAShortNickJoinsAndAnOrderHandedInScoresOnTheServerAndPaysItsThreshold() { town.Run(nameof(Leaderboard)); }
+
+	// The steps below run on a device's game, in its load context (GameOnDevice.Run).
+
+	static void CloseSimpleWindow()
+	{
+		SOLRADORScene w = Shown("simple_window");
+		Tap(w.GetElementByName("close"));
+		FramesUntil(() => !OnScreen("simple_window").Any(), 120, "simple window closed");
+	}
+
+	public static void Leaderboard()
+	{
+		Player p = MainGame.player;
+		// A player of level 5: the leaderboard's icon comes with the live board the server listed.
+		p.xp = 500;
+		p.cur_level = 5;
+		FramesUntil(() => GameGUI.leaderboard_icon_visible, 300, "leaderboard icon");
+		GameObject icon = (GameObject)typeof(GameGUI).GetField("cur_lb_icon_go", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null);
+		SOLRADORElement crown = new[] { "so_icon_1", "so_icon_2" }.Select(n => GameGUI.scene_main.GetElementByName(n)).Single(e => e.visible && e.spr.gameObject == icon);
+		Tap(crown);
+		SOLRADORScene lb = Shown("leaderboard");
+
+		// Joining: a nickname shorter than 4 letters is refused with the code's message.
+		Tap(lb.GetElementByName("btn_take_part"));
+		StartProgram.Run("type abc");
+		Assert.Equal(GJL.L("LB_NICKERR_TXT_LEN", 4), Text(Shown("simple_window"), "text"));
+		CloseSimpleWindow();
+		lb = Shown("leaderboard");
+		Tap(lb.GetElementByName("btn_take_part"));
+		StartProgram.Run("type Tester");
+		Leaderboards boards = MainGame.player.leaderbords;
+		Assert.Equal("Tester", boards.cur_leaderbord.nick_name);
+
+		// The orders tab: the coins order (50 tokens) is handed in; 10 tokens is a reward threshold.
+		Tap(lb.GetElementByName("btn_3"));
+		StartProgram.Frames(10);
+		SOLRADORScene coins_order = OnScreen("leaderboard_order_").Single(s => s.visible && Text(s, "txt_name") == GJL.L("RES_COINS"));
+		int coins = p.coins;
+		Tap(coins_order.GetElementByName("button"));
+		Assert.Equal(coins - 100, p.coins);
+		Assert.Equal(50, boards.cur_leaderbord.score);
+
+		// The threshold's reward window pays 500 coins on its close.
+		SOLRADORScene rew = Shown("level_up");
+		Assert.Equal(GJL.L("LEADER_REW_SCORE"), Text(rew, "level"));
+		Tap(rew.GetElementByName("close"));
+		FramesUntil(() => !OnScreen("level_up").Any(), 120, "reward window closed");
+		Assert.Equal(coins - 100 + 500, p.coins);
+
+		// The score went to the server: the player is first on its board, in the top and nearby lists.
+		FramesUntil(() => boards.cur_leaderbord.position == 1 && boards.cur_leaderbord.leaderbord_info.top100.Count > 0, 600, "score on the server");
+		LeaderBoardScore top = boards.cur_leaderbord.leaderbord_info.top100[0];
+		Assert.Equal(("Tester", 50, p.unique_id), (top.name, top.score, top.id));
+		Assert.Contains(boards.cur_leaderbord.leaderbord_info.local_score, s => s.IsMe() && s.score == 50);
+	}
+}
+
+/// <summary>
+/// A first start on a new device (start/Program.cs): the Play Games sign-in and its achievements,
+/// the push registration and its tags. Its own class: a town of the class above, left idle while
+/// another device runs, would lose its pace to the wall clock.
+/// </summary>
+public class JobsSocialFirstStartTests
+{
+	[Fact]
+	public void PlayGamesSignsInAtFirstStartWhenEnabledAchievementsAndPushTagsReachTheirServices()
+	{
+		using (var device = GameOnDevice<JobsSocialFirstStartTests>.NotStarted())
+			device.Run(nameof(PlayGamesAndPush));
+	}
+
+	// The step below runs on the device's game, in its load context (GameOnDevice.Run).
+
+	public static void PlayGamesAndPush()
+	{
+		// A device where the player had turned Play Games on: its first start explains the
+		// permission, then signs in.
+		PlayerPrefs.SetInt("gpgs_enabled", 1);
+		StartProgram.BuildScene();
+		FramesUntil(() => OnScreen("simple_window").Any(), 1200, "permission explained");
+		SOLRADORScene perm = Shown("simple_window");
+		Assert.Equal(GJL.L("PERMISSION_GOOGLE_HDR"), Text(perm, "header"));
+		Tap(perm.GetElementByName("close"));
+		FramesUntil(() => GpgsHelper.IsAuthenticated && RefFactory.cur_state == RefFactory.OK, 1200, "signed in");
+		Assert.True(Social.localUser.authenticated);
+		Assert.Equal(1, PlayerPrefs.GetInt("gpgs_enabled"));
+		SOLRADORScene welcome = Shown("maskot_window");
+		Tap(welcome.GetElementByName("close"));
+		FramesUntil(() => GameGUI.hud_really_visible && !OnScreen("maskot_window").Any(), 120, "HUD");
+
+		// A building finished: the builder achievement's first grade is reported to Play Games.
+		MainGame.player.quests.CheckQuestObjective(QuestObjective.ACT_FINISH_BUILD, -1, 1);
+		SOLRADORScene ach = Shown("achievement_new");
+		Assert.Equal(1, GooglePlayGames.PlayGamesPlatform.Instance.Steps["ach_builder"]);
+		Tap(ach.GetElementByName("btn_share"));
+
+		// The push registration gave the player id; a level up tags the player with the level.
+		Assert.Equal(OneSignal.LOCAL_PLAYER_ID, GJPushNotifications.GetPushID());
+		new GameRes(0, 0, 0, 0, 0, 0, 30).ProcessDropInvisible();
+		FramesUntil(() => OnScreen("level_up").Any(), 600, "level up");
+		Assert.Equal("2", OneSignal.Tags["level"]);
+	}
+}
+
+/// <summary>
+/// Facebook (start/Program.cs, against the server stand-in): a player logs in through the social
+/// window; a friend's player, new on another device, logs in too and finds that player among the
+/// friends who play, then shares a level up.
+/// </summary>
+public class JobsSocialFacebookTests
+{
+	[Fact]
+	public void FriendWhoPlaysIsFoundAfterTheFacebookLoginAndALevelUpShareReachesFacebook()
+	{
+		using (var device = new GameOnDevice<JobsSocialFacebookTests>())
+			device.Run(nameof(FriendFoundAndShare), device.device_dir);
+	}
+
+	// The steps below run on the device's game, in its load context (GameOnDevice.Run).
+
+	/// <summary>The social window's Facebook button, then the login window's connect button.</summary>
+	static void FacebookLogin(string fb_user)
+	{
+		Facebook.FB.SetTestUser(fb_user);
+		Tap(GameGUI.scene_main.GetElementByName("main_2"));
+		SOLRADORScene social = Shown("social_dialog");
+		Tap(social.GetElementByName("fr_btn_fb"));
+		SOLRADORScene login = Shown("fb_connect");
+		for (int i = 0; i < 6; i++)
+			Assert.Equal(GJL.L("FB_LOGIN_DLG_TXT_" + i), Text(login, "txt_" + i));
+		Tap(login.GetElementByName("btn_connect"));
+		Assert.Equal(fb_user, GJSocial.fb_id);
+		FramesUntil(() => CloudStorage.stack.Count == 0 && !CloudStorage.in_progress && RefFactory.cur_state == RefFactory.OK, 600, "Facebook login linked");
+	}
+
+	public static void FriendFoundAndShare(string device_dir)
+	{
+		Player p = MainGame.player;
+		string first_player = p.unique_id, first_pass = p.ref_password, first_code = p.ref_code;
+		FacebookLogin(Facebook.FB.TEST_USER_ID);
+
+		// Another device: a new player, registered on the server as a first start does.
+		Facebook.FB.LogOut();
+		GJSocial.fb_id = string.Empty;
+		Application.SetPersistentDataPath(System.IO.Path.Combine(device_dir, "friend"));
+		p.unique_id = Guid.NewGuid().ToString("N");
+		p.ref_password = p.ref_code = string.Empty;
+		p.ref_reg = false;
+		RefFactory.cur_state = -99;
+		RefFactory.token = string.Empty;
+		CloudStorage.finished = false;
+		RefFactory.OnInit();
+		FramesUntil(() => RefFactory.cur_state == RefFactory.OK && p.ref_code != string.Empty && CloudStorage.finished, 600, "friend's player synced");
+
+		// Its Facebook user is the first one's friend: the server names the first player.
+		FacebookLogin("100000000000002");
+		FramesUntil(() => GJSocial.fb_playing_friends.friends.Any(f => f.ingame_id != string.Empty), 600, "friends who play");
+		FacebookFriend friend = GJSocial.fb_playing_friends.friends.Single(f => f.ingame_id != string.Empty);
+		Assert.Equal((Facebook.FB.TEST_USER_ID, first_player), (friend.id, friend.ingame_id));
+
+		// Level 3, past the tutorial: the level up window's Facebook button shares the level.
+		p.tutorial_active = false;
+		new GameRes(0, 0, 0, 0, 0, 0, 100).ProcessDropInvisible();
+		SOLRADORScene up = Shown("level_up");
+		while (p.level < 3 || !up.GetElementByName("btn_share_fb").visible)
+		{
+			Tap(up.GetElementByName("btn_share"));
+			FramesUntil(() => !OnScreen("level_up").Contains(up), 300, "level up closed");
+			up = Shown("level_up");
+		}
+		Tap(up.GetElementByName("btn_share_fb"));
+		Assert.Equal(GamePreferences.GAME_STORE_URL + "|" + GJL.L("FB_POST_HDR_1", 3) + "|" + GJL.L("FB_POST_TXT_1", 3), Facebook.FB.Shared.Single());
+
+		// A gift of bread to the friend, sent as the gift dialog sends it: it waits on the server.
+		RefFactory.AddGiftToSend(new Gift { ingame_id = friend.ingame_id, gift_id = 1 });
+		FramesUntil(() => RefFactory.gifts_to_send.Count == 0 && RefFactory.cur_state == RefFactory.OK, 300, "gift sent");
+
+		// The first player's next start: the gift window offers it; taking it gives the bread.
+		Application.SetPersistentDataPath(device_dir);
+		p.unique_id = first_player;
+		p.ref_password = first_pass;
+		p.ref_code = first_code;
+		p.ref_reg = true;
+		RefFactory.cur_state = -99;
+		RefFactory.token = string.Empty;
+		CloudStorage.finished = false;
+		RefFactory.OnInit();
+		SOLRADORScene gifts = Shown("friendselection");
+		Assert.Equal(GJL.L("GET_GIFT_HDR"), Text(gifts, "txt_header"));
+		SOLRADORScene row = OnScreen("gift_friend_").Single(r => r.visible);
+		Assert.Equal("Test Friend A", Text(row, "txt_name"));
+		int bread = p.resources.GetItemsCount(1);
+		Tap(row.GetElementByName("btn_donate"));
+		Assert.Equal(bread + 2, p.resources.GetItemsCount(1));
+		Assert.Empty(PlayerIncome.frieends_with_gift.friends);
+		// The income is accepted: the server lists no gift for the player any more.
+		// (The accept waits, a second at a time, for the start's sync to end.)
+		FramesUntil(() => RefFactory.cur_state == RefFactory.OK, 600, "start synced");
+		StartProgram.Frames(60);
+		FramesUntil(() => RefFactory.cur_state == RefFactory.OK, 300, "gift accepted");
+		RefFactory.GetIncomeList();
+		FramesUntil(() => RefFactory.cur_state == RefFactory.OK, 600, "income list read");
+		Assert.Empty(PlayerIncome.frieends_with_gift.friends);
+	}
+}
