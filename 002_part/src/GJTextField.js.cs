@@ -24,6 +24,8 @@ var temp_component = go.GetComponent("exSpriteFont");
 spr = temp_component as exSpriteFont;
 if (spr == (null)) Debug.LogError("Error instantiating GJTextField \"" + (gui_element.name) + "\" - exSpriteFont component is null!"); else{
 el.txt_properties.SetToSpriteFont(spr);
+// A pooled text object comes back with its old text: a new field starts empty.
+spr.text = string.Empty;
 // txt_align packs horizontal alignment in the ones digit and vertical in the higher digits, so
 // modulo 10 yields the horizontal part.
 spr.textAlign = (exSpriteFont.TextAlign)(el.txt_align % 10);

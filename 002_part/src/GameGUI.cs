@@ -790,6 +790,7 @@ public class GameGUI
         MainGame.player.SpendRes(null, price, new CallableAction(delegate
         {
             rb.BuildAllRoads();
+            MainGame.player.GetCurrentMap().road_builder = null;
             OnRoadPanelClosePressed();
             BuildGrid.Hide();
         }));

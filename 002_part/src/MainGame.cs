@@ -854,6 +854,14 @@ public class MainGame : GJGameEngine {
 		DeepLinking.Init ();
 		player.CheckNewDay ();
 		AssetsVer.CheckForUpdate ();
+		// The gifts of the builds released since the one last played, once, each in its window.
+		if (!ver_rew_shown) {
+			ver_rew_shown = true;
+			foreach (OneVersionRewData r in game_data.versions_rewards.GetRewByVersion ())
+				WindowStacker.OpenWindow (new CallableAction (() => ShowVersionReward (r)));
+			player.last_build_version = cfg.build_ver;
+			player.SetDirty ();
+		}
 		WindowStacker.OpenWindow (new CallableAction (DepCrystal.CreateDialog));
 		Preloader.Destroy ();
 		start_session_time = GJCommon.GetNowTimestamp ();
@@ -1904,6 +1912,12 @@ public class MainGame : GJGameEngine {
 	/// becomes 10.2003 and "1.5" becomes 10.5. A fourth part is ignored. Any other count logs and
 	/// returns 0, and a non-numeric part makes float.Parse throw.
 	/// </summary>
+	static void ShowVersionReward (OneVersionRewData r)
+	{
+		new SimpleWindow (GJL.L ("NEW_VERSION"), GJL.L (r.txt), GJL.L ("TAKE_GIFT"), null, true, true, new CallableAction (r.rew.ProcessDrop));
+		SimpleWindow.me.SetGameRes (r.rew, GJL.L (r.txt));
+	}
+
 	public static float VersionToFloat (string v)
 	{
 		if (v == null)

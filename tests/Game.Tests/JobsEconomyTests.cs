@@ -194,6 +194,7 @@ public class JobsEconomyTests : IClassFixture<GameOnDevice<JobsEconomyTests>>, I
 		FramesUntil(() => CastleBook.me != null, 30, "castle book");
 		SOLRADORScene book = CastleBook.me.scene;
 		WaitForAnimation(book);
+		Assert.DoesNotContain(GJL.L("TUT_1_HDR"), StartProgram.Screenshot());   // no text of the closed welcome window
 		Assert.Equal("1", book.GetElementByName("txt_L_1_2").txt.text);
 		Assert.Equal(p.GetNumberOfBuildings().ToString(), book.GetElementByName("txt_L_2_2").txt.text);
 		Assert.True(p.is_tax_ready);

@@ -287,6 +287,9 @@ public class JobsMapTests
 			Assert.Equal(coins - way.Count * MainGame.game_data.GetCOD(9000).road_price.coins, MainGame.player.resources.coins);
 			FramesUntil(() => GameGUI.hud_really_visible && !OnScreen("move_menu").Any(), 60, "HUD back");
 		}
+		// Out of road mode: a cottage placed next opens its quest's window.
+		Tap(ChooseInShop(101).GetElementByName("ok"));
+		Shown("quest_complete");
 		Assert.Null(EngineLoop.LastException);
 	}
 

@@ -128,7 +128,7 @@ public class JobsSocialFirstStartTests
 /// <summary>
 /// Facebook (start/Program.cs, against the server stand-in): a player logs in through the social
 /// window; a friend's player, new on another device, logs in too and finds that player among the
-/// friends who play, then shares a level up.
+/// friends who play, accepts its help request for a construction, then shares a level up.
 /// </summary>
 public class JobsSocialFacebookTests
 {
@@ -162,6 +162,21 @@ public class JobsSocialFacebookTests
 		string first_player = p.unique_id, first_pass = p.ref_password, first_code = p.ref_code;
 		FacebookLogin(Facebook.FB.TEST_USER_ID);
 
+		// A cottage bought in the shop waits for its construction; its owner asks a friend who
+		// plays for help, as the build window's request does.
+		Tap(GameGUI.scene_main.GetElementByName("shop"));
+		FramesUntil(() => GameShop.me != null && !GameShop.me.scene.is_animating_window, 120, "shop");
+		Tap(OnScreen("shop_item_").Single(s => s.temp_id == 101).GetElementByName("button"));
+		SOLRADORElement ok = Shown("move_co").GetElementByName("ok");
+		FramesUntil(() => OnScreen(ok), 300, "placing buttons on screen");
+		Tap(ok);
+		CityObject house = p.GetCurrentMap().map_house.Last();
+		Tap(Shown("quest_complete").GetElementByName("btn_ok"));
+		FramesUntil(() => GameGUI.hud_really_visible && !OnScreen("quest_complete").Any(), 120, "quest dialog closed");
+		GJSocial.RequestFriends(true, 1, house);
+		Assert.True(house.has_linked_request);
+		Assert.Single(house.approved_friends.requests_id);
+
 		// Another device: a new player, registered on the server as a first start does.
 		Facebook.FB.LogOut();
 		GJSocial.fb_id = string.Empty;
@@ -176,10 +191,17 @@ public class JobsSocialFacebookTests
 		FramesUntil(() => RefFactory.cur_state == RefFactory.OK && p.ref_code != string.Empty && CloudStorage.finished, 600, "friend's player synced");
 
 		// Its Facebook user is the first one's friend: the server names the first player.
-		FacebookLogin("100000000000002");
+		const string friend_b = "100000000000002";
+		FacebookLogin(friend_b);
 		FramesUntil(() => GJSocial.fb_playing_friends.friends.Any(f => f.ingame_id != string.Empty), 600, "friends who play");
 		FacebookFriend friend = GJSocial.fb_playing_friends.friends.Single(f => f.ingame_id != string.Empty);
 		Assert.Equal((Facebook.FB.TEST_USER_ID, first_player), (friend.id, friend.ingame_id));
+
+		// The help request waits for the friend: accepting it tells the server.
+		SOLRADORScene help = Shown("friend_request_confirm");
+		Assert.Equal(Facebook.FB.TEST_USER_NAME, Text(help, "txt_name"));
+		Tap(help.GetElementByName("btn_accept"));
+		FramesUntil(() => !OnScreen("friend_request_confirm").Any(), 120, "help accepted");
 
 		// Level 3, past the tutorial: the level up window's Facebook button shares the level.
 		p.tutorial_active = false;
@@ -208,6 +230,8 @@ public class JobsSocialFacebookTests
 		RefFactory.token = string.Empty;
 		CloudStorage.finished = false;
 		RefFactory.OnInit();
+		// The bank banner of the server's presets comes first, the tutorial being over.
+		Tap(Shown("banner").GetElementByName("close"));
 		SOLRADORScene gifts = Shown("friendselection");
 		Assert.Equal(GJL.L("GET_GIFT_HDR"), Text(gifts, "txt_header"));
 		SOLRADORScene row = OnScreen("gift_friend_").Single(r => r.visible);
@@ -224,5 +248,19 @@ public class JobsSocialFacebookTests
 		RefFactory.GetIncomeList();
 		FramesUntil(() => RefFactory.cur_state == RefFactory.OK, 600, "income list read");
 		Assert.Empty(PlayerIncome.frieends_with_gift.friends);
+
+		// The first player's next Facebook login: the server lists the friend's help, which the
+		// cottage is credited with; paying its construction frees the friend for other help.
+		Tap(gifts.GetElementByName("close"));
+		FramesUntil(() => !OnScreen("friendselection").Any(), 120, "gift window closed");
+		Facebook.FB.LogOut();
+		GJSocial.fb_id = string.Empty;
+		FacebookLogin(Facebook.FB.TEST_USER_ID);
+		FramesUntil(() => house.approved_friends.friends_id.Contains(friend_b), 600, "friend's help credited");
+		Assert.Contains(friend_b, p.using_friends);
+		TapBuilding(house);
+		Tap(Shown("build_co").GetElementByName("build"));
+		FramesUntil(() => house.build_is_in_progress, 60, "construction started");
+		Assert.DoesNotContain(friend_b, p.using_friends);
 	}
 }

@@ -304,4 +304,62 @@ public class JobsStartSaveTests : IDisposable
 		Assert.Null(MapBubble("orb_sleep"));
 		Assert.Null(EngineLoop.LastException);
 	}
+
+	[Fact]
+	public void ANewerVersionOnTheServerOpensTheNewVersionWindowARatePresetTheRateDialog()
+	{
+		// The server takes files/ and lists/ from its data folder before the shipped ones.
+		string server = (string)typeof(ServerSyncTests).GetField("ServerDir", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null);
+		string versions = Path.Combine(server, "files", "versions_new_2.txt"), presets = Path.Combine(server, "lists", "presets.json");
+		Directory.CreateDirectory(Path.GetDirectoryName(versions));
+		Directory.CreateDirectory(Path.GetDirectoryName(presets));
+		File.WriteAllText(versions, "|||1.1|market://details?id=kingdom||||||1.0||||main_bundle:1.0");
+		File.WriteAllText(presets, "[{\"id\": 61, \"durationMillis\": 2592000000, \"attributes\": { \"modifier\": \"Rate\" }}]");
+		try
+		{
+			AppProcess.Run(nameof(RateDialogAfterTheTutorial), device_dir);
+			AppProcess.Run(nameof(NewVersionWindowAtStart), device_dir);
+		}
+		finally
+		{
+			File.Delete(versions);
+			File.Delete(presets);
+		}
+	}
+
+	static void RateDialogAfterTheTutorial(string device)
+	{
+		Start(device);
+		PlaceCottage();
+		FramesUntil(() => OnScreen("rate_us") != null, 120, "rate dialog");
+		SOLRADORScene dlg = OnScreen("rate_us");
+		Assert.Equal(GJL.L("RATE_HDR"), dlg.GetElementByName("header").txt.text);
+		Tap(dlg.GetElementByName("like_btn"));
+		Assert.Equal(AssetsVer.BUILD_VERSION.ToString(), PlayerPrefs.GetString("rate_us"));
+		Assert.Contains(GamePreferences.GAME_STORE_URL, Application.OpenedURLs);
+		MainGame.player.last_build_version = 9.9f;   // as the build before this one (1.0 is 10.0) saved it
+		Assert.False(StartProgram.Run("quit"));
+		Assert.Null(EngineLoop.LastException);
+	}
+
+	static void NewVersionWindowAtStart(string device)
+	{
+		Start(device, false);
+		FramesUntil(() => OnScreen("simple_window") != null, 10, "new version window");
+		SOLRADORScene dlg = OnScreen("simple_window");
+		Assert.Equal(GJL.L("NEW_VERSION"), dlg.GetElementByName("header").txt.text);
+		Assert.Equal(GJL.L("NEW_VERSION_AVAILABLE"), dlg.GetElementByName("text").txt.text);
+		Tap(dlg.GetElementByName("button"));
+		Assert.Contains("market://details?id=kingdom", Application.OpenedURLs);
+
+		// Closed, the gift of this build comes next for a save of the one before, once.
+		int cri = MainGame.player.cri;
+		SimpleWindow new_version = SimpleWindow.me;
+		Tap(dlg.GetElementByName("close"));
+		FramesUntil(() => SimpleWindow.me != null && SimpleWindow.me != new_version && OnScreen("simple_window") != null, 120, "version gift");
+		Tap(OnScreen("simple_window").GetElementByName("button"));
+		FramesUntil(() => MainGame.player.cri == cri + 2, 300, "version gift taken");
+		Assert.Equal(MainGame.cfg.build_ver, MainGame.player.last_build_version);
+		Assert.Null(EngineLoop.LastException);
+	}
 }

@@ -2,7 +2,8 @@
 // calls, app requests, link sharing and app events. Login signs in a local test user at once: the
 // app's test users (TestUsers) are friends of one another, as an app's test users are set up; the
 // one signed in is TEST_USER_ID unless the FACEBOOK_TEST_USER setting or a test (SetTestUser) names
-// another. No incoming requests. The links shared are kept (Shared). Every call is logged.
+// another. The app requests sent are kept until deleted: each receiver finds its own among its
+// requests. The links shared are kept (Shared). Every call is logged.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -41,6 +42,9 @@ namespace Facebook
 		}
 
 		static int last_id;
+
+		/// <summary>The app requests sent and not deleted, one a receiver, as the Graph API lists them.</summary>
+		static readonly List<Dictionary<string, object>> Requests = new List<Dictionary<string, object>>();
 
 		public static bool IsInitialized { get; private set; }
 
@@ -94,9 +98,10 @@ namespace Facebook
 		}
 
 		/// <summary>
-		/// "me" gives the test user's id and name; "me/friends" the other test users; any other
-		/// "me/..." edge (invitable friends, apprequests, feed) an empty "data" list; a DELETE
-		/// succeeds. Other paths, and any call while logged out, answer with an error.
+		/// "me" gives the test user's id and name; "me/friends" the other test users;
+		/// "me/apprequests" the requests sent to the test user; any other "me/..." edge (invitable
+		/// friends, feed) an empty "data" list; a DELETE succeeds and deletes the request of that id.
+		/// Other paths, and any call while logged out, answer with an error.
 		/// </summary>
 		public static void API(string query, HttpMethod method, FacebookDelegate<IGraphResult> callback, IDictionary<string, string> formData = null)
 		{
@@ -107,7 +112,10 @@ namespace Facebook
 			if (!IsLoggedIn)
 				error = "not logged in";
 			else if (method == HttpMethod.DELETE)
+			{
+				Requests.RemoveAll(r => (string)r["id"] == path);
 				res["success"] = true;
+			}
 			else if (path == "me")
 			{
 				res["id"] = AccessToken.CurrentAccessToken.UserId;
@@ -121,6 +129,8 @@ namespace Facebook
 						friends.Add(new Dictionary<string, object> { { "id", u.Key }, { "name", u.Value } });
 				res["data"] = friends;
 			}
+			else if (path == "me/apprequests")
+				res["data"] = Requests.Where(r => (string)((Dictionary<string, object>)r["to"])["id"] == AccessToken.CurrentAccessToken.UserId).ToList<object>();
 			else if (path.StartsWith("me/"))
 				res["data"] = new List<object>();
 			else
@@ -129,8 +139,10 @@ namespace Facebook
 		}
 
 		/// <summary>
-		/// Sends the request to the friends in to. With no one in to the player would pick from
-		/// the friend list, which is empty for the test user, so the dialog is cancelled.
+		/// Sends the request to the friends in to: each finds it among its requests, by the id the
+		/// Graph API gives a receiver's request ("request_receiver"). With no one in to the player
+		/// would pick from the friend list, which is empty for the test user, so the dialog is
+		/// cancelled.
 		/// </summary>
 		public static void AppRequest(string message, IEnumerable<string> to, IEnumerable<object> filters, IEnumerable<string> excludeIds, int? maxRecipients, string data, string title, FacebookDelegate<IAppRequestResult> callback)
 		{
@@ -145,6 +157,13 @@ namespace Facebook
 			}
 			res["request"] = "req" + (++last_id);
 			res["to"] = string.Join(",", receivers);
+			string from = IsLoggedIn ? AccessToken.CurrentAccessToken.UserId : test_user;
+			foreach (string r in receivers)
+				Requests.Add(new Dictionary<string, object> {
+					{ "id", res["request"] + "_" + r }, { "data", data }, { "message", message },
+					{ "from", new Dictionary<string, object> { { "id", from }, { "name", TestUsers.TryGetValue(from, out string fn) ? fn : TEST_USER_NAME } } },
+					{ "to", new Dictionary<string, object> { { "id", r }, { "name", TestUsers.TryGetValue(r, out string tn) ? tn : r } } }
+				});
 			Answer(callback, new FBResult(res, null) { RequestID = (string)res["request"], To = receivers });
 		}
 
