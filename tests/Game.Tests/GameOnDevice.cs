@@ -16,7 +16,7 @@ using Xunit;
 /// </summary>
 public class GameOnDevice<TTests> : AssemblyLoadContext, IDisposable
 {
-	static readonly string[] Own = { "start", "Game", "UnityEngine", "UnityScriptRuntime", "Plugins", "ex2D", "Game.Tests" };
+	static readonly string[] Own = { "start", "Game", "UnityEngine", "UnityScriptRuntime", "Plugins", "ex2D", "Server", "Game.Tests" };
 	public readonly string device_dir = Path.Combine(Path.GetTempPath(), typeof(TTests).Name + "-device-" + Guid.NewGuid().ToString("N").Substring(0, 8));
 
 	protected override Assembly Load(AssemblyName name)
@@ -38,7 +38,10 @@ public class GameOnDevice<TTests> : AssemblyLoadContext, IDisposable
 	{
 		// One server a process: HTTP_PROXY is read once, so the one ServerSyncTests starts is used.
 		System.Runtime.CompilerServices.RuntimeHelpers.RunClassConstructor(typeof(ServerSyncTests).TypeHandle);
+		// Its copy of the tests starts a server of its own; the game uses the tests' one.
+		string proxy = Environment.GetEnvironmentVariable("HTTP_PROXY");
 		Invoke(nameof(Play), nameof(Play.OnDevice), device_dir);
+		Environment.SetEnvironmentVariable("HTTP_PROXY", proxy);
 		if (started)
 			Invoke(nameof(Play), nameof(Play.StartToMainScreen));
 	}

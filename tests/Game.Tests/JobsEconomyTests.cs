@@ -147,7 +147,7 @@ public class JobsEconomyTests : IClassFixture<GameOnDevice<JobsEconomyTests>>, I
 		Assert.Equal(xp + 2, p.xp);
 
 		// The flower bed tells its bonus.
-		TapBuilding(map.map_decor.Single(d => d.data.all_id == 401));
+		TapBuilding(map.map_decor.First(d => d.data.all_id == 401));
 		FramesUntil(() => SimpleWindow.me != null, 30, "decoration hint");
 		Assert.Equal(GJL.L("HINT_DECOR"), Scene("simple_window").GetElementByName("text").txt.text.Replace("\n", " "));
 		SimpleWindow.me.OnClosePressed();
@@ -299,10 +299,10 @@ public class JobsEconomyTests : IClassFixture<GameOnDevice<JobsEconomyTests>>, I
 		Assert.NotEqual(refreshed, market.refresh_time);
 	}
 
-	/// <summary>A wheat field bought as the shop buys it, OK tapped where it comes.</summary>
-	static void PlaceFarm()
+	/// <summary>A building bought as the shop buys it, OK tapped where it comes.</summary>
+	static void Place(int all_id)
 	{
-		MainGame.me.BuildCO(202);
+		MainGame.me.BuildCO(all_id);
 		SOLRADORScene move = Scene("move_co");
 		FramesUntil(() => OnScreen(move.GetElementByName("ok")), 300, "placing buttons on screen");
 		Tap(move.GetElementByName("ok"));
@@ -319,7 +319,7 @@ public class JobsEconomyTests : IClassFixture<GameOnDevice<JobsEconomyTests>>, I
 		// Short of coins: the bubble buys the rest with crystals and the farm is placed for it all.
 		p.resources.coins = coins_price.coins - 20;
 		p.resources.cri = 10;
-		PlaceFarm();
+		Place(202);
 		var bubble = Assert.IsType<BuyResBubble>(SideFairyBubble.me);
 		Assert.Equal(20, bubble.res_to_buy.coins);
 		Assert.Equal(farms, map.map_farm.Count);
@@ -329,28 +329,20 @@ public class JobsEconomyTests : IClassFixture<GameOnDevice<JobsEconomyTests>>, I
 		Assert.Equal(10 - bubble.price.cri, p.cri);
 		FramesUntil(() => !OnScreen("sp_bubble_1").Any() && GameGUI.hud_really_visible, 120, "bubble closed");
 
-		// A price in crystals asks first: "no" places nothing and takes nothing, "yes" pays it.
-		shop.price = new GameRes(0, 0, 0, 0, 0, 2);
-		try
-		{
-			int cri = p.cri;
-			PlaceFarm();
-			Tap(Shown("delete_co_dlg").GetElementByName("button_no"));
-			Assert.Null(MainGame.building_object);
-			Assert.Equal(farms + 1, map.map_farm.Count);
-			Assert.Equal(cri, p.cri);
-			FramesUntil(() => !OnScreen("delete_co_dlg").Any() && GameGUI.hud_really_visible, 120, "confirmation closed");
-			PlaceFarm();
-			Tap(Shown("delete_co_dlg").GetElementByName("button"));
-			Assert.Null(MainGame.building_object);
-			Assert.Equal(farms + 2, map.map_farm.Count);
-			Assert.Equal(cri - 2, p.cri);
-			FramesUntil(() => !OnScreen("delete_co_dlg").Any() && GameGUI.hud_really_visible, 120, "confirmation closed");
-		}
-		finally
-		{
-			shop.price = coins_price;
-		}
+		// The flower bed's price is in crystals: placing it asks first; "no" places nothing and
+		// takes nothing, "yes" pays it.
+		int cri = p.cri, beds = map.GetObjectsOnMap(401).Count;
+		Place(401);
+		Tap(Shown("delete_co_dlg").GetElementByName("button_no"));
+		Assert.Null(MainGame.building_object);
+		Assert.Equal(beds, map.GetObjectsOnMap(401).Count);
+		Assert.Equal(cri, p.cri);
+		FramesUntil(() => !OnScreen("delete_co_dlg").Any() && GameGUI.hud_really_visible, 120, "confirmation closed");
+		Place(401);
+		Tap(Shown("delete_co_dlg").GetElementByName("button"));
+		Assert.Null(MainGame.building_object);
+		Assert.Equal(beds + 1, map.GetObjectsOnMap(401).Count);
+		Assert.Equal(cri - MainGame.game_data.GetCOD(401).shop_data.price.cri, p.cri);
 		Assert.Null(EngineLoop.LastException);
 	}
 }
