@@ -17,6 +17,9 @@ using Xunit;
 public class GameOnDevice<TTests> : AssemblyLoadContext, IDisposable
 {
 	static readonly string[] Own = { "start", "Game", "UnityEngine", "UnityScriptRuntime", "Plugins", "ex2D", "Server", "Game.Tests" };
+	// Its copy of the tests starts a server of its own for its game, and points HTTP_PROXY at it
+	// until the device is done with.
+	readonly string proxy = Environment.GetEnvironmentVariable("HTTP_PROXY");
 	public readonly string device_dir = Path.Combine(Path.GetTempPath(), typeof(TTests).Name + "-device-" + Guid.NewGuid().ToString("N").Substring(0, 8));
 
 	protected override Assembly Load(AssemblyName name)
@@ -36,12 +39,8 @@ public class GameOnDevice<TTests> : AssemblyLoadContext, IDisposable
 
 	GameOnDevice(bool started)
 	{
-		// One server a process: HTTP_PROXY is read once, so the one ServerSyncTests starts is used.
 		System.Runtime.CompilerServices.RuntimeHelpers.RunClassConstructor(typeof(ServerSyncTests).TypeHandle);
-		// Its copy of the tests starts a server of its own; the game uses the tests' one.
-		string proxy = Environment.GetEnvironmentVariable("HTTP_PROXY");
 		Invoke(nameof(Play), nameof(Play.OnDevice), device_dir);
-		Environment.SetEnvironmentVariable("HTTP_PROXY", proxy);
 		if (started)
 			Invoke(nameof(Play), nameof(Play.StartToMainScreen));
 	}
@@ -67,6 +66,7 @@ public class GameOnDevice<TTests> : AssemblyLoadContext, IDisposable
 	public void Dispose()
 	{
 		Invoke(nameof(Play), nameof(Play.Reset));
+		Environment.SetEnvironmentVariable("HTTP_PROXY", proxy);
 		try { Directory.Delete(device_dir, true); } catch (IOException) { }
 	}
 }
