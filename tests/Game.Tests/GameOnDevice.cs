@@ -16,10 +16,7 @@ using Xunit;
 /// </summary>
 public class GameOnDevice<TTests> : AssemblyLoadContext, IDisposable
 {
-	static readonly string[] Own = { "start", "Game", "UnityEngine", "UnityScriptRuntime", "Plugins", "ex2D", "Server", "Game.Tests" };
-	// Its copy of the tests starts a server of its own for its game, and points HTTP_PROXY at it
-	// until the device is done with.
-	readonly string proxy = Environment.GetEnvironmentVariable("HTTP_PROXY");
+	static readonly string[] Own = { "start", "Game", "UnityEngine", "UnityScriptRuntime", "Plugins", "ex2D", "Game.Tests" };
 	public readonly string device_dir = Path.Combine(Path.GetTempPath(), typeof(TTests).Name + "-device-" + Guid.NewGuid().ToString("N").Substring(0, 8));
 
 	protected override Assembly Load(AssemblyName name)
@@ -39,6 +36,7 @@ public class GameOnDevice<TTests> : AssemblyLoadContext, IDisposable
 
 	GameOnDevice(bool started)
 	{
+		// One server a process: HTTP_PROXY is read once, so the one ServerSyncTests starts is used.
 		System.Runtime.CompilerServices.RuntimeHelpers.RunClassConstructor(typeof(ServerSyncTests).TypeHandle);
 		Invoke(nameof(Play), nameof(Play.OnDevice), device_dir);
 		if (started)
@@ -66,7 +64,6 @@ public class GameOnDevice<TTests> : AssemblyLoadContext, IDisposable
 	public void Dispose()
 	{
 		Invoke(nameof(Play), nameof(Play.Reset));
-		Environment.SetEnvironmentVariable("HTTP_PROXY", proxy);
 		try { Directory.Delete(device_dir, true); } catch (IOException) { }
 	}
 }

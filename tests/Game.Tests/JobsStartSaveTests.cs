@@ -308,8 +308,9 @@ public class JobsStartSaveTests : IDisposable
 	[Fact]
 	public void ANewerVersionOnTheServerOpensTheNewVersionWindowARatePresetTheRateDialog()
 	{
-		// The server takes files/ and lists/ from its data folder before the shipped ones.
-		string server = (string)typeof(ServerSyncTests).GetField("ServerDir", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null);
+		// The server takes files/ and lists/ from its data folder before the shipped ones (the
+		// folder of the server started last: each test's copy starts one).
+		string server = (string)typeof(Server.Program).GetField("dataDir", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null);
 		string versions = Path.Combine(server, "files", "versions_new_2.txt"), presets = Path.Combine(server, "lists", "presets.json");
 		Directory.CreateDirectory(Path.GetDirectoryName(versions));
 		Directory.CreateDirectory(Path.GetDirectoryName(presets));
