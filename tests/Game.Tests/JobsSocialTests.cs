@@ -54,9 +54,11 @@ public class JobsSocialTests : IClassFixture<GameOnDevice<JobsSocialTests>>
 		Leaderboards boards = MainGame.player.leaderbords;
 		Assert.Equal("Tester", boards.cur_leaderbord.nick_name);
 
-		// The orders tab: the coins order (50 tokens) is handed in; 10 tokens is a reward threshold.
+		// The orders tab, once the board's requests are answered (a reply in flight would set the
+		// board back to idle over the score request): the coins order (50 tokens) is handed in;
+		// 10 tokens is a reward threshold.
 		Tap(lb.GetElementByName("btn_3"));
-		StartProgram.Frames(10);
+		FramesUntil(() => boards.cur_state == Leaderboards.ST_OK, 300, "board idle");
 		SOLRADORScene coins_order = OnScreen("leaderboard_order_").Single(s => s.visible && Text(s, "txt_name") == GJL.L("RES_COINS"));
 		int coins = p.coins;
 		Tap(coins_order.GetElementByName("button"));
