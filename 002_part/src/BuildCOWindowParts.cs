@@ -5,7 +5,7 @@ using UnityEngine;
 /// The resource slots of the build window: slot N (1..3) shows one thing the phase needs
 /// ("iback_N", "icon_N", "txt_N" as have/need, "ok_N" when there is enough); while it is
 /// missing, its button "dbtn_N" shows the crystal price ("dtxt_N") and buys the missing part.
-/// A friend's help that the phase needs is bought the same way.
+/// A friend's help that the phase needs is bought the same way, or asked of friends.
 /// </summary>
 public partial class BuildCOWindow
 {
@@ -31,6 +31,20 @@ public partial class BuildCOWindow
 		}
 
 		donate_prices = DrawResSlots(scene, reslist);
+		// A friend slot's icon asks friends for help, of the phase's friend type (the friend
+		// slots come first, the phase's last friend first); an item slot's icon shows where the
+		// item is made.
+		for (int i = 1; i <= SLOTS && i <= reslist.Count; i++)
+		{
+			int n = i;
+			if (reslist[i - 1].type == GameResDescription.T_FRIENDS)
+			{
+				int type = phase.all_friend_build_list[phase.friends_need_count - i].friend_type;
+				scene.AddListener("icon_" + i, new CallableAction(delegate { RequestFrind(n, type); }));
+			}
+			else if (reslist[i - 1].type == GameResDescription.T_ITEM)
+				scene.AddListener("icon_" + i, new CallableAction(delegate { ShowInfo(n); }));
+		}
 	}
 
 	/// <summary>

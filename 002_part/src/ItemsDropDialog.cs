@@ -109,7 +109,7 @@ public class GetOverStorageDlg
 
 }
 [Serializable]
-public class GiftItemsDialog:BigDialog
+public partial class GiftItemsDialog:BigDialog
 {
 	[NonSerialized]
 	private static  SOLRADORScene item_scene_prefab;

@@ -41,6 +41,7 @@ public class Player
 	public PlayerAch achievments = new PlayerAch();
 	public GameTriggerSystem triggers = new GameTriggerSystem();
 	public Unistorage unistorage = new Unistorage();
+	public FriendBuyRequest friend_buy_request = new FriendBuyRequest();
 	public ItemTimes items_time = new ItemTimes();
 	public PlayerCounters counters = new PlayerCounters();
 	public Leaderboards leaderbords = new Leaderboards();
@@ -187,7 +188,8 @@ public class Player
 		sb.Append(last_day_bonus_time); sb.Append(',');
 		sb.Append(bank_tutorial); sb.Append(',');
 		sb.Append(bank_first_exit); sb.Append(',');
-		sb.Append(DepCrystal.ListToGJCode()); sb.Append(';');
+		sb.Append(DepCrystal.ListToGJCode()); sb.Append(',');
+		sb.Append(friend_buy_request.ToGJCode()); sb.Append(';');
 		sb.Append(last_build_version.ToString(System.Globalization.CultureInfo.InvariantCulture)); sb.Append(';'); // 27
 		sb.Append(cur_level); sb.Append(';');                                      // 28
 		nb_quests.ToGJCode(sb);                                                    // 29: the rest
@@ -254,6 +256,8 @@ public class Player
 			DepCrystal.cri_deposit.Clear();
 			if (m.Length > 7)
 				DepCrystal.FromGJCodeToList(m[7]);
+			if (m.Length > 8)
+				p.friend_buy_request.FromGJCode(m[8]);
 			p.last_build_version = float.Parse(f[27], System.Globalization.CultureInfo.InvariantCulture);
 			p.cur_level = int.Parse(f[28]);
 			p.nb_quests.FromGJCode(string.Join(";", f, F_NB_QUESTS, f.Length - F_NB_QUESTS));
@@ -571,7 +575,8 @@ public class Player
 	/// <summary>
 	/// Pays res and then calls on_done. When the player has not enough, nothing is taken: the
 	/// bubble to buy the missing part with crystals opens (it pays and comes back here), or the
-	/// crystal bank when only crystals are missing. need_spend_res false only checks and calls.
+	/// crystal bank when only crystals are missing; a small lack may be asked of a Facebook friend
+	/// instead (FriendBuyRequest). need_spend_res false only checks and calls.
 	/// </summary>
 	public virtual void SpendRes(StatCriSpend stat, GameRes res, Boo.Lang.ICallable on_done, bool need_spend_res, Vector2 pos)
 	{
@@ -585,6 +590,8 @@ public class Player
 		{
 			if (res.IsCriOnly())
 				BankWindowNew.ShowCriBank();
+			else if (friend_buy_request.CanShowFriendRequest(BuyResBubble.GetCriPrice(BuyResBubble.GetMissingRes(res))))
+				friend_buy_request.ShowFriendRequest(stat, res, on_done, need_spend_res, pos);
 			else
 				new BuyResBubble(stat, res, on_done, need_spend_res, pos);
 			return;

@@ -5,8 +5,9 @@ using UnityEngine;
 /// The social window (scene "social_dialog"): the player's own referral code, to give to friends,
 /// and a button to enter a friend's code, which is sent to the server (RefFactory.UseRef); the
 /// server's answer closes the window and pays the reward (RefFactory). "fr_btn_fb" opens the
-/// Facebook login. While the own code is not known yet (no server answer), the window waits for it
-/// (waiting_code) and RefFactory redraws it when it comes.
+/// Facebook login, or, once logged in, the gifts to send to friends (GiftItemsDialog). While the
+/// own code is not known yet (no server answer), the window waits for it (waiting_code) and
+/// RefFactory redraws it when it comes.
 /// </summary>
 [Serializable]
 public class SocialWindow : BigDialog
@@ -49,7 +50,7 @@ public class SocialWindow : BigDialog
 		scene.GetElementByName("txt_header").SetText(GJL.L("SW_HDR"));
 		scene.GetElementByName("txt_code_hdr").SetText(GJL.L("SW_YOUR_CODE"));
 		scene.GetElementByName("txt_share").SetText(GJL.L("SW_USE_CODE"));
-		scene.GetElementByName("txt_fb").SetText(GJL.L("SW_FB_LOGIN"));
+		scene.GetElementByName("txt_fb").SetText(GJL.L(GJSocial.IsLoggedIn() ? "SEND_GIFT" : "SW_FB_LOGIN"));
 
 		string code = MainGame.player.ref_code;
 		waiting_code = code == null || code == string.Empty;
@@ -83,7 +84,13 @@ public class SocialWindow : BigDialog
 		if (!dialog_shown)
 			return;
 		GameGUI.HideTutorialArrowGUI("facebook_login");
-		FBLoginDialog.OpenWindow();
+		if (GJSocial.IsLoggedIn())
+		{
+			Close();
+			WindowStacker.OpenWindow(new CallableAction(GiftItemsDialog.ShowGiftItemsDialog));
+		}
+		else
+			FBLoginDialog.OpenWindow();
 	}
 
 	/// <summary>

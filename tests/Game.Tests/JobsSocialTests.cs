@@ -129,8 +129,10 @@ public class JobsSocialFirstStartTests
 
 /// <summary>
 /// Facebook (start/Program.cs, against the server stand-in): a player logs in through the social
-/// window; a friend's player, new on another device, logs in too and finds that player among the
-/// friends who play, accepts its help request for a construction, then shares a level up.
+/// window and asks for help from a construction's build window; a friend's player, new on another
+/// device, logs in too and finds that player among the friends who play, accepts its help request,
+/// shares a level up and sends it a gift, which the player takes on its next start; a lack of
+/// coins is then covered by inviting a friend.
 /// </summary>
 public class JobsSocialFacebookTests
 {
@@ -164,8 +166,8 @@ public class JobsSocialFacebookTests
 		string first_player = p.unique_id, first_pass = p.ref_password, first_code = p.ref_code;
 		FacebookLogin(Facebook.FB.TEST_USER_ID);
 
-		// A cottage bought in the shop waits for its construction; its owner asks a friend who
-		// plays for help, as the build window's request does.
+		// A cottage bought in the shop waits for its construction, which needs a friend's help:
+		// its owner asks a friend who plays for it from the build window's friend slot.
 		Tap(GameGUI.scene_main.GetElementByName("shop"));
 		FramesUntil(() => GameShop.me != null && !GameShop.me.scene.is_animating_window, 120, "shop");
 		Tap(OnScreen("shop_item_").Single(s => s.temp_id == 101).GetElementByName("button"));
@@ -175,7 +177,12 @@ public class JobsSocialFacebookTests
 		CityObject house = p.GetCurrentMap().map_house.Last();
 		Tap(Shown("quest_complete").GetElementByName("btn_ok"));
 		FramesUntil(() => GameGUI.hud_really_visible && !OnScreen("quest_complete").Any(), 120, "quest dialog closed");
-		GJSocial.RequestFriends(true, 1, house);
+		TapBuilding(house);
+		SOLRADORScene build = Shown("build_co");
+		Assert.Equal("0/1", Text(build, "txt_1"));
+		Tap(build.GetElementByName("icon_1"));
+		Tap(build.GetElementByName("close"));
+		FramesUntil(() => !OnScreen("build_co").Any(), 120, "build window closed");
 		Assert.True(house.has_linked_request);
 		Assert.Single(house.approved_friends.requests_id);
 
@@ -218,8 +225,19 @@ public class JobsSocialFacebookTests
 		Tap(up.GetElementByName("btn_share_fb"));
 		Assert.Equal(GamePreferences.GAME_STORE_URL + "|" + GJL.L("FB_POST_HDR_1", 3) + "|" + GJL.L("FB_POST_TXT_1", 3), Facebook.FB.Shared.Single());
 
-		// A gift of bread to the friend, sent as the gift dialog sends it: it waits on the server.
-		RefFactory.AddGiftToSend(new Gift { ingame_id = friend.ingame_id, gift_id = 1 });
+		// A gift of bread to the friend, from the social window's gifts (after the bank banner of
+		// the server's presets, the tutorial being over): it waits on the server.
+		Tap(Shown("banner").GetElementByName("close"));
+		FramesUntil(() => GameGUI.hud_really_visible && !OnScreen("banner").Any(), 120, "banner closed");
+		Tap(GameGUI.scene_main.GetElementByName("main_2"));
+		Tap(Shown("social_dialog").GetElementByName("fr_btn_fb"));
+		Shown("giftitems");
+		Tap(OnScreen("gift_item_").Single(s => s.visible && Text(s, "txt_header") == GJL.L("GIFT_BREAD")).GetElementByName("button"));
+		SOLRADORScene to = Shown("friendselection");
+		Assert.Equal(GJL.L("SELECT_FRIEND_HDR"), Text(to, "txt_header"));
+		Tap(OnScreen("gift_friend_").Single(r => r.visible && Text(r, "txt_name") == friend.name).GetElementByName("btn_donate"));
+		Tap(to.GetElementByName("close"));
+		FramesUntil(() => !OnScreen("friendselection").Any(), 120, "friends window closed");
 		FramesUntil(() => RefFactory.gifts_to_send.Count == 0 && RefFactory.cur_state == RefFactory.OK, 300, "gift sent");
 
 		// The first player's next start: the gift window offers it; taking it gives the bread.
@@ -232,8 +250,6 @@ public class JobsSocialFacebookTests
 		RefFactory.token = string.Empty;
 		CloudStorage.finished = false;
 		RefFactory.OnInit();
-		// The bank banner of the server's presets comes first, the tutorial being over.
-		Tap(Shown("banner").GetElementByName("close"));
 		SOLRADORScene gifts = Shown("friendselection");
 		Assert.Equal(GJL.L("GET_GIFT_HDR"), Text(gifts, "txt_header"));
 		SOLRADORScene row = OnScreen("gift_friend_").Single(r => r.visible);
@@ -255,14 +271,23 @@ public class JobsSocialFacebookTests
 		// cottage is credited with; paying its construction frees the friend for other help.
 		Tap(gifts.GetElementByName("close"));
 		FramesUntil(() => !OnScreen("friendselection").Any(), 120, "gift window closed");
+		// The bank banner of the server's presets, again on this start, once its delay is over.
+		FramesUntil(() => OnScreen("banner").Any(b => !b.is_animating_window), 600, "bank banner");
+		Tap(OnScreen("banner").Single().GetElementByName("close"));
+		FramesUntil(() => GameGUI.hud_really_visible && !OnScreen("banner").Any(), 120, "banner closed");
 		Facebook.FB.LogOut();
 		GJSocial.fb_id = string.Empty;
 		FacebookLogin(Facebook.FB.TEST_USER_ID);
 		FramesUntil(() => house.approved_friends.friends_id.Contains(friend_b), 600, "friend's help credited");
 		Assert.Contains(friend_b, p.using_friends);
+		// Short of 10 coins for it, the player is offered to invite a friend who does not play
+		// instead of paying crystals: the invite gives the coins, and the construction is paid.
+		p.resources.coins = 40;
 		TapBuilding(house);
 		Tap(Shown("build_co").GetElementByName("build"));
+		Tap(Shown("friend_buy_req").GetElementByName("btn_invite"));
 		FramesUntil(() => house.build_is_in_progress, 60, "construction started");
+		Assert.Equal((0, 1), (p.resources.coins, p.friend_buy_request.day_request_count));
 		Assert.DoesNotContain(friend_b, p.using_friends);
 	}
 }

@@ -2,8 +2,9 @@
 // calls, app requests, link sharing and app events. Login signs in a local test user at once: the
 // app's test users (TestUsers) are friends of one another, as an app's test users are set up; the
 // one signed in is TEST_USER_ID unless the FACEBOOK_TEST_USER setting or a test (SetTestUser) names
-// another. The app requests sent are kept until deleted: each receiver finds its own among its
-// requests. The links shared are kept (Shared). Every call is logged.
+// another; those that have not logged in here are the ones to invite. The app requests sent are
+// kept until deleted: each receiver finds its own among its requests. The links shared are kept
+// (Shared). Every call is logged.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -42,6 +43,9 @@ namespace Facebook
 		}
 
 		static int last_id;
+
+		/// <summary>The test users that have logged in to the app here: the others can be invited.</summary>
+		static readonly HashSet<string> LoggedIn = new HashSet<string>();
 
 		/// <summary>The app requests sent and not deleted, one a receiver, as the Graph API lists them.</summary>
 		static readonly List<Dictionary<string, object>> Requests = new List<Dictionary<string, object>>();
@@ -84,6 +88,7 @@ namespace Facebook
 			if (permissions != null)
 				granted.AddRange(permissions.Except(granted).ToList());
 			AccessToken.CurrentAccessToken = new AccessToken("local-test-token-" + test_user, test_user, DateTime.Now.AddDays(60), granted);
+			LoggedIn.Add(test_user);
 			Debug.Log("Facebook: login (" + kind + ": " + string.Join(",", granted) + ") as the local test user " + test_user);
 			var token = new Dictionary<string, object>();
 			token["user_id"] = test_user;
@@ -99,8 +104,9 @@ namespace Facebook
 
 		/// <summary>
 		/// "me" gives the test user's id and name; "me/friends" the other test users;
-		/// "me/apprequests" the requests sent to the test user; any other "me/..." edge (invitable
-		/// friends, feed) an empty "data" list; a DELETE succeeds and deletes the request of that id.
+		/// "me/invitable_friends" the other test users that have not logged in to the app here;
+		/// "me/apprequests" the requests sent to the test user; any other "me/..." edge (feed) an
+		/// empty "data" list; a DELETE succeeds and deletes the request of that id.
 		/// Other paths, and any call while logged out, answer with an error.
 		/// </summary>
 		public static void API(string query, HttpMethod method, FacebookDelegate<IGraphResult> callback, IDictionary<string, string> formData = null)
@@ -121,11 +127,11 @@ namespace Facebook
 				res["id"] = AccessToken.CurrentAccessToken.UserId;
 				res["name"] = TestUsers.TryGetValue(AccessToken.CurrentAccessToken.UserId, out string name) ? name : TEST_USER_NAME;
 			}
-			else if (path == "me/friends")
+			else if (path == "me/friends" || path == "me/invitable_friends")
 			{
 				var friends = new List<object>();
 				foreach (var u in TestUsers)
-					if (u.Key != AccessToken.CurrentAccessToken.UserId)
+					if (u.Key != AccessToken.CurrentAccessToken.UserId && (path == "me/friends" || !LoggedIn.Contains(u.Key)))
 						friends.Add(new Dictionary<string, object> { { "id", u.Key }, { "name", u.Value } });
 				res["data"] = friends;
 			}
