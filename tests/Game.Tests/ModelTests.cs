@@ -327,4 +327,20 @@ public class ModelTests : IDisposable
 		Assert.Equal(15, p.xp);
 		Assert.Null(EngineLoop.LastException);
 	}
+
+	[Fact]
+	public void AFriendIsAskedInsteadOfCrystalsForAtMostFiveCrystalsThreeTimesADay()
+	{
+		FriendBuyRequest asks = MainGame.player.friend_buy_request;
+		int now = GJCommon.current_timestamp;
+		Assert.False(asks.CanShowFriendRequest(FriendBuyRequest.MAX_REQUEST_CRI + 1));
+		Assert.True(asks.CanShowFriendRequest(FriendBuyRequest.MAX_REQUEST_CRI));
+		asks.FromGJCode((now - 100) + "&" + (now - 10) + "&" + FriendBuyRequest.MAX_DAY_REQUEST);
+		Assert.False(asks.CanShowFriendRequest(1));
+		// A day after the day's first request the count starts again; it is kept in the save.
+		asks.FromGJCode((now - 86400) + "&" + (now - 10) + "&" + FriendBuyRequest.MAX_DAY_REQUEST);
+		Assert.True(asks.CanShowFriendRequest(1));
+		Assert.Equal(0, asks.day_request_count);
+		Assert.Equal(asks.ToGJCode(), Player.Decode(MainGame.player.Encode()).friend_buy_request.ToGJCode());
+	}
 }
