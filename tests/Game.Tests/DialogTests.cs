@@ -29,14 +29,7 @@ public class DialogTests : IClassFixture<GameOnDevice<DialogTests>>, IDisposable
 	/// <summary>What a failed test left: an open dialog is closed, a placing cancelled.</summary>
 	public static void BackToMainScreen()
 	{
-		foreach (BigDialog d in new BigDialog[] { GameShop.me, InventoryDialog.me, MarketDialog.me })
-		{
-			if (d == null)
-				continue;
-			WaitForAnimation(d.scene);
-			d.Close();
-			WaitForAnimation(d.scene);
-		}
+		CloseDialogs(GameShop.me, InventoryDialog.me, MarketDialog.me);
 		if (MainGame.building_object != null)
 			MainGame.me.CancelBuilding();
 		StartProgram.Frames(5);

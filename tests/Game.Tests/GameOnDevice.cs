@@ -157,6 +157,20 @@ public static class Play
 		FramesUntil(() => !scene.is_animating_window, 120, scene.scene_name + " animation");
 	}
 
+	/// <summary>Closes those of the dialogs that are on screen, each once its animation is over.</summary>
+	public static void CloseDialogs(params BigDialog[] dialogs)
+	{
+		foreach (BigDialog d in dialogs)
+		{
+			SOLRADORScene scene = d != null ? d.scene : null;
+			if (scene == null || !OnScreen(scene.scene_name).Contains(scene))
+				continue;
+			WaitForAnimation(scene);
+			d.Close();
+			WaitForAnimation(scene);
+		}
+	}
+
 	public static string Text(SOLRADORScene scene, string element)
 	{
 		return scene.GetElementByName(element).txt.text;

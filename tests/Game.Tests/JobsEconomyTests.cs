@@ -44,15 +44,7 @@ public class JobsEconomyTests : IClassFixture<GameOnDevice<JobsEconomyTests>>, I
 	/// <summary>What a failed test left: open windows and hints are closed.</summary>
 	public static void BackToMainScreen()
 	{
-		foreach (BigDialog d in new BigDialog[] { OrdersWindow.me, MarketDialog.me, CastleBook.me })
-		{
-			SOLRADORScene scene = d != null ? d.scene : null;
-			if (scene == null || !OnScreen(scene.scene_name).Contains(scene))
-				continue;
-			WaitForAnimation(scene);
-			d.Close();
-			WaitForAnimation(scene);
-		}
+		CloseDialogs(OrdersWindow.me, MarketDialog.me, CastleBook.me);
 		if (SimpleWindow.me != null)
 			SimpleWindow.me.OnClosePressed();
 		if (SideFairyBubble.me != null)

@@ -56,14 +56,7 @@ public class JobsServerTests : IClassFixture<GameOnDevice<JobsServerTests>>, IDi
 		// message shown over a dialog after it.
 		for (int i = 0; i < 3; i++)
 		{
-			foreach (BigDialog d in new BigDialog[] { SpecialOfferDialog.me, BankWindowNew.me, SocialWindow.me, QuestCompleteDialog.me })
-			{
-				if (d == null || d.scene == null)
-					continue;
-				WaitForAnimation(d.scene);
-				d.Close();
-				WaitForAnimation(d.scene);
-			}
+			CloseDialogs(SpecialOfferDialog.me, BankWindowNew.me, SocialWindow.me, QuestCompleteDialog.me);
 			if (SimpleWindow.me != null)
 				SimpleWindow.me.OnClosePressed();
 			StartProgram.Frames(10);
