@@ -1908,9 +1908,7 @@ public class MainGame : GJGameEngine {
 	}
 
 	/// <summary>
-	/// Packs a dotted version into a float: major * 10 + minor / 10 + patch / 10000. "1.2.3"
-	/// becomes 10.2003 and "1.5" becomes 10.5. A fourth part is ignored. Any other count logs and
-	/// returns 0, and a non-numeric part makes float.Parse throw.
+	/// A version's gift, in its window: taking it pays it.
 	/// </summary>
 	static void ShowVersionReward (OneVersionRewData r)
 	{
@@ -1918,6 +1916,11 @@ public class MainGame : GJGameEngine {
 		SimpleWindow.me.SetGameRes (r.rew, GJL.L (r.txt));
 	}
 
+	/// <summary>
+	/// Packs a dotted version into a float: major * 10 + minor / 10 + patch / 10000. "1.2.3"
+	/// becomes 10.2003 and "1.5" becomes 10.5. A fourth part is ignored. Any other count logs and
+	/// returns 0, and a non-numeric part makes float.Parse throw.
+	/// </summary>
 	public static float VersionToFloat (string v)
 	{
 		if (v == null)
