@@ -66,6 +66,5 @@ public class CharBuilder : CharWonderer
 			Vector2 d = to.normalized * step;
 			MoveTo(x + d.x, y + d.y);
 		}
-		UpdateSpriteCoords();
 	}
 }

@@ -98,12 +98,5 @@ public class CharWonderer : CityObject
 			Vector2 d = to.normalized * step;
 			MoveTo(x + d.x, y + d.y);
 		}
-		UpdateSpriteCoords();
-	}
-
-	protected virtual void UpdateSpriteCoords()
-	{
-		if (spr.Count > 0)
-			MoveSprite(GetGraphicCoords());
 	}
 }
