@@ -16,5 +16,6 @@ public partial class DropObject
 		drop_object_type = type;
 		dropped_time = GJCommon.ticks_in_seconds;
 		pickup_time = AUTOPICKUP_TIME;
+		types.Add(GEOT.T_DO_COLLECTABLE);
 	}
 }
