@@ -101,15 +101,15 @@ public static class StartProgram
 	{
 		Screen.SetSize(SCREEN_W, SCREEN_H);
 		Camera("Movable Items Camera", ~(1 << 10), 0).tag = "MainCamera";
-		Camera("GUI Camera", 1 << 10, 10);
-		Camera("GUI Particles Camera (no retina scale)", 1 << 11, 11);
+		Camera("GUI Camera", (1 << 10) | (1 << 9), 10);
+		Camera("GUI Particles Camera (no retina scale)", 1 << 8, 11).layer = 8;
 		Camera("Weather Camera", 1 << 12, 5);
 		Square("Black Plane Build Dimmer");
 
 		var main = new GameObject("Main Game");
 		main.SetActive(false);
 		var game = main.AddComponent<MainGame>();
-		game.gui_camera = GameObject.Find("GUI Camera").GetComponent<Camera>();
+		game.gui_camera = GameObject.Find("GUI Particles Camera (no retina scale)").GetComponent<Camera>();
 		game.black_square = Square("Black Square");
 		game.black_square2 = Square("Black Square 2");
 		game.white_square = Square("White Square");
@@ -251,8 +251,8 @@ public static class StartProgram
 
 	/// <summary>
 	/// The renderer's stand-in: the GUI scenes on screen by name, then each shown sprite, text and
-	/// picture that lies on screen, with its screen rectangle [x y w h] (origin bottom left),
-	/// front-most first.
+	/// picture that lies on screen, with its screen rectangle [x y w h] (origin bottom left), and
+	/// each playing particle system, with its screen point [x y], front-most first.
 	/// </summary>
 	public static string Screenshot()
 	{
@@ -292,6 +292,12 @@ public static class StartProgram
 				if (!t.enabled || (ren != null && !ren.enabled) || t.Collection == null)
 					continue;
 				Add(go, cam, "map " + t.spriteName, t.GetWorldRect());
+			}
+			foreach (ParticleSystem ps in go.GetComponents<ParticleSystem>())
+			{
+				Vector3 p = cam.WorldToScreenPoint(go.transform.position);
+				if (ps.isPlaying && p.x >= 0 && p.y >= 0 && p.x < Screen.width && p.y < Screen.height)
+					items.Add(new KeyValuePair<float, string>(go.transform.position.z - cam.depth * 10000, string.Format("particles [{0:0} {1:0}] ({2})", p.x, p.y, go.name)));
 			}
 			MeshRenderer mr = drawn ? null : go.GetComponent<MeshRenderer>();
 			if (mr != null && mr.enabled && go.GetComponent<MeshFilter>() != null && mr.sharedMaterial != null

@@ -61,7 +61,7 @@ public class Birds : GJParticleSystem
         }
     }
 
-    public new static void Create()
+    public static void Create()
     {
         new Birds();
     }

@@ -39,7 +39,7 @@ public class Clouds : GJParticleSystem
         me = this;
     }
 
-    public new static void Create()
+    public static void Create()
     {
         if (!GlobalPrefs.clouds) return;
         cloud_prefab = UnityEngine.Resources.Load("Clouds/FK_cloud_1") as GameObject;

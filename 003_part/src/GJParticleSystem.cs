@@ -29,11 +29,14 @@ public class GJParticleSystem
 	protected static List<GJParticleSystem> systems = new List<GJParticleSystem>();
 
 	/// <summary>
-	/// max_particles ex2D sprites showing sprite_name (the GUI sprite prefab).
+	/// max_particles ex2D sprites showing sprite_name (the GUI sprite prefab), on the layer of the
+	/// GUI particles camera (MainGame.gui_camera), which draws screen coordinates.
 	/// </summary>
 	public GJParticleSystem(int max_particles, string sprite_name)
 		: this(max_particles, MainGame.me.ex2d_sprite_prefab.gameObject, sprite_name)
 	{
+		foreach (GJParticle p in particles)
+			p.go.layer = MainGame.me.gui_camera.gameObject.layer;
 	}
 
 	public GJParticleSystem(int max_particles, GameObject prefab)
@@ -48,10 +51,6 @@ public class GJParticleSystem
 		for (int i = 0; i < max_particles; i++)
 			particles.Add(new GJParticle(prefab, sprite_name, 0, 0, 0));
 		systems.Add(this);
-	}
-
-	public static void Create()
-	{
 	}
 
 	/// <summary>

@@ -1,5 +1,6 @@
 // Stand-in for the Unity engine's particle components (legacy ParticleEmitter/Animator and
-// ParticleSystem): settings holders; emitting keeps a count, nothing is simulated or drawn.
+// ParticleSystem): settings holders; a ParticleSystem set to play on awake plays once made; emitting
+// keeps a count, nothing is simulated or drawn.
 namespace UnityEngine
 {
 	public struct Particle
@@ -90,6 +91,7 @@ namespace UnityEngine
 		public void Simulate(float t) { }
 		public void Simulate(float t, bool withChildren) { }
 		public void Simulate(float t, bool withChildren, bool restart) { }
+		internal override void OnAttached() { m_Playing = playOnAwake; }
 		System.Collections.Generic.IEnumerable<ParticleSystem> Children()
 		{
 			foreach (Component c in GetComponentsInChildren(typeof(ParticleSystem), true)) if (!ReferenceEquals(c, this)) yield return (ParticleSystem)c;
