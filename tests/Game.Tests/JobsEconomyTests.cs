@@ -90,8 +90,14 @@ public class JobsEconomyTests : IClassFixture<GameOnDevice<JobsEconomyTests>>, I
 		Assert.Equal(cri - 1, p.resources.cri);
 		FramesUntil(() => bakery.product_is_ready && CityObjectHint.scene == null, 60, "order ready");
 
-		// The ready bubble's tap collects: the drops fly and the order's yield lands.
+		// The ready bubble's tap collects: the drops fall; a tap on the coins takes them at once
+		// (before their self-pickup), and the order's yield lands.
 		TapBuilding(bakery);
+		StartProgram.Frames(40);
+		string drop = StartProgram.Screenshot().Split('\n').First(l => l.StartsWith("sprite drop_coins"));
+		int[] r = drop.Substring(drop.IndexOf('[') + 1, drop.IndexOf(']') - drop.IndexOf('[') - 1).Split(' ').Select(int.Parse).ToArray();
+		TapAt(new Vector2(r[0] + r[2] / 2, r[1] + r[3] / 2));
+		Assert.Equal(coins + 10, p.coins);
 		DropsLand();
 		Assert.False(bakery.product_is_ready);
 		Assert.Equal(coins + 10, p.coins);

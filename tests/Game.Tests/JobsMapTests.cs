@@ -115,10 +115,16 @@ public class JobsMapTests
 		return x >= b.x && x < b.x + b.size_x && y >= b.y && y < b.y + b.size_y;
 	}
 
+	/// <summary>The first item of the screen listing that starts with what.</summary>
+	static string Listed(string what)
+	{
+		return StartProgram.Screenshot().Split('\n').First(l => l.StartsWith(what));
+	}
+
 	/// <summary>A tap at the screen centre of the first item of the screen listing that starts with what.</summary>
 	static void TapListed(string what)
 	{
-		string line = StartProgram.Screenshot().Split('\n').First(l => l.StartsWith(what));
+		string line = Listed(what);
 		int[] r = line.Substring(line.IndexOf('[') + 1, line.IndexOf(']') - line.IndexOf('[') - 1)
 			.Split(' ').Select(int.Parse).ToArray();
 		TapAt(new Vector2(r[0] + r[2] / 2, r[1] + r[3] / 2));
@@ -321,14 +327,17 @@ public class JobsMapTests
 		Assert.Equal(cri - price, MainGame.player.resources.cri);
 		Assert.Equal(10, house.GetBuildLeftTime());
 
-		// The scaffolding shows; the builder walks from the castle to it.
+		// The scaffolding shows; the builder walks from the castle to it, on screen, and works there.
 		FramesUntil(() => BuildCOWindow.me == null && !OnScreen("build_co").Any() && !OnScreen("sp_bubble_1").Any(), 60, "build window and bubble closed");
 		Assert.Contains("map house_build ", StartProgram.Screenshot());
 		CharBuilder builder = map.map_moving_objs.OfType<CharBuilder>().Single();
 		Vector2 goal = new Vector2(house.x + house.size_x, house.y);
 		float far = (new Vector2(builder.x, builder.y) - goal).magnitude;
+		string walking = Listed("map builder_");
 		StartProgram.Frames(30);
 		Assert.True((new Vector2(builder.x, builder.y) - goal).magnitude < far);
+		Assert.NotEqual(walking, Listed("map builder_"));
+		FramesUntil(() => StartProgram.Screenshot().Contains("map builder_work "), 150, "builder at work");
 		Assert.True(house.build_is_in_progress);
 
 		// The hint's crystal button finishes it at once: the next phase, its reward.
@@ -413,9 +422,8 @@ public class JobsMapTests
 	public static void LifeOverTheTown()
 	{
 		PlayerMap map = MainGame.player.GetCurrentMap();
-		var systems = (List<GJParticleSystem>)typeof(GJParticleSystem).GetField("systems", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null);
-		GJParticle bird = systems.OfType<Birds>().Last().particles.First();
-		Vector3 bird_was = bird.transform.position;
+		Func<string> birds = () => string.Join("\n", StartProgram.Screenshot().Split('\n').Where(l => l.StartsWith("sprite bird_") || l.StartsWith("sprite seagull_")));
+		string birds_were = birds();
 
 		// The village hall's townsman comes out (a few times in 500 frames: the frames are run
 		// unpaced until he is there) and walks.
@@ -424,9 +432,11 @@ public class JobsMapTests
 		FramesUntil(() => map.map_moving_objs.Any(o => o.GetType() == typeof(CharWonderer)), 5, "townsman");
 		CityObject walker = map.map_moving_objs.First(o => o.GetType() == typeof(CharWonderer));
 		Vector2 was = new Vector2(walker.x, walker.y);
+		string listed = Listed("map walker_");
 		StartProgram.Frames(30);
 		Assert.NotEqual(was, new Vector2(walker.x, walker.y));
-		Assert.NotEqual(bird_was, bird.transform.position);
+		Assert.NotEqual(listed, Listed("map walker_"));
+		Assert.NotEqual(birds_were, birds());
 
 		// A tutorial arrow on a building brings the fairy, which circles it.
 		CityObject hall = map.map_pophouse.Single();
@@ -435,13 +445,16 @@ public class JobsMapTests
 		Vector2 centre = new Vector2(hall.bubble_pos.x, hall.bubble_pos.y + Fairy.ORBITING_Y_SHIFT);
 		FieldInfo pos = typeof(Fairy).GetField("pos", BindingFlags.Instance | BindingFlags.NonPublic);
 		var seen = new List<Vector2>();
+		var seen_listed = new List<string>();
 		for (int i = 0; i < 6; i++)
 		{
 			StartProgram.Frames(10);
 			seen.Add((Vector2)pos.GetValue(Fairy.me));
+			seen_listed.Add(StartProgram.Screenshot().Split('\n').Single(l => l.EndsWith("(Fairy Particle(Clone))")));
 		}
 		Assert.All(seen, p => Assert.True((p - centre).magnitude <= 90.5f));
 		Assert.True(seen.Distinct().Count() > 3);
+		Assert.True(seen_listed.Distinct().Count() > 3);
 		Assert.Null(EngineLoop.LastException);
 	}
 }
