@@ -80,10 +80,10 @@ public class DailyBonusData
     public virtual GameRes GetCurDayBonuses()
     {
         int dnext = day_in_week;
-        if (dnext >= daily_bonuses.Count)
+        if (dnext > daily_bonuses.Count)
         {
             UnityEngine.Debug.Log(RuntimeServices.op_Addition("No prize for dat n = ", (object)dnext));
-            dnext = daily_bonuses.Count - 2;
+            dnext = daily_bonuses.Count;
         }
         
         // day_in_week is 1-based, so the list index is one less.

@@ -627,8 +627,10 @@ public class Player
 		foreach (ItemsCount ic in res.items)
 		{
 			quests.CheckQuestObjective(QuestObjective.ACT_SPEND_ITEM, ic.getItemId(), ic.count);
-			for (int i = 0; i < ic.count; i++)
-				items_time.RemoveItemTime(ic.getItemId());
+			GameItem it = ic.GetItem();
+			if (it != null && it.life_time > 0)
+				for (int i = 0; i < ic.count; i++)
+					items_time.RemoveItemTime(ic.getItemId());
 		}
 	}
 

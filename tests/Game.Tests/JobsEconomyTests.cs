@@ -34,7 +34,7 @@ public class JobsEconomyTests : IClassFixture<GameOnDevice<JobsEconomyTests>>, I
 	public void CastleBookCollectsTaxUpgradesStorageAndTheCastleQuestUpgradesTheCastle() { town.Run(nameof(CastleBookAndUpgrade)); }
 
 	[Fact]
-	public void MarketBubbleCountsOrdersRefreshChargesACrystalAndALackingSaleIsRefused() { town.Run(nameof(Market)); }
+	public void MarketBubbleCountsOrdersRefreshChargesACrystalALackingSaleIsRefusedAndAFullStorageAsks() { town.Run(nameof(Market)); }
 
 	[Fact]
 	public void APlacingShortOfCoinsBuysThemWithCrystalsAndACrystalPriceIsPaidOnceConfirmed() { town.Run(nameof(CrystalSpend)); }
@@ -289,6 +289,19 @@ public class JobsEconomyTests : IClassFixture<GameOnDevice<JobsEconomyTests>>, I
 		Tap(MarketDialog.me.scene.GetElementByName("btn_refresh"));
 		Assert.Equal(cri - market.data.market_refresh_price.cri, p.resources.cri);
 		Assert.NotEqual(refreshed, market.refresh_time);
+
+		// A sale paid in food into a full storage asks first.
+		MarketOrderPrice wheat = MainGame.game_data.market_orders.First(o => o.price.food > 0);
+		foreach (MarketOrder o in market.orders_list)
+			o.SetOrder(wheat);
+		p.resources.AddItem(wheat.item_id, wheat.max_count);
+		int held = p.resources.GetItemsCount(wheat.item_id);
+		p.food = p.GetCurStorageCapacity().food;
+		StartProgram.Frames(2);
+		Tap(OnScreen("marketplace_item_").First(t => t.GetElementByName("button").visible).GetElementByName("button"));
+		FramesUntil(() => GetOverStorageDlg.shown && !Scene("delete_co_dlg").is_animating_window, 60, "storage full");
+		Tap(Scene("delete_co_dlg").GetElementByName("button_no"));
+		Assert.True(p.resources.GetItemsCount(wheat.item_id) < held);   // "take anyway" sells
 	}
 
 	/// <summary>A building bought as the shop buys it, OK tapped where it comes.</summary>

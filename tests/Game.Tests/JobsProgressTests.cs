@@ -146,6 +146,8 @@ public class JobsProgressTests
 		p.quests.CheckQuestObjective(QuestObjective.ACT_FINISH_BUILD, 101);
 		SOLRADORScene ach = Shown("achievement_new");
 		Assert.Equal("Builder", Text(ach, "txt2"));
+		Assert.Equal("1", Text(ach, "txt_ic_1"));         // the grade's reward, paid
+		Assert.Equal(cri + 1 + 1, p.cri);
 		Assert.Equal(1, GooglePlayGames.PlayGamesPlatform.Instance.Steps["ach_builder"]);
 		Assert.Null(EngineLoop.LastException);
 	}
@@ -180,8 +182,13 @@ public class JobsProgressTests
 		p.AddRes(new GameRes(12, 1));
 		Tap(GameGUI.scene_main.GetElementByName("chest"));
 		Shown("collection");
+		System.IO.TextWriter console = Debug.Output;
+		Debug.Output = new System.IO.StringWriter();
 		Tap(OnScreen("collection_obj_").Single().GetElementByName("btn_exchange"));
 		FramesUntil(() => p.coins == coins + 100, 300, "the set's reward");
+		string log = Debug.Output.ToString();
+		Debug.Output = console;
+		Assert.DoesNotContain("Couldn't find item time", log);
 		Assert.Equal(cri + 2, p.cri);
 		foreach (int item in new[] { 11, 12, 13 })
 			Assert.Equal(0, p.resources.GetItemsCount(item));
@@ -244,6 +251,7 @@ public class JobsProgressTests
 		Assert.Equal(cri, p.cri);
 		int free = p.unistorage.GetIntValueOrDefault("free_spins", 0);
 		Assert.True(free > 0);
+		Assert.StartsWith("Free spins: " + free + "/", Text(OnScreen("fortune_wheel").Single(), "txt_tape"));
 		SpinAndWaitForThePrize(OnScreen("fortune_wheel").Single());
 		Assert.Equal(cri, p.cri);
 		Assert.Equal(free - 1, p.unistorage.GetIntValueOrDefault("free_spins", 0));
@@ -321,10 +329,11 @@ public class JobsProgressTests
 		offer.item_num.Add(1);
 		offer.GiveReward(p);
 
-		// Level 2 with the tutorial over and the day's free spin used; then a day goes by.
+		// Level 2 on a fourth day in a row, the tutorial over and the day's free spin used; then a day goes by.
 		p.xp = 30;
 		p.tutorial_active = false;
 		p.unistorage.SetValue("free_spins", "0");
+		p.days_in_row = 4;
 		p.last_day_bonus_time -= 86400;
 		StartProgram.Run("quit");
 	}
@@ -335,7 +344,7 @@ public class JobsProgressTests
 		Start();
 		Player p = MainGame.player;
 		Assert.Equal(2, p.level);
-		Assert.Equal(2, p.days_in_row);
+		Assert.Equal(5, p.days_in_row);
 		Assert.Equal(1, p.unistorage.GetIntValueOrDefault("free_spins", 0));
 		int coins = p.coins, cri = p.cri;
 
@@ -346,10 +355,10 @@ public class JobsProgressTests
 		Assert.Equal("100", Text(deposit, "item_name"));
 		Tap(deposit.GetElementByName("button"));
 
-		// The daily bonus of day 2 follows; its button takes it.
+		// The daily bonus of day 5 (its own prize) follows; its button takes it.
 		SOLRADORScene bonus = Shown("daily_bonus");
-		Assert.Equal("Day 2", Text(bonus, "txt"));
-		Assert.Equal("+40 Coins", Text(bonus, "txt_ic_1"));
+		Assert.Equal("Day 5", Text(bonus, "txt"));
+		Assert.Equal("+100 Coins", Text(bonus, "txt_ic_1"));
 		Tap(bonus.GetElementByName("btn_take"));
 		// (A preset's banner may show next: it is closed, so that the drops are picked up.)
 		FramesUntil(() =>
@@ -357,7 +366,7 @@ public class JobsProgressTests
 			SOLRADORScene banner = OnScreen("banner").FirstOrDefault(s => !s.is_animating_window);
 			if (banner != null)
 				Tap(banner.GetElementByName("close"));
-			return p.coins == coins + 40 && p.cri == cri + 100;
+			return p.coins == coins + 100 && p.cri == cri + 100;
 		}, 900, "the bonus and the deposit's crystals");
 		Assert.Equal(200, DepCrystal.cri_deposit.Single().total);
 		Assert.Null(EngineLoop.LastException);
@@ -373,7 +382,7 @@ public class JobsProgressTests
 		StartProgram.Frames(150);
 		Assert.Empty(OnScreen("daily_bonus"));
 		Assert.Empty(OnScreen("simple_window"));
-		Assert.Equal(2, p.days_in_row);
+		Assert.Equal(5, p.days_in_row);
 		Assert.Equal(200, DepCrystal.cri_deposit.Single().total);
 		Assert.Equal(coins, p.coins);
 		Assert.Equal(cri, p.cri);

@@ -89,10 +89,17 @@ public class JobsServerTests : IClassFixture<GameOnDevice<JobsServerTests>>, IDi
 
 	public static void Bank()
 	{
+		// The bank's first opening runs its tutorial script.
+		MainGame.player.bank_tutorial = 0;
+		TextWriter console = Debug.Output;
+		Debug.Output = new StringWriter();
 		Tap(GameGUI.scene_main.GetElementByName("btn_cri"));
 		FramesUntil(() => BankWindowNew.me != null, 60, "bank");
 		SOLRADORScene bank = BankWindowNew.me.scene;
 		WaitForAnimation(bank);
+		string log = Debug.Output.ToString();
+		Debug.Output = console;
+		Assert.Contains("script 500481 done", log);
 
 		// The crystal tab: the packs of the products file, priced from the server's payment list.
 		List<AtomDonatePrice> cri = MainGame.prices.cri_price;
@@ -300,6 +307,7 @@ public class JobsServerTests : IClassFixture<GameOnDevice<JobsServerTests>>, IDi
 			WaitForAnimation(dlg);
 			Assert.Equal((a_xp + 10).ToString(), Text(dlg, "remote_xp"));
 			Assert.Equal("0", Text(dlg, "local_xp"));
+			Assert.Equal("Level 1", Text(dlg, "local_cri"));
 			// Local: the player keeps its own game and takes the link over.
 			string b_id = p.unique_id;
 			Tap(dlg.GetElementByName("button_local"));

@@ -59,6 +59,8 @@ public class JobsSocialTests : IClassFixture<GameOnDevice<JobsSocialTests>>
 		// 10 tokens is a reward threshold.
 		Tap(lb.GetElementByName("btn_3"));
 		FramesUntil(() => boards.cur_state == Leaderboards.ST_OK, 300, "board idle");
+		Assert.Equal("Orders", Text(lb, "txt_header"));
+		Assert.EndsWith("Your score: 0", Text(lb, "descr"));
 		SOLRADORScene coins_order = OnScreen("leaderboard_order_").Single(s => s.visible && Text(s, "txt_name") == GJL.L("RES_COINS"));
 		int coins = p.coins;
 		Tap(coins_order.GetElementByName("button"));
