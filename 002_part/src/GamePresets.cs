@@ -582,11 +582,6 @@ public class GamePresets{
         return GJL.L(GameGUI.FormatTime(time_left+1)); //+1 чтобы красиво проигрывало 
     }
     /// <summary>
-    /// Retries every 10 while the player is below level 2, then polls every 5. Polling stops once
-    /// no live give-quest preset remains. A quest is added only if it is not active, not complete
-    /// and not IsQuestExp.
-    /// </summary>
-    /// <summary>
     /// Shows the rate-us window of the newest live rate preset once per preset (kept in the
     /// player's unistorage), when the player's screen is free; otherwise it tries again later.
     /// </summary>
@@ -608,6 +603,11 @@ public class GamePresets{
         WindowStacker.OpenWindow(new CallableAction(delegate { RateUs.ShowRateUs(preset); }));
     }
 
+    /// <summary>
+    /// Retries every 10 while the player is below level 2, then polls every 5. Polling stops once
+    /// no live give-quest preset remains. A quest is added only if it is not active, not complete
+    /// and not IsQuestExp.
+    /// </summary>
     public static void TryGiveQuest(){
         
         var presets = MainGame.game_data.GetAllLivePresetOfType(PRESET_TYPE_GIVEQUEST);
