@@ -122,6 +122,8 @@ public class AtomDonatePrice {
             MainGame.player.offers_bougt_list.Add(obj_offer.id + string.Empty);
             MainGame.player.triggers.CheckGameTrigger(GameTrigger.TR_OFFER_BOUGHT, obj_offer.id);
             MainGame.player.SetDirty();
+            if (!obj_offer.balance_offer)
+                RefFactory.BuyOffer(so.id);
         }
 
         MainGame.billing.ConfirmPayment(prod_id, paymentId);

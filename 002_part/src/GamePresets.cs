@@ -837,11 +837,11 @@ public class GamePresets{
 
     /// <summary>
     /// Shows the first banner not shown yet whose icon has loaded and whose triggers are on, when
-    /// the screen is free and the banner delay has passed. Idle banners wait for an idle time that
+    /// the screen is free (no window open or queued) and the banner delay has passed. Idle banners wait for an idle time that
     /// nothing counts here, so they are passed over.
     /// </summary>
     public static void TryShowBanner() {
-        if (!ReadyToShowBanner() || WindowStacker.opened || GameScriptEngine.running.Count > 0) return;
+        if (!ReadyToShowBanner() || WindowStacker.opened || SOLRADOREngine.IsModal() || GameScriptEngine.running.Count > 0) return;
         foreach (GamePresets b in BRISATRO.GetArray(banners)) {
             if (b == null || b.baner_was_shown || b.type == PRESET_TYPE_IDLEBANNER || b.type == PRESET_TYPE_IDLEOFFER) continue;
             if (!b.IsOk() || !b.BannerCheckLoaded()) continue;

@@ -189,7 +189,8 @@ public class Player
 		sb.Append(bank_tutorial); sb.Append(',');
 		sb.Append(bank_first_exit); sb.Append(',');
 		sb.Append(DepCrystal.ListToGJCode()); sb.Append(',');
-		sb.Append(friend_buy_request.ToGJCode()); sb.Append(';');
+		sb.Append(friend_buy_request.ToGJCode()); sb.Append(',');
+		sb.Append(SavedPreset.ListToGJCode()); sb.Append(';');
 		sb.Append(last_build_version.ToString(System.Globalization.CultureInfo.InvariantCulture)); sb.Append(';'); // 27
 		sb.Append(cur_level); sb.Append(';');                                      // 28
 		nb_quests.ToGJCode(sb);                                                    // 29: the rest
@@ -258,6 +259,7 @@ public class Player
 				DepCrystal.FromGJCodeToList(m[7]);
 			if (m.Length > 8)
 				p.friend_buy_request.FromGJCode(m[8]);
+			SavedPreset.FromGJCodeToList(m.Length > 9 ? m[9] : "~");
 			p.last_build_version = float.Parse(f[27], System.Globalization.CultureInfo.InvariantCulture);
 			p.cur_level = int.Parse(f[28]);
 			p.nb_quests.FromGJCode(string.Join(";", f, F_NB_QUESTS, f.Length - F_NB_QUESTS));
@@ -362,7 +364,8 @@ public class Player
 	/// <summary>
 	/// At start: on a new local day since the last one marked, the streak of days in a row goes on
 	/// (or starts again after a missed day; a new week every DAY_IN_ROW days), the fortune wheel's
-	/// free spins come back to the daily total, and the day's bonus is due.
+	/// free spins come back to the daily total, the day's videos ("shown_vo") count from 0 again,
+	/// and the day's bonus is due.
 	/// </summary>
 	public virtual void CheckNewDay()
 	{
@@ -386,6 +389,7 @@ public class Player
 			weeks_in_row++;
 		last_day_bonus_time = GJCommon.current_timestamp;
 		unistorage.SetValue("free_spins", unistorage.GetIntValueOrDefault("total_freespins", 1) + string.Empty);
+		unistorage.SetValue("shown_vo", "0");
 		MainGame.show_daily_bonus = true;
 		SetDirty();
 	}

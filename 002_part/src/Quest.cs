@@ -660,7 +660,7 @@ public class Quest
         return description.objectives[i].CheckObjective(progress[i]);
     }
 
-    private void DoneDonate(int obj_n)
+    public virtual void DoneDonate(int obj_n)
     {
         // Marks the objective with the IS_DONATED value in place of a count.
         progress[obj_n] = QuestObjective.IS_DONATED;

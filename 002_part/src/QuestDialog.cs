@@ -5,8 +5,9 @@ using UnityEngine;
 /// <summary>
 /// The quest window (scene "quest"): the quest's name, text and icon, one row ("quest_obj") per
 /// objective with its progress and a "find" button (QFind.OnHelp), the reward, and a bottom button
-/// that hands the quest in when it is completed by hand (expansion, castle upgrade). With the quest
-/// wheel on, "btn_prev"/"btn_next" step through the quests of the quest bar.
+/// that hands the quest in when it is completed by hand (expansion, castle upgrade). An unfinished
+/// objective with a price has a "btn_buy" that pays the price in its stead. With the quest wheel
+/// on, "btn_prev"/"btn_next" step through the quests of the quest bar.
 /// </summary>
 [Serializable]
 public class QuestDialog : BigDialog
@@ -115,12 +116,38 @@ public class QuestDialog : BigDialog
 
 		s.temp_id = n;
 		s.GetElementByName("txt").SetText(GJL.L(qo.text));
-		s.GetElementByName("txt_progress").SetText(Mathf.Min(pr.x, pr.y) + "/" + pr.y);
+		s.GetElementByName("txt_progress").SetText((done ? pr.y : Mathf.Min(pr.x, pr.y)) + "/" + pr.y);
 		if (qo.icon_tid != null && qo.icon_tid != string.Empty)
 			s.GetElementByName("icon").SetSprite(qo.icon_tid);
 		s.GetElementByName("done").visible = done;
 		s.GetElementByName("info").visible = !done;
 		s.AddListener("info", new CallableAction(delegate { OnFindPressed(n); }));
+		bool priced = !done && qo.price != null && !qo.price.IsResEmpty();
+		s.GetElementByName("btn_buy").visible = priced;
+		s.GetElementByName("txt_price").visible = priced;
+		if (priced)
+			s.GetElementByName("txt_price").SetText(GJL.CHAR_CRI + " " + qo.price.cri);
+		s.AddListener("btn_buy", new CallableAction(delegate { OnBuyPressed(n); }));
+	}
+
+	/// <summary>
+	/// An unfinished objective bought for its price: it counts as done (Quest.DoneDonate), and the
+	/// quest is handed in when that was its last objective.
+	/// </summary>
+	private void OnBuyPressed(int n)
+	{
+		if (!dialog_shown)
+			return;
+		Quest q = quest;
+		MainGame.player.SpendRes(new StatCriSpend("quest_" + q.id + "_" + n, 1), q.description.objectives[n].price, new CallableAction(delegate
+		{
+			q.DoneDonate(n);
+			MainGame.player.SetDirty();
+			if (q.is_manually_complete_quest)
+				Refresh();
+			else
+				TryToCompleteQuest();
+		}));
 	}
 
 	private void OnFindPressed(int n)

@@ -764,10 +764,11 @@ public partial class RefFactory
 		RefData rftype = MainGame.game_data.GetRefType(ref_type);
 		string hdr = (rftype.txt_title==string.Empty)?GJL.L("GIFT"):rftype.txt_title;
 		string txt = (rftype.txt_description==string.Empty)?GJL.L("DEEP_LINK_REW"):rftype.txt_description;
-		new SimpleWindow(hdr,txt,GJL.L("OK"), null, true,true,new CallableAction(() => GiveReward()));
-		
-		SimpleWindow.me.SetGameRes(reward,txt);
-		
+		WindowStacker.OpenWindow(new CallableAction(() =>
+		{
+			new SimpleWindow(hdr,txt,GJL.L("OK"), null, true,true,new CallableAction(() => GiveReward()));
+			SimpleWindow.me.SetGameRes(reward,txt);
+		}));
 	}
 	
 	public static void Ping()

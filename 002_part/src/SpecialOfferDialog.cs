@@ -4,9 +4,10 @@ using UnityEngine;
 
 /// <summary>
 /// A special offer (scene "special_offer"): its header and time left, and one "special_offer_item"
-/// card per product, ITEMS_INTERVAL apart. A product priced in crystals or coins is paid from the
-/// player's resources and given at once; a store product goes through the billing, which gives
-/// it when the payment comes back (AtomDonatePrice.GiveItToPlayerOnDialogClose); the video offer
+/// card per product not sold out, ITEMS_INTERVAL apart. A product priced in crystals or coins is
+/// paid from the player's resources and given at once; a store product goes through the billing,
+/// which gives it when the payment comes back (AtomDonatePrice.GiveItToPlayerOnDialogClose); either
+/// is reported to the server (RefFactory.BuyOffer), whose offer list counts it; the video offer
 /// plays a rewarded video and gives its drop when it was watched to the end. Opened from the
 /// bank, the bank opens again when this closes.
 /// </summary>
@@ -85,7 +86,7 @@ public class SpecialOfferDialog : BigDialog
 		for (int i = 0; i < offer.products.Count; i++)
 		{
 			SpecialOfferItem item = offer.products[i];
-			if (item == null)
+			if (item == null || item.use_count >= item.total_count)
 				continue;
 			DrawItem(item, shown - first);
 			shown++;
@@ -155,6 +156,8 @@ public class SpecialOfferDialog : BigDialog
 	{
 		item.GiveReward(MainGame.player);
 		item.use_count++;
+		if (!offer.balance_offer)
+			RefFactory.BuyOffer(item.id);
 		MainGame.player.offers_bougt_list.Add(offer.id + string.Empty);
 		MainGame.player.triggers.CheckGameTrigger(GameTrigger.TR_OFFER_BOUGHT, offer.id);
 		MainGame.player.SetDirty();

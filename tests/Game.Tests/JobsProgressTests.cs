@@ -71,6 +71,17 @@ public class JobsProgressTests
 		Tap(done.GetElementByName("btn_ok"));
 		FramesUntil(() => QuestCompleteDialog.me == null && QuestBar.icons.Any(i => i.quest.id == 2), 120, "the next quests on the bar");
 		Assert.DoesNotContain(QuestBar.icons, i => i.quest.id == 1);
+
+		// Quest 4's objective (two junks cleared) has a crystal price: its row's button pays it, and the quest is done.
+		TapAt(ScreenPoint(QuestBar.icons.Single(i => i.quest.id == 4).spr));
+		Shown("quest");
+		row = QuestDialog.me.GetItem(0);
+		Assert.Equal(GJL.CHAR_CRI + " 2", Text(row, "txt_price"));
+		int cri = p.cri;
+		Tap(row.GetElementByName("btn_buy"));
+		Assert.Equal(GJL.L("Q_CLEAR_JUNK"), Text(Shown("quest_complete"), "txt_name"));
+		Assert.True(p.quests.IsQuestComplete(4));
+		Assert.Equal(cri - 2, p.cri);
 		Assert.Null(EngineLoop.LastException);
 	}
 

@@ -347,18 +347,25 @@ public class JobsOffersTests
 	public void FreeCrystalsOpenTheOfferWallAndTheRewardItReportsIsCreditedOnce() { OnNewTown(nameof(OfferWall)); }
 
 	[Fact]
-	public void PresetBannerLeadsToTheBankWhoseTimedSaleDoublesItsPacks() { OnNewTown(nameof(BannerAndSale)); }
+	public void PresetBannerLeadsToTheBankWhoseTimedSaleDoublesItsPacks() { OnNewTown(nameof(BannerAndSale), nameof(SaleAfterARestart)); }
 
 	[Fact]
 	public void OneTimeOfferOpensWhenItsQuestStartsAndIsBoughtWithCrystals() { OnNewTown(nameof(OneTimeOffer)); }
 
 	[Fact]
-	public void VideoOfferPlaysThroughTheAdNetworkAndPaysItsRewardOnce() { OnNewTown(nameof(VideoOffer)); }
+	public void VideoOfferPlaysThroughTheAdNetworkAndPaysItsRewardOnce() { OnNewTown(nameof(VideoOffer), nameof(OffersTheNextDay)); }
 
-	static void OnNewTown(string step)
+	/// <summary>A step on a new player's town, then, when given, a step on the next start of the same device.</summary>
+	static void OnNewTown(string step, string next_start = null)
 	{
 		using (var town = new GameOnDevice<JobsOffersTests>())
+		{
 			town.Run(step);
+			if (next_start == null)
+				return;
+			using (var next = GameOnDevice<JobsOffersTests>.NotStarted())
+				next.Run(next_start, town.device_dir);
+		}
 	}
 
 	// The steps below run on the town's game, in its load context (GameOnDevice.Run).
@@ -422,7 +429,12 @@ public class JobsOffersTests
 		// for an hour of the player's time.
 		Assert.Empty(OnScreen("banner"));
 		EndTutorial();                               // no banner over the tutorial
+		RefFactory.ShowRefReward("invite", new GameRes(10, 0, 0, 0, 0, 0));
 		p.cur_level = 2;
+		SOLRADORScene reward = Shown("simple_window");
+		StartProgram.Frames(30);
+		Assert.Empty(OnScreen("banner"));            // nor over a reward window, until it is closed
+		Tap(reward.GetElementByName("button"));
 		SOLRADORScene banner = Shown("banner");
 		Tap(banner.GetElementByName("back"));
 		SOLRADORScene bank = Shown("bank_new");
@@ -441,6 +453,19 @@ public class JobsOffersTests
 		Tap(bank.GetElementByName("btn_1"));
 		CollectedUntil(() => p.resources.cri != had, 120, "the pack given");
 		Assert.Equal(had + (cri[1].count + cri[1].bonus) * 2, p.resources.cri);
+
+		// Ten minutes of the sale go by, then the player leaves.
+		SavedPreset.preset_start_time[SavedPreset.presets_id.IndexOf(sale.id)] -= 600;
+		StartProgram.Run("quit");
+	}
+
+	public static void SaleAfterARestart(string device_dir)
+	{
+		OnDevice(device_dir);
+		StartToMainScreen();
+		Tap(GameGUI.scene_main.GetElementByName("btn_cri"));
+		Shown("bank_new");
+		Assert.InRange(BankWindowNew.me.timer_preset.time_left_for_bank, 1, 3000);   // the sale goes on where it was
 	}
 
 	public static void OneTimeOffer()
@@ -484,5 +509,25 @@ public class JobsOffersTests
 		Assert.Equal(bread + 1, p.resources.GetItemsCount(1));
 		Assert.Equal(1, video.use_count);
 		Assert.Equal(1, p.unistorage.GetIntValueOrDefault("shown_vo", 0));
+
+		// Baker's basket, one to a player, bought for crystals; then the day's last videos are seen and a day goes by.
+		Tap(OnScreen("special_offer_item_").Single(s => Text(s, "txt_name") == "Baker's basket").GetElementByName("button"));
+		CollectedUntil(() => p.resources.GetItemsCount(1) == bread + 4, 120, "the basket given");
+		StartProgram.Frames(60);
+		FramesUntil(() => RefFactory.cur_state == RefFactory.OK, 300, "the purchase reported");
+		p.unistorage.SetValue("shown_vo", VideoOffers.MAX_DAILY_VIDEO_OFFERS.ToString());
+		p.last_day_bonus_time -= 86400;
+		StartProgram.Run("quit");
+	}
+
+	public static void OffersTheNextDay(string device_dir)
+	{
+		OnDevice(device_dir);
+		StartToMainScreen();
+		FramesUntil(() => RefFactory.exclusives_loaded, 300, "the server's offers");
+		SpecialOfferDialog.OpenSpecificOffer(3, -1);
+		Shown("special_offer");
+		// The server counts the basket bought, and the day's videos start again.
+		Assert.Equal(new[] { GJL.L("VIDEO_OFFER") }, OnScreen("special_offer_item_").Select(s => Text(s, "txt_name")));
 	}
 }

@@ -46,7 +46,7 @@ public class JobsStartSaveTests : IDisposable
 		public static object Run(string steps, params object[] args)
 		{
 			Assembly tests = new AppProcess().LoadFromAssemblyName(new AssemblyName("Game.Tests"));
-			// Its copy of this assembly starts a server of its own; the run uses the tests' one.
+			// Its copy of this assembly starts no server of its own (ServerSyncTests.StartServer); the run uses the tests' one.
 			string proxy = Environment.GetEnvironmentVariable("HTTP_PROXY");
 			System.Runtime.CompilerServices.RuntimeHelpers.RunModuleConstructor(tests.ManifestModule.ModuleHandle);
 			Environment.SetEnvironmentVariable("HTTP_PROXY", proxy);

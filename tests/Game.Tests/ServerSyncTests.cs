@@ -35,6 +35,10 @@ public class ServerSyncTests : IDisposable
 #pragma warning restore CA2255
 	internal static void StartServer()
 	{
+		// A device's load context (GameOnDevice) loads a copy of this assembly: the process keeps its one server.
+		if (AppDomain.CurrentDomain.GetData(nameof(ServerDir)) != null)
+			return;
+		AppDomain.CurrentDomain.SetData(nameof(ServerDir), ServerDir);
 		var probe = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
 		probe.Start();
 		int port = ((System.Net.IPEndPoint)probe.LocalEndpoint).Port;
