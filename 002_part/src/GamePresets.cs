@@ -582,11 +582,6 @@ public class GamePresets{
         return GJL.L(GameGUI.FormatTime(time_left+1)); //+1 чтобы красиво проигрывало 
     }
     /// <summary>
-    /// Retries every 10 while the player is below level 2, then polls every 5. Polling stops once
-    /// no live give-quest preset remains. A quest is added only if it is not active, not complete
-    /// and not IsQuestExp.
-    /// </summary>
-    /// <summary>
     /// Shows the rate-us window of the newest live rate preset once per preset (kept in the
     /// player's unistorage), when the player's screen is free; otherwise it tries again later.
     /// </summary>
@@ -608,6 +603,11 @@ public class GamePresets{
         WindowStacker.OpenWindow(new CallableAction(delegate { RateUs.ShowRateUs(preset); }));
     }
 
+    /// <summary>
+    /// Retries every 10 while the player is below level 2, then polls every 5. Polling stops once
+    /// no live give-quest preset remains. A quest is added only if it is not active, not complete
+    /// and not IsQuestExp.
+    /// </summary>
     public static void TryGiveQuest(){
         
         var presets = MainGame.game_data.GetAllLivePresetOfType(PRESET_TYPE_GIVEQUEST);
@@ -837,11 +837,11 @@ public class GamePresets{
 
     /// <summary>
     /// Shows the first banner not shown yet whose icon has loaded and whose triggers are on, when
-    /// the screen is free and the banner delay has passed. Idle banners wait for an idle time that
+    /// the screen is free (no window open or queued) and the banner delay has passed. Idle banners wait for an idle time that
     /// nothing counts here, so they are passed over.
     /// </summary>
     public static void TryShowBanner() {
-        if (!ReadyToShowBanner() || WindowStacker.opened || GameScriptEngine.running.Count > 0) return;
+        if (!ReadyToShowBanner() || WindowStacker.opened || SOLRADOREngine.IsModal() || GameScriptEngine.running.Count > 0) return;
         foreach (GamePresets b in BRISATRO.GetArray(banners)) {
             if (b == null || b.baner_was_shown || b.type == PRESET_TYPE_IDLEBANNER || b.type == PRESET_TYPE_IDLEOFFER) continue;
             if (!b.IsOk() || !b.BannerCheckLoaded()) continue;
