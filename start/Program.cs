@@ -26,6 +26,10 @@ public static class StartProgram
 		if (string.IsNullOrEmpty(data))
 			data = Path.Combine(Path.GetTempPath(), "game-device");
 		Application.SetPersistentDataPath(Path.Combine(data, "device"));
+		// Facebook's logins and app requests are kept with the server's data; GAME_LAUNCH_URI is the
+		// link the app is opened with (a deep link).
+		Facebook.FB.SetDataFolder(Path.Combine(data, "server"));
+		AndroidJavaObject.LaunchUri = Environment.GetEnvironmentVariable("GAME_LAUNCH_URI") ?? "";
 		if (Environment.GetEnvironmentVariable("GAME_SERVER") != "off")
 			StartServer(Path.Combine(data, "server"));
 		BuildScene();

@@ -345,7 +345,7 @@ public class FBRequest
 
 		MainGame.player.SerializeAndSave(false);		
 		
-		RefFactory.AcceptSocialRequestFB(request_id);
+		RefFactory.AcceptSocialRequestFB(request_id, sender_id);
 
 	}
 

@@ -5,11 +5,13 @@ using UnityEngine;
 /// <summary>
 /// Asks a Facebook friend for what the player lacks (scene "friend_buy_req"): the friend
 /// ("txt_name", "picture"), what is missing ("res_i_N"/"res_txt_N"), "btn_invite" which invites
-/// the friend and then gives what is missing and retries the spend, and "btn_cancel".
+/// the friend and then gives what is missing and retries the spend, and "btn_cancel". It opens
+/// over the window whose spend it covers, which stays open for the retried spend, as the buy
+/// bubble leaves it.
 /// </summary>
 public partial class FriendsBuyRequestDialog
 {
-	public FriendsBuyRequestDialog(StatCriSpend buy_d, GameRes res, Boo.Lang.ICallable listener, Vector2 pos) : base(true)
+	public FriendsBuyRequestDialog(StatCriSpend buy_d, GameRes res, Boo.Lang.ICallable listener, Vector2 pos) : base(false)
 	{
 		me = this;
 		visible = true;

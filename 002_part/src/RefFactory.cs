@@ -641,19 +641,21 @@ public partial class RefFactory
 	}
 
 	/// <summary>
-	/// Tells the server a friend's help request was accepted (/request/accept).
+	/// Tells the server a friend's help request was accepted (/request/accept); owner_id is the
+	/// friend who sent it, whose request check then finds it.
 	/// </summary>
-	public static void AcceptSocialRequestFB(string request_id)
+	public static void AcceptSocialRequestFB(string request_id, string owner_id)
 	{
 		if (cur_state != OK)
 		{
-			GJTimer.AddTimer(1, new CallableAction(() => AcceptSocialRequestFB(request_id)));
+			GJTimer.AddTimer(1, new CallableAction(() => AcceptSocialRequestFB(request_id, owner_id)));
 			return;
 		}
 		cur_state = WAIT_TO_ACCEPT_REQUEST;
 		var pl = new Dictionary<string,object>();
 		pl["requestId"] = request_id;
 		pl["socialId"] = GJSocial.fb_id;
+		pl["ownerId"] = owner_id;
 		ConstructRequest("/request/accept",pl);
 	}
 

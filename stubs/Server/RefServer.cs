@@ -2,8 +2,10 @@
 // {appId, userId, time, appVersion, payload, signature}; the answer is {code, msg, payload}.
 // register/login give a token; every other call must be signed md5(userId + time + token), or it
 // gets code 4 (RefFactory logs in again). What players put (storage buckets, scores, ref code
-// uses, gifts, links, requests, reports) is kept in DIR/state.json. The lists an operator would set
-// up (ref types, exclusives, presets, leaderboards, store prices) come from the lists/ files.
+// uses, gifts, links, requests, reports) is kept in DIR/state.json, where an operator also puts
+// the incomes it gives (Incomes: recipient to [{Id, Type, Msg, Items}]). The lists an operator
+// would set up (ref types, exclusives, presets, leaderboards, store prices) come from the lists/
+// files.
 //
 // Codes: 0 OK; 4 bad token; 5 wrong password (login); 7 no such player (login); 11 no such
 // leaderboard; 20 no such ref code; 21 own ref code; 22 a ref code was already used;
@@ -47,6 +49,8 @@ namespace Server
 		{
 			public string Id, Type, Msg, From;
 			public Dictionary<string, string> Attributes = new Dictionary<string, string>();
+			/// <summary>An item or resource income's items: item id or resource name to the count.</summary>
+			public Dictionary<string, int> Items = new Dictionary<string, int>();
 		}
 
 		class Score
@@ -67,6 +71,8 @@ namespace Server
 			public Dictionary<string, Dictionary<string, Score>> Boards = new Dictionary<string, Dictionary<string, Score>>();
 			/// <summary>Social request id to the social ids that accepted it.</summary>
 			public Dictionary<string, List<string>> Requests = new Dictionary<string, List<string>>();
+			/// <summary>Social request id to the social id of the friend who sent it.</summary>
+			public Dictionary<string, string> RequestOwners = new Dictionary<string, string>();
 			/// <summary>When each listed exclusive, preset or leaderboard with no startMillis was first given out.</summary>
 			public Dictionary<string, long> Starts = new Dictionary<string, long>();
 			public int NextId = 1;
@@ -294,7 +300,7 @@ namespace Server
 			code = 0; msg = "OK";
 			var list = new JArray();
 			foreach (Income i in IncomesOf(u))
-				list.Add(new JObject { ["id"] = i.Id, ["type"] = i.Type, ["msg"] = i.Msg, ["attributes"] = JObject.FromObject(i.Attributes) });
+				list.Add(new JObject { ["id"] = i.Id, ["type"] = i.Type, ["msg"] = i.Msg, ["attributes"] = JObject.FromObject(i.Attributes), ["items"] = JObject.FromObject(i.Items) });
 			return new JObject { ["incomes"] = list };
 		}
 
@@ -454,11 +460,16 @@ namespace Server
 			return new JObject { ["ownerId"] = owner ?? "" };
 		}
 
-		/// <summary>The social id now points at this player, whichever save the player chose to keep.</summary>
+		/// <summary>
+		/// "mine": the social id now points at this player, whose save the device keeps; "theirs": it
+		/// stays with the player it points at, whose save the device takes.
+		/// </summary>
 		JToken LinkCommit(User u, JObject p, out int code, out string msg)
 		{
 			code = 0; msg = "OK";
-			state.Links[(string)p["linkType"] + ":" + (string)p["socialId"]] = u.Id;
+			string key = (string)p["linkType"] + ":" + (string)p["socialId"];
+			if ((string)p["resolveMethod"] != "theirs" || !state.Links.ContainsKey(key))
+				state.Links[key] = u.Id;
 			return new JObject();
 		}
 
@@ -483,21 +494,14 @@ namespace Server
 			return res;
 		}
 
-		/// <summary>
-		/// The requests accepted by friends other than the asker. What RefFactory sends names no
-		/// sender, so the server cannot tell whose request it was.
-		/// </summary>
+		/// <summary>The asker's own requests (ownerId, its social id) that friends accepted.</summary>
 		JToken RequestCheck(User u, JObject p, out int code, out string msg)
 		{
 			code = 0; msg = "OK";
 			string me = (string)p["ownerId"] ?? "";
 			var res = new JArray();
-			foreach (var r in state.Requests)
-			{
-				var accepted = new JArray(r.Value.Where(s => s != me).Select(s => new JObject { ["socialId"] = s }));
-				if (accepted.Count > 0)
-					res.Add(new JObject { ["id"] = r.Key, ["accepted"] = accepted });
-			}
+			foreach (var r in state.Requests.Where(r => state.RequestOwners.TryGetValue(r.Key, out string owner) && owner == me))
+				res.Add(new JObject { ["id"] = r.Key, ["accepted"] = new JArray(r.Value.Select(s => new JObject { ["socialId"] = s })) });
 			return res;
 		}
 
@@ -507,6 +511,7 @@ namespace Server
 			string id = (string)p["requestId"] ?? "";
 			if (!state.Requests.ContainsKey(id))
 				state.Requests[id] = new List<string>();
+			state.RequestOwners[id] = (string)p["ownerId"] ?? "";
 			string sid = (string)p["socialId"] ?? "";
 			if (!state.Requests[id].Contains(sid))
 				state.Requests[id].Add(sid);
@@ -521,7 +526,10 @@ namespace Server
 			{
 				accepted.Remove((string)p["socialId"] ?? "");
 				if (accepted.Count == 0)
+				{
 					state.Requests.Remove(id);
+					state.RequestOwners.Remove(id);
+				}
 			}
 			return new JObject();
 		}

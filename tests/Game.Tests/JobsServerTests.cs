@@ -231,14 +231,23 @@ public class JobsServerTests : IClassFixture<GameOnDevice<JobsServerTests>>, IDi
 		Assert.Equal(coins + invite.use_rew.coins, p.resources.coins);
 		Assert.Equal(cri + invite.use_rew.cri, p.resources.cri);
 
-		// A deep link with a code uses it the same way: this player has used one already.
-		DeepLinking.ProcessRefCode(a_code);
+		// A third player, whose game is launched with a deep link that carries the code: the
+		// start's first ping uses the code, which pays the same.
+		AndroidJavaObject.LaunchUri = "game://ref/" + a_code;
+		RefFactory.deep_link_was_checked = false;
+		AnotherDevice(device_dir);
+		coins = p.resources.coins;
+		RefFactory.Ping();
 		w = ShownSimpleWindow();
-		Assert.Equal(GJL.L("REF_USE_ERROR_TXT_22"), Text(w, "text"));
-		Assert.False(PlayerPrefs.HasKey("deep_link"));
+		Assert.Equal(invite.txt_title, Text(w, "header"));
 		CloseSimpleWindow(w);
+		MainGame.CollectAllDrop();
+		Assert.Equal(coins + invite.use_rew.coins, p.resources.coins);
+		Assert.False(PlayerPrefs.HasKey("deep_link"));
+		AndroidJavaObject.LaunchUri = string.Empty;
 
-		// The first player's next start: the server tells of the code's use, the owner's reward is paid.
+		// The first player's next start: the server tells of the code's two uses, the owner's
+		// reward is paid for each.
 		Application.SetPersistentDataPath(device_dir);
 		p.xp = a_xp;
 		SyncAs(a_id, a_pass, a_code);
@@ -247,7 +256,7 @@ public class JobsServerTests : IClassFixture<GameOnDevice<JobsServerTests>>, IDi
 		Assert.Equal(GJL.L("REF_REV_HDR"), Text(w, "header"));
 		CloseSimpleWindow(w);
 		MainGame.CollectAllDrop();
-		Assert.Equal(cri + invite.owner_rew.cri, p.resources.cri);
+		Assert.Equal(cri + 2 * invite.owner_rew.cri, p.resources.cri);
 		FramesUntil(() => RefFactory.cur_state == RefFactory.OK && CloudStorage.finished, 600, "first player synced");
 	}
 
@@ -301,7 +310,7 @@ public class JobsServerTests : IClassFixture<GameOnDevice<JobsServerTests>>, IDi
 			Assert.Equal((a_xp + 10).ToString(), Text(dlg, "remote_xp"));
 			Assert.Equal("0", Text(dlg, "local_xp"));
 			// Local: the player keeps its own game and takes the link over.
-			string b_id = p.unique_id;
+			string b_id = p.unique_id, b_pass = p.ref_password, b_code = p.ref_code;
 			Tap(dlg.GetElementByName("button_local"));
 			FramesUntil(() => !CloudStorage.in_progress && RefFactory.cur_state == RefFactory.OK, 300, "link taken");
 			Assert.Equal(b_id, p.unique_id);
@@ -323,6 +332,21 @@ public class JobsServerTests : IClassFixture<GameOnDevice<JobsServerTests>>, IDi
 			Player loaded = Player.DeserializeAndLoad(false);
 			Assert.Equal(b_id, loaded.unique_id);
 			Assert.Equal(5, loaded.xp);
+
+			// The Facebook link stayed with device 2's player, whose save was taken: that player,
+			// started on a device of its own, logs in with Facebook and the link check ends.
+			NoRestart();
+			CloseSimpleWindow(w);
+			Player.player_save_disabled = false;
+			CloudStorage.in_progress = false;
+			Application.SetPersistentDataPath(Path.Combine(device_dir, "device-" + Guid.NewGuid().ToString("N").Substring(0, 8)));
+			Facebook.FB.LogOut();
+			GJSocial.fb_id = string.Empty;
+			p.xp = 5;
+			SyncAs(b_id, b_pass, b_code);
+			FramesUntil(() => RefFactory.cur_state == RefFactory.OK && CloudStorage.finished, 600, "device 2's player synced");
+			FacebookLogin();
+			Assert.False(CloudStorageDialog.visible);
 		}
 		finally
 		{

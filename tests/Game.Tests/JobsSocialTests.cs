@@ -1,4 +1,5 @@
 using System;
+using System.IO;
 using System.Linq;
 using System.Reflection;
 using UnityEngine;
@@ -54,23 +55,29 @@ public class JobsSocialTests : IClassFixture<GameOnDevice<JobsSocialTests>>
 		Leaderboards boards = MainGame.player.leaderbords;
 		Assert.Equal("Tester", boards.cur_leaderbord.nick_name);
 
+		// Logged in to Facebook.
+		GJSocial.InitializeFBSDK();
+		FramesUntil(() => GJSocial.IsLoggedIn() && CloudStorage.stack.Count == 0 && !CloudStorage.in_progress && RefFactory.cur_state == RefFactory.OK, 600, "Facebook login");
+
 		// The orders tab, once the board's requests are answered (a reply in flight would set the
 		// board back to idle over the score request): the coins order (50 tokens) is handed in;
-		// 10 tokens is a reward threshold.
+		// 10 tokens is a reward threshold. 5 coins short, a friend invited instead covers them:
+		// the order is handed in once, on the board left open.
 		Tap(lb.GetElementByName("btn_3"));
 		FramesUntil(() => boards.cur_state == Leaderboards.ST_OK, 300, "board idle");
 		SOLRADORScene coins_order = OnScreen("leaderboard_order_").Single(s => s.visible && Text(s, "txt_name") == GJL.L("RES_COINS"));
-		int coins = p.coins;
+		p.resources.coins = 95;
 		Tap(coins_order.GetElementByName("button"));
-		Assert.Equal(coins - 100, p.coins);
-		Assert.Equal(50, boards.cur_leaderbord.score);
+		Tap(Shown("friend_buy_req").GetElementByName("btn_invite"));
+		FramesUntil(() => !OnScreen("friend_buy_req").Any(), 120, "invite closed");
+		Assert.Equal((0, 50, 1), (p.coins, boards.cur_leaderbord.score, p.friend_buy_request.day_request_count));
 
 		// The threshold's reward window pays 500 coins on its close.
 		SOLRADORScene rew = Shown("level_up");
 		Assert.Equal(GJL.L("LEADER_REW_SCORE"), Text(rew, "level"));
 		Tap(rew.GetElementByName("close"));
 		FramesUntil(() => !OnScreen("level_up").Any(), 120, "reward window closed");
-		Assert.Equal(coins - 100 + 500, p.coins);
+		Assert.Equal(500, p.coins);
 
 		// The score went to the server: the player is first on its board, in the top and nearby lists.
 		FramesUntil(() => boards.cur_leaderbord.position == 1 && boards.cur_leaderbord.leaderbord_info.top100.Count > 0, 600, "score on the server");
@@ -128,22 +135,41 @@ public class JobsSocialFirstStartTests
 }
 
 /// <summary>
-/// Facebook (start/Program.cs, against the server stand-in): a player logs in through the social
-/// window and asks for help from a construction's build window; a friend's player, new on another
-/// device, logs in too and finds that player among the friends who play, accepts its help request,
-/// shares a level up and sends it a gift, which the player takes on its next start; a lack of
-/// coins is then covered by inviting a friend.
+/// Facebook (start/Program.cs, against the server stand-in), on two devices that share Facebook's
+/// data: a player logs in through the social window; a friend's player, new on the other device,
+/// logs in too, finds that player (only) among the friends who play, asks it for help from a
+/// construction's build window, shares a level up and sends it a gift; the player's next start
+/// takes the gift and accepts the help request; the friend's next login is credited with the help,
+/// and a lack of coins is then covered by inviting a friend.
 /// </summary>
 public class JobsSocialFacebookTests
 {
 	[Fact]
 	public void FriendWhoPlaysIsFoundAfterTheFacebookLoginAndALevelUpShareReachesFacebook()
 	{
-		using (var device = new GameOnDevice<JobsSocialFacebookTests>())
-			device.Run(nameof(FriendFoundAndShare), device.device_dir);
+		// The friend's device first: a device's test steps start a server of their own, which
+		// the player's device, started after, then shares.
+		using (var friend = GameOnDevice<JobsSocialFacebookTests>.NotStarted())
+		using (var player = new GameOnDevice<JobsSocialFacebookTests>())
+		{
+			string facebook = Path.Combine(player.device_dir, "facebook");
+			var first_player = new string[1];
+			player.Run(nameof(PlayerLogsIn), facebook, first_player);
+			friend.Run(nameof(FriendAsksForHelpAndSendsAGift), facebook, first_player[0]);
+			// An operator's income for the player (its Facebook id's), put on the server as its
+			// state keeps it: three loaves of bread.
+			object server = typeof(Server.Program).GetField("api", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null);
+			object state = server.GetType().GetField("state", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(server);
+			lock (state)
+				Newtonsoft.Json.JsonConvert.PopulateObject("{\"Incomes\": {\"" + player_fb + "\": [{\"Id\": \"operator-1\", \"Type\": \"item\", \"Items\": {\"1\": 3}}]}}", state);
+			player.Run(nameof(PlayerTakesTheGiftAndAcceptsTheHelpRequest));
+			friend.Run(nameof(FriendIsCreditedWithTheHelp));
+		}
 	}
 
-	// The steps below run on the device's game, in its load context (GameOnDevice.Run).
+	// The steps below run on a device's game, in its load context (GameOnDevice.Run).
+
+	const string player_fb = Facebook.FB.TEST_USER_ID, friend_fb = "100000000000002";
 
 	/// <summary>The social window's Facebook button, then the login window's connect button.</summary>
 	static void FacebookLogin(string fb_user)
@@ -160,14 +186,46 @@ public class JobsSocialFacebookTests
 		FramesUntil(() => CloudStorage.stack.Count == 0 && !CloudStorage.in_progress && RefFactory.cur_state == RefFactory.OK, 600, "Facebook login linked");
 	}
 
-	public static void FriendFoundAndShare(string device_dir)
+	/// <summary>
+	/// The next start's sync with the server, as RefFactory.OnInit runs it, once the device, left
+	/// idle while the other one ran, has caught up with the wall clock.
+	/// </summary>
+	static void NextStart()
 	{
+		var batch = new System.Diagnostics.Stopwatch();
+		do
+		{
+			batch.Restart();
+			StartProgram.Frames(30);
+		}
+		while (batch.ElapsedMilliseconds < 900);
+		RefFactory.cur_state = -99;
+		RefFactory.token = string.Empty;
+		CloudStorage.finished = false;
+		RefFactory.OnInit();
+	}
+
+	public static void PlayerLogsIn(string facebook, string[] first_player)
+	{
+		Facebook.FB.SetDataFolder(facebook);
+		FacebookLogin(player_fb);
+		first_player[0] = MainGame.player.unique_id;
+	}
+
+	public static void FriendAsksForHelpAndSendsAGift(string facebook, string first_player)
+	{
+		// A new player on its device; its Facebook user is the first one's friend: the server
+		// names the first player; the friend who never logged in does not play.
+		StartToMainScreen();
 		Player p = MainGame.player;
-		string first_player = p.unique_id, first_pass = p.ref_password, first_code = p.ref_code;
-		FacebookLogin(Facebook.FB.TEST_USER_ID);
+		Facebook.FB.SetDataFolder(facebook);
+		FacebookLogin(friend_fb);
+		FramesUntil(() => GJSocial.fb_playing_friends.friends.Any(f => f.ingame_id != string.Empty), 600, "friends who play");
+		FacebookFriend friend = GJSocial.fb_playing_friends.friends.Single();
+		Assert.Equal((player_fb, first_player), (friend.id, friend.ingame_id));
 
 		// A cottage bought in the shop waits for its construction, which needs a friend's help:
-		// its owner asks a friend who plays for it from the build window's friend slot.
+		// its owner asks the friend who plays for it from the build window's friend slot.
 		Tap(GameGUI.scene_main.GetElementByName("shop"));
 		FramesUntil(() => GameShop.me != null && !GameShop.me.scene.is_animating_window, 120, "shop");
 		Tap(OnScreen("shop_item_").Single(s => s.temp_id == 101).GetElementByName("button"));
@@ -185,32 +243,6 @@ public class JobsSocialFacebookTests
 		FramesUntil(() => !OnScreen("build_co").Any(), 120, "build window closed");
 		Assert.True(house.has_linked_request);
 		Assert.Single(house.approved_friends.requests_id);
-
-		// Another device: a new player, registered on the server as a first start does.
-		Facebook.FB.LogOut();
-		GJSocial.fb_id = string.Empty;
-		Application.SetPersistentDataPath(System.IO.Path.Combine(device_dir, "friend"));
-		p.unique_id = Guid.NewGuid().ToString("N");
-		p.ref_password = p.ref_code = string.Empty;
-		p.ref_reg = false;
-		RefFactory.cur_state = -99;
-		RefFactory.token = string.Empty;
-		CloudStorage.finished = false;
-		RefFactory.OnInit();
-		FramesUntil(() => RefFactory.cur_state == RefFactory.OK && p.ref_code != string.Empty && CloudStorage.finished, 600, "friend's player synced");
-
-		// Its Facebook user is the first one's friend: the server names the first player.
-		const string friend_b = "100000000000002";
-		FacebookLogin(friend_b);
-		FramesUntil(() => GJSocial.fb_playing_friends.friends.Any(f => f.ingame_id != string.Empty), 600, "friends who play");
-		FacebookFriend friend = GJSocial.fb_playing_friends.friends.Single(f => f.ingame_id != string.Empty);
-		Assert.Equal((Facebook.FB.TEST_USER_ID, first_player), (friend.id, friend.ingame_id));
-
-		// The help request waits for the friend: accepting it tells the server.
-		SOLRADORScene help = Shown("friend_request_confirm");
-		Assert.Equal(Facebook.FB.TEST_USER_NAME, Text(help, "txt_name"));
-		Tap(help.GetElementByName("btn_accept"));
-		FramesUntil(() => !OnScreen("friend_request_confirm").Any(), 120, "help accepted");
 
 		// Level 3, past the tutorial: the level up window's Facebook button shares the level.
 		p.tutorial_active = false;
@@ -239,17 +271,13 @@ public class JobsSocialFacebookTests
 		Tap(to.GetElementByName("close"));
 		FramesUntil(() => !OnScreen("friendselection").Any(), 120, "friends window closed");
 		FramesUntil(() => RefFactory.gifts_to_send.Count == 0 && RefFactory.cur_state == RefFactory.OK, 300, "gift sent");
+	}
 
-		// The first player's next start: the gift window offers it; taking it gives the bread.
-		Application.SetPersistentDataPath(device_dir);
-		p.unique_id = first_player;
-		p.ref_password = first_pass;
-		p.ref_code = first_code;
-		p.ref_reg = true;
-		RefFactory.cur_state = -99;
-		RefFactory.token = string.Empty;
-		CloudStorage.finished = false;
-		RefFactory.OnInit();
+	public static void PlayerTakesTheGiftAndAcceptsTheHelpRequest()
+	{
+		Player p = MainGame.player;
+		// The player's next start: the gift window offers the gift; taking it gives the bread.
+		NextStart();
 		SOLRADORScene gifts = Shown("friendselection");
 		Assert.Equal(GJL.L("GET_GIFT_HDR"), Text(gifts, "txt_header"));
 		SOLRADORScene row = OnScreen("gift_friend_").Single(r => r.visible);
@@ -266,20 +294,42 @@ public class JobsSocialFacebookTests
 		RefFactory.GetIncomeList();
 		FramesUntil(() => RefFactory.cur_state == RefFactory.OK, 600, "income list read");
 		Assert.Empty(PlayerIncome.frieends_with_gift.friends);
-
-		// The first player's next Facebook login: the server lists the friend's help, which the
-		// cottage is credited with; paying its construction frees the friend for other help.
 		Tap(gifts.GetElementByName("close"));
 		FramesUntil(() => !OnScreen("friendselection").Any(), 120, "gift window closed");
+		// The operator's income follows: its window shows the three loaves, which its button gives.
+		SOLRADORScene income = Shown("simple_window");
+		Assert.Equal("3", Text(income, "item_name"));
+		Tap(income.GetElementByName("button"));
+		FramesUntil(() => { MainGame.CollectAllDrop(); return p.resources.GetItemsCount(1) == bread + 5; }, 300, "income given");
+
+		// Its Facebook login on this start: the friend's help request, sent from the other device,
+		// waits for it; accepting it tells the server.
+		Facebook.FB.LogOut();
+		GJSocial.fb_id = string.Empty;
+		FacebookLogin(player_fb);
+		SOLRADORScene help = Shown("friend_request_confirm");
+		Assert.Equal("Test Friend A", Text(help, "txt_name"));
+		Tap(help.GetElementByName("btn_accept"));
+		FramesUntil(() => !OnScreen("friend_request_confirm").Any() && RefFactory.cur_state == RefFactory.OK, 300, "help accepted");
+	}
+
+	public static void FriendIsCreditedWithTheHelp()
+	{
+		Player p = MainGame.player;
+		CityObject house = p.GetCurrentMap().map_house.Last();
+		// The friend's next Facebook login: the server lists the help it asked for, which the
+		// cottage is credited with; paying its construction frees the helper for other help.
 		// The bank banner of the server's presets, again on this start, once its delay is over.
+		NextStart();
+		FramesUntil(() => RefFactory.cur_state == RefFactory.OK && CloudStorage.finished, 600, "start synced");
 		FramesUntil(() => OnScreen("banner").Any(b => !b.is_animating_window), 600, "bank banner");
 		Tap(OnScreen("banner").Single().GetElementByName("close"));
 		FramesUntil(() => GameGUI.hud_really_visible && !OnScreen("banner").Any(), 120, "banner closed");
 		Facebook.FB.LogOut();
 		GJSocial.fb_id = string.Empty;
-		FacebookLogin(Facebook.FB.TEST_USER_ID);
-		FramesUntil(() => house.approved_friends.friends_id.Contains(friend_b), 600, "friend's help credited");
-		Assert.Contains(friend_b, p.using_friends);
+		FacebookLogin(friend_fb);
+		FramesUntil(() => house.approved_friends.friends_id.Contains(player_fb), 600, "friend's help credited");
+		Assert.Contains(player_fb, p.using_friends);
 		// Short of 10 coins for it, the player is offered to invite a friend who does not play
 		// instead of paying crystals: the invite gives the coins, and the construction is paid.
 		p.resources.coins = 40;
@@ -288,6 +338,6 @@ public class JobsSocialFacebookTests
 		Tap(Shown("friend_buy_req").GetElementByName("btn_invite"));
 		FramesUntil(() => house.build_is_in_progress, 60, "construction started");
 		Assert.Equal((0, 1), (p.resources.coins, p.friend_buy_request.day_request_count));
-		Assert.DoesNotContain(friend_b, p.using_friends);
+		Assert.DoesNotContain(player_fb, p.using_friends);
 	}
 }

@@ -2,11 +2,14 @@
 // calls, app requests, link sharing and app events. Login signs in a local test user at once: the
 // app's test users (TestUsers) are friends of one another, as an app's test users are set up; the
 // one signed in is TEST_USER_ID unless the FACEBOOK_TEST_USER setting or a test (SetTestUser) names
-// another; those that have not logged in here are the ones to invite. The app requests sent are
-// kept until deleted: each receiver finds its own among its requests. The links shared are kept
-// (Shared). Every call is logged.
+// another; the friends who have logged in to the app play, the others are the ones to invite. The
+// app requests sent are kept until deleted: each receiver finds its own among its requests. The
+// logins and requests are kept in FOLDER/facebook.json when a folder is given (SetDataFolder: the
+// start program gives the server's data folder, so devices that share it share them), else in this
+// process. The links shared are kept (Shared). Every call is logged.
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using Facebook.MiniJSON;
 using Debug = UnityEngine.Debug;
@@ -44,11 +47,41 @@ namespace Facebook
 
 		static int last_id;
 
-		/// <summary>The test users that have logged in to the app here: the others can be invited.</summary>
+		/// <summary>The file that keeps the logins, the requests and the last id; null: this process keeps them.</summary>
+		static string data_file;
+
+		/// <summary>The folder whose facebook.json keeps the logins and app requests.</summary>
+		public static void SetDataFolder(string folder)
+		{
+			data_file = Path.Combine(folder, "facebook.json");
+		}
+
+		/// <summary>The test users that have logged in to the app: the others can be invited.</summary>
 		static readonly HashSet<string> LoggedIn = new HashSet<string>();
 
 		/// <summary>The app requests sent and not deleted, one a receiver, as the Graph API lists them.</summary>
 		static readonly List<Dictionary<string, object>> Requests = new List<Dictionary<string, object>>();
+
+		/// <summary>The logins, requests and last id as the file keeps them now.</summary>
+		static void Load()
+		{
+			if (data_file == null || !File.Exists(data_file))
+				return;
+			var d = (Dictionary<string, object>)Json.Deserialize(File.ReadAllText(data_file));
+			LoggedIn.Clear();
+			LoggedIn.UnionWith(((List<object>)d["logged_in"]).Cast<string>());
+			Requests.Clear();
+			Requests.AddRange(((List<object>)d["requests"]).Cast<Dictionary<string, object>>());
+			last_id = Convert.ToInt32(d["last_id"]);
+		}
+
+		static void Save()
+		{
+			if (data_file == null)
+				return;
+			Directory.CreateDirectory(Path.GetDirectoryName(data_file));
+			File.WriteAllText(data_file, Json.Serialize(new Dictionary<string, object> { { "logged_in", LoggedIn.ToList() }, { "requests", Requests }, { "last_id", last_id } }));
+		}
 
 		public static bool IsInitialized { get; private set; }
 
@@ -88,7 +121,9 @@ namespace Facebook
 			if (permissions != null)
 				granted.AddRange(permissions.Except(granted).ToList());
 			AccessToken.CurrentAccessToken = new AccessToken("local-test-token-" + test_user, test_user, DateTime.Now.AddDays(60), granted);
+			Load();
 			LoggedIn.Add(test_user);
+			Save();
 			Debug.Log("Facebook: login (" + kind + ": " + string.Join(",", granted) + ") as the local test user " + test_user);
 			var token = new Dictionary<string, object>();
 			token["user_id"] = test_user;
@@ -103,8 +138,8 @@ namespace Facebook
 		}
 
 		/// <summary>
-		/// "me" gives the test user's id and name; "me/friends" the other test users;
-		/// "me/invitable_friends" the other test users that have not logged in to the app here;
+		/// "me" gives the test user's id and name; "me/friends" the other test users that have logged in
+		/// to the app; "me/invitable_friends" the other test users that have not;
 		/// "me/apprequests" the requests sent to the test user; any other "me/..." edge (feed) an
 		/// empty "data" list; a DELETE succeeds and deletes the request of that id.
 		/// Other paths, and any call while logged out, answer with an error.
@@ -115,11 +150,13 @@ namespace Facebook
 			string path = query.Split('?')[0].Trim('/');
 			var res = new Dictionary<string, object>();
 			string error = null;
+			Load();
 			if (!IsLoggedIn)
 				error = "not logged in";
 			else if (method == HttpMethod.DELETE)
 			{
 				Requests.RemoveAll(r => (string)r["id"] == path);
+				Save();
 				res["success"] = true;
 			}
 			else if (path == "me")
@@ -131,7 +168,7 @@ namespace Facebook
 			{
 				var friends = new List<object>();
 				foreach (var u in TestUsers)
-					if (u.Key != AccessToken.CurrentAccessToken.UserId && (path == "me/friends" || !LoggedIn.Contains(u.Key)))
+					if (u.Key != AccessToken.CurrentAccessToken.UserId && (path == "me/friends") == LoggedIn.Contains(u.Key))
 						friends.Add(new Dictionary<string, object> { { "id", u.Key }, { "name", u.Value } });
 				res["data"] = friends;
 			}
@@ -146,9 +183,9 @@ namespace Facebook
 
 		/// <summary>
 		/// Sends the request to the friends in to: each finds it among its requests, by the id the
-		/// Graph API gives a receiver's request ("request_receiver"). With no one in to the player
-		/// would pick from the friend list, which is empty for the test user, so the dialog is
-		/// cancelled.
+		/// Graph API gives a receiver's request ("request_receiver"), numbered on from the last id kept.
+		/// With no one in to the player would pick friends in the dialog, which the stand-in does not
+		/// show: the dialog is cancelled.
 		/// </summary>
 		public static void AppRequest(string message, IEnumerable<string> to, IEnumerable<object> filters, IEnumerable<string> excludeIds, int? maxRecipients, string data, string title, FacebookDelegate<IAppRequestResult> callback)
 		{
@@ -161,6 +198,7 @@ namespace Facebook
 				Answer(callback, new FBResult(res, null) { Cancelled = true });
 				return;
 			}
+			Load();
 			res["request"] = "req" + (++last_id);
 			res["to"] = string.Join(",", receivers);
 			string from = IsLoggedIn ? AccessToken.CurrentAccessToken.UserId : test_user;
@@ -170,6 +208,7 @@ namespace Facebook
 					{ "from", new Dictionary<string, object> { { "id", from }, { "name", TestUsers.TryGetValue(from, out string fn) ? fn : TEST_USER_NAME } } },
 					{ "to", new Dictionary<string, object> { { "id", r }, { "name", TestUsers.TryGetValue(r, out string tn) ? tn : r } } }
 				});
+			Save();
 			Answer(callback, new FBResult(res, null) { RequestID = (string)res["request"], To = receivers });
 		}
 

@@ -1,5 +1,6 @@
 // Stand-in for the Unity engine's Java bridge (AndroidJavaClass/AndroidJavaObject): every call is logged and
-// returns the type's default value (an AndroidJavaObject for object results), as if the Java side said nothing.
+// returns the type's default value (an AndroidJavaObject for object results), as if the Java side said nothing;
+// but an intent's getDataString gives the link the app was launched with (LaunchUri, which the host sets).
 using System;
 
 namespace UnityEngine
@@ -7,6 +8,9 @@ namespace UnityEngine
 	public class AndroidJavaObject : IDisposable
 	{
 		readonly string m_ClassName;
+
+		/// <summary>The data of the intent that launched the app (a deep link), as the host hands it over; empty: none.</summary>
+		public static string LaunchUri = "";
 
 		public AndroidJavaObject(string className, params object[] args) { m_ClassName = className; Debug.Log("AndroidJavaObject: new " + className); }
 
@@ -19,7 +23,7 @@ namespace UnityEngine
 		}
 
 		public void Call(string methodName, params object[] args) => Debug.Log("AndroidJava: " + m_ClassName + "." + methodName);
-		public T Call<T>(string methodName, params object[] args) => Default<T>(m_ClassName + "." + methodName);
+		public T Call<T>(string methodName, params object[] args) => methodName == "getDataString" ? (T)(object)LaunchUri : Default<T>(m_ClassName + "." + methodName);
 		public void CallStatic(string methodName, params object[] args) => Debug.Log("AndroidJava: " + m_ClassName + "." + methodName);
 		public T CallStatic<T>(string methodName, params object[] args) => Default<T>(m_ClassName + "." + methodName);
 		public T Get<T>(string fieldName) => Default<T>(m_ClassName + "." + fieldName);
