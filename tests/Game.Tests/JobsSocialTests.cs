@@ -139,8 +139,8 @@ public class JobsSocialFirstStartTests
 /// data: a player logs in through the social window; a friend's player, new on the other device,
 /// logs in too, finds that player (only) among the friends who play, asks it for help from a
 /// construction's build window, shares a level up and sends it a gift; the player's next start
-/// takes the gift and accepts the help request; the friend's next login is credited with the help,
-/// and a lack of coins is then covered by inviting a friend.
+/// takes the gift and an operator's item income, and accepts the help request; the friend's next
+/// login is credited with the help, and a lack of coins is then covered by inviting a friend.
 /// </summary>
 public class JobsSocialFacebookTests
 {
