@@ -261,6 +261,11 @@ public class JobsStartSaveTests : IDisposable
 	static void SetOptions(string device)
 	{
 		Start(device);
+		// The options button takes the music and sound buttons out and brings them back.
+		TapHud("options");
+		FramesUntil(() => !GameGUI.scene_main.is_playing, 5, "options hidden");
+		Assert.DoesNotContain("(GUI item b_music)", StartProgram.Screenshot());
+		TapHud("options");
 		TapHud("b_music");
 		TapHud("b_snd");
 		Assert.False(Sound.music_on || Sound.sound_on);
