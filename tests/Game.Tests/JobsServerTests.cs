@@ -344,7 +344,15 @@ public class JobsServerTests : IClassFixture<GameOnDevice<JobsServerTests>>, IDi
 public class JobsOffersTests
 {
 	[Fact]
-	public void FreeCrystalsOpenTheOfferWallAndTheRewardItReportsIsCreditedOnce() { OnNewTown(nameof(OfferWall)); }
+	public void FreeCrystalsOpenTheOfferWallAndTheRewardItReportsIsCreditedOnce()
+	{
+		using (var town = new GameOnDevice<JobsOffersTests>())
+		{
+			town.Run(nameof(OfferWall));
+			using (var next = GameOnDevice<JobsOffersTests>.NotStarted())
+				next.Run(nameof(FreeCrystalsReminderAtStart), town.device_dir);
+		}
+	}
 
 	[Fact]
 	public void PresetBannerLeadsToTheBankWhoseTimedSaleDoublesItsPacks() { OnNewTown(nameof(BannerAndSale)); }
@@ -412,6 +420,20 @@ public class JobsOffersTests
 		StartProgram.Frames(30);
 		MainGame.CollectAllDrop();
 		Assert.Equal(cri + 7, p.resources.cri);
+		p.xp = 99999;                                // past the last level, where the next start finds it
+		p.tutorial_active = false;
+		StartProgram.Run("quit");
+	}
+
+	/// <summary>The next start at the top level syncs and reminds of the free crystals.</summary>
+	public static void FreeCrystalsReminderAtStart(string device_dir)
+	{
+		OnDevice(device_dir);
+		StartProgram.BuildScene();
+		FramesUntil(() => MainGame.game_fully_started && RefFactory.cur_state == RefFactory.OK, 1200, "main screen");
+		Assert.True(MainGame.player.level >= 62);
+		Assert.Equal(GJL.L("FREE_CRY_REMINDER_TXT"), Text(Shown("cry_reminder"), "text"));
+		Assert.Null(EngineLoop.LastException);
 	}
 
 	public static void BannerAndSale()
