@@ -162,6 +162,16 @@ public class JobsMapTests
 		Assert.Equal(farms + 1, map.map_farm.Count);
 		Assert.Equal(coins - MainGame.game_data.GetCOD(202).shop_data.price.coins, MainGame.player.resources.coins);
 
+		// The old well stands where the map puts it, and a bought one is paid for and stands too.
+		Assert.Contains(map.GetObjectsOnMap(601), w => w.x == 96 && w.y == 100);
+		coins = MainGame.player.resources.coins;
+		MainGame.me.BuildCO(601);                      // as its tile in the shop's scrolled list does
+		SOLRADORScene well = OnScreen("move_co").Single();
+		FramesUntil(() => OnScreen(well.GetElementByName("ok")), 300, "placing buttons on screen");
+		Tap(well.GetElementByName("ok"));
+		Assert.Equal(2, map.GetObjectsOnMap(601).Count);
+		Assert.Equal(coins - MainGame.game_data.GetCOD(601).shop_data.price.coins, MainGame.player.resources.coins);
+
 		// With less than its price, OK places nothing and takes nothing: the bubble offers the
 		// missing coins for crystals.
 		MainGame.player.resources.coins = 10;
