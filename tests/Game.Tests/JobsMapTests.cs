@@ -295,6 +295,8 @@ public class JobsMapTests
 			Tap(panel.GetElementByName("move"));
 			Assert.Equal(roads + way.Count, map.map_road.Count);
 			Assert.Equal(coins - way.Count * MainGame.game_data.GetCOD(9000).road_price.coins, MainGame.player.resources.coins);
+			// Each cell has roads beside it, so none, not even a corner, keeps the lone cell's tile.
+			Assert.DoesNotContain(way, r => r.id == 9000 && r.rotation == 0);
 			FramesUntil(() => GameGUI.hud_really_visible && !OnScreen("move_menu").Any(), 60, "HUD back");
 		}
 		// Out of road mode: a cottage placed next opens its quest's window.
