@@ -182,6 +182,7 @@ public class JobsEconomyTests : IClassFixture<GameOnDevice<JobsEconomyTests>>, I
 
 		// The book shows the kingdom's figures; a full treasury's tax is paid in gold.
 		p.tax_start_time -= 1000;
+		FramesUntil(() => StartProgram.Screenshot().Contains("\nsprite castle_orb "), 30, "the tax bubble over the castle");
 		Tap(GameGUI.scene_main.GetElementByName("castle"));
 		FramesUntil(() => CastleBook.me != null, 30, "castle book");
 		SOLRADORScene book = CastleBook.me.scene;
