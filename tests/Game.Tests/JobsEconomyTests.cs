@@ -135,7 +135,7 @@ public class JobsEconomyTests : IClassFixture<GameOnDevice<JobsEconomyTests>>, I
 		Assert.False(house.rent_ready);
 		phase.house_rent_time = 1000;                     // no new orb over the flower bed
 		DropsLand();
-		Assert.Equal(coins + 15, p.coins);
+		Assert.Equal(coins + 15 + 1, p.coins);           // the flower bed beside it adds 10%
 		Assert.Equal(xp + 2, p.xp);
 
 		// The flower bed tells its bonus.
@@ -169,7 +169,7 @@ public class JobsEconomyTests : IClassFixture<GameOnDevice<JobsEconomyTests>>, I
 		Tap(Scene("simple_window").GetElementByName("button"));
 		Assert.Equal(food - 5 - 3, p.food);
 		DropsLand();
-		Assert.Equal(coins + 15 + 20, p.coins);
+		Assert.Equal(coins + 15 + 1 + 20, p.coins);
 		Assert.Null(EngineLoop.LastException);
 	}
 
