@@ -157,6 +157,22 @@ public static class Play
 		FramesUntil(() => !scene.is_animating_window, 120, scene.scene_name + " animation");
 	}
 
+	/// <summary>
+	/// The process's one server forgets the Facebook links that other tests made, so that a test's
+	/// Facebook test user logs in as on an app where it never linked a player.
+	/// </summary>
+	public static void ServerForgetsFacebookLinks()
+	{
+		object server = typeof(Server.Program).GetField("api", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null);
+		object state = server.GetType().GetField("state", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(server);
+		lock (state)
+		{
+			var links = (Dictionary<string, string>)state.GetType().GetField("Links").GetValue(state);
+			foreach (string key in links.Keys.Where(k => !k.StartsWith(CloudStorage.TYPES_STR[CloudStorage.TYPE_ID] + ":")).ToList())
+				links.Remove(key);
+		}
+	}
+
 	/// <summary>Closes those of the dialogs that are on screen, each once its animation is over.</summary>
 	public static void CloseDialogs(params BigDialog[] dialogs)
 	{

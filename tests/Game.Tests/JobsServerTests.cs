@@ -305,6 +305,7 @@ public class JobsServerTests : IClassFixture<GameOnDevice<JobsServerTests>>, IDi
 			new GameRes(0, 0, 0, 0, 0, 0, 10).ProcessDropInvisible();
 			p.SerializeAndSave(true);
 			FramesUntil(() => RefFactory.cur_state == RefFactory.OK, 300, "save put");
+			ServerForgetsFacebookLinks();
 			FacebookLogin();
 			Assert.False(CloudStorageDialog.visible);
 

@@ -56,6 +56,7 @@ public class JobsSocialTests : IClassFixture<GameOnDevice<JobsSocialTests>>
 		Assert.Equal("Tester", boards.cur_leaderbord.nick_name);
 
 		// Logged in to Facebook.
+		ServerForgetsFacebookLinks();
 		GJSocial.InitializeFBSDK();
 		FramesUntil(() => GJSocial.IsLoggedIn() && CloudStorage.stack.Count == 0 && !CloudStorage.in_progress && RefFactory.cur_state == RefFactory.OK, 600, "Facebook login");
 
@@ -210,6 +211,7 @@ public class JobsSocialFacebookTests
 	public static void PlayerLogsIn(string facebook, string[] first_player)
 	{
 		Facebook.FB.SetDataFolder(facebook);
+		ServerForgetsFacebookLinks();
 		FacebookLogin(player_fb);
 		first_player[0] = MainGame.player.unique_id;
 	}
