@@ -75,11 +75,6 @@ namespace Facebook
 			LogIn("read", permissions, callback);
 		}
 
-		public static void LogInWithPublishPermissions(IEnumerable<string> permissions, FacebookDelegate<ILoginResult> callback)
-		{
-			LogIn("publish", permissions, callback);
-		}
-
 		static void LogIn(string kind, IEnumerable<string> permissions, FacebookDelegate<ILoginResult> callback)
 		{
 			var granted = new List<string>();
@@ -87,7 +82,7 @@ namespace Facebook
 				granted.AddRange(AccessToken.CurrentAccessToken.Permissions);
 			if (permissions != null)
 				granted.AddRange(permissions.Except(granted).ToList());
-			AccessToken.CurrentAccessToken = new AccessToken("local-test-token-" + test_user, test_user, DateTime.Now.AddDays(60), granted);
+			AccessToken.CurrentAccessToken = new AccessToken("local-test-token-" + test_user, test_user, granted);
 			LoggedIn.Add(test_user);
 			Debug.Log("Facebook: login (" + kind + ": " + string.Join(",", granted) + ") as the local test user " + test_user);
 			var token = new Dictionary<string, object>();

@@ -1,8 +1,6 @@
 // Stand-in for the Facebook SDK's result types (namespace Facebook): AccessToken and the results
 // that FB hands to its callbacks, all carried by one class.
-using System;
 using System.Collections.Generic;
-using Facebook.MiniJSON;
 
 namespace Facebook
 {
@@ -10,7 +8,6 @@ namespace Facebook
 	{
 		string Error { get; }
 		bool Cancelled { get; }
-		string RawResult { get; }
 		IDictionary<string, object> ResultDictionary { get; }
 	}
 
@@ -38,7 +35,6 @@ namespace Facebook
 	{
 		public string Error { get; set; }
 		public bool Cancelled { get; set; }
-		public string RawResult { get; set; }
 		public IDictionary<string, object> ResultDictionary { get; set; }
 		public AccessToken AccessToken { get; set; }
 		public string RequestID { get; set; }
@@ -49,7 +45,6 @@ namespace Facebook
 		{
 			Error = error;
 			ResultDictionary = result;
-			RawResult = result == null ? null : Json.Serialize(result);
 		}
 	}
 
@@ -59,14 +54,12 @@ namespace Facebook
 
 		public string TokenString { get; private set; }
 		public string UserId { get; private set; }
-		public DateTime ExpirationTime { get; private set; }
 		public IEnumerable<string> Permissions { get; private set; }
 
-		internal AccessToken(string tokenString, string userId, DateTime expirationTime, IEnumerable<string> permissions)
+		internal AccessToken(string tokenString, string userId, IEnumerable<string> permissions)
 		{
 			TokenString = tokenString;
 			UserId = userId;
-			ExpirationTime = expirationTime;
 			Permissions = permissions;
 		}
 	}

@@ -16,11 +16,8 @@ namespace FyberPlugin
 
 	public static class FyberLogger
 	{
-		public static bool Enabled { get; private set; }
-
 		public static void EnableLogging(bool enable)
 		{
-			Enabled = enable;
 		}
 	}
 

@@ -5,12 +5,6 @@ namespace Facebook.MiniJSON
 {
 	public static class Json
 	{
-		/// <summary>Returns null for malformed text.</summary>
-		public static object Deserialize(string json)
-		{
-			return Plugins.JsonTree.Parse(json, false, false);
-		}
-
 		public static string Serialize(object obj)
 		{
 			return Plugins.JsonTree.Write(obj);

@@ -18,7 +18,6 @@ namespace GooglePlayGames.BasicApi.SavedGame
 	{
 		bool IsOpen { get; }
 		string Filename { get; }
-		DateTime LastModifiedTimestamp { get; }
 	}
 
 	public interface ISavedGameClient

@@ -1,5 +1,5 @@
 // Stand-in for 2D Toolkit's tk2dBaseSprite: a component showing one sprite of a
-// tk2dSpriteCollectionData. It keeps the collection, the sprite id, colour, scale and flips;
+// tk2dSpriteCollectionData. It keeps the collection, the sprite id, colour and scale;
 // like the toolkit's sprite it comes with a renderer, whose enabled state shows or hides it.
 using UnityEngine;
 
@@ -10,18 +10,6 @@ public class tk2dBaseSprite : MonoBehaviour
 	public int spriteId;
 	public Color color = new Color(1, 1, 1, 1);
 	public Vector3 scale = new Vector3(1, 1, 1);
-
-	public bool FlipX
-	{
-		get { return scale.x < 0; }
-		set { if (value != FlipX) scale = new Vector3(-scale.x, scale.y, scale.z); }
-	}
-
-	public bool FlipY
-	{
-		get { return scale.y < 0; }
-		set { if (value != FlipY) scale = new Vector3(scale.x, -scale.y, scale.z); }
-	}
 
 	/// <summary>The shown sprite's definition, or null.</summary>
 	public tk2dSpriteDefinition CurrentSprite
@@ -43,16 +31,6 @@ public class tk2dBaseSprite : MonoBehaviour
 	{
 		Collection = newCollection;
 		spriteId = newSpriteId;
-	}
-
-	/// <summary>Shows the sprite named name from the current collection (false when it has none).</summary>
-	public bool SetSprite(string name)
-	{
-		if (Collection == null) return false;
-		int id = Collection.GetSpriteIdByName(name, -1);
-		if (id == -1) return false;
-		spriteId = id;
-		return true;
 	}
 
 	/// <summary>

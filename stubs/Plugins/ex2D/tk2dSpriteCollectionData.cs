@@ -22,11 +22,6 @@ public class tk2dSpriteCollectionData : ScriptableObject
 		return defaultValue;
 	}
 
-	public int GetSpriteIdByName(string name)
-	{
-		return GetSpriteIdByName(name, 0);
-	}
-
 	/// <summary>True when id names a sprite of the collection.</summary>
 	public bool IsValidSpriteId(int id)
 	{
