@@ -18,16 +18,9 @@ namespace UnityEngine
 			return default;
 		}
 
-		public void Call(string methodName, params object[] args) => Debug.Log("AndroidJava: " + m_ClassName + "." + methodName);
 		public T Call<T>(string methodName, params object[] args) => Default<T>(m_ClassName + "." + methodName);
-		public void CallStatic(string methodName, params object[] args) => Debug.Log("AndroidJava: " + m_ClassName + "." + methodName);
 		public T CallStatic<T>(string methodName, params object[] args) => Default<T>(m_ClassName + "." + methodName);
-		public T Get<T>(string fieldName) => Default<T>(m_ClassName + "." + fieldName);
-		public void Set<T>(string fieldName, T val) { }
 		public T GetStatic<T>(string fieldName) => Default<T>(m_ClassName + "." + fieldName);
-		public void SetStatic<T>(string fieldName, T val) { }
-		public IntPtr GetRawObject() => IntPtr.Zero;
-		public IntPtr GetRawClass() => IntPtr.Zero;
 		public void Dispose() { }
 	}
 

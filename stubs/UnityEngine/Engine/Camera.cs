@@ -14,29 +14,22 @@ namespace UnityEngine
 		public bool orthographic { get; set; }
 		public float orthographicSize { get; set; } = 5f;
 		public float fieldOfView { get; set; } = 60f;
-		public float nearClipPlane { get; set; } = 0.3f;
-		public float farClipPlane { get; set; } = 1000f;
 		public float depth { get; set; }
 		public int cullingMask { get; set; } = -1;
 		public CameraClearFlags clearFlags { get; set; } = CameraClearFlags.Skybox;
-		public Color backgroundColor { get; set; } = new Color(0.19f, 0.3f, 0.47f, 0f);
 		public Rect rect { get; set; } = new Rect(0, 0, 1, 1);
-		public bool useOcclusionCulling { get; set; } = true;
 
 		public float aspect
 		{
 			get { if (m_Aspect > 0f) return m_Aspect; Rect r = pixelRect; return r.height > 0f ? r.width / r.height : 1f; }
 			set => m_Aspect = value;
 		}
-		public void ResetAspect() { m_Aspect = -1f; }
 
 		public Rect pixelRect
 		{
 			get { Rect r = rect; float w = Screen.width, h = Screen.height; return new Rect(r.x * w, r.y * h, r.width * w, r.height * h); }
 			set { float w = Screen.width, h = Screen.height; rect = new Rect(value.x / w, value.y / h, value.width / w, value.height / h); }
 		}
-		public int pixelWidth => (int)pixelRect.width;
-		public int pixelHeight => (int)pixelRect.height;
 
 		public static Camera main
 		{
@@ -46,16 +39,12 @@ namespace UnityEngine
 				return null;
 			}
 		}
-		public static Camera current => null;
 		public static Camera[] allCameras { get { var r = new List<Camera>(); foreach (Camera c in s_All) if (Live(c)) r.Add(c); return r.ToArray(); } }
-		public static int allCamerasCount => allCameras.Length;
 
 		static bool Live(Camera c) => !IsNull(c) && c.enabled && c.m_GameObject.activeInHierarchy;
 		internal override void OnAttached() { s_All.Add(this); }
 		internal override void DestroyInternal() { base.DestroyInternal(); s_All.Remove(this); }
 		internal static void ResetAll() => s_All.Clear();
-
-		public void Render() { }
 
 		// Half extents of the view at distance z from the camera.
 		Vector2 HalfExtents(float z)

@@ -1,5 +1,5 @@
 // Stand-in for the Unity engine's coroutine types: Coroutine (a running routine that can be waited on),
-// YieldInstruction, WaitForSeconds, WaitForEndOfFrame, WaitForFixedUpdate, AsyncOperation.
+// YieldInstruction, WaitForSeconds, WaitForEndOfFrame, AsyncOperation.
 using System.Collections;
 
 namespace UnityEngine
@@ -10,16 +10,15 @@ namespace UnityEngine
 	{
 		internal MonoBehaviour m_Owner;
 		internal IEnumerator m_Routine;
-		internal string m_MethodName;
 		internal bool m_Done;
 		internal object m_Wait;
 		internal int m_ReadyFrame;
 		internal float m_ResumeTime;
 		internal Coroutine m_WaitingOn;
 
-		internal Coroutine(MonoBehaviour owner, IEnumerator routine, string methodName)
+		internal Coroutine(MonoBehaviour owner, IEnumerator routine)
 		{
-			m_Owner = owner; m_Routine = routine; m_MethodName = methodName;
+			m_Owner = owner; m_Routine = routine;
 		}
 
 		internal void Stop()
@@ -37,13 +36,8 @@ namespace UnityEngine
 
 	public sealed class WaitForEndOfFrame : YieldInstruction { }
 
-	public sealed class WaitForFixedUpdate : YieldInstruction { }
-
 	public class AsyncOperation : YieldInstruction
 	{
 		public bool isDone { get; internal set; } = true;
-		public float progress => isDone ? 1f : 0f;
-		public int priority { get; set; }
-		public bool allowSceneActivation { get; set; } = true;
 	}
 }

@@ -111,26 +111,6 @@ namespace UnityEngine
 		{
 			for (int i = 0; i < s_Objects.Count; i++) if (!s_Objects[i].m_Destroyed) yield return s_Objects[i];
 		}
-		internal static IEnumerable<Object> SceneObjectsOfType(Type type)
-		{
-			if (type == typeof(GameObject) || type == typeof(Object))
-			{
-				foreach (GameObject go in LiveObjects()) if (go.activeInHierarchy) yield return go;
-				if (type == typeof(GameObject)) yield break;
-			}
-			if (typeof(MonoBehaviour).IsAssignableFrom(type))
-			{
-				foreach (MonoBehaviour mb in s_Behaviours.ToArray())
-					if (!mb.m_Destroyed && mb.enabled && type.IsInstanceOfType(mb) && mb.m_GameObject.activeInHierarchy) yield return mb;
-				yield break;
-			}
-			foreach (GameObject go in LiveObjects())
-			{
-				if (!go.activeInHierarchy) continue;
-				foreach (Component c in go.m_Components.ToArray())
-					if (!c.m_Destroyed && type.IsInstanceOfType(c) && (!(c is Behaviour b) || b.enabled)) yield return c;
-			}
-		}
 
 		// Types by name among the assemblies loaded beside this engine (a host may load the game twice, apart).
 		internal static Type FindType(string name)
@@ -174,10 +154,6 @@ namespace UnityEngine
 		// Invoke timers
 		internal static void AddInvoke(MonoBehaviour mb, string method, float delay, float repeat) =>
 			s_Invokes.Add(new InvokeEntry { target = mb, method = method, time = Time.time + Math.Max(0f, delay), repeat = repeat });
-		internal static void CancelInvoke(MonoBehaviour mb, string method) =>
-			s_Invokes.RemoveAll(e => e.target == (object)mb && (method == null || e.method == method));
-		internal static bool IsInvoking(MonoBehaviour mb, string method) =>
-			s_Invokes.Exists(e => e.target == (object)mb && (method == null || e.method == method));
 		static void RunInvokes()
 		{
 			float now = Time.time;
@@ -191,9 +167,9 @@ namespace UnityEngine
 		}
 
 		// Coroutines
-		internal static Coroutine StartCoroutine(MonoBehaviour owner, IEnumerator routine, string methodName)
+		internal static Coroutine StartCoroutine(MonoBehaviour owner, IEnumerator routine)
 		{
-			var c = new Coroutine(owner, routine, methodName);
+			var c = new Coroutine(owner, routine);
 			owner.m_Coroutines.Add(c);
 			s_Coroutines.Add(c);
 			Step(c);
@@ -219,7 +195,7 @@ namespace UnityEngine
 			{
 				case WaitForSeconds w: c.m_ResumeTime = Time.time + w.m_Seconds; break;
 				case Coroutine co: c.m_WaitingOn = co; break;
-				case IEnumerator e: c.m_WaitingOn = StartCoroutine(c.m_Owner, e, null); break;
+				case IEnumerator e: c.m_WaitingOn = StartCoroutine(c.m_Owner, e); break;
 			}
 		}
 

@@ -30,12 +30,8 @@ namespace UnityEngine
 		}
 
 		public Transform transform => m_Transform;
-		public GameObject gameObject => this;
 		public int layer { get; set; }
 		public string tag { get => m_Tag; set => m_Tag = value ?? "Untagged"; }
-		public bool isStatic { get; set; }
-		public bool CompareTag(string t) => m_Tag == t;
-		public bool activeSelf => m_ActiveSelf;
 		public bool activeInHierarchy
 		{
 			get
@@ -108,8 +104,7 @@ namespace UnityEngine
 			var c = (Component)Activator.CreateInstance(type, true);
 			c.AttachTo(this);
 			foreach (RequireComponent rc in type.GetCustomAttributes(typeof(RequireComponent), true))
-				foreach (Type rt in new[] { rc.m_Type0, rc.m_Type1, rc.m_Type2 })
-					if (rt != null && GetComponent(rt) == null) AddComponent(rt);
+				if (rc.m_Type0 != null && GetComponent(rc.m_Type0) == null) AddComponent(rc.m_Type0);
 			if (c is MonoBehaviour mb && !m_IsAsset && activeInHierarchy)
 			{
 				mb.EnsureAwake();
@@ -118,12 +113,6 @@ namespace UnityEngine
 			return c;
 		}
 		public T AddComponent<T>() where T : Component => (T)AddComponent(typeof(T));
-		public Component AddComponent(string className)
-		{
-			Type t = EngineLoop.FindType(className);
-			if (t == null) { Debug.LogError("AddComponent: no component type named " + className); return null; }
-			return AddComponent(t);
-		}
 
 		public Component GetComponent(Type type)
 		{
@@ -145,7 +134,6 @@ namespace UnityEngine
 			return r.ToArray();
 		}
 		public T[] GetComponents<T>() => Cast<T>(GetComponents(typeof(T)));
-		public void GetComponents<T>(List<T> results) { results.Clear(); results.AddRange(GetComponents<T>()); }
 
 		public Component GetComponentInChildren(Type type) => GetComponentInChildren(type, false);
 		public Component GetComponentInChildren(Type type, bool includeInactive)
@@ -159,7 +147,6 @@ namespace UnityEngine
 			return null;
 		}
 		public T GetComponentInChildren<T>() => (T)(object)GetComponentInChildren(typeof(T), false);
-		public T GetComponentInChildren<T>(bool includeInactive) => (T)(object)GetComponentInChildren(typeof(T), includeInactive);
 		public Component[] GetComponentsInChildren(Type type) => GetComponentsInChildren(type, false);
 		public Component[] GetComponentsInChildren(Type type, bool includeInactive)
 		{
@@ -169,51 +156,11 @@ namespace UnityEngine
 			return r.ToArray();
 		}
 		public T[] GetComponentsInChildren<T>() => Cast<T>(GetComponentsInChildren(typeof(T), false));
-		public T[] GetComponentsInChildren<T>(bool includeInactive) => Cast<T>(GetComponentsInChildren(typeof(T), includeInactive));
-		public Component GetComponentInParent(Type type)
-		{
-			for (Transform t = m_Transform; t != null; t = t.parent)
-			{
-				Component c = t.gameObject.GetComponent(type);
-				if (c != null) return c;
-			}
-			return null;
-		}
-		public T GetComponentInParent<T>() => (T)(object)GetComponentInParent(typeof(T));
 
 		static T[] Cast<T>(Component[] cs) { var r = new T[cs.Length]; for (int i = 0; i < cs.Length; i++) r[i] = (T)(object)cs[i]; return r; }
 
 		// Old shortcuts.
 		public Renderer renderer => GetComponent<Renderer>();
-		public Camera camera => GetComponent<Camera>();
-		public AudioSource audio => GetComponent<AudioSource>();
-		public ParticleEmitter particleEmitter => GetComponent<ParticleEmitter>();
-		public ParticleSystem particleSystem => GetComponent<ParticleSystem>();
-
-		// Messages: call a method of that name on every MonoBehaviour of this object.
-		public void SendMessage(string methodName) => SendMessage(methodName, null, SendMessageOptions.RequireReceiver);
-		public void SendMessage(string methodName, object value) => SendMessage(methodName, value, SendMessageOptions.RequireReceiver);
-		public void SendMessage(string methodName, SendMessageOptions options) => SendMessage(methodName, null, options);
-		public void SendMessage(string methodName, object value, SendMessageOptions options)
-		{
-			bool any = false;
-			foreach (Component c in m_Components.ToArray())
-				if (c is MonoBehaviour mb && !IsNull(mb) && Lifecycle.CallByName(mb, methodName, value)) any = true;
-			if (!any && options == SendMessageOptions.RequireReceiver)
-				Debug.LogError("SendMessage " + methodName + " has no receiver!");
-		}
-		public void BroadcastMessage(string methodName) => BroadcastMessage(methodName, null, SendMessageOptions.RequireReceiver);
-		public void BroadcastMessage(string methodName, object parameter) => BroadcastMessage(methodName, parameter, SendMessageOptions.RequireReceiver);
-		public void BroadcastMessage(string methodName, SendMessageOptions options) => BroadcastMessage(methodName, null, options);
-		public void BroadcastMessage(string methodName, object parameter, SendMessageOptions options)
-		{
-			foreach (Transform t in m_Transform.SelfAndDescendants())
-				if (t.gameObject.activeInHierarchy) t.gameObject.SendMessage(methodName, parameter, SendMessageOptions.DontRequireReceiver);
-		}
-		public void SendMessageUpwards(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
-		{
-			for (Transform t = m_Transform; t != null; t = t.parent) t.gameObject.SendMessage(methodName, value, SendMessageOptions.DontRequireReceiver);
-		}
 
 		// Find: an active object by name, or by a path "a/b" ("/a/b": from a root).
 		public static GameObject Find(string name)
@@ -239,18 +186,6 @@ namespace UnityEngine
 			}
 			return null;
 		}
-		public static GameObject FindWithTag(string tag) => FindGameObjectWithTag(tag);
-		public static GameObject FindGameObjectWithTag(string tag)
-		{
-			foreach (GameObject go in EngineLoop.LiveObjects()) if (go.m_Tag == tag && go.activeInHierarchy) return go;
-			return null;
-		}
-		public static GameObject[] FindGameObjectsWithTag(string tag)
-		{
-			var r = new List<GameObject>();
-			foreach (GameObject go in EngineLoop.LiveObjects()) if (go.m_Tag == tag && go.activeInHierarchy) r.Add(go);
-			return r.ToArray();
-		}
 
 		internal override void DestroyInternal()
 		{
@@ -273,6 +208,4 @@ namespace UnityEngine
 
 		internal void RemoveComponent(Component c) { m_Components.Remove(c); }
 	}
-
-	public enum SendMessageOptions { RequireReceiver, DontRequireReceiver }
 }

@@ -1,5 +1,5 @@
 // Stand-in for the Unity engine's Input: mouse, touches, keys and buttons as the host sets them.
-// The host's setters take effect from the next frame; the per-frame Down/Up flags clear after each frame.
+// The host's setters take effect from the next frame; the per-frame Down flags clear after each frame.
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -19,43 +19,23 @@ namespace UnityEngine
 
 	public static class Input
 	{
-		static Vector3 s_MousePos, s_PrevMousePos;
-		static readonly bool[] s_Mouse = new bool[3], s_MouseDown = new bool[3], s_MouseUp = new bool[3];
-		static readonly HashSet<KeyCode> s_Keys = new HashSet<KeyCode>(), s_KeysDown = new HashSet<KeyCode>(), s_KeysUp = new HashSet<KeyCode>();
+		static Vector3 s_MousePos;
+		static readonly bool[] s_Mouse = new bool[3], s_MouseDown = new bool[3];
+		static readonly HashSet<KeyCode> s_Keys = new HashSet<KeyCode>(), s_KeysDown = new HashSet<KeyCode>();
 		static readonly List<Touch> s_Touches = new List<Touch>();
-		static string s_InputString = "";
 
-		public static bool multiTouchEnabled { get; set; } = true;
 		public static bool simulateMouseWithTouches { get; set; } = true;
-		public static bool touchSupported => true;
-		public static bool mousePresent => false;
-		public static bool anyKey => s_Keys.Count > 0 || s_Mouse[0] || s_Mouse[1] || s_Mouse[2];
-		public static bool anyKeyDown => s_KeysDown.Count > 0 || s_MouseDown[0] || s_MouseDown[1] || s_MouseDown[2];
-		public static string inputString => s_InputString;
-		public static Vector3 acceleration { get; set; } = new Vector3(0, 0, -1);
-		public static Vector2 mouseScrollDelta { get; set; }
 
 		public static Vector3 mousePosition => s_MousePos;
-		public static bool GetMouseButton(int button) => button >= 0 && button < 3 && s_Mouse[button];
-		public static bool GetMouseButtonDown(int button) => button >= 0 && button < 3 && s_MouseDown[button];
-		public static bool GetMouseButtonUp(int button) => button >= 0 && button < 3 && s_MouseUp[button];
 
 		public static int touchCount => s_Touches.Count;
-		public static Touch[] touches => s_Touches.ToArray();
 		public static Touch GetTouch(int index) => index >= 0 && index < s_Touches.Count ? s_Touches[index] : default;
 
-		public static bool GetKey(KeyCode key) => s_Keys.Contains(key) || MouseKey(key, s_Mouse);
 		public static bool GetKeyDown(KeyCode key) => s_KeysDown.Contains(key) || MouseKey(key, s_MouseDown);
-		public static bool GetKeyUp(KeyCode key) => s_KeysUp.Contains(key) || MouseKey(key, s_MouseUp);
-		public static bool GetKey(string name) => System.Enum.TryParse(name, true, out KeyCode k) && GetKey(k);
-		public static bool GetKeyDown(string name) => System.Enum.TryParse(name, true, out KeyCode k) && GetKeyDown(k);
-		public static bool GetKeyUp(string name) => System.Enum.TryParse(name, true, out KeyCode k) && GetKeyUp(k);
 		static bool MouseKey(KeyCode key, bool[] state) => key >= KeyCode.Mouse0 && key <= KeyCode.Mouse2 && state[key - KeyCode.Mouse0];
 
 		// Virtual buttons of the default input settings.
 		public static bool GetButton(string name) => Button(name, s_Mouse, s_Keys);
-		public static bool GetButtonDown(string name) => Button(name, s_MouseDown, s_KeysDown);
-		public static bool GetButtonUp(string name) => Button(name, s_MouseUp, s_KeysUp);
 		static bool Button(string name, bool[] mouse, HashSet<KeyCode> keys)
 		{
 			switch (name)
@@ -69,37 +49,16 @@ namespace UnityEngine
 				default: return false;
 			}
 		}
-		public static float GetAxis(string name)
-		{
-			switch (name)
-			{
-				case "Horizontal": return (s_Keys.Contains(KeyCode.RightArrow) ? 1f : 0f) - (s_Keys.Contains(KeyCode.LeftArrow) ? 1f : 0f);
-				case "Vertical": return (s_Keys.Contains(KeyCode.UpArrow) ? 1f : 0f) - (s_Keys.Contains(KeyCode.DownArrow) ? 1f : 0f);
-				case "Mouse X": return (s_MousePos.x - s_PrevMousePos.x) * 0.1f;
-				case "Mouse Y": return (s_MousePos.y - s_PrevMousePos.y) * 0.1f;
-				case "Mouse ScrollWheel": return mouseScrollDelta.y;
-				default: return 0f;
-			}
-		}
-		public static float GetAxisRaw(string name) => GetAxis(name);
-		public static void ResetInputAxes() { s_Keys.Clear(); for (int i = 0; i < 3; i++) s_Mouse[i] = false; }
 
 		// ---- Host side: set the input that the next frame sees. ----
-		public static void SetMousePosition(Vector3 position) { s_MousePos = position; }
 		public static void SetMouseButton(int button, bool pressed)
 		{
 			if (s_Mouse[button] == pressed) return;
 			s_Mouse[button] = pressed;
-			if (pressed) s_MouseDown[button] = true; else s_MouseUp[button] = true;
+			if (pressed) s_MouseDown[button] = true;
 		}
-		public static void SetKey(KeyCode key, bool pressed)
-		{
-			if (pressed) { if (s_Keys.Add(key)) s_KeysDown.Add(key); }
-			else if (s_Keys.Remove(key)) s_KeysUp.Add(key);
-		}
-		/// A key pressed and released within the next frame (GetKeyDown and GetKeyUp both true in it).
-		public static void PressKey(KeyCode key) { s_KeysDown.Add(key); s_KeysUp.Add(key); }
-		public static void SetInputString(string s) { s_InputString = s ?? ""; }
+		/// A key pressed and released within the next frame (GetKeyDown true in it).
+		public static void PressKey(KeyCode key) { s_KeysDown.Add(key); }
 
 		/// A finger touches the screen (phase Began in the next frame); with simulateMouseWithTouches the first
 		/// finger also drives the mouse position and mouse button 0, as on a phone.
@@ -143,12 +102,8 @@ namespace UnityEngine
 
 		internal static void EndFrame()
 		{
-			for (int i = 0; i < 3; i++) { s_MouseDown[i] = false; s_MouseUp[i] = false; }
+			for (int i = 0; i < 3; i++) { s_MouseDown[i] = false; }
 			s_KeysDown.Clear();
-			s_KeysUp.Clear();
-			s_InputString = "";
-			s_PrevMousePos = s_MousePos;
-			mouseScrollDelta = Vector2.zero;
 			s_Touches.RemoveAll(t => t.phase == TouchPhase.Ended || t.phase == TouchPhase.Canceled);
 			for (int i = 0; i < s_Touches.Count; i++)
 			{
@@ -164,7 +119,7 @@ namespace UnityEngine
 			for (int i = 0; i < 3; i++) s_Mouse[i] = false;
 			s_Keys.Clear();
 			s_Touches.Clear();
-			s_MousePos = s_PrevMousePos = Vector3.zero;
+			s_MousePos = Vector3.zero;
 			EndFrame();
 		}
 	}

@@ -39,15 +39,13 @@ namespace UnityEngine
 			return s_Cache[t] = ms;
 		}
 
-		internal static bool Has(MonoBehaviour mb, Kind k) => Methods(mb.GetType())[(int)k] != null;
-
 		internal static void Call(MonoBehaviour mb, Kind k, object arg = null)
 		{
 			MethodInfo m = Methods(mb.GetType())[(int)k];
 			if (m == null) return;
 			object r = Invoke(mb, m, m.GetParameters().Length == 1 ? new object[] { arg } : null);
 			if (r is IEnumerator e && !Object.IsNull(mb) && mb.gameObject.activeInHierarchy)
-				EngineLoop.StartCoroutine(mb, e, m.Name);
+				EngineLoop.StartCoroutine(mb, e);
 		}
 
 		internal static object Invoke(object target, MethodInfo m, object[] args)
@@ -94,7 +92,7 @@ namespace UnityEngine
 		internal static bool CallByName(MonoBehaviour mb, string name, object arg)
 		{
 			object r = InvokeByName(mb, name, arg, out bool found);
-			if (r is IEnumerator e && !Object.IsNull(mb) && mb.gameObject.activeInHierarchy) EngineLoop.StartCoroutine(mb, e, name);
+			if (r is IEnumerator e && !Object.IsNull(mb) && mb.gameObject.activeInHierarchy) EngineLoop.StartCoroutine(mb, e);
 			return found;
 		}
 	}

@@ -14,8 +14,6 @@ namespace UnityEngine
 
 		public bool useGUILayout { get; set; } = true;
 
-		public static void print(object message) => Debug.Log(message);
-
 		internal void EnsureAwake()
 		{
 			if (m_Awoken) return;
@@ -47,28 +45,9 @@ namespace UnityEngine
 				Debug.LogError("Coroutine couldn't be started because the the game object '" + name + "' is inactive!");
 				return null;
 			}
-			return EngineLoop.StartCoroutine(this, routine, null);
+			return EngineLoop.StartCoroutine(this, routine);
 		}
-		public Coroutine StartCoroutine(string methodName) => StartCoroutine(methodName, null);
-		public Coroutine StartCoroutine(string methodName, object value)
-		{
-			object r = Lifecycle.InvokeByName(this, methodName, value, out bool found);
-			if (!found) { Debug.LogError("Coroutine '" + methodName + "' couldn't be started!"); return null; }
-			if (!(r is IEnumerator e)) return null;
-			if (m_GameObject == null || !m_GameObject.activeInHierarchy) return null;
-			return EngineLoop.StartCoroutine(this, e, methodName);
-		}
-		public Coroutine StartCoroutine_Auto(IEnumerator routine) => StartCoroutine(routine);
 
-		public void StopCoroutine(IEnumerator routine)
-		{
-			foreach (Coroutine c in m_Coroutines.ToArray()) if (c.m_Routine == routine) c.Stop();
-		}
-		public void StopCoroutine(Coroutine routine) { if (routine != null && routine.m_Owner == this) routine.Stop(); }
-		public void StopCoroutine(string methodName)
-		{
-			foreach (Coroutine c in m_Coroutines.ToArray()) if (c.m_MethodName == methodName) c.Stop();
-		}
 		public void StopAllCoroutines()
 		{
 			foreach (Coroutine c in m_Coroutines.ToArray()) c.Stop();
@@ -77,10 +56,5 @@ namespace UnityEngine
 
 		// Invoke timers (game time)
 		public void Invoke(string methodName, float time) => EngineLoop.AddInvoke(this, methodName, time, -1f);
-		public void InvokeRepeating(string methodName, float time, float repeatRate) => EngineLoop.AddInvoke(this, methodName, time, repeatRate);
-		public void CancelInvoke() => EngineLoop.CancelInvoke(this, null);
-		public void CancelInvoke(string methodName) => EngineLoop.CancelInvoke(this, methodName);
-		public bool IsInvoking() => EngineLoop.IsInvoking(this, null);
-		public bool IsInvoking(string methodName) => EngineLoop.IsInvoking(this, methodName);
 	}
 }

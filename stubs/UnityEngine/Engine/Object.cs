@@ -1,5 +1,5 @@
 // Stand-in for the Unity engine's Object: name, instance id, Destroy (deferred to the frame's end, then
-// the object compares == null), Instantiate (a copy of a GameObject tree with its components), Find*.
+// the object compares == null), Instantiate (a copy of a GameObject tree with its components).
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -14,13 +14,8 @@ namespace UnityEngine
 		string m_Name = "";
 		internal bool m_Destroyed;
 		internal bool m_DestroyQueued;
-		internal bool m_DontDestroyOnLoad;
 
 		public virtual string name { get => m_Name; set => m_Name = value ?? ""; }
-
-		public int GetInstanceID() => m_InstanceID;
-
-		internal static void ResetIds() { s_NextId = 0; }
 
 		public override string ToString() => IsNull(this) ? "null" : name + " (" + GetType().FullName + ")";
 		public override int GetHashCode() => m_InstanceID;
@@ -46,37 +41,8 @@ namespace UnityEngine
 			EngineLoop.QueueDestroy(obj, t);
 		}
 		public static void DestroyObject(Object obj) => Destroy(obj, 0f);
-		public static void DestroyObject(Object obj, float t) => Destroy(obj, t);
-		public static void DestroyImmediate(Object obj) => DestroyImmediate(obj, false);
-		public static void DestroyImmediate(Object obj, bool allowDestroyingAssets)
-		{
-			if (IsNull(obj)) return;
-			obj.DestroyInternal();
-		}
 
 		internal virtual void DestroyInternal() { m_Destroyed = true; }
-
-		public static void DontDestroyOnLoad(Object target)
-		{
-			if (IsNull(target)) return;
-			GameObject go = target as GameObject ?? (target as Component)?.gameObject;
-			if (go != null) go.transform.root.gameObject.m_DontDestroyOnLoad = true;
-			else target.m_DontDestroyOnLoad = true;
-		}
-
-		public static Object FindObjectOfType(Type type)
-		{
-			foreach (Object o in EngineLoop.SceneObjectsOfType(type)) return o;
-			return null;
-		}
-		public static T FindObjectOfType<T>() where T : Object => (T)FindObjectOfType(typeof(T));
-		public static Object[] FindObjectsOfType(Type type) => new List<Object>(EngineLoop.SceneObjectsOfType(type)).ToArray();
-		public static T[] FindObjectsOfType<T>() where T : Object
-		{
-			var r = new List<T>();
-			foreach (Object o in EngineLoop.SceneObjectsOfType(typeof(T))) r.Add((T)o);
-			return r.ToArray();
-		}
 
 		// Instantiate: a copy; a GameObject (or a component's GameObject) is copied with its whole tree.
 		public static Object Instantiate(Object original)
@@ -89,18 +55,8 @@ namespace UnityEngine
 			if (IsNull(original)) throw new ArgumentException("The Object you want to instantiate is null.");
 			return CloneObject(original, null, true, position, rotation);
 		}
-		public static Object Instantiate(Object original, Transform parent) => Instantiate(original, parent, false);
-		public static Object Instantiate(Object original, Transform parent, bool worldPositionStays)
-		{
-			if (IsNull(original)) throw new ArgumentException("The Object you want to instantiate is null.");
-			Object c = CloneObject(original, null, false, default, default);
-			GameObject go = c as GameObject ?? (c as Component)?.gameObject;
-			go?.transform.SetParent(parent, worldPositionStays);
-			return c;
-		}
 		public static T Instantiate<T>(T original) where T : Object => (T)Instantiate((Object)original);
 		public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object => (T)Instantiate((Object)original, position, rotation);
-		public static T Instantiate<T>(T original, Transform parent) where T : Object => (T)Instantiate((Object)original, parent);
 
 		static Object CloneObject(Object original, Transform parent, bool place, Vector3 position, Quaternion rotation)
 		{

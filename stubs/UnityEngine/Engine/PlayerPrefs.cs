@@ -52,14 +52,11 @@ namespace UnityEngine
 
 		public static int GetInt(string key) => GetInt(key, 0);
 		public static int GetInt(string key, int defaultValue) { lock (s_Lock) return Data.ints.TryGetValue(key, out int v) ? v : defaultValue; }
-		public static float GetFloat(string key) => GetFloat(key, 0f);
-		public static float GetFloat(string key, float defaultValue) { lock (s_Lock) return Data.floats.TryGetValue(key, out float v) ? v : defaultValue; }
 		public static string GetString(string key) => GetString(key, "");
 		public static string GetString(string key, string defaultValue) { lock (s_Lock) return Data.strings.TryGetValue(key, out string v) ? v : defaultValue; }
 
 		public static bool HasKey(string key) { lock (s_Lock) { Store d = Data; return d.ints.ContainsKey(key) || d.floats.ContainsKey(key) || d.strings.ContainsKey(key); } }
 		public static void DeleteKey(string key) { lock (s_Lock) { Remove(Data, key); s_Dirty = true; } }
-		public static void DeleteAll() { lock (s_Lock) { Store d = Data; d.ints.Clear(); d.floats.Clear(); d.strings.Clear(); s_Dirty = true; } }
 
 		public static void Save()
 		{

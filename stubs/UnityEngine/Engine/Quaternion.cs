@@ -37,14 +37,6 @@ namespace UnityEngine
 
 		public static float Dot(Quaternion a, Quaternion b) => a.x * b.x + a.y * b.y + a.z * b.z + a.w * b.w;
 
-		public static Quaternion AngleAxis(float angle, Vector3 axis)
-		{
-			axis = axis.normalized;
-			double h = angle * Mathf.Deg2Rad * 0.5;
-			float s = (float)Math.Sin(h);
-			return new Quaternion(axis.x * s, axis.y * s, axis.z * s, (float)Math.Cos(h));
-		}
-
 		static Quaternion Axis(float deg, int axis)
 		{
 			double h = deg * Mathf.Deg2Rad * 0.5;
@@ -83,29 +75,6 @@ namespace UnityEngine
 		{
 			float n = Dot(q, q);
 			return n < 1e-12f ? identity : new Quaternion(-q.x / n, -q.y / n, -q.z / n, q.w / n);
-		}
-
-		public static float Angle(Quaternion a, Quaternion b)
-		{
-			float d = Math.Min(Math.Abs(Dot(a, b)), 1f);
-			return d > 0.999999f ? 0f : (float)Math.Acos(d) * 2f * Mathf.Rad2Deg;
-		}
-
-		public static Quaternion Lerp(Quaternion a, Quaternion b, float t) => LerpUnclamped(a, b, Mathf.Clamp01(t));
-		static Quaternion LerpUnclamped(Quaternion a, Quaternion b, float t)
-		{
-			if (Dot(a, b) < 0f) b = new Quaternion(-b.x, -b.y, -b.z, -b.w);
-			return Normalize(new Quaternion(a.x + (b.x - a.x) * t, a.y + (b.y - a.y) * t, a.z + (b.z - a.z) * t, a.w + (b.w - a.w) * t));
-		}
-		public static Quaternion Slerp(Quaternion a, Quaternion b, float t)
-		{
-			t = Mathf.Clamp01(t);
-			float d = Dot(a, b);
-			if (d < 0f) { b = new Quaternion(-b.x, -b.y, -b.z, -b.w); d = -d; }
-			if (d > 0.9995f) return LerpUnclamped(a, b, t);
-			double th = Math.Acos(d), s = Math.Sin(th);
-			float wa = (float)(Math.Sin((1 - t) * th) / s), wb = (float)(Math.Sin(t * th) / s);
-			return new Quaternion(a.x * wa + b.x * wb, a.y * wa + b.y * wb, a.z * wa + b.z * wb, a.w * wa + b.w * wb);
 		}
 
 		public bool Equals(Quaternion o) => x.Equals(o.x) && y.Equals(o.y) && z.Equals(o.z) && w.Equals(o.w);

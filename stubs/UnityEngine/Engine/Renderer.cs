@@ -10,13 +10,6 @@ namespace UnityEngine
 		Material[] m_Instanced;
 
 		public bool enabled { get; set; } = true;
-		public bool isVisible => enabled && m_GameObject != null && m_GameObject.activeInHierarchy;
-		public int sortingOrder { get; set; }
-		public string sortingLayerName { get; set; } = "Default";
-		public int sortingLayerID { get; set; }
-		public bool castShadows { get; set; }
-		public bool receiveShadows { get; set; }
-		public int lightmapIndex { get; set; } = -1;
 
 		public Material sharedMaterial
 		{
@@ -47,23 +40,6 @@ namespace UnityEngine
 				return (Material[])m_Instanced.Clone();
 			}
 			set { sharedMaterials = value; m_Instanced = (Material[])m_Shared.Clone(); }
-		}
-
-		public Bounds bounds
-		{
-			get
-			{
-				MeshFilter mf = m_GameObject?.GetComponent<MeshFilter>();
-				Mesh mesh = mf != null ? mf.sharedMesh : null;
-				Transform t = transform;
-				if (mesh == null || t == null) return new Bounds(t != null ? t.position : Vector3.zero, Vector3.zero);
-				Bounds lb = mesh.bounds;
-				var b = new Bounds(t.TransformPoint(lb.min), Vector3.zero);
-				Vector3 mn = lb.min, mx = lb.max;
-				for (int i = 1; i < 8; i++)
-					b.Encapsulate(t.TransformPoint(new Vector3((i & 1) != 0 ? mx.x : mn.x, (i & 2) != 0 ? mx.y : mn.y, (i & 4) != 0 ? mx.z : mn.z)));
-				return b;
-			}
 		}
 
 		internal override void OnCloned()

@@ -26,9 +26,6 @@ namespace UnityEngine
 			(".wav", typeof(AudioClip)), (".mp3", typeof(AudioClip)), (".ogg", typeof(AudioClip)), (".aif", typeof(AudioClip)),
 		};
 
-		/// Host side: the Resources folder to load from.
-		public static void SetRoot(string path) { s_Root = path; ResetCache(); }
-
 		public static string Root
 		{
 			get
@@ -153,31 +150,6 @@ namespace UnityEngine
 			if (json["children"] is JArray kids)
 				foreach (JObject kj in kids) LoadPrefab(kj, "GameObject", go.transform);
 			return go;
-		}
-
-		public static Object[] LoadAll(string path) => LoadAll(path, typeof(Object));
-		public static T[] LoadAll<T>(string path) where T : Object
-		{
-			var r = new List<T>();
-			foreach (Object o in LoadAll(path, typeof(T))) if (o is T t) r.Add(t);
-			return r.ToArray();
-		}
-		public static Object[] LoadAll(string path, Type systemTypeInstance)
-		{
-			var r = new List<Object>();
-			string dir = Path.Combine(Root, (path ?? "").Replace('\\', '/').Trim('/'));
-			if (!Directory.Exists(dir)) return r.ToArray();
-			var seen = new HashSet<string>();
-			foreach (string f in Directory.GetFiles(dir, "*", SearchOption.AllDirectories))
-			{
-				string rel = Path.GetRelativePath(Root, f).Replace('\\', '/');
-				if (rel.EndsWith(".prefab.json")) rel = rel.Substring(0, rel.Length - 12);
-				else { int dot = rel.LastIndexOf('.'); if (dot > rel.LastIndexOf('/')) rel = rel.Substring(0, dot); }
-				if (!seen.Add(rel)) continue;
-				Object o = Load(rel, systemTypeInstance);
-				if (o != null) r.Add(o);
-			}
-			return r.ToArray();
 		}
 
 		public static void UnloadAsset(Object assetToUnload)

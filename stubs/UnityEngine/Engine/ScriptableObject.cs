@@ -15,7 +15,6 @@ namespace UnityEngine
 			so.Enable();
 			return so;
 		}
-		public static ScriptableObject CreateInstance(string className) => CreateInstance(EngineLoop.FindType(className));
 		public static T CreateInstance<T>() where T : ScriptableObject => (T)CreateInstance(typeof(T));
 
 		// Awake and OnEnable, as the engine calls them when the object is created or loaded.
@@ -30,8 +29,6 @@ namespace UnityEngine
 			Serialization.DeepCopyFields(this);
 			Lifecycle.InvokeMessage(this, "OnEnable");
 		}
-
-		public void SetDirty() { }
 	}
 
 	public class TextAsset : Object

@@ -5,8 +5,6 @@ using System.IO;
 
 namespace UnityEngine
 {
-	public enum DeviceType { Unknown, Handheld, Console, Desktop }
-
 	public static class SystemInfo
 	{
 		public static string deviceUniqueIdentifier
@@ -25,21 +23,9 @@ namespace UnityEngine
 			}
 		}
 		public static string deviceModel { get; set; } = "StandIn Phone";
-		public static string deviceName { get; set; } = "StandIn";
-		public static DeviceType deviceType { get; set; } = DeviceType.Handheld;
 		public static string operatingSystem { get; set; } = "Android OS 7.0 / API-24";
 		public static int systemMemorySize { get; set; } = 2048;
 		public static int graphicsMemorySize { get; set; } = 512;
 		public static string graphicsDeviceName { get; set; } = "StandIn GPU";
-		public static string graphicsDeviceVendor { get; set; } = "StandIn";
-		public static string graphicsDeviceVersion { get; set; } = "OpenGL ES 2.0";
-		public static int graphicsShaderLevel => 30;
-		public static int processorCount => Environment.ProcessorCount;
-		public static string processorType => "ARMv7";
-		public static int maxTextureSize => 4096;
-		public static bool supportsImageEffects => false;
-		public static bool supportsRenderTextures => true;
-		public static bool supportsAccelerometer => true;
-		public static bool supportsVibration => true;
 	}
 }

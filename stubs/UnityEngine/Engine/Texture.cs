@@ -11,17 +11,12 @@ namespace UnityEngine
 		ETC2_RGB = 45, ETC2_RGBA1 = 46, ETC2_RGBA8 = 47
 	}
 	public enum FilterMode { Point, Bilinear, Trilinear }
-	public enum TextureWrapMode { Repeat, Clamp }
 
 	public class Texture : Object
 	{
 		public virtual int width { get; set; }
 		public virtual int height { get; set; }
 		public FilterMode filterMode { get; set; } = FilterMode.Bilinear;
-		public TextureWrapMode wrapMode { get; set; }
-		public int anisoLevel { get; set; } = 1;
-		public float mipMapBias { get; set; }
-		public IntPtr GetNativeTexturePtr() => IntPtr.Zero;
 	}
 
 	public sealed class Texture2D : Texture
@@ -34,7 +29,6 @@ namespace UnityEngine
 		{
 			Init(width, height);
 			this.format = format;
-			mipmapCount = mipmap ? 1 : 0;
 		}
 		internal Texture2D() : this(2, 2) { }
 
@@ -46,44 +40,13 @@ namespace UnityEngine
 		}
 
 		public TextureFormat format { get; private set; }
-		public int mipmapCount { get; private set; }
 		public override int width { get => base.width; set { } }
 		public override int height { get => base.height; set { } }
 
-		public Color GetPixel(int x, int y)
-		{
-			if (width == 0 || height == 0) return default;
-			x = Mathf.Clamp(x, 0, width - 1); y = Mathf.Clamp(y, 0, height - 1);
-			return m_Pixels[y * width + x];
-		}
-		public Color GetPixelBilinear(float u, float v) => GetPixel((int)(u * width), (int)(v * height));
 		public void SetPixel(int x, int y, Color c) { if (x >= 0 && y >= 0 && x < width && y < height) m_Pixels[y * width + x] = c; }
 		public Color[] GetPixels() => (Color[])m_Pixels.Clone();
-		public Color[] GetPixels(int miplevel) => GetPixels();
-		public Color[] GetPixels(int x, int y, int blockWidth, int blockHeight)
-		{
-			var r = new Color[blockWidth * blockHeight];
-			for (int j = 0; j < blockHeight; j++) for (int i = 0; i < blockWidth; i++) r[j * blockWidth + i] = GetPixel(x + i, y + j);
-			return r;
-		}
 		public void SetPixels(Color[] colors) { if (colors != null) Array.Copy(colors, m_Pixels, Math.Min(colors.Length, m_Pixels.Length)); }
-		public void SetPixels(Color[] colors, int miplevel) => SetPixels(colors);
-		public void SetPixels(int x, int y, int blockWidth, int blockHeight, Color[] colors)
-		{
-			for (int j = 0; j < blockHeight; j++) for (int i = 0; i < blockWidth; i++) SetPixel(x + i, y + j, colors[j * blockWidth + i]);
-		}
-		public Color32[] GetPixels32() => Array.ConvertAll(m_Pixels, c => (Color32)c);
-		public void SetPixels32(Color32[] colors) { if (colors != null) SetPixels(Array.ConvertAll(colors, c => (Color)c)); }
 		public void Apply() { }
-		public void Apply(bool updateMipmaps) { }
-		public void Apply(bool updateMipmaps, bool makeNoLongerReadable) { }
-		public bool Resize(int w, int h) { Init(w, h); return true; }
-		public bool Resize(int w, int h, TextureFormat f, bool hasMipMap) { Init(w, h); format = f; return true; }
-		public void Compress(bool highQuality) { }
-		public void ReadPixels(Rect source, int destX, int destY) { }
-		public void ReadPixels(Rect source, int destX, int destY, bool recalculateMipMaps) { }
-		public void LoadRawTextureData(byte[] data) { }
-		public byte[] EncodeToPNG() => new byte[0];
 
 		// Takes the image's size from its PNG or JPEG header; the pixels stay blank.
 		public bool LoadImage(byte[] data)
@@ -105,22 +68,12 @@ namespace UnityEngine
 				}
 			return false;
 		}
-		public bool LoadImage(byte[] data, bool markNonReadable) => LoadImage(data);
 		static int BE(byte[] b, int o) => (b[o] << 24) | (b[o + 1] << 16) | (b[o + 2] << 8) | b[o + 3];
-
-		public static Texture2D whiteTexture => new Texture2D(4, 4);
-		public static Texture2D blackTexture => new Texture2D(4, 4);
 
 		internal override void OnCloned() { m_Pixels = (Color[])m_Pixels.Clone(); }
 	}
 
 	public sealed class Sprite : Object
 	{
-		public Texture2D texture { get; set; }
-		public Rect rect { get; set; }
-		public Vector2 pivot { get; set; }
-		public float pixelsPerUnit { get; set; } = 100f;
-		public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot) => new Sprite { texture = texture, rect = rect, pivot = pivot };
-		public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot, float pixelsPerUnit) => new Sprite { texture = texture, rect = rect, pivot = pivot, pixelsPerUnit = pixelsPerUnit };
 	}
 }

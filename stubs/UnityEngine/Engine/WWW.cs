@@ -15,9 +15,6 @@ namespace UnityEngine
 		static readonly HttpClient s_Client = new HttpClient { Timeout = TimeSpan.FromSeconds(60) };
 		static int s_Pending;
 
-		/// Host side: how many requests are still running (a host may wait for none before a frame).
-		public static int PendingRequests => Volatile.Read(ref s_Pending);
-
 		readonly string m_Url;
 		volatile bool m_Done;
 		byte[] m_Bytes = new byte[0];
@@ -28,8 +25,6 @@ namespace UnityEngine
 		AssetBundle m_Bundle;
 
 		public WWW(string url) : this(url, null, null) { }
-		public WWW(string url, WWWForm form) : this(url, form.data, form.headers) { }
-		public WWW(string url, byte[] postData) : this(url, postData, null) { }
 		public WWW(string url, byte[] postData, Dictionary<string, string> headers)
 		{
 			m_Url = url;
@@ -77,12 +72,7 @@ namespace UnityEngine
 
 		public string url => m_Url;
 		public bool isDone => m_Done;
-		public float progress => m_Done ? 1f : 0f;
-		public float uploadProgress => m_Done ? 1f : 0f;
-		public int bytesDownloaded => m_Done ? m_Bytes.Length : 0;
 		public string error => m_Done ? m_Error : null;
-		public byte[] bytes => m_Done ? m_Bytes : new byte[0];
-		public int size => bytes.Length;
 		public string text => m_Done ? (m_Text ??= DecodeText(m_Bytes)) : "";
 		public Dictionary<string, string> responseHeaders => m_ResponseHeaders;
 
@@ -100,20 +90,10 @@ namespace UnityEngine
 				return m_Texture;
 			}
 		}
-		public Texture2D textureNonReadable => texture;
 		public void LoadImageIntoTexture(Texture2D tex) { if (tex != null && m_Done) tex.LoadImage(m_Bytes); }
-		public AudioClip audioClip => GetAudioClip(false);
-		public AudioClip GetAudioClip(bool threeD) => new AudioClip { name = m_Url };
-		public AudioClip GetAudioClip(bool threeD, bool stream) => GetAudioClip(threeD);
 		public AssetBundle assetBundle => m_Done && m_Error == null ? (m_Bundle ??= new AssetBundle { name = m_Url }) : null;
 
 		public static WWW LoadFromCacheOrDownload(string url, int version) => new WWW(url);
-		public static WWW LoadFromCacheOrDownload(string url, int version, uint crc) => new WWW(url);
-
-		public static string EscapeURL(string s) => EscapeURL(s, Encoding.UTF8);
-		public static string EscapeURL(string s, Encoding e) => s == null ? null : WebUtility.UrlEncode(s);
-		public static string UnEscapeURL(string s) => UnEscapeURL(s, Encoding.UTF8);
-		public static string UnEscapeURL(string s, Encoding e) => s == null ? null : WebUtility.UrlDecode(s);
 
 		public void Dispose() { }
 	}
