@@ -16,7 +16,6 @@ public class BillingPurchase
 {
 	public string productId;
 	public string orderId;
-	public string developerPayload;
 }
 
 public static class InAppBilling
@@ -57,7 +56,7 @@ public static class InAppBilling
 			failed("not paid");
 			return;
 		}
-		var p = new BillingPurchase { productId = productId, orderId = "order." + (++last_order), developerPayload = developerPayload };
+		var p = new BillingPurchase { productId = productId, orderId = "order." + (++last_order) };
 		owned.Add(p);
 		Debug.Log("InAppBilling: purchase of " + productId + " paid, order " + p.orderId);
 		succeeded(p);

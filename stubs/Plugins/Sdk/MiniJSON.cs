@@ -1,6 +1,4 @@
-// Stand-in for the Facebook SDK's Facebook.MiniJSON.Json: real JSON through Newtonsoft.Json.
-// Objects decode to Dictionary<string, object>, arrays to List<object>, whole numbers to long and
-// other numbers to double.
+// Stand-in for the Facebook SDK's Facebook.MiniJSON.Json: Serialize writes real JSON through Newtonsoft.Json.
 namespace Facebook.MiniJSON
 {
 	public static class Json

@@ -52,7 +52,6 @@ namespace GooglePlayGames.BasicApi.SavedGame
 	{
 		public bool IsOpen { get; set; }
 		public string Filename { get; set; }
-		public DateTime LastModifiedTimestamp { get; set; }
 	}
 
 	internal class SavedGameClient : ISavedGameClient
@@ -76,12 +75,10 @@ namespace GooglePlayGames.BasicApi.SavedGame
 				callback(SavedGameRequestStatus.BadInputError, null);
 				return;
 			}
-			string path = Path.Combine(Folder, filename);
 			callback(SavedGameRequestStatus.Success, new SavedGameMetadata
 			{
 				IsOpen = true,
 				Filename = filename,
-				LastModifiedTimestamp = File.Exists(path) ? File.GetLastWriteTime(path) : DateTime.MinValue,
 			});
 		}
 
@@ -114,7 +111,6 @@ namespace GooglePlayGames.BasicApi.SavedGame
 			{
 				IsOpen = false,
 				Filename = metadata.Filename,
-				LastModifiedTimestamp = DateTime.Now,
 			});
 		}
 	}

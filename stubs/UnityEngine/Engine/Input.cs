@@ -10,10 +10,7 @@ namespace UnityEngine
 	{
 		public int fingerId { get; set; }
 		public Vector2 position { get; set; }
-		public Vector2 rawPosition { get; set; }
 		public Vector2 deltaPosition { get; set; }
-		public float deltaTime { get; set; }
-		public int tapCount { get; set; }
 		public TouchPhase phase { get; set; }
 	}
 
@@ -65,7 +62,7 @@ namespace UnityEngine
 		public static void BeginTouch(int fingerId, Vector2 position)
 		{
 			EndTouchNow(fingerId);
-			s_Touches.Add(new Touch { fingerId = fingerId, position = position, rawPosition = position, phase = TouchPhase.Began, tapCount = 1, deltaTime = Time.deltaTime });
+			s_Touches.Add(new Touch { fingerId = fingerId, position = position, phase = TouchPhase.Began });
 			SyncMouse();
 		}
 		public static void MoveTouch(int fingerId, Vector2 position)

@@ -6,7 +6,7 @@
 //                     asked as a TextAsset, or untyped with no "$type": a TextAsset of the file's text
 //   path.txt/.bytes/.xml/.csv/... a TextAsset
 //   art (Texture2D, Material, AudioClip, Sprite, Shader, Mesh, Font...): a blank placeholder, file or not.
-// The folder: SetRoot, else $GAME_RESOURCES, else Resources/ beside Game.sln above the program or the current directory.
+// The folder: $GAME_RESOURCES, else Resources/ beside Game.sln above the program or the current directory.
 using System;
 using System.Collections.Generic;
 using System.IO;
