@@ -108,11 +108,6 @@ namespace Facebook
 			LogIn("read", permissions, callback);
 		}
 
-		public static void LogInWithPublishPermissions(IEnumerable<string> permissions, FacebookDelegate<ILoginResult> callback)
-		{
-			LogIn("publish", permissions, callback);
-		}
-
 		static void LogIn(string kind, IEnumerable<string> permissions, FacebookDelegate<ILoginResult> callback)
 		{
 			var granted = new List<string>();
@@ -120,7 +115,7 @@ namespace Facebook
 				granted.AddRange(AccessToken.CurrentAccessToken.Permissions);
 			if (permissions != null)
 				granted.AddRange(permissions.Except(granted).ToList());
-			AccessToken.CurrentAccessToken = new AccessToken("local-test-token-" + test_user, test_user, DateTime.Now.AddDays(60), granted);
+			AccessToken.CurrentAccessToken = new AccessToken("local-test-token-" + test_user, test_user, granted);
 			Load();
 			LoggedIn.Add(test_user);
 			Save();

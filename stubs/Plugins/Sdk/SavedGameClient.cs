@@ -18,7 +18,6 @@ namespace GooglePlayGames.BasicApi.SavedGame
 	{
 		bool IsOpen { get; }
 		string Filename { get; }
-		DateTime LastModifiedTimestamp { get; }
 	}
 
 	public interface ISavedGameClient
@@ -53,7 +52,6 @@ namespace GooglePlayGames.BasicApi.SavedGame
 	{
 		public bool IsOpen { get; set; }
 		public string Filename { get; set; }
-		public DateTime LastModifiedTimestamp { get; set; }
 	}
 
 	internal class SavedGameClient : ISavedGameClient
@@ -77,12 +75,10 @@ namespace GooglePlayGames.BasicApi.SavedGame
 				callback(SavedGameRequestStatus.BadInputError, null);
 				return;
 			}
-			string path = Path.Combine(Folder, filename);
 			callback(SavedGameRequestStatus.Success, new SavedGameMetadata
 			{
 				IsOpen = true,
 				Filename = filename,
-				LastModifiedTimestamp = File.Exists(path) ? File.GetLastWriteTime(path) : DateTime.MinValue,
 			});
 		}
 
@@ -115,7 +111,6 @@ namespace GooglePlayGames.BasicApi.SavedGame
 			{
 				IsOpen = false,
 				Filename = metadata.Filename,
-				LastModifiedTimestamp = DateTime.Now,
 			});
 		}
 	}
