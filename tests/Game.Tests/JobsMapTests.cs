@@ -352,14 +352,16 @@ public class JobsMapTests
 		FramesUntil(() => StartProgram.Screenshot().Contains("map builder_work "), 150, "builder at work");
 		Assert.True(house.build_is_in_progress);
 
-		// The hint's crystal button finishes it at once: the next phase, its reward.
+		// The hint's crystal button finishes it at once: the next phase, its reward. The town's first
+		// house built reaches the builder achievement, whose window pays a crystal back.
 		int xp = MainGame.player.xp;
 		cri = MainGame.player.resources.cri;
+		Quest builder_ach = MainGame.player.achievments.quests.Single(q => q.id == 101);
+		int ach_reward = builder_ach.ach_ready[0] == 0 ? builder_ach.description.objectives[0].obj_reward.cri : 0;
 		TapBuilding(house);
 		FramesUntil(() => CityObjectHint.me != null && !CityObjectHint.scene.is_animating_window, 60, "hint");
 		Tap(CityObjectHint.scene.GetElementByName("btn_fasten"));
-		FramesUntil(() => house.is_build, 30, "built");
-		Assert.Equal(cri - 1, MainGame.player.resources.cri);
+		FramesUntil(() => house.is_build && MainGame.player.resources.cri == cri - 1 + ach_reward, 150, "built and paid");
 		Assert.Equal(xp + 10, MainGame.player.xp);
 		Assert.Equal(1, house.build_step);
 		FramesUntil(() => !map.map_moving_objs.OfType<CharBuilder>().Any(), 30, "builder gone");

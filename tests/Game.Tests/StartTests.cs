@@ -52,12 +52,12 @@ public class StartTests
 			"sprite hud_quest_bar ", "text \"300\" ", "map castle_1 " })
 			Assert.Contains(item, hud);
 
-		// Quit saves; the next start loads the save as DoMainLoad does.
+		// Quit saves the player as it is then (a timed bank sale that the server lists starts its
+		// timer whenever the game first asks for it); the next start loads the save as DoMainLoad does.
 		Player player = MainGame.player;
-		string played = player.Encode();
 		Assert.False(StartProgram.Run("quit"));
 		UnityEngine.EngineLoop.Reset();
-		Assert.Equal(played, UnityEngine.PlayerPrefs.GetString(Player.SAVE_KEY));
+		Assert.Equal(player.Encode(), UnityEngine.PlayerPrefs.GetString(Player.SAVE_KEY));
 		Assert.Equal(player.unique_id, Player.DeserializeAndLoad(false).unique_id);
 	}
 }
