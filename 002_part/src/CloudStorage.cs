@@ -157,7 +157,8 @@ public class CloudStorage
 
 	/// <summary>
 	/// Linking flow for cur_processing_type. Every outcome ends by committing the link, calling
-	/// End, fetching full data or opening the dialog with true.
+	/// End, fetching full data or opening the dialog with true: a linked save older than the local
+	/// one leaves the local game, and the link is committed to it.
 	/// </summary>
 	public static void OnMyStorageGet2(Dictionary<string, object> payload)
 	{
@@ -206,6 +207,10 @@ public class CloudStorage
 				{
 					WindowStacker.OpenWindow(new CallableAction(() => new CloudStorageDialog(localData, CloudStorage.storage_data, true, GJL.L("GOOGLE_SAVE_TXT"))));
 				}
+			}
+			else
+			{
+				RefFactory.LinkCommit(true, CloudStorage.GetID(CloudStorage.cur_processing_type), CloudStorage.cur_processing_type, CloudStorage.GetToken(CloudStorage.cur_processing_type));
 			}
 		}
 	}

@@ -342,13 +342,13 @@ public class JobsServerTests : IClassFixture<GameOnDevice<JobsServerTests>>, IDi
 			Assert.Equal(b_id, loaded.unique_id);
 			Assert.Equal(5, loaded.xp);
 
-			// The Facebook link stayed with device 2's player, whose save was taken: that player,
-			// started on a device of its own, logs in with Facebook and the link check ends.
+			// The Facebook link stayed with device 2's player, whose save was taken: device 3's next
+			// start, now that player's (its device link is to the new player it threw away, with an
+			// older save), keeps its game, and its Facebook login's link check ends.
 			NoRestart();
 			CloseSimpleWindow(w);
 			Player.player_save_disabled = false;
 			CloudStorage.in_progress = false;
-			Application.SetPersistentDataPath(Path.Combine(device_dir, "device-" + Guid.NewGuid().ToString("N").Substring(0, 8)));
 			Facebook.FB.LogOut();
 			GJSocial.fb_id = string.Empty;
 			p.xp = 5;
