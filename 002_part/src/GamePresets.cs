@@ -837,8 +837,8 @@ public class GamePresets{
 
     /// <summary>
     /// Shows the first banner not shown yet whose icon has loaded and whose triggers are on, when
-    /// the screen is free (no window open or queued) and the banner delay has passed. Idle banners wait for an idle time that
-    /// nothing counts here, so they are passed over.
+    /// the screen is free (no window open or queued) and the banner delay has passed. Idle banners
+    /// wait for an idle time that nothing counts here, so they are passed over.
     /// </summary>
     public static void TryShowBanner() {
         if (!ReadyToShowBanner() || WindowStacker.opened || SOLRADOREngine.IsModal() || GameScriptEngine.running.Count > 0) return;
