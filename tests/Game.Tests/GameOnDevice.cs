@@ -157,14 +157,20 @@ public static class Play
 		FramesUntil(() => !scene.is_animating_window, 120, scene.scene_name + " animation");
 	}
 
+	/// <summary>What the process's one server keeps (its state.json), to be changed under its lock.</summary>
+	public static object ServerState()
+	{
+		object server = typeof(Server.Program).GetField("api", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null);
+		return server.GetType().GetField("state", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(server);
+	}
+
 	/// <summary>
 	/// The process's one server forgets the Facebook links that other tests made, so that a test's
 	/// Facebook test user logs in as on an app where it never linked a player.
 	/// </summary>
 	public static void ServerForgetsFacebookLinks()
 	{
-		object server = typeof(Server.Program).GetField("api", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null);
-		object state = server.GetType().GetField("state", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(server);
+		object state = ServerState();
 		lock (state)
 		{
 			var links = (Dictionary<string, string>)state.GetType().GetField("Links").GetValue(state);

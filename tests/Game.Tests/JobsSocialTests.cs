@@ -150,8 +150,7 @@ public class JobsSocialFacebookTests
 	[Fact]
 	public void FriendWhoPlaysIsFoundAfterTheFacebookLoginAndALevelUpShareReachesFacebook()
 	{
-		// The friend's device first: a device's test steps start a server of their own, which
-		// the player's device, started after, then shares.
+		// Two devices on the process's one server: the friend's, started in its step, and the player's.
 		using (var friend = GameOnDevice<JobsSocialFacebookTests>.NotStarted())
 		using (var player = new GameOnDevice<JobsSocialFacebookTests>())
 		{
@@ -161,8 +160,7 @@ public class JobsSocialFacebookTests
 			friend.Run(nameof(FriendAsksForHelpAndSendsAGift), facebook, first_player[0]);
 			// An operator's income for the player (its Facebook id's), put on the server as its
 			// state keeps it: three loaves of bread.
-			object server = typeof(Server.Program).GetField("api", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null);
-			object state = server.GetType().GetField("state", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(server);
+			object state = ServerState();
 			lock (state)
 				Newtonsoft.Json.JsonConvert.PopulateObject("{\"Incomes\": {\"" + player_fb + "\": [{\"Id\": \"operator-1\", \"Type\": \"item\", \"Items\": {\"1\": 3}}]}}", state);
 			player.Run(nameof(PlayerTakesTheGiftAndAcceptsTheHelpRequest));
