@@ -285,7 +285,7 @@ public static class StartProgram
 				if (!p.isShown)
 					continue;
 				string what = p is exSpriteFont f ? "text \"" + f.text + "\"" : p is exSprite s ? "sprite " + s.spriteName : null;
-				if (what == null || (p is exSprite sp && sp.atlas == null))
+				if (what == null || (p is exSprite sp && (sp.atlas == null || sp.color.a <= 0)))
 					continue;
 				Add(go, cam, what, p.GetVisibleWorldRect());
 			}

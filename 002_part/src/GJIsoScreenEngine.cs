@@ -3,8 +3,7 @@ using UnityEngine;
 
 /// <summary>
 /// The iso map's screen engine: it keeps the sprites of map objects and drops where their game
-/// coordinates say; once a frame it runs the map's pending depth re-sort and moves the particle
-/// systems over the map (birds, clouds).
+/// coordinates say; once a frame it runs the map's pending depth re-sort.
 /// </summary>
 [Serializable]
 public class GJIsoScreenEngine : GJScreenEngine
@@ -12,7 +11,6 @@ public class GJIsoScreenEngine : GJScreenEngine
 	public override void Update()
 	{
 		GJIsoEngine.Update();
-		GJParticleSystem.UpdateAll();
 	}
 
 	/// <summary>

@@ -372,6 +372,8 @@ public class MainGame : GJGameEngine {
 				Leaderboards.Every10FramesUpdate ();
 			WalkingChars.Update ();
 			CastleBook.Update ();
+			// The birds and clouds fade out under a window, which stops the engine's update.
+			GJParticleSystem.UpdateAll ();
 		}
 		DailyBonusDialog.Update ();
 		if (game_fully_started)

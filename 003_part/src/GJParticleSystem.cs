@@ -3,8 +3,8 @@ using UnityEngine;
 
 /// <summary>
 /// A set of GJParticle sprites moving over the screen (birds, clouds). Every system made is kept
-/// and updated each frame by the iso screen engine; all of them follow the map's scrolling
-/// (OnCameraOffset) and fade out and in together while a dialog covers the map.
+/// and updated each frame by MainGame, also while a window stops the engine; all of them follow
+/// the map's scrolling (OnCameraOffset) and fade out and in together while a dialog covers the map.
 /// </summary>
 [System.Serializable]
 public class GJParticleSystem

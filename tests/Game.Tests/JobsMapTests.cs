@@ -469,6 +469,13 @@ public class JobsMapTests
 		Assert.All(seen, p => Assert.True((p - centre).magnitude <= 90.5f));
 		Assert.True(seen.Distinct().Count() > 3);
 		Assert.True(seen_listed.Distinct().Count() > 3);
+
+		// A window fades the birds out; they come back when it closes.
+		Tap(GameGUI.scene_main.GetElementByName("ach"));
+		Shown("achievement");
+		FramesUntil(() => birds() == "", 30, "birds faded out");
+		Tap(OnScreen("achievement").Single().GetElementByName("close"));
+		FramesUntil(() => birds() != "", 120, "birds back");
 		Assert.Null(EngineLoop.LastException);
 	}
 }
