@@ -378,9 +378,9 @@ public class MainGame : GJGameEngine {
 		DailyBonusDialog.Update ();
 		if (game_fully_started)
 			GamePresets.TryShowBanner ();
-		// The phone's back key: the exit banner when one has loaded (its close opens the exit
-		// dialog), else the exit dialog.
-		if (game_fully_started && Input.GetKeyDown (KeyCode.Escape)) {
+		// The phone's back key, with no window open: the exit banner when one has loaded (its close
+		// opens the exit dialog), else the exit dialog.
+		if (game_fully_started && !WindowStacker.opened && !SOLRADOREngine.IsModal () && Input.GetKeyDown (KeyCode.Escape)) {
 			if (GamePresets.exitbanner != null && GamePresets.exitbanner.BannerCheckLoaded ())
 				Banner.ShowBanner (GamePresets.exitbanner);
 			else
