@@ -312,7 +312,6 @@ public class GameGUI
         {
             hud_visible = true;
             scene_main.PlayAnimationByName("show", new CallableAction(OnHUDShown));
-            options_visible = true;   // "show" brings the music and sound buttons in with the HUD
         }
         // This runs even when the HUD was already visible, so calling ShowHUD again refreshes the
         // offer icon.
@@ -1520,8 +1519,7 @@ public class GameGUI
     }
     
     //OPTIONS
-    // The music and sound buttons stand in the HUD as it is laid out and as "show" brings it in.
-    private static bool options_visible = true;
+    private static bool options_visible;
     public static void  OptionsShowHide (){
         if (hud_visible)
         {

@@ -261,11 +261,17 @@ public class JobsStartSaveTests : IDisposable
 	static void SetOptions(string device)
 	{
 		Start(device);
-		// The options button takes the music and sound buttons out and brings them back.
+		// The music and sound buttons start out of view; the options button brings them in and takes them out.
+		Func<string, bool> listed = n => StartProgram.Screenshot().Contains("(GUI item " + n + ")");
+		Assert.False(listed("b_music") || listed("b_snd"));
 		TapHud("options");
-		FramesUntil(() => !GameGUI.scene_main.is_playing, 5, "options hidden");
-		Assert.DoesNotContain("(GUI item b_music)", StartProgram.Screenshot());
+		FramesUntil(() => !GameGUI.scene_main.is_playing, 10, "options shown");
+		Assert.True(listed("b_music") && listed("b_snd"));
 		TapHud("options");
+		FramesUntil(() => !GameGUI.scene_main.is_playing, 10, "options hidden");
+		Assert.False(listed("b_music") || listed("b_snd"));
+		TapHud("options");
+		FramesUntil(() => !GameGUI.scene_main.is_playing, 10, "options shown");
 		TapHud("b_music");
 		TapHud("b_snd");
 		Assert.False(Sound.music_on || Sound.sound_on);
