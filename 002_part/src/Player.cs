@@ -336,14 +336,11 @@ public class Player
 	protected virtual void SaveToCloud(string data, Action done)
 	{
 		CloudStorageData local = CloudStorage.GetMyLocalStorageData(data);
+		RefFactory.StoragePut(local, RefFactory.AFTER_STORAGE_PUT_DO_NOTHING);
 		if (PlayerPrefs.GetInt("gpgs_enabled") == 1)
 			MainGame.me.saveManager.GpgsSave(local.ToJson(), delegate { if (done != null) done(); });
-		else
-		{
-			RefFactory.StoragePut(local, RefFactory.AFTER_STORAGE_PUT_DO_NOTHING);
-			if (done != null)
-				done();
-		}
+		else if (done != null)
+			done();
 	}
 
 	/// <summary>

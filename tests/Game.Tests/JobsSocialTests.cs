@@ -134,6 +134,16 @@ public class JobsSocialFirstStartTests
 		new GameRes(0, 0, 0, 0, 0, 0, 30).ProcessDropInvisible();
 		FramesUntil(() => OnScreen("level_up").Any(), 600, "level up");
 		Assert.Equal("2", OneSignal.Tags["level"]);
+
+		// The back key's exit dialog saves to Play Games and to the game's server alike.
+		Tap(Shown("level_up").GetElementByName("btn_share"));
+		FramesUntil(() => GameGUI.hud_really_visible, 120, "HUD");
+		Assert.True(StartProgram.Run("key Escape"));
+		FramesUntil(() => RefFactory.cur_state == RefFactory.OK, 300, "save put");
+		Tap(Shown("delete_co_dlg").GetElementByName("button"));
+		object state = ServerState();
+		lock (state)
+			Assert.Equal(MainGame.player.xp.ToString(), (string)Newtonsoft.Json.Linq.JObject.FromObject(state)["Users"][MainGame.player.unique_id]["Buckets"]["xp"]["Data"]);
 	}
 }
 
