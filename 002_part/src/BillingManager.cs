@@ -1,4 +1,5 @@
 using System;
+using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -97,9 +98,22 @@ public class BillingManager
 				}
 				pdata_in_progress = false;
 				Debug.Log("BillingManager: product data, " + products.Count + " from the store, has_data = " + prices.has_data);
+				if (!prices.has_data && ids.Count > 0)
+					MainGame.me.StartCoroutine(GetProductDataWhenPriced(prices));
 				InAppBilling.QueryPurchases(OnOwnedPurchases);
 			});
 		});
+	}
+
+	/// <summary>
+	/// The game server's price list may come after the store's answer: once it has priced a
+	/// product, the catalogue is asked for again.
+	/// </summary>
+	private IEnumerator GetProductDataWhenPriced(DonatePrices prices)
+	{
+		while (GetAllProductIds(prices).TrueForAll(id => prices.GetProd(id).simple_price_count == string.Empty))
+			yield return null;
+		GetProductData(prices);
 	}
 
 	private void OnOwnedPurchases(List<BillingPurchase> purchases)

@@ -465,14 +465,20 @@ public class JobsOffersTests
 		StartProgram.Run("quit");
 	}
 
-	/// <summary>The next start at the top level syncs and reminds of the free crystals.</summary>
+	/// <summary>
+	/// The next start at the top level syncs and reminds of the free crystals; the reminder's button
+	/// opens the bank with the server's prices.
+	/// </summary>
 	public static void FreeCrystalsReminderAtStart(string device_dir)
 	{
 		OnDevice(device_dir);
 		StartProgram.BuildScene();
 		FramesUntil(() => MainGame.game_fully_started && RefFactory.cur_state == RefFactory.OK, 1200, "main screen");
 		Assert.True(MainGame.player.level >= 62);
-		Assert.Equal(GJL.L("FREE_CRY_REMINDER_TXT"), Text(Shown("cry_reminder"), "text"));
+		SOLRADORScene reminder = Shown("cry_reminder");
+		Assert.Equal(GJL.L("FREE_CRY_REMINDER_TXT"), Text(reminder, "text"));
+		Tap(reminder.GetElementByName("button"));
+		Assert.Equal("0.99", Text(Shown("bank_new"), "prod_price_0"));
 		Assert.Null(EngineLoop.LastException);
 	}
 
