@@ -89,17 +89,19 @@ public class JobsServerTests : IClassFixture<GameOnDevice<JobsServerTests>>, IDi
 
 	public static void Bank()
 	{
-		// The bank's first opening runs its tutorial script.
+		// The bank's first opening runs its tutorial script: the mascot's bank text, in the bank's
+		// place; the next opening shows the bank alone.
 		MainGame.player.bank_tutorial = 0;
-		TextWriter console = Debug.Output;
-		Debug.Output = new StringWriter();
+		Tap(GameGUI.scene_main.GetElementByName("btn_cri"));
+		SOLRADORScene mascot = Shown("maskot_window");
+		Assert.Equal("This is the bank. Crystals and coins are bought here.", Text(mascot, "txt_main"));
+		Tap(mascot.GetElementByName("close"));
+		FramesUntil(() => !GameScriptEngine.running.Any(s => s.id == 500481) && GameGUI.hud_really_visible, 120, "script 500481 done");
 		Tap(GameGUI.scene_main.GetElementByName("btn_cri"));
 		FramesUntil(() => BankWindowNew.me != null, 60, "bank");
 		SOLRADORScene bank = BankWindowNew.me.scene;
 		WaitForAnimation(bank);
-		string log = Debug.Output.ToString();
-		Debug.Output = console;
-		Assert.Contains("script 500481 done", log);
+		Assert.Empty(OnScreen("maskot_window"));
 
 		// The crystal tab: the packs of the products file, priced from the server's payment list.
 		List<AtomDonatePrice> cri = MainGame.prices.cri_price;
@@ -449,6 +451,7 @@ public class JobsOffersTests
 	{
 		Player p = MainGame.player;
 		p.cur_level = 62;                            // the bank offers free crystals from level 62
+		p.bank_tutorial = 1;                         // its tutorial's mascot seen
 		Tap(GameGUI.scene_main.GetElementByName("btn_cri"));
 		SOLRADORScene bank = Shown("bank_new");
 		Tap(bank.GetElementByName("sp_offer"));     // the wall is shown and closed at once
@@ -485,6 +488,7 @@ public class JobsOffersTests
 	public static void BannerAndSale()
 	{
 		Player p = MainGame.player;
+		p.bank_tutorial = 1;                         // the bank's tutorial mascot seen
 		List<AtomDonatePrice> cri = MainGame.prices.cri_price;
 		// stubs/Server's presets: a bank banner from level 2, and a 2x sale on crystal packs 2 and 3
 		// for an hour of the player's time.
