@@ -89,17 +89,19 @@ public class JobsServerTests : IClassFixture<GameOnDevice<JobsServerTests>>, IDi
 
 	public static void Bank()
 	{
-		// The bank's first opening runs its tutorial script.
+		// The bank's first opening runs its tutorial script: the mascot's bank text, in the bank's
+		// place; the next opening shows the bank alone.
 		MainGame.player.bank_tutorial = 0;
-		TextWriter console = Debug.Output;
-		Debug.Output = new StringWriter();
+		Tap(GameGUI.scene_main.GetElementByName("btn_cri"));
+		SOLRADORScene mascot = Shown("maskot_window");
+		Assert.Equal("This is the bank. Crystals and coins are bought here.", Text(mascot, "txt_main"));
+		Tap(mascot.GetElementByName("close"));
+		FramesUntil(() => !GameScriptEngine.running.Any(s => s.id == 500481) && GameGUI.hud_really_visible, 120, "script 500481 done");
 		Tap(GameGUI.scene_main.GetElementByName("btn_cri"));
 		FramesUntil(() => BankWindowNew.me != null, 60, "bank");
 		SOLRADORScene bank = BankWindowNew.me.scene;
 		WaitForAnimation(bank);
-		string log = Debug.Output.ToString();
-		Debug.Output = console;
-		Assert.Contains("script 500481 done", log);
+		Assert.Empty(OnScreen("maskot_window"));
 
 		// The crystal tab: the packs of the products file, priced from the server's payment list.
 		List<AtomDonatePrice> cri = MainGame.prices.cri_price;
@@ -449,6 +451,7 @@ public class JobsOffersTests
 	{
 		Player p = MainGame.player;
 		p.cur_level = 62;                            // the bank offers free crystals from level 62
+		p.bank_tutorial = 1;                         // its tutorial's mascot seen
 		Tap(GameGUI.scene_main.GetElementByName("btn_cri"));
 		SOLRADORScene bank = Shown("bank_new");
 		Tap(bank.GetElementByName("sp_offer"));     // the wall is shown and closed at once
@@ -465,20 +468,27 @@ public class JobsOffersTests
 		StartProgram.Run("quit");
 	}
 
-	/// <summary>The next start at the top level syncs and reminds of the free crystals.</summary>
+	/// <summary>
+	/// The next start at the top level syncs and reminds of the free crystals; the reminder's button
+	/// opens the bank with the server's prices.
+	/// </summary>
 	public static void FreeCrystalsReminderAtStart(string device_dir)
 	{
 		OnDevice(device_dir);
 		StartProgram.BuildScene();
 		FramesUntil(() => MainGame.game_fully_started && RefFactory.cur_state == RefFactory.OK, 1200, "main screen");
 		Assert.True(MainGame.player.level >= 62);
-		Assert.Equal(GJL.L("FREE_CRY_REMINDER_TXT"), Text(Shown("cry_reminder"), "text"));
+		SOLRADORScene reminder = Shown("cry_reminder");
+		Assert.Equal(GJL.L("FREE_CRY_REMINDER_TXT"), Text(reminder, "text"));
+		Tap(reminder.GetElementByName("button"));
+		Assert.Equal("0.99", Text(Shown("bank_new"), "prod_price_0"));
 		Assert.Null(EngineLoop.LastException);
 	}
 
 	public static void BannerAndSale()
 	{
 		Player p = MainGame.player;
+		p.bank_tutorial = 1;                         // the bank's tutorial mascot seen
 		List<AtomDonatePrice> cri = MainGame.prices.cri_price;
 		// stubs/Server's presets: a bank banner from level 2, and a 2x sale on crystal packs 2 and 3
 		// for an hour of the player's time.
