@@ -472,7 +472,12 @@ public class JobsOffersTests
 		StartProgram.BuildScene();
 		FramesUntil(() => MainGame.game_fully_started && RefFactory.cur_state == RefFactory.OK, 1200, "main screen");
 		Assert.True(MainGame.player.level >= 62);
-		Assert.Equal(GJL.L("FREE_CRY_REMINDER_TXT"), Text(Shown("cry_reminder"), "text"));
+		SOLRADORScene reminder = Shown("cry_reminder");
+		Assert.Equal(GJL.L("FREE_CRY_REMINDER_TXT"), Text(reminder, "text"));
+		// Its close button lies over the HUD's offer arrows, once they show: the window takes the tap.
+		FramesUntil(() => GameGUI.scene_main.GetElementByName("so_up").visible, 600, "the offer arrows");
+		Tap(reminder.GetElementByName("close"));
+		FramesUntil(() => !OnScreen("cry_reminder").Any(), 120, "the reminder closed");
 		Assert.Null(EngineLoop.LastException);
 	}
 

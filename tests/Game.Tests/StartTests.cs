@@ -41,7 +41,7 @@ public class StartTests
 		// tutorial's welcome window over the HUD.
 		FramesUntil(() => MainGame.game_fully_started && RefFactory.cur_state == RefFactory.OK, 600, "main screen");
 		string main = StartProgram.Screenshot();
-		Assert.StartsWith("scenes: game_scene, maskot_window\n", main);
+		Assert.StartsWith("scenes: maskot_window, game_scene\n", main);
 		Assert.Contains("map castle_1 ", main);
 		Assert.Contains("text \"Welcome!\"", main);
 
