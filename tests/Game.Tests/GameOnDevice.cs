@@ -197,4 +197,11 @@ public static class Play
 	{
 		return scene.GetElementByName(element).txt.text;
 	}
+
+	/// <summary>Whether a text element is drawn within a sprite element (a button's label on its button).</summary>
+	public static bool LiesOn(SOLRADORScene scene, string text, string sprite)
+	{
+		Rect t = scene.GetElementByName(text).go.GetComponent<exSpriteFont>().GetVisibleWorldRect(), s = scene.GetElementByName(sprite).spr.GetVisibleWorldRect();
+		return t.xMin >= s.xMin && t.xMax <= s.xMax && t.yMin >= s.yMin && t.yMax <= s.yMax;
+	}
 }

@@ -212,11 +212,12 @@ public class JobsServerTests : IClassFixture<GameOnDevice<JobsServerTests>>, IDi
 		string a_id = p.unique_id, a_pass = p.ref_password, a_code = p.ref_code;
 		RefData invite = MainGame.game_data.GetRefType("invite");
 
-		// The social window (HUD button main_2) shows the player's own code.
+		// The social window (HUD button main_2) shows the player's own code, and each button's label on it.
 		Tap(GameGUI.scene_main.GetElementByName("main_2"));
 		FramesUntil(() => SocialWindow.me != null, 60, "social window");
 		WaitForAnimation(SocialWindow.me.scene);
 		Assert.Equal(a_code, Text(SocialWindow.me.scene, "txt_code"));
+		Assert.True(LiesOn(SocialWindow.me.scene, "txt_share", "btn_share") && LiesOn(SocialWindow.me.scene, "txt_fb", "fr_btn_fb"));
 		SocialWindow.me.Close();
 		WaitForAnimation(SocialWindow.me.scene);
 
@@ -318,6 +319,7 @@ public class JobsServerTests : IClassFixture<GameOnDevice<JobsServerTests>>, IDi
 			Assert.Equal((a_xp + 10).ToString(), Text(dlg, "remote_xp"));
 			Assert.Equal("0", Text(dlg, "local_xp"));
 			Assert.Equal("Level 1", Text(dlg, "local_cri"));
+			Assert.True(LiesOn(dlg, "local_cri", "button_local") && LiesOn(dlg, "remote_cri", "button_remote"));
 			// Local: the player keeps its own game and takes the link over.
 			string b_id = p.unique_id, b_pass = p.ref_password, b_code = p.ref_code;
 			Tap(dlg.GetElementByName("button_local"));
