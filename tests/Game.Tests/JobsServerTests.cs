@@ -214,11 +214,12 @@ public class JobsServerTests : IClassFixture<GameOnDevice<JobsServerTests>>, IDi
 		string a_id = p.unique_id, a_pass = p.ref_password, a_code = p.ref_code;
 		RefData invite = MainGame.game_data.GetRefType("invite");
 
-		// The social window (HUD button main_2) shows the player's own code.
+		// The social window (HUD button main_2) shows the player's own code, and each button's label on it.
 		Tap(GameGUI.scene_main.GetElementByName("main_2"));
 		FramesUntil(() => SocialWindow.me != null, 60, "social window");
 		WaitForAnimation(SocialWindow.me.scene);
 		Assert.Equal(a_code, Text(SocialWindow.me.scene, "txt_code"));
+		Assert.True(LiesOn(SocialWindow.me.scene, "txt_share", "btn_share") && LiesOn(SocialWindow.me.scene, "txt_fb", "fr_btn_fb"));
 		SocialWindow.me.Close();
 		WaitForAnimation(SocialWindow.me.scene);
 
@@ -320,6 +321,7 @@ public class JobsServerTests : IClassFixture<GameOnDevice<JobsServerTests>>, IDi
 			Assert.Equal((a_xp + 10).ToString(), Text(dlg, "remote_xp"));
 			Assert.Equal("0", Text(dlg, "local_xp"));
 			Assert.Equal("Level 1", Text(dlg, "local_cri"));
+			Assert.True(LiesOn(dlg, "local_cri", "button_local") && LiesOn(dlg, "remote_cri", "button_remote"));
 			// Local: the player keeps its own game and takes the link over.
 			string b_id = p.unique_id, b_pass = p.ref_password, b_code = p.ref_code;
 			Tap(dlg.GetElementByName("button_local"));
@@ -469,8 +471,8 @@ public class JobsOffersTests
 	}
 
 	/// <summary>
-	/// The next start at the top level syncs and reminds of the free crystals; the reminder's button
-	/// opens the bank with the server's prices.
+	/// The next start at the top level syncs and reminds of the free crystals; the reminder takes the
+	/// tap on its close button before the HUD, and its button opens the bank with the server's prices.
 	/// </summary>
 	public static void FreeCrystalsReminderAtStart(string device_dir)
 	{
@@ -480,7 +482,17 @@ public class JobsOffersTests
 		Assert.True(MainGame.player.level >= 62);
 		SOLRADORScene reminder = Shown("cry_reminder");
 		Assert.Equal(GJL.L("FREE_CRY_REMINDER_TXT"), Text(reminder, "text"));
-		Tap(reminder.GetElementByName("button"));
+		// Its close button lies over the HUD's offer arrows, once they show: the window takes the tap.
+		FramesUntil(() => GameGUI.scene_main.GetElementByName("so_up").visible, 600, "the offer arrows");
+		Tap(reminder.GetElementByName("close"));
+		FramesUntil(() => !OnScreen("cry_reminder").Any(), 120, "the reminder closed");
+		// Then the banner; once it is closed and two days have passed, the next reminder's button opens
+		// the bank with the server's prices.
+		Tap(Shown("banner").GetElementByName("close"));
+		FramesUntil(() => !WindowStacker.opened, 120, "the banner closed");
+		MainGame.me.game_options.last_free_cry_reminder_time = 0;
+		GameGUI.CheckShowFreeCrystallsReminderWindow();
+		Tap(Shown("cry_reminder").GetElementByName("button"));
 		Assert.Equal("0.99", Text(Shown("bank_new"), "prod_price_0"));
 		Assert.Null(EngineLoop.LastException);
 	}
