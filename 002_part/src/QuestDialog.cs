@@ -103,6 +103,7 @@ public class QuestDialog : BigDialog
 			items.Add(s);
 			scene.LinkScene(s);
 			SOLRADOREngine.DrawScene(s, back.x + ITEMS_X + GetItemsXOffset(), back.y + ITEMS_Y + i * ITEM_HEIGHT, 0.5f);
+			s.UpdatePosition();
 			s.CopyIndexCacheToPrefabScene(item_prefab);
 			FillItem(s, i);
 		}

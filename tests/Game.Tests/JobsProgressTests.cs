@@ -72,6 +72,22 @@ public class JobsProgressTests
 		FramesUntil(() => QuestCompleteDialog.me == null && QuestBar.icons.Any(i => i.quest.id == 2), 120, "the next quests on the bar");
 		Assert.DoesNotContain(QuestBar.icons, i => i.quest.id == 1);
 
+		// Quest 5's bread has a crystal price too: bought, the window stays open and its rows are redrawn where they
+		// were; so are they after stepping to the next quest and back.
+		Quest bake = p.quests.AddQuestByID(5);
+		QuestBar.Redraw();
+		TapAt(ScreenPoint(QuestBar.icons.Single(i => i.quest == bake).spr));
+		dlg = Shown("quest");
+		Func<string> rows = () => string.Join(" ", Enumerable.Range(0, 2).Select(n => QuestDialog.me.GetItem(n).GetElementByName("txt_progress").go.transform.position));
+		string placed = rows();
+		Tap(QuestDialog.me.GetItem(1).GetElementByName("btn_buy"));
+		Assert.Equal(placed, rows());
+		Tap(dlg.GetElementByName("btn_next"));
+		Tap(dlg.GetElementByName("btn_prev"));
+		Assert.Equal(placed, rows());
+		Tap(dlg.GetElementByName("close"));
+		FramesUntil(() => QuestDialog.me == null, 120, "quest window closed");
+
 		// Quest 4's objective (two junks cleared) has a crystal price: its row's button pays it, and the quest is done.
 		TapAt(ScreenPoint(QuestBar.icons.Single(i => i.quest.id == 4).spr));
 		Shown("quest");
