@@ -144,7 +144,7 @@ public class COPopHouse : CityObject
 				SimpleWindow.me.OnClosePressed();
 		}), ev.need != null && !ev.need.IsResEmpty(), true);
 		if (ev.need != null && !ev.need.IsResEmpty())
-			SimpleWindow.me.SetGameRes(ev.need, GJL.L("MINIEVENT_NEED"));
+			SimpleWindow.me.SetGameRes(ev.need, GJL.L(ev.txt));
 	}
 
 	protected virtual void CompleteMiniEvent(CityObjectMiniEvent ev)

@@ -154,9 +154,9 @@ public class SimpleWindow
 	public virtual void SetGameRes(GameRes res, string txt)
 	{
 		string header_txt = txt;
-		// Only one reward is shown, in the order crystals, first item, coins. A nonzero crystal
-		// count wins even when negative. Coins need a positive count. If nothing matches, the item
-		// fields stay unchanged.
+		// Only one reward is shown, in the order crystals, first item, coins, food. A nonzero crystal
+		// count wins even when negative. Coins and food need a positive count. If nothing matches,
+		// the item fields stay unchanged.
 		if (res.cri != 0)
 		{
 			this.SetCri(res.cri, header_txt);
@@ -168,6 +168,10 @@ public class SimpleWindow
 		else if (res.coins > 0)
 		{
 			this.SetCoin(res.coins, header_txt);
+		}
+		else if (res.food > 0)
+		{
+			this.SetFood(res.food, header_txt);
 		}
 	}
 

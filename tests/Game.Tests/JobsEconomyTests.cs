@@ -172,6 +172,9 @@ public class JobsEconomyTests : IClassFixture<GameOnDevice<JobsEconomyTests>>, I
 		TapBuilding(hall);
 		FramesUntil(() => SimpleWindow.me != null, 30, "mini event window");
 		WaitForAnimation(Scene("simple_window"));
+		Assert.Equal(GJL.L("MINIEVENT_1"), Text(Scene("simple_window"), "item_header"));   // its text and need: 3 food
+		Assert.Equal("3", Text(Scene("simple_window"), "item_name"));
+		Assert.Contains(StartProgram.Screenshot().Split('\n'), l => l.StartsWith("sprite res_food ") && l.EndsWith("(GUI item item_icon)"));
 		Tap(Scene("simple_window").GetElementByName("button"));
 		Assert.Equal(food - 5 - 3, p.food);
 		DropsLand();
