@@ -15,7 +15,7 @@ public class GJFastPopup
 	public GJFastPopup(string icon, string text, float x, float y, float show_time, float fade_time, int width, int rise_h, float dx, float dy, Color outline_color, Color text_color, int layer_z)
 	{
 		Vector3 pos = new Vector3(x + dx + width / 2f - GlobalPrefs.screen_width / 2f, GlobalPrefs.screen_height / 2f - (y + dy), -layer_z);
-		go = (GameObject)Object.Instantiate(PopupText.prefab, pos, Quaternion.Euler(Vector3.zero));
+		go = (GameObject)Object.Instantiate(GJTextField.general_prefab, pos, Quaternion.Euler(Vector3.zero));
 		go.name = "Fast popup " + text;
 		txt = go.GetComponent<exSpriteFont>();
 		txt.anchor = exPlane.Anchor.MidCenter;

@@ -153,7 +153,7 @@ public partial class MarketDialog : BigDialog
 				// nothing changes and a red popup is shown.
 				MainGame.player.BuyProduct(order.GetRealPrice(), new StatMarketSell(order.order.item_id + order.rew.items));
 				Sound.Play(Sound.SND_PLAYER_SOLD);
-				new GJFastPopup("ok", GJL.L("MRKT_BTN_SOLD"), element.x, element.y, 1f, 0.5f, 70, 15, 25f, 25f, GJCommons.RGB(28, 99, 19), Color.white, 3);
+				new GJFastPopup("ok", GJL.L("MRKT_BTN_SOLD"), element.x + element.GetParentScene().x, element.y + element.GetParentScene().y, 1f, 0.5f, 70, 15, 25f, 25f, GJCommons.RGB(28, 99, 19), Color.white, 3);
 				Particles.AddAnimatedObject(order.GetRealPrice(), "particle_sprite", element.GetCenterPoint(), 0.6f, new Vector2(50f, 50f));
 				MainGame.player.quests.CheckQuestObjective(QuestObjective.ACT_MARKET_SALE, order.order);
 				StatEngine.OnGameAttribute("market", order.order.item_id, 1);
@@ -163,7 +163,7 @@ public partial class MarketDialog : BigDialog
 			else
 			{
 				Sound.Play(Sound.SND_PLAYER_FAILED);
-				new GJFastPopup("close", GJL.L("MRKT_BTN_NEEDMORE"), element.x, element.y, 1f, 0.5f, 70, 15, 25f, 25f, GJCommons.RGB(137, 23, 23), Color.white, 3);
+				new GJFastPopup("close", GJL.L("MRKT_BTN_NEEDMORE"), element.x + element.GetParentScene().x, element.y + element.GetParentScene().y, 1f, 0.5f, 70, 15, 25f, 25f, GJCommons.RGB(137, 23, 23), Color.white, 3);
 			}
 		}
 		, null);

@@ -58,6 +58,14 @@ public class JobsEconomyTests : IClassFixture<GameOnDevice<JobsEconomyTests>>, I
 		return OnScreen(name).Single();
 	}
 
+	/// <summary>The market's pop-up with the text is listed on screen by the tile's button.</summary>
+	static void PopupBy(SOLRADORScene tile, string text)
+	{
+		string line = StartProgram.Screenshot().Split('\n').First(l => l.StartsWith("text \"" + text + "\" "));
+		int[] r = line.Substring(line.IndexOf('[') + 1, line.IndexOf(']') - line.IndexOf('[') - 1).Split(' ').Select(int.Parse).ToArray();
+		Assert.InRange((new Vector2(r[0] + r[2] / 2, r[1] + r[3] / 2) - ScreenPoint(tile.GetElementByName("button"))).magnitude, 0, 40);
+	}
+
 	/// <summary>Frames until the drops of a collect have flown and been picked up.</summary>
 	static void DropsLand()
 	{
@@ -290,6 +298,7 @@ public class JobsEconomyTests : IClassFixture<GameOnDevice<JobsEconomyTests>>, I
 		// An order the player lacks the items for is not sold.
 		SOLRADORScene tile = OnScreen("marketplace_item_").First(t => t.GetElementByName("button").visible);
 		Tap(tile.GetElementByName("button"));
+		PopupBy(tile, GJL.L("MRKT_BTN_NEEDMORE"));
 		Assert.Equal(coins, p.coins);
 		Assert.Equal(cri, p.resources.cri);
 		Assert.True(market.orders_list.All(o => o.GetRefreshTime() == -1));
@@ -308,10 +317,12 @@ public class JobsEconomyTests : IClassFixture<GameOnDevice<JobsEconomyTests>>, I
 		int held = p.resources.GetItemsCount(wheat.item_id);
 		p.food = p.GetCurStorageCapacity().food;
 		StartProgram.Frames(2);
-		Tap(OnScreen("marketplace_item_").First(t => t.GetElementByName("button").visible).GetElementByName("button"));
+		tile = OnScreen("marketplace_item_").First(t => t.GetElementByName("button").visible);
+		Tap(tile.GetElementByName("button"));
 		FramesUntil(() => GetOverStorageDlg.shown && !Scene("delete_co_dlg").is_animating_window, 60, "storage full");
 		Tap(Scene("delete_co_dlg").GetElementByName("button_no"));
 		Assert.True(p.resources.GetItemsCount(wheat.item_id) < held);   // "take anyway" sells
+		PopupBy(tile, GJL.L("MRKT_BTN_SOLD"));
 	}
 
 	/// <summary>A building bought as the shop buys it, OK tapped where it comes.</summary>
