@@ -58,6 +58,14 @@ public class JobsEconomyTests : IClassFixture<GameOnDevice<JobsEconomyTests>>, I
 		return OnScreen(name).Single();
 	}
 
+	/// <summary>The market's pop-up with the text is listed on screen by the tile's button.</summary>
+	static void PopupBy(SOLRADORScene tile, string text)
+	{
+		string line = StartProgram.Screenshot().Split('\n').First(l => l.StartsWith("text \"" + text + "\" "));
+		int[] r = line.Substring(line.IndexOf('[') + 1, line.IndexOf(']') - line.IndexOf('[') - 1).Split(' ').Select(int.Parse).ToArray();
+		Assert.InRange((new Vector2(r[0] + r[2] / 2, r[1] + r[3] / 2) - ScreenPoint(tile.GetElementByName("button"))).magnitude, 0, 40);
+	}
+
 	/// <summary>Frames until the drops of a collect have flown and been picked up.</summary>
 	static void DropsLand()
 	{
@@ -172,6 +180,9 @@ public class JobsEconomyTests : IClassFixture<GameOnDevice<JobsEconomyTests>>, I
 		TapBuilding(hall);
 		FramesUntil(() => SimpleWindow.me != null, 30, "mini event window");
 		WaitForAnimation(Scene("simple_window"));
+		Assert.Equal(GJL.L("MINIEVENT_1"), Text(Scene("simple_window"), "item_header"));   // its text and need: 3 food
+		Assert.Equal("3", Text(Scene("simple_window"), "item_name"));
+		Assert.Contains(StartProgram.Screenshot().Split('\n'), l => l.StartsWith("sprite res_food ") && l.EndsWith("(GUI item item_icon)"));
 		Tap(Scene("simple_window").GetElementByName("button"));
 		Assert.Equal(food - 5 - 3, p.food);
 		DropsLand();
@@ -287,6 +298,7 @@ public class JobsEconomyTests : IClassFixture<GameOnDevice<JobsEconomyTests>>, I
 		// An order the player lacks the items for is not sold.
 		SOLRADORScene tile = OnScreen("marketplace_item_").First(t => t.GetElementByName("button").visible);
 		Tap(tile.GetElementByName("button"));
+		PopupBy(tile, GJL.L("MRKT_BTN_NEEDMORE"));
 		Assert.Equal(coins, p.coins);
 		Assert.Equal(cri, p.resources.cri);
 		Assert.True(market.orders_list.All(o => o.GetRefreshTime() == -1));
@@ -305,10 +317,12 @@ public class JobsEconomyTests : IClassFixture<GameOnDevice<JobsEconomyTests>>, I
 		int held = p.resources.GetItemsCount(wheat.item_id);
 		p.food = p.GetCurStorageCapacity().food;
 		StartProgram.Frames(2);
-		Tap(OnScreen("marketplace_item_").First(t => t.GetElementByName("button").visible).GetElementByName("button"));
+		tile = OnScreen("marketplace_item_").First(t => t.GetElementByName("button").visible);
+		Tap(tile.GetElementByName("button"));
 		FramesUntil(() => GetOverStorageDlg.shown && !Scene("delete_co_dlg").is_animating_window, 60, "storage full");
 		Tap(Scene("delete_co_dlg").GetElementByName("button_no"));
 		Assert.True(p.resources.GetItemsCount(wheat.item_id) < held);   // "take anyway" sells
+		PopupBy(tile, GJL.L("MRKT_BTN_SOLD"));
 	}
 
 	/// <summary>A building bought as the shop buys it, OK tapped where it comes.</summary>
