@@ -137,7 +137,7 @@ public class JobsSocialFirstStartTests
 
 		// The back key's exit dialog saves to Play Games and to the game's server alike.
 		Tap(Shown("level_up").GetElementByName("btn_share"));
-		FramesUntil(() => GameGUI.hud_really_visible, 120, "HUD");
+		FramesUntil(() => !WindowStacker.opened && !SOLRADOREngine.IsModal(), 120, "no window open");
 		Assert.True(StartProgram.Run("key Escape"));
 		FramesUntil(() => RefFactory.cur_state == RefFactory.OK, 300, "save put");
 		Tap(Shown("delete_co_dlg").GetElementByName("button"));
