@@ -131,6 +131,14 @@ public static class Play
 		return p.x > 0 && p.y > 0 && p.x < Screen.width && p.y < Screen.height;
 	}
 
+	/// <summary>The screen centre of the first item of the screen listing that starts with what.</summary>
+	public static Vector2 ListedCentre(string what)
+	{
+		string line = StartProgram.Screenshot().Split('\n').First(l => l.StartsWith(what));
+		int[] r = line.Substring(line.IndexOf('[') + 1, line.IndexOf(']') - line.IndexOf('[') - 1).Split(' ').Select(int.Parse).ToArray();
+		return new Vector2(r[0] + r[2] / 2, r[1] + r[3] / 2);
+	}
+
 	/// <summary>A player's tap at the screen centre of a GUI element.</summary>
 	public static void Tap(SOLRADORElement e)
 	{

@@ -61,9 +61,7 @@ public class JobsEconomyTests : IClassFixture<GameOnDevice<JobsEconomyTests>>, I
 	/// <summary>The market's pop-up with the text is listed on screen by the tile's button.</summary>
 	static void PopupBy(SOLRADORScene tile, string text)
 	{
-		string line = StartProgram.Screenshot().Split('\n').First(l => l.StartsWith("text \"" + text + "\" "));
-		int[] r = line.Substring(line.IndexOf('[') + 1, line.IndexOf(']') - line.IndexOf('[') - 1).Split(' ').Select(int.Parse).ToArray();
-		Assert.InRange((new Vector2(r[0] + r[2] / 2, r[1] + r[3] / 2) - ScreenPoint(tile.GetElementByName("button"))).magnitude, 0, 40);
+		Assert.InRange((ListedCentre("text \"" + text + "\" ") - ScreenPoint(tile.GetElementByName("button"))).magnitude, 0, 40);
 	}
 
 	/// <summary>Frames until the drops of a collect have flown and been picked up.</summary>
@@ -102,9 +100,7 @@ public class JobsEconomyTests : IClassFixture<GameOnDevice<JobsEconomyTests>>, I
 		// (before their self-pickup), and the order's yield lands.
 		TapBuilding(bakery);
 		StartProgram.Frames(40);
-		string drop = StartProgram.Screenshot().Split('\n').First(l => l.StartsWith("sprite drop_coins"));
-		int[] r = drop.Substring(drop.IndexOf('[') + 1, drop.IndexOf(']') - drop.IndexOf('[') - 1).Split(' ').Select(int.Parse).ToArray();
-		TapAt(new Vector2(r[0] + r[2] / 2, r[1] + r[3] / 2));
+		TapAt(ListedCentre("sprite drop_coins"));
 		Assert.Equal(coins + 10, p.coins);
 		DropsLand();
 		Assert.False(bakery.product_is_ready);

@@ -121,15 +121,6 @@ public class JobsMapTests
 		return StartProgram.Screenshot().Split('\n').First(l => l.StartsWith(what));
 	}
 
-	/// <summary>A tap at the screen centre of the first item of the screen listing that starts with what.</summary>
-	static void TapListed(string what)
-	{
-		string line = Listed(what);
-		int[] r = line.Substring(line.IndexOf('[') + 1, line.IndexOf(']') - line.IndexOf('[') - 1)
-			.Split(' ').Select(int.Parse).ToArray();
-		TapAt(new Vector2(r[0] + r[2] / 2, r[1] + r[3] / 2));
-	}
-
 	/// <summary>Quest-complete windows that came are closed with their OK.</summary>
 	static void CloseQuestsDone()
 	{
@@ -325,7 +316,7 @@ public class JobsMapTests
 		// the construction is paid and starts.
 		MainGame.player.resources.coins = 20;
 		int cri = MainGame.player.resources.cri;
-		TapListed("sprite incomplete ");
+		TapAt(ListedCentre("sprite incomplete "));
 		Tap(Shown("build_co").GetElementByName("build"));
 		StartProgram.Frames(5);
 		SOLRADORScene bubble = OnScreen("sp_bubble_1").Single();
