@@ -380,7 +380,7 @@ public class MainGame : GJGameEngine {
 			GamePresets.TryShowBanner ();
 		// The phone's back key, with no window open: the exit banner when one has loaded (its close
 		// opens the exit dialog), else the exit dialog.
-		if (game_fully_started && !WindowStacker.opened && !SOLRADOREngine.IsModal () && Input.GetKeyDown (KeyCode.Escape)) {
+		if (game_fully_started && !WindowStacker.opened && !SOLRADOREngine.IsModal () && !BackgroundPictureCS.visible && !CloudStorageDialog.visible && Input.GetKeyDown (KeyCode.Escape)) {
 			if (GamePresets.exitbanner != null && GamePresets.exitbanner.BannerCheckLoaded ())
 				Banner.ShowBanner (GamePresets.exitbanner);
 			else

@@ -59,7 +59,9 @@ public class JobsProgressTests
 		Assert.Null(QuestDialog.me);
 		SOLRADORElement tile = OnScreen("shop_item_").Single(s => s.temp_id == 101).GetElementByName("button");
 		Assert.True(GameGUI.tutorial_arrow_spr.GetComponent<Renderer>().enabled);
-		Assert.InRange(ScreenPoint(GameGUI.tutorial_arrow_spr).x, ScreenPoint(tile.spr).x - 80, ScreenPoint(tile.spr).x + 80);
+		Rect arrow = GameGUI.tutorial_arrow_spr.GetVisibleWorldRect(), button = tile.spr.GetWorldRect();
+		Assert.Equal(GameGUI.tutorial_arrow_spr.GetWorldRect(), arrow);    // whole within the items' clip
+		Assert.True(arrow.center.x == button.center.x && arrow.yMax <= button.yMax, "the arrow on the cottage's tile");
 
 		// Placing the cottage does the objective: the reward is paid, the quest-complete window shows it.
 		BuyAndPlace(101);
@@ -442,6 +444,8 @@ public class JobsProgressTests
 		FramesUntil(() => Text(cut, "text") == GJL.L("CUT_1_TXT"), 60, "the first line");
 		GameScript script = GameScriptEngine.running.Single(s => s.id == 1001);
 		Assert.True(cut.GetElementByName("skip_btn").visible);
+		Assert.True(StartProgram.Run("key Escape"));    // the back key opens nothing under the cut-scene
+		Assert.Empty(OnScreen("delete_co_dlg"));
 
 		// The next button brings the next line; skip ends it: the picture goes and the script ends.
 		Tap(cut.GetElementByName("next_btn"));

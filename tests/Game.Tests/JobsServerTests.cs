@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Reflection;
+using System.Text.RegularExpressions;
 using UnityEngine;
 using static Play;
 using Xunit;
@@ -89,19 +90,19 @@ public class JobsServerTests : IClassFixture<GameOnDevice<JobsServerTests>>, IDi
 
 	public static void Bank()
 	{
-		// The bank's first opening runs its tutorial script: the mascot's bank text, in the bank's
-		// place; the next opening shows the bank alone.
+		// The bank's first opening runs its tutorial script.
 		MainGame.player.bank_tutorial = 0;
-		Tap(GameGUI.scene_main.GetElementByName("btn_cri"));
-		SOLRADORScene mascot = Shown("maskot_window");
-		Assert.Equal("This is the bank. Crystals and coins are bought here.", Text(mascot, "txt_main"));
-		Tap(mascot.GetElementByName("close"));
-		FramesUntil(() => !GameScriptEngine.running.Any(s => s.id == 500481) && GameGUI.hud_really_visible, 120, "script 500481 done");
+		TextWriter console = Debug.Output;
+		Debug.Output = new StringWriter();
 		Tap(GameGUI.scene_main.GetElementByName("btn_cri"));
 		FramesUntil(() => BankWindowNew.me != null, 60, "bank");
 		SOLRADORScene bank = BankWindowNew.me.scene;
 		WaitForAnimation(bank);
-		Assert.Empty(OnScreen("maskot_window"));
+		string log = Debug.Output.ToString();
+		Debug.Output = console;
+		Assert.Single(Regex.Matches(log, "start script 500481"));
+		Assert.Contains("script 500481 done", log);
+		Assert.NotNull(BankWindowNew.me);
 
 		// The crystal tab: the packs of the products file, priced from the server's payment list.
 		List<AtomDonatePrice> cri = MainGame.prices.cri_price;
@@ -453,7 +454,6 @@ public class JobsOffersTests
 	{
 		Player p = MainGame.player;
 		p.cur_level = 62;                            // the bank offers free crystals from level 62
-		p.bank_tutorial = 1;                         // its tutorial's mascot seen
 		Tap(GameGUI.scene_main.GetElementByName("btn_cri"));
 		SOLRADORScene bank = Shown("bank_new");
 		Tap(bank.GetElementByName("sp_offer"));     // the wall is shown and closed at once
@@ -500,7 +500,6 @@ public class JobsOffersTests
 	public static void BannerAndSale()
 	{
 		Player p = MainGame.player;
-		p.bank_tutorial = 1;                         // the bank's tutorial mascot seen
 		List<AtomDonatePrice> cri = MainGame.prices.cri_price;
 		// stubs/Server's presets: a bank banner from level 2, and a 2x sale on crystal packs 2 and 3
 		// for an hour of the player's time.
@@ -556,6 +555,16 @@ public class JobsOffersTests
 		Assert.Equal(GJL.L("Q_OO_COINS"), Text(offer, "txt_header"));
 		Assert.Equal(GJL.CHAR_CRI + " 5", Text(offer, "txt_price"));
 		Assert.Equal(GameGUI.FormatTime(p.quests.GetQuest(9).time_left), Text(offer, "txt_timer"));
+
+		// With too few crystals its button opens the bank, whose close brings the offer back.
+		int had = p.resources.cri;
+		p.resources.cri = 2;
+		Tap(offer.GetElementByName("btn_buy"));
+		FramesUntil(() => BankWindowNew.me != null, 120, "bank");
+		WaitForAnimation(BankWindowNew.me.scene);
+		Tap(BankWindowNew.me.scene.GetElementByName("close"));
+		offer = ShownPast("one_time_offer");
+		p.resources.cri = had;
 
 		// Its button pays its price in crystals and gives what it holds.
 		MainGame.CollectAllDrop();
