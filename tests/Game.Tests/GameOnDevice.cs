@@ -212,4 +212,11 @@ public static class Play
 		Rect t = scene.GetElementByName(text).go.GetComponent<exSpriteFont>().GetVisibleWorldRect(), s = scene.GetElementByName(sprite).spr.GetVisibleWorldRect();
 		return t.xMin >= s.xMin && t.xMax <= s.xMax && t.yMin >= s.yMin && t.yMax <= s.yMax;
 	}
+
+	/// <summary>Whether a text element is drawn just right of a sprite element, level with it (a count beside its icon).</summary>
+	public static bool Beside(SOLRADORScene scene, string text, string sprite)
+	{
+		Rect t = scene.GetElementByName(text).go.GetComponent<exSpriteFont>().GetVisibleWorldRect(), s = scene.GetElementByName(sprite).spr.GetVisibleWorldRect();
+		return t.xMin >= s.xMax && t.xMin <= s.xMax + 16 && t.center.y >= s.yMin && t.center.y <= s.yMax;
+	}
 }

@@ -178,6 +178,7 @@ public class JobsEconomyTests : IClassFixture<GameOnDevice<JobsEconomyTests>>, I
 		WaitForAnimation(Scene("simple_window"));
 		Assert.Equal(GJL.L("MINIEVENT_1"), Text(Scene("simple_window"), "item_header"));   // its text and need: 3 food
 		Assert.Equal("3", Text(Scene("simple_window"), "item_name"));
+		Assert.True(Beside(Scene("simple_window"), "item_name", "item_icon") && LiesOn(Scene("simple_window"), "txt_button", "button"));
 		Assert.Contains(StartProgram.Screenshot().Split('\n'), l => l.StartsWith("sprite res_food ") && l.EndsWith("(GUI item item_icon)"));
 		Tap(Scene("simple_window").GetElementByName("button"));
 		Assert.Equal(food - 5 - 3, p.food);
@@ -289,6 +290,7 @@ public class JobsEconomyTests : IClassFixture<GameOnDevice<JobsEconomyTests>>, I
 		TapBuilding(market);
 		FramesUntil(() => MarketDialog.me != null, 30, "market dialog");
 		WaitForAnimation(MarketDialog.me.scene);
+		Assert.True(LiesOn(MarketDialog.me.scene, "txt_refresh", "btn_refresh") && Beside(MarketDialog.me.scene, "txt_refresh_price", "refresh_icon"));
 		int coins = p.coins, cri = p.resources.cri;
 
 		// An order the player lacks the items for is not sold.
@@ -316,6 +318,7 @@ public class JobsEconomyTests : IClassFixture<GameOnDevice<JobsEconomyTests>>, I
 		tile = OnScreen("marketplace_item_").First(t => t.GetElementByName("button").visible);
 		Tap(tile.GetElementByName("button"));
 		FramesUntil(() => GetOverStorageDlg.shown && !Scene("delete_co_dlg").is_animating_window, 60, "storage full");
+		Assert.True(LiesOn(Scene("delete_co_dlg"), "txt_button", "button") && LiesOn(Scene("delete_co_dlg"), "txt_button_no", "button_no"));
 		Tap(Scene("delete_co_dlg").GetElementByName("button_no"));
 		Assert.True(p.resources.GetItemsCount(wheat.item_id) < held);   // "take anyway" sells
 		PopupBy(tile, GJL.L("MRKT_BTN_SOLD"));

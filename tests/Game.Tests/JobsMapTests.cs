@@ -375,6 +375,7 @@ public class JobsMapTests
 		MainGame.player.quests.AddQuestByID(6);
 		int xp = MainGame.player.xp;
 		TapBuilding(plot);
+		Assert.True(LiesOn(Shown("quest"), "bottom_btn_txt", "bottom_btn"));   // "Take reward" on its button
 		Tap(Shown("quest").GetElementByName("bottom_btn"));
 		FramesUntil(() => MainGame.player.quests.IsQuestComplete(6), 60, "quest handed in");
 		Assert.DoesNotContain(map.map_block.Cast<COExpansion>(), b => b.expansion_id == 3);

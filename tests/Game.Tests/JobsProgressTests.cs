@@ -155,6 +155,7 @@ public class JobsProgressTests
 		Assert.Equal("2", Text(up, "numb_level"));
 		Assert.Equal("50", Text(up, "txt_ic_1"));
 		Assert.Equal("1", Text(up, "txt_ic_2"));
+		Assert.True(LiesOn(up, "txt_share", "btn_share"));    // "Get rew" on its button
 		Assert.True(StartProgram.Run("key Escape"));    // the back key leaves the window (and its pay-out) alone
 		Assert.Empty(OnScreen("delete_co_dlg"));
 		Tap(up.GetElementByName("btn_share"));

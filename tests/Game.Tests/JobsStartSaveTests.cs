@@ -237,6 +237,7 @@ public class JobsStartSaveTests : IDisposable
 		Assert.NotNull(dlg);
 		Assert.Equal(GJL.L("TEXT_EXIT_GAME"), dlg.GetElementByName("text").txt.text);
 		Assert.Equal(GJL.L("EXIT_GAME_SAVED_TEXT"), dlg.GetElementByName("saving_text").txt.text);
+		Assert.True(Play.LiesOn(dlg, "txt_button", "button") && Play.LiesOn(dlg, "txt_button_no", "button_no"));   // "Yes" and "No" on their buttons
 		Assert.Equal(p.Encode(), PlayerPrefs.GetString(Player.SAVE_KEY));
 		Tap(dlg.GetElementByName("button_no"));
 		FramesUntil(() => OnScreen("delete_co_dlg") == null && GameGUI.hud_really_visible, 5, "exit dialog closed");
