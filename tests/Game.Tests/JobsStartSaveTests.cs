@@ -267,6 +267,20 @@ public class JobsStartSaveTests : IDisposable
 		TapHud("options");
 		FramesUntil(() => !GameGUI.scene_main.is_playing, 10, "options shown");
 		Assert.True(listed("b_music") && listed("b_snd"));
+		Vector2 music = Play.ListedCentre("sprite hud_btn_b_music");
+		TapHud("options");
+		FramesUntil(() => !GameGUI.scene_main.is_playing, 10, "options hidden");
+		Assert.False(listed("b_music") || listed("b_snd"));
+		TapAt(music);
+		Assert.True(Sound.music_on);
+		// The shop hides and shows the HUD, which leaves them in; one options tap takes them out.
+		TapHud("options");
+		FramesUntil(() => !GameGUI.scene_main.is_playing, 10, "options shown");
+		TapHud("shop");
+		FramesUntil(() => GameShop.me != null && !GameShop.me.scene.is_animating_window, 120, "shop");
+		Tap(OnScreen("scene_shop").GetElementByName("close"));
+		FramesUntil(() => GameGUI.hud_really_visible && OnScreen("scene_shop") == null, 60, "shop closed");
+		Assert.True(listed("b_music") && listed("b_snd"));
 		TapHud("options");
 		FramesUntil(() => !GameGUI.scene_main.is_playing, 10, "options hidden");
 		Assert.False(listed("b_music") || listed("b_snd"));
@@ -275,7 +289,7 @@ public class JobsStartSaveTests : IDisposable
 		TapHud("b_music");
 		TapHud("b_snd");
 		Assert.False(Sound.music_on || Sound.sound_on);
-		Assert.True(GameGUI.scene_main.GetElementByName("music_off").visible);
+		Assert.True(listed("music_off") && listed("sound_off"));
 
 		TapHud("b_l1");
 		Assert.Equal(0.8f, GJIsoEngine.GetZoomFactor(), 3);
@@ -301,6 +315,7 @@ public class JobsStartSaveTests : IDisposable
 		Assert.Null(MapBubble("orb_sleep"));
 		Tap(OnScreen("move_menu").GetElementByName("close"));
 		FramesUntil(() => OnScreen("move_menu") == null, 5, "edit menu closed");
+		MainGame.player.tutorial_active = false;   // the next start opens no window
 		Assert.False(StartProgram.Run("quit"));
 		Assert.Null(EngineLoop.LastException);
 	}
@@ -310,6 +325,7 @@ public class JobsStartSaveTests : IDisposable
 		Start(device);
 		Assert.False(Sound.music_on || Sound.sound_on);
 		Assert.True(GameGUI.scene_main.GetElementByName("music_off").visible);
+		Assert.DoesNotContain("(GUI item music_off)", StartProgram.Screenshot());
 		Assert.False(GameGUI.scene_main.GetElementByName("b_snd").visible);
 		Frames(5);
 		Assert.Null(MapBubble("orb_sleep"));
