@@ -68,6 +68,7 @@ public class JobsProgressTests
 		SOLRADORScene done = Shown("quest_complete");
 		Assert.Equal("A new home", Text(done, "txt_name"));
 		Assert.Equal("50", Text(done, "txt_ic_1"));
+		Assert.True(LiesOn(done, "txt_ok", "btn_ok"));
 		Assert.True(p.quests.IsQuestComplete(1));
 		Assert.Equal(300 + 50, p.coins);                  // the cottage is paid when its building starts
 		Tap(done.GetElementByName("btn_ok"));
