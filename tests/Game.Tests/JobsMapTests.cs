@@ -464,6 +464,9 @@ public class JobsMapTests
 		// A window fades the birds out; they come back when it closes.
 		Tap(GameGUI.scene_main.GetElementByName("ach"));
 		Shown("achievement");
+		SOLRADORScene builder = OnScreen("achieve_obj_").Single(r => Text(r, "txt_header") == "Builder");
+		foreach (exSpriteFont t in new[] { "txt_header", "txt_main", "txt_pb" }.Select(n => builder.GetElementByName(n).go.GetComponent<exSpriteFont>()))
+			Assert.Equal(t.GetWorldRect(), t.GetVisibleWorldRect());   // the builder's row's texts whole within the list's clip
 		FramesUntil(() => birds() == "", 30, "birds faded out");
 		Tap(OnScreen("achievement").Single().GetElementByName("close"));
 		FramesUntil(() => birds() != "", 120, "birds back");

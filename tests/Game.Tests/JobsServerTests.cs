@@ -220,6 +220,8 @@ public class JobsServerTests : IClassFixture<GameOnDevice<JobsServerTests>>, IDi
 		WaitForAnimation(SocialWindow.me.scene);
 		Assert.Equal(a_code, Text(SocialWindow.me.scene, "txt_code"));
 		Assert.True(LiesOn(SocialWindow.me.scene, "txt_share", "btn_share") && LiesOn(SocialWindow.me.scene, "txt_fb", "fr_btn_fb"));
+		Func<string, Rect> drawn = t => SocialWindow.me.scene.GetElementByName(t).go.GetComponent<exSpriteFont>().GetVisibleWorldRect();
+		Assert.True(drawn("txt_code").xMin >= drawn("txt_code_hdr").xMax && drawn("txt_code").yMax == drawn("txt_code_hdr").yMax);   // the code after "Your code:"
 		SocialWindow.me.Close();
 		WaitForAnimation(SocialWindow.me.scene);
 
@@ -322,6 +324,7 @@ public class JobsServerTests : IClassFixture<GameOnDevice<JobsServerTests>>, IDi
 			Assert.Equal("0", Text(dlg, "local_xp"));
 			Assert.Equal("Level 1", Text(dlg, "local_cri"));
 			Assert.True(LiesOn(dlg, "local_cri", "button_local") && LiesOn(dlg, "remote_cri", "button_remote"));
+			Assert.True(LiesOn(dlg, "local_txt", "button_local") && LiesOn(dlg, "local_xp", "button_local") && LiesOn(dlg, "remote_txt", "button_remote") && LiesOn(dlg, "remote_xp", "button_remote"));
 			// Local: the player keeps its own game and takes the link over.
 			string b_id = p.unique_id, b_pass = p.ref_password, b_code = p.ref_code;
 			Tap(dlg.GetElementByName("button_local"));

@@ -44,6 +44,8 @@ public class StartTests
 		Assert.StartsWith("scenes: maskot_window, game_scene\n", main);
 		Assert.Contains("map castle_1 ", main);
 		Assert.Contains("text \"Welcome!\"", main);
+		Shown("maskot_window");                         // its mascot's picture wholly on screen
+		Assert.Contains("picture 512x512 [26 253 512 512] (DynamicPicture Sprite)", StartProgram.Screenshot());
 
 		StartProgram.Run("tap " + Centre(main, "sprite gui_close "));
 		FramesUntil(() => GameGUI.hud_really_visible && StartProgram.Screenshot().StartsWith("scenes: game_scene\n"), 90, "HUD");
