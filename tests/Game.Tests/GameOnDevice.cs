@@ -206,17 +206,23 @@ public static class Play
 		return scene.GetElementByName(element).txt.text;
 	}
 
+	/// <summary>The part of a text element that is drawn (its world rectangle within its clip).</summary>
+	public static Rect TextDrawn(SOLRADORScene scene, string text)
+	{
+		return scene.GetElementByName(text).go.GetComponent<exSpriteFont>().GetVisibleWorldRect();
+	}
+
 	/// <summary>Whether a text element is drawn within a sprite element (a button's label on its button).</summary>
 	public static bool LiesOn(SOLRADORScene scene, string text, string sprite)
 	{
-		Rect t = scene.GetElementByName(text).go.GetComponent<exSpriteFont>().GetVisibleWorldRect(), s = scene.GetElementByName(sprite).spr.GetVisibleWorldRect();
+		Rect t = TextDrawn(scene, text), s = scene.GetElementByName(sprite).spr.GetVisibleWorldRect();
 		return t.xMin >= s.xMin && t.xMax <= s.xMax && t.yMin >= s.yMin && t.yMax <= s.yMax;
 	}
 
 	/// <summary>Whether a text element is drawn just right of a sprite element, level with it (a count beside its icon).</summary>
 	public static bool Beside(SOLRADORScene scene, string text, string sprite)
 	{
-		Rect t = scene.GetElementByName(text).go.GetComponent<exSpriteFont>().GetVisibleWorldRect(), s = scene.GetElementByName(sprite).spr.GetVisibleWorldRect();
+		Rect t = TextDrawn(scene, text), s = scene.GetElementByName(sprite).spr.GetVisibleWorldRect();
 		return t.xMin >= s.xMax && t.xMin <= s.xMax + 16 && t.center.y >= s.yMin && t.center.y <= s.yMax;
 	}
 }

@@ -221,8 +221,8 @@ public class JobsServerTests : IClassFixture<GameOnDevice<JobsServerTests>>, IDi
 		WaitForAnimation(SocialWindow.me.scene);
 		Assert.Equal(a_code, Text(SocialWindow.me.scene, "txt_code"));
 		Assert.True(LiesOn(SocialWindow.me.scene, "txt_share", "btn_share") && LiesOn(SocialWindow.me.scene, "txt_fb", "fr_btn_fb"));
-		Func<string, Rect> drawn = t => SocialWindow.me.scene.GetElementByName(t).go.GetComponent<exSpriteFont>().GetVisibleWorldRect();
-		Assert.True(drawn("txt_code").xMin >= drawn("txt_code_hdr").xMax && drawn("txt_code").yMax == drawn("txt_code_hdr").yMax);   // the code after "Your code:"
+		Rect code = TextDrawn(SocialWindow.me.scene, "txt_code"), code_hdr = TextDrawn(SocialWindow.me.scene, "txt_code_hdr");
+		Assert.True(code.xMin >= code_hdr.xMax && code.yMax == code_hdr.yMax);   // the code after "Your code:"
 		SocialWindow.me.Close();
 		WaitForAnimation(SocialWindow.me.scene);
 
