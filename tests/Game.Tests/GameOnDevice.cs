@@ -219,6 +219,19 @@ public static class Play
 		return t.xMin >= s.xMin && t.xMax <= s.xMax && t.yMin >= s.yMin && t.yMax <= s.yMax;
 	}
 
+	/// <summary>
+	/// Whether each drawn sprite and text of a scene (a window, or a row of one) lies within the
+	/// window's panel (its element panel, "back" by default), and the panel on the screen.
+	/// </summary>
+	public static bool WithinPanel(SOLRADORScene scene, SOLRADORScene window, string panel = "back")
+	{
+		Rect p = window.GetElementByName(panel).spr.GetVisibleWorldRect();
+		Vector2 size = new Vector2(p.width, p.height), lo = ScreenPoint(window.GetElementByName(panel).spr) - size / 2, hi = lo + size;
+		bool Inside(Rect r) => r.width <= 0 || (r.xMin >= p.xMin && r.xMax <= p.xMax && r.yMin >= p.yMin && r.yMax <= p.yMax);
+		return lo.x >= 0 && lo.y >= 0 && hi.x <= Screen.width && hi.y <= Screen.height && scene.elements.All(e => e.go == null || !e.go.activeInHierarchy
+			|| e.go.GetComponents<exPlane>().All(d => !d.isShown || (d is exSprite s && (s.atlas == null || s.color.a <= 0)) || Inside(d.GetVisibleWorldRect())));
+	}
+
 	/// <summary>Whether a text element is drawn just right of a sprite element, level with it (a count beside its icon).</summary>
 	public static bool Beside(SOLRADORScene scene, string text, string sprite)
 	{
