@@ -161,6 +161,7 @@ public class JobsEconomyTests : IClassFixture<GameOnDevice<JobsEconomyTests>>, I
 		TapBuilding(house);
 		FramesUntil(() => UncharmDialog.me != null, 30, "uncharm dialog");
 		WaitForAnimation(UncharmDialog.scene_uncharm);
+		Assert.True(LiesOn(UncharmDialog.scene_uncharm, "txt_button", "button") && Beside(UncharmDialog.scene_uncharm, "price_txt_1", "price_i_1") && WithinPanel(UncharmDialog.scene_uncharm, UncharmDialog.scene_uncharm));
 		Tap(UncharmDialog.scene_uncharm.GetElementByName("button"));
 		Assert.Equal(food - 5, p.food);
 		Assert.True(house.uncharm_processing);
@@ -295,6 +296,7 @@ public class JobsEconomyTests : IClassFixture<GameOnDevice<JobsEconomyTests>>, I
 
 		// An order the player lacks the items for is not sold.
 		SOLRADORScene tile = OnScreen("marketplace_item_").First(t => t.GetElementByName("button").visible);
+		Assert.True(LiesOn(tile, "txt_button", "button") && Beside(tile, "item_count", "ord_icon") && Beside(tile, "txt_ic_1", "icon_1") && OnScreen("marketplace_item_").All(t => WithinPanel(t, MarketDialog.me.scene)));
 		Tap(tile.GetElementByName("button"));
 		PopupBy(tile, GJL.L("MRKT_BTN_NEEDMORE"));
 		Assert.Equal(coins, p.coins);
@@ -348,6 +350,7 @@ public class JobsEconomyTests : IClassFixture<GameOnDevice<JobsEconomyTests>>, I
 		var bubble = Assert.IsType<BuyResBubble>(SideFairyBubble.me);
 		Assert.Equal(20, bubble.res_to_buy.coins);
 		Assert.Equal(farms, map.map_farm.Count);
+		Assert.True(LiesOn(Scene("sp_bubble_1"), "b_res_btn_txt", "b_res_btn") && LiesOn(Scene("sp_bubble_1"), "b_res_cri_txt", "b_res_cri") && Beside(Scene("sp_bubble_1"), "b_res_txt_1", "b_res_i_1"));
 		Tap(Scene("sp_bubble_1").GetElementByName("b_res_btn"));
 		Assert.Equal(farms + 1, map.map_farm.Count);
 		Assert.Equal(0, p.coins);
