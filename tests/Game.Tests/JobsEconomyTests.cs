@@ -217,9 +217,11 @@ public class JobsEconomyTests : IClassFixture<GameOnDevice<JobsEconomyTests>>, I
 		coins = p.coins;
 		Tap(GameGUI.scene_main.GetElementByName("castle"));
 		FramesUntil(() => CastleBook.me != null && !CastleBook.me.scene.is_animating_window, 60, "castle book");
+		Assert.True(LiesOn(CastleBook.me.scene, "txt_take_away", "take_away") && LiesOn(CastleBook.me.scene, "txt_expansion", "expansion") && Beside(CastleBook.me.scene, "stor_txt_1", "stor_i_1") && WithinPanel(CastleBook.me.scene, CastleBook.me.scene));
 		Tap(CastleBook.me.scene.GetElementByName("expansion"));
 		FramesUntil(() => StorageUp.me != null, 30, "storage up");
 		WaitForAnimation(StorageUp.me.scene);
+		Assert.True(LiesOn(StorageUp.me.scene, "txt_button", "button") && Beside(StorageUp.me.scene, "price_txt_1", "price_i_1") && Beside(StorageUp.me.scene, "price_txt_2", "price_i_2") && WithinPanel(StorageUp.me.scene, StorageUp.me.scene));
 		Tap(StorageUp.me.scene.GetElementByName("button"));
 		Assert.Equal(1, p.cur_storage_lvl);
 		Assert.Equal(coins - 100, p.coins);

@@ -325,6 +325,7 @@ public class JobsProgressTests
 		// The builder's achievement shows first; the chest's window comes next, closed by its button.
 		Tap(Shown("achievement_new").GetElementByName("btn_share"));
 		SOLRADORScene chest = Shown("chest_up");
+		Assert.True(LiesOn(chest, "txt_share", "btn_share") && Beside(chest, "n_1", "coin_1") && Beside(chest, "n_2", "coin_2") && WithinPanel(chest, chest));
 		Assert.Equal("Treasury", Text(chest, "header"));
 		Assert.Equal("20", Text(chest, "n_1"));
 		Assert.Equal("40", Text(chest, "n_2"));
