@@ -264,12 +264,12 @@ public static class StartProgram
 		var on_screen = typeof(SOLRADOREngine).GetField("scenes_on_screen", BindingFlags.Static | BindingFlags.NonPublic)
 			.GetValue(null) as List<SOLRADORScene>;
 		sb.AppendLine("scenes: " + string.Join(", ", on_screen.Select(s => s.scene_name)));
-		var items = new List<KeyValuePair<float, string>>();
+		var items = new List<KeyValuePair<double, string>>();
 		void Add(GameObject go, Camera cam, string what, Rect world)
 		{
 			string r = ScreenRect(cam, world);
 			if (r != null)
-				items.Add(new KeyValuePair<float, string>(go.transform.position.z - cam.depth * 10000, what + " " + r + " (" + go.name + ")"));
+				items.Add(new KeyValuePair<double, string>(go.transform.position.z - cam.depth * 10000.0, what + " " + r + " (" + go.name + ")"));
 		}
 		foreach (GameObject go in EngineLoop.AllObjects)
 		{
@@ -301,7 +301,7 @@ public static class StartProgram
 			{
 				Vector3 p = cam.WorldToScreenPoint(go.transform.position);
 				if (ps.isPlaying && p.x >= 0 && p.y >= 0 && p.x < Screen.width && p.y < Screen.height)
-					items.Add(new KeyValuePair<float, string>(go.transform.position.z - cam.depth * 10000, string.Format("particles [{0:0} {1:0}] ({2})", p.x, p.y, go.name)));
+					items.Add(new KeyValuePair<double, string>(go.transform.position.z - cam.depth * 10000.0, string.Format("particles [{0:0} {1:0}] ({2})", p.x, p.y, go.name)));
 			}
 			MeshRenderer mr = drawn ? null : go.GetComponent<MeshRenderer>();
 			if (mr != null && mr.enabled && go.GetComponent<MeshFilter>() != null && mr.sharedMaterial != null
