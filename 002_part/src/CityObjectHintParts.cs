@@ -20,7 +20,10 @@ public partial class CityObjectHint
 		using_minievent = false;
 		hiding_hint = false;
 
-		scene = SOLRADOREngine.DrawScene("co_hint", 0, 0, 1);
+		// Over the building from its bubble point on the screen (the GUI camera stays put, so without
+		// ProgressBar's camera offset); Move keeps it there as the map moves.
+		Vector2 at = ProgressBar.ScreenToGUI(Camera.main.WorldToScreenPoint(co.bubble_pos));
+		scene = SOLRADOREngine.DrawScene("co_hint", at.x, at.y, 1);
 		scene.AddListener("btn_fasten", new CallableAction(OnBtnFastenPressed));
 		scene.GetElementByName("txt_header").SetText(GJL.L(co.data.all_name));
 		SetHouseIcon(co.data);

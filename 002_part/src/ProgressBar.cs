@@ -117,9 +117,18 @@ public class ProgressBar
 		// flipping y so it counts from the screen top.
 		Vector2 vector = (Vector2)Camera.main.WorldToScreenPoint(linked_co.bubble_pos);
 		vector += (Vector2)Camera.main.transform.position * (MainGame.prefs.cam_size_divider / GJIsoEngine.GetZoomFactor());
-		crd_x = (int)(vector.x / MainGame.prefs.cam_size_divider);
-		crd_y = (int)((0f - vector.y) / MainGame.prefs.cam_size_divider + (float)GlobalPrefs.screen_height);
+		Vector2 crd = ScreenToGUI(vector);
+		crd_x = (int)crd.x;
+		crd_y = (int)crd.y;
 		progressBar.MoveToCoords();
+	}
+
+	/// <summary>
+	/// A screen point (pixels, y up) in whole GUI units with y from the screen top.
+	/// </summary>
+	public static Vector2 ScreenToGUI(Vector2 screen_point)
+	{
+		return new Vector2((int)(screen_point.x / MainGame.prefs.cam_size_divider), (int)((0f - screen_point.y) / MainGame.prefs.cam_size_divider + (float)GlobalPrefs.screen_height));
 	}
 
 	/// <summary>

@@ -81,6 +81,19 @@ public class JobsMapTests
 		return Camera.main.WorldToScreenPoint(new Vector3(r.center.x, r.y + r.height * 0.8f, 0));
 	}
 
+	/// <summary>
+	/// Whether the building hint stands over a building: the building's upper point (where a tap
+	/// finds it), in GUI units, within the box of what the hint shows.
+	/// </summary>
+	static bool HintOver(CityObject co)
+	{
+		SOLRADORScene hint = CityObjectHint.scene;
+		List<SOLRADORElement> shown = hint.elements.Where(e => e.visible).ToList();
+		Vector2 p = ScreenPoint(co);
+		return Rect.MinMaxRect(hint.x + shown.Min(e => e.x), hint.y + shown.Min(e => e.y), hint.x + shown.Max(e => e.x + e.width), hint.y + shown.Max(e => e.y + e.height))
+			.Contains(new Vector2(p.x, Screen.height - p.y) / MainGame.prefs.cam_size_divider);
+	}
+
 	/// <summary>The shortest finger's move from screen point p that covers the given map cells.</summary>
 	static Vector2 PixelsFor(Vector2 p, Vector2 cells)
 	{
@@ -351,6 +364,14 @@ public class JobsMapTests
 		int ach_reward = builder_ach.ach_ready[0] == 0 ? builder_ach.description.objectives[0].obj_reward.cri : 0;
 		TapBuilding(house);
 		FramesUntil(() => CityObjectHint.me != null && !CityObjectHint.scene.is_animating_window, 60, "hint");
+		// The hint stands over the house, its price beside the crystal by its button; a drag of the map
+		// (the tutorial's hold keeps the hint up through it) takes the hint's button along with the house.
+		SOLRADORScene hint = CityObjectHint.scene;
+		Vector2 house_at = ScreenPoint(house), fasten_at = Play.ScreenPoint(hint.GetElementByName("btn_fasten"));
+		Assert.True(HintOver(house) && Beside(hint, "txt_crist", "crist_fasten"));
+		GameScript.win_only = "co_hint_btn";
+		Drag(house_at + new Vector2(0, 150), house_at + new Vector2(-100, 150));
+		Assert.True(house_at.x - ScreenPoint(house).x > 50 && (Play.ScreenPoint(hint.GetElementByName("btn_fasten")) - fasten_at - (ScreenPoint(house) - house_at)).magnitude < 2 && HintOver(house));
 		Tap(CityObjectHint.scene.GetElementByName("btn_fasten"));
 		FramesUntil(() => house.is_build && MainGame.player.resources.cri == cri - 1 + ach_reward, 150, "built and paid");
 		Assert.Equal(xp + 10, MainGame.player.xp);
