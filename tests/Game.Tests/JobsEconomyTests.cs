@@ -352,7 +352,7 @@ public class JobsEconomyTests : IClassFixture<GameOnDevice<JobsEconomyTests>>, I
 		var bubble = Assert.IsType<BuyResBubble>(SideFairyBubble.me);
 		Assert.Equal(20, bubble.res_to_buy.coins);
 		Assert.Equal(farms, map.map_farm.Count);
-		Assert.True(LiesOn(Scene("sp_bubble_1"), "b_res_btn_txt", "b_res_btn") && LiesOn(Scene("sp_bubble_1"), "b_res_cri_txt", "b_res_cri") && Beside(Scene("sp_bubble_1"), "b_res_txt_1", "b_res_i_1"));
+		Assert.True(LiesOn(Scene("sp_bubble_1"), "b_res_btn_txt", "b_res_btn") && LiesOn(Scene("sp_bubble_1"), "b_res_cri_txt", "b_res_cri") && Beside(Scene("sp_bubble_1"), "b_res_txt_1", "b_res_i_1") && WithinPanel(Scene("sp_bubble_1"), Scene("sp_bubble_1")));
 		Tap(Scene("sp_bubble_1").GetElementByName("b_res_btn"));
 		Assert.Equal(farms + 1, map.map_farm.Count);
 		Assert.Equal(0, p.coins);
