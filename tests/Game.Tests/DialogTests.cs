@@ -67,6 +67,7 @@ public class DialogTests : IClassFixture<GameOnDevice<DialogTests>>, IDisposable
 
 		// The farm (paid when it is placed); the tap closes the shop and starts placing it.
 		SOLRADORScene farm = OnScreen("shop_item_").Single(s => s.temp_id == 202);
+		Assert.True(Beside(farm, "txt_price", "price_icon") && WithinPanel(farm, shop));   // the price by its icon, the tile within the shop
 		Assert.Equal("30", farm.GetElementByName("txt_price").txt.text);
 		Tap(farm.GetElementByName("button"));
 		FramesUntil(() => GameGUI.shop == null, 120, "shop closed");
@@ -113,6 +114,7 @@ public class DialogTests : IClassFixture<GameOnDevice<DialogTests>>, IDisposable
 		Assert.NotNull(GameGUI.inv);
 		WaitForAnimation(InventoryDialog.me.scene);
 		SOLRADORScene tile = OnScreen("inventory_item_").Single(s => s.temp_id == stored_cottage);
+		Assert.True(LiesOn(tile, "txt_button", "button") && Beside(tile, "txt_count", "icon") && WithinPanel(tile, InventoryDialog.me.scene));   // "Build" on its button, the count by the icon
 		Assert.Equal("x" + (stored + 1), tile.GetElementByName("txt_count").txt.text);
 
 		Tap(tile.GetElementByName("button"));

@@ -82,6 +82,7 @@ public class JobsEconomyTests : IClassFixture<GameOnDevice<JobsEconomyTests>>, I
 		FramesUntil(() => OrdersWindow.me != null, 30, "orders window");
 		WaitForAnimation(OrdersWindow.me.scene);
 		SOLRADORScene tile = OnScreen("co_order_item_").Single(t => t.visible && t.temp_id == 1);
+		Assert.True(LiesOn(tile, "txt_button_order", "button_order") && Beside(tile, "txt_income2", "icon_income") && Beside(tile, "price_txt_1", "price_i_1") && WithinPanel(tile, OrdersWindow.me.scene) && WithinPanel(OrdersWindow.me.scene, OrdersWindow.me.scene));   // "Start" on its button, the income and the price by their icons
 		Tap(tile.GetElementByName("button_order"));
 		Assert.True(bakery.product_in_progress);
 		Assert.Equal(28, p.food);
