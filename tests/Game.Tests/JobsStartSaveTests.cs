@@ -363,6 +363,7 @@ public class JobsStartSaveTests : IDisposable
 		FramesUntil(() => OnScreen("rate_us") != null, 120, "rate dialog");
 		SOLRADORScene dlg = OnScreen("rate_us");
 		Assert.Equal(GJL.L("RATE_HDR"), dlg.GetElementByName("header").txt.text);
+		Play.WaitForAnimation(dlg); Assert.True(Play.LiesOn(dlg, "like_txt", "like_btn") && Play.LiesOn(dlg, "dislike_txt", "dislike_btn") && Play.WithinPanel(dlg, dlg));
 		Tap(dlg.GetElementByName("like_btn"));
 		Assert.Equal(AssetsVer.BUILD_VERSION.ToString(), PlayerPrefs.GetString("rate_us"));
 		Assert.Contains(GamePreferences.GAME_STORE_URL, Application.OpenedURLs);
