@@ -519,7 +519,7 @@ public class JobsOffersTests
 		Assert.Empty(OnScreen("banner"));            // nor over a reward window, until it is closed
 		Tap(reward.GetElementByName("button"));
 		SOLRADORScene banner = Shown("banner");
-		Assert.True(banner.elements.All(e => e.go == null || !e.go.activeInHierarchy || e.name == "back" || e.name == "close"));   // its picture and its close button only
+		Assert.True(WithinPanel(banner, banner));   // its close on its picture, no blank buttons past it
 		Tap(banner.GetElementByName("back"));
 		SOLRADORScene bank = Shown("bank_new");
 		Assert.Equal(GJCommon.FormatInt(cri[1].count * 2) + " " + GJL.CHAR_CRI, Text(bank, "prod_name_1"));
