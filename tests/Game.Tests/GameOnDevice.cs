@@ -220,13 +220,14 @@ public static class Play
 	}
 
 	/// <summary>
-	/// Whether each drawn sprite and text of a scene (a window, or a row of one) lies within the
-	/// window's panel (its element panel, "back" by default), and the panel on the screen.
+	/// Whether each drawn sprite and text of a scene (a window, or a row of the given window) lies
+	/// within the window's panel ("back"), and the panel on the screen.
 	/// </summary>
-	public static bool WithinPanel(SOLRADORScene scene, SOLRADORScene window, string panel = "back")
+	public static bool WithinPanel(SOLRADORScene scene, SOLRADORScene window = null)
 	{
-		Rect p = window.GetElementByName(panel).spr.GetVisibleWorldRect();
-		Vector2 size = new Vector2(p.width, p.height), lo = ScreenPoint(window.GetElementByName(panel).spr) - size / 2, hi = lo + size;
+		exSprite back = (window ?? scene).GetElementByName("back").spr;
+		Rect p = back.GetVisibleWorldRect();
+		Vector2 size = new Vector2(p.width, p.height), lo = ScreenPoint(back) - size / 2, hi = lo + size;
 		bool Inside(Rect r) => r.width <= 0 || (r.xMin >= p.xMin && r.xMax <= p.xMax && r.yMin >= p.yMin && r.yMax <= p.yMax);
 		return lo.x >= 0 && lo.y >= 0 && hi.x <= Screen.width && hi.y <= Screen.height && scene.elements.All(e => e.go == null || !e.go.activeInHierarchy
 			|| e.go.GetComponents<exPlane>().All(d => !d.isShown || (d is exSprite s && (s.atlas == null || s.color.a <= 0)) || Inside(d.GetVisibleWorldRect())));

@@ -82,7 +82,7 @@ public class JobsEconomyTests : IClassFixture<GameOnDevice<JobsEconomyTests>>, I
 		FramesUntil(() => OrdersWindow.me != null, 30, "orders window");
 		WaitForAnimation(OrdersWindow.me.scene);
 		SOLRADORScene tile = OnScreen("co_order_item_").Single(t => t.visible && t.temp_id == 1);
-		Assert.True(LiesOn(tile, "txt_button_order", "button_order") && Beside(tile, "txt_income2", "icon_income") && Beside(tile, "price_txt_1", "price_i_1") && WithinPanel(tile, OrdersWindow.me.scene) && WithinPanel(OrdersWindow.me.scene, OrdersWindow.me.scene));   // "Start" on its button, the income and the price by their icons
+		Assert.True(LiesOn(tile, "txt_button_order", "button_order") && Beside(tile, "txt_income2", "icon_income") && Beside(tile, "price_txt_1", "price_i_1") && WithinPanel(tile, OrdersWindow.me.scene) && WithinPanel(OrdersWindow.me.scene));   // "Start" on its button, the income and the price by their icons
 		Tap(tile.GetElementByName("button_order"));
 		Assert.True(bakery.product_in_progress);
 		Assert.Equal(28, p.food);
@@ -162,7 +162,7 @@ public class JobsEconomyTests : IClassFixture<GameOnDevice<JobsEconomyTests>>, I
 		TapBuilding(house);
 		FramesUntil(() => UncharmDialog.me != null, 30, "uncharm dialog");
 		WaitForAnimation(UncharmDialog.scene_uncharm);
-		Assert.True(LiesOn(UncharmDialog.scene_uncharm, "txt_button", "button") && Beside(UncharmDialog.scene_uncharm, "price_txt_1", "price_i_1") && WithinPanel(UncharmDialog.scene_uncharm, UncharmDialog.scene_uncharm));
+		Assert.True(LiesOn(UncharmDialog.scene_uncharm, "txt_button", "button") && Beside(UncharmDialog.scene_uncharm, "price_txt_1", "price_i_1") && WithinPanel(UncharmDialog.scene_uncharm));
 		Tap(UncharmDialog.scene_uncharm.GetElementByName("button"));
 		Assert.Equal(food - 5, p.food);
 		Assert.True(house.uncharm_processing);
@@ -219,11 +219,11 @@ public class JobsEconomyTests : IClassFixture<GameOnDevice<JobsEconomyTests>>, I
 		coins = p.coins;
 		Tap(GameGUI.scene_main.GetElementByName("castle"));
 		FramesUntil(() => CastleBook.me != null && !CastleBook.me.scene.is_animating_window, 60, "castle book");
-		Assert.True(LiesOn(CastleBook.me.scene, "txt_take_away", "take_away") && LiesOn(CastleBook.me.scene, "txt_expansion", "expansion") && Beside(CastleBook.me.scene, "stor_txt_1", "stor_i_1") && WithinPanel(CastleBook.me.scene, CastleBook.me.scene));
+		Assert.True(LiesOn(CastleBook.me.scene, "txt_take_away", "take_away") && LiesOn(CastleBook.me.scene, "txt_expansion", "expansion") && Beside(CastleBook.me.scene, "stor_txt_1", "stor_i_1") && WithinPanel(CastleBook.me.scene));
 		Tap(CastleBook.me.scene.GetElementByName("expansion"));
 		FramesUntil(() => StorageUp.me != null, 30, "storage up");
 		WaitForAnimation(StorageUp.me.scene);
-		Assert.True(LiesOn(StorageUp.me.scene, "txt_button", "button") && Beside(StorageUp.me.scene, "price_txt_1", "price_i_1") && Beside(StorageUp.me.scene, "price_txt_2", "price_i_2") && WithinPanel(StorageUp.me.scene, StorageUp.me.scene));
+		Assert.True(LiesOn(StorageUp.me.scene, "txt_button", "button") && Beside(StorageUp.me.scene, "price_txt_1", "price_i_1") && Beside(StorageUp.me.scene, "price_txt_2", "price_i_2") && WithinPanel(StorageUp.me.scene));
 		Tap(StorageUp.me.scene.GetElementByName("button"));
 		Assert.Equal(1, p.cur_storage_lvl);
 		Assert.Equal(coins - 100, p.coins);
@@ -353,8 +353,9 @@ public class JobsEconomyTests : IClassFixture<GameOnDevice<JobsEconomyTests>>, I
 		var bubble = Assert.IsType<BuyResBubble>(SideFairyBubble.me);
 		Assert.Equal(20, bubble.res_to_buy.coins);
 		Assert.Equal(farms, map.map_farm.Count);
-		Assert.True(LiesOn(Scene("sp_bubble_1"), "b_res_btn_txt", "b_res_btn") && LiesOn(Scene("sp_bubble_1"), "b_res_cri_txt", "b_res_cri") && Beside(Scene("sp_bubble_1"), "b_res_txt_1", "b_res_i_1") && WithinPanel(Scene("sp_bubble_1"), Scene("sp_bubble_1")));
-		Tap(Scene("sp_bubble_1").GetElementByName("b_res_btn"));
+		SOLRADORScene buy = Scene("sp_bubble_1");
+		Assert.True(LiesOn(buy, "b_res_btn_txt", "b_res_btn") && LiesOn(buy, "b_res_cri_txt", "b_res_cri") && Beside(buy, "b_res_txt_1", "b_res_i_1") && WithinPanel(buy));
+		Tap(buy.GetElementByName("b_res_btn"));
 		Assert.Equal(farms + 1, map.map_farm.Count);
 		Assert.Equal(0, p.coins);
 		Assert.Equal(10 - bubble.price.cri, p.cri);

@@ -330,8 +330,9 @@ public class JobsMapTests
 		MainGame.player.resources.coins = 20;
 		int cri = MainGame.player.resources.cri;
 		TapAt(ListedCentre("sprite incomplete "));
-		Assert.True(LiesOn(Shown("build_co"), "btn_txt", "build") && LiesOn(Shown("build_co"), "dtxt_2", "dbtn_2") && Beside(Shown("build_co"), "txt_2", "icon_2") && WithinPanel(Shown("build_co"), Shown("build_co")));   // "Finish" and the crystal price on their buttons, the coins by their icon
-		Tap(Shown("build_co").GetElementByName("build"));
+		SOLRADORScene build = Shown("build_co");
+		Assert.True(LiesOn(build, "btn_txt", "build") && LiesOn(build, "dtxt_2", "dbtn_2") && Beside(build, "txt_2", "icon_2") && WithinPanel(build));   // "Finish" and the crystal price on their buttons, the coins by their icon
+		Tap(build.GetElementByName("build"));
 		StartProgram.Frames(5);
 		SOLRADORScene bubble = OnScreen("sp_bubble_1").Single();
 		Assert.False(house.build_is_in_progress);

@@ -159,7 +159,7 @@ public class JobsProgressTests
 		Assert.Equal("50", Text(up, "txt_ic_1"));
 		Assert.Equal("1", Text(up, "txt_ic_2"));
 		Assert.True(LiesOn(up, "txt_share", "btn_share"));    // "Get rew" on its button
-		Assert.True(Beside(up, "txt_ic_1", "icon_1") && Beside(up, "txt_ic_2", "icon_2") && WithinPanel(up, up));
+		Assert.True(Beside(up, "txt_ic_1", "icon_1") && Beside(up, "txt_ic_2", "icon_2") && WithinPanel(up));
 		Assert.True(StartProgram.Run("key Escape"));    // the back key leaves the window (and its pay-out) alone
 		Assert.Empty(OnScreen("delete_co_dlg"));
 		Tap(up.GetElementByName("btn_share"));
@@ -170,7 +170,7 @@ public class JobsProgressTests
 		// The achievements window lists each achievement with its progress.
 		Tap(GameGUI.scene_main.GetElementByName("ach"));
 		SOLRADORScene achievements = Shown("achievement");
-		Assert.True(WithinPanel(achievements, achievements) && TextDrawn(achievements, "txt_ic_achieve").xMin - TextDrawn(achievements, "txt_achieve").xMax is >= 0 and <= 16 && TextDrawn(achievements, "txt_ic_achieve").yMax == TextDrawn(achievements, "txt_achieve").yMax);   // "0/3" after its label
+		Assert.True(WithinPanel(achievements) && TextDrawn(achievements, "txt_ic_achieve").xMin - TextDrawn(achievements, "txt_achieve").xMax is >= 0 and <= 16 && TextDrawn(achievements, "txt_ic_achieve").yMax == TextDrawn(achievements, "txt_achieve").yMax);   // "0/3" after its label
 		List<SOLRADORScene> rows = OnScreen("achieve_obj_").ToList();
 		Assert.Equal(3, rows.Count);
 		Assert.Contains(rows, r => Text(r, "txt_pb") == "0 / 2");
@@ -180,7 +180,7 @@ public class JobsProgressTests
 		// A building finished reaches the builder's first grade: its window, and Play Games told.
 		p.quests.CheckQuestObjective(QuestObjective.ACT_FINISH_BUILD, 101);
 		SOLRADORScene ach = Shown("achievement_new");
-		Assert.True(LiesOn(ach, "txt_share", "btn_share") && Beside(ach, "txt_ic_1", "icon_1") && WithinPanel(ach, ach));
+		Assert.True(LiesOn(ach, "txt_share", "btn_share") && Beside(ach, "txt_ic_1", "icon_1") && WithinPanel(ach));
 		Assert.Equal("Builder", Text(ach, "txt2"));
 		Assert.Equal("1", Text(ach, "txt_ic_1"));         // the grade's reward, paid
 		Assert.Equal(cri + 1 + 1, p.cri);
@@ -207,11 +207,11 @@ public class JobsProgressTests
 		SOLRADORScene bubble = (SOLRADORScene)typeof(SideFairyBubble).GetField("scene", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(SideFairyBubble.me);
 		Assert.Equal("Treasure", Text(bubble, "b_head_txt"));
 		Tap(bubble.GetElementByName("b_res_btn"));
-		Shown("collection");
+		SOLRADORScene collections = Shown("collection");
 		SOLRADORScene row = OnScreen("collection_obj_").Single();
-		Assert.True(LiesOn(row, "txt_exchange", "btn_exchange") && Beside(row, "txt1", "icon1") && Beside(row, "txt_rew", "rew_icon") && WithinPanel(row, OnScreen("collection").Single()) && WithinPanel(OnScreen("collection").Single(), OnScreen("collection").Single()));
+		Assert.True(LiesOn(row, "txt_exchange", "btn_exchange") && Beside(row, "txt1", "icon1") && Beside(row, "txt_rew", "rew_icon") && WithinPanel(row, collections) && WithinPanel(collections));
 		Assert.Equal("Treasure", Text(row, "txt_name"));
-		Tap(OnScreen("collection").Single().GetElementByName("close"));
+		Tap(collections.GetElementByName("close"));
 		FramesUntil(() => !CollectionsDialog.visible && !OnScreen("collection").Any(), 120, "collections closed");
 
 		// With the ring and the crown too the set is full: exchanging it takes one of each and pays.
@@ -272,7 +272,7 @@ public class JobsProgressTests
 		Assert.Equal(1, p.unistorage.GetIntValueOrDefault("free_spins", 0));
 		Tap(GameGUI.scene_main.GetElementByName("main_3"));
 		SOLRADORScene wheel = Shown("fortune_wheel");
-		Assert.True(LiesOn(wheel, "txt_spin", "icon") && LiesOn(wheel, "txt_left", "btn_left") && Beside(wheel, "txt_price_1", "i_price_1") && WithinPanel(wheel, wheel));
+		Assert.True(LiesOn(wheel, "txt_spin", "icon") && LiesOn(wheel, "txt_left", "btn_left") && Beside(wheel, "txt_price_1", "i_price_1") && WithinPanel(wheel));
 		SpinAndWaitForThePrize(wheel);
 		Assert.Equal(10, p.cri);
 		Assert.Equal(0, p.unistorage.GetIntValueOrDefault("free_spins", 0));
@@ -330,7 +330,7 @@ public class JobsProgressTests
 		// The builder's achievement shows first; the chest's window comes next, closed by its button.
 		Tap(Shown("achievement_new").GetElementByName("btn_share"));
 		SOLRADORScene chest = Shown("chest_up");
-		Assert.True(LiesOn(chest, "txt_share", "btn_share") && Beside(chest, "n_1", "coin_1") && Beside(chest, "n_2", "coin_2") && WithinPanel(chest, chest));
+		Assert.True(LiesOn(chest, "txt_share", "btn_share") && Beside(chest, "n_1", "coin_1") && Beside(chest, "n_2", "coin_2") && WithinPanel(chest));
 		Assert.Equal("Treasury", Text(chest, "header"));
 		Assert.Equal("20", Text(chest, "n_1"));
 		Assert.Equal("40", Text(chest, "n_2"));
@@ -396,7 +396,7 @@ public class JobsProgressTests
 
 		// The daily bonus of day 5 (its own prize) follows; its button takes it.
 		SOLRADORScene bonus = Shown("daily_bonus");
-		Assert.True(LiesOn(bonus, "txt_take", "btn_take") && Beside(bonus, "txt_ic_1", "icon_1") && WithinPanel(bonus, bonus));
+		Assert.True(LiesOn(bonus, "txt_take", "btn_take") && Beside(bonus, "txt_ic_1", "icon_1") && WithinPanel(bonus));
 		Assert.Equal("Day 5", Text(bonus, "txt"));
 		Assert.Equal("+100 Coins", Text(bonus, "txt_ic_1"));
 		Tap(bonus.GetElementByName("btn_take"));

@@ -142,7 +142,7 @@ public class JobsServerTests : IClassFixture<GameOnDevice<JobsServerTests>>, IDi
 		WaitForAnimation(bank);
 		Assert.Equal("Starter pack", Text(bank, "prod_name_of"));
 		Assert.Equal("1.99", Text(bank, "prod_price_of"));
-		Assert.True(LiesOn(bank, "prod_price_0", "btn_0") && LiesOn(bank, "txt_tab_cri", "tab_cri") && LiesOn(bank, "btn_txt_of", "btn_of") && Beside(bank, "prod_name_of", "prod_ic_of") && WithinPanel(bank, bank));
+		Assert.True(LiesOn(bank, "prod_price_0", "btn_0") && LiesOn(bank, "txt_tab_cri", "tab_cri") && LiesOn(bank, "btn_txt_of", "btn_of") && Beside(bank, "prod_name_of", "prod_ic_of") && WithinPanel(bank));
 
 		Tap(bank.GetElementByName("btn_of"));
 		FramesUntil(() => SpecialOfferDialog.me != null && SpecialOfferDialog.me.scene != null, 60, "offer dialog");
@@ -150,7 +150,7 @@ public class JobsServerTests : IClassFixture<GameOnDevice<JobsServerTests>>, IDi
 		SOLRADORScene item = OnScreen("special_offer_item_").Single();
 		Assert.Equal("Bread and wheat.", Text(item, "txt_desc"));
 		Assert.Equal("1.99", Text(item, "txt_price"));
-		Assert.True(LiesOn(item, "txt_button", "button") && Beside(item, "txt_price", "icon") && WithinPanel(item, SpecialOfferDialog.me.scene) && WithinPanel(SpecialOfferDialog.me.scene, SpecialOfferDialog.me.scene));
+		Assert.True(LiesOn(item, "txt_button", "button") && Beside(item, "txt_price", "icon") && WithinPanel(item, SpecialOfferDialog.me.scene) && WithinPanel(SpecialOfferDialog.me.scene));
 		Assert.Equal(GameGUI.FormatTime(offer.GetSecondsLeft()), Text(SpecialOfferDialog.me.scene, "txt_timer"));
 		Assert.InRange(offer.GetSecondsLeft(), 1, 3 * 24 * 3600);
 
@@ -328,7 +328,7 @@ public class JobsServerTests : IClassFixture<GameOnDevice<JobsServerTests>>, IDi
 			Assert.Equal("Level 1", Text(dlg, "local_cri"));
 			Assert.True(LiesOn(dlg, "local_cri", "button_local") && LiesOn(dlg, "remote_cri", "button_remote"));
 			Assert.True(LiesOn(dlg, "local_txt", "button_local") && LiesOn(dlg, "local_xp", "button_local") && LiesOn(dlg, "remote_txt", "button_remote") && LiesOn(dlg, "remote_xp", "button_remote"));
-			Assert.True(TextDrawn(dlg, "txt").yMin >= dlg.GetElementByName("button_local").spr.GetVisibleWorldRect().yMax && WithinPanel(dlg, dlg));   // the message above the buttons
+			Assert.True(TextDrawn(dlg, "txt").yMin >= dlg.GetElementByName("button_local").spr.GetVisibleWorldRect().yMax && WithinPanel(dlg));   // the message above the buttons
 			// Local: the player keeps its own game and takes the link over.
 			string b_id = p.unique_id, b_pass = p.ref_password, b_code = p.ref_code;
 			Tap(dlg.GetElementByName("button_local"));
@@ -488,7 +488,7 @@ public class JobsOffersTests
 		Assert.True(MainGame.player.level >= 62);
 		SOLRADORScene reminder = Shown("cry_reminder");
 		Assert.Equal(GJL.L("FREE_CRY_REMINDER_TXT"), Text(reminder, "text"));
-		Assert.True(LiesOn(reminder, "txt_button", "button") && WithinPanel(reminder, reminder));
+		Assert.True(LiesOn(reminder, "txt_button", "button") && WithinPanel(reminder));
 		// Its close button lies over the HUD's offer arrows, once they show: the window takes the tap.
 		FramesUntil(() => GameGUI.scene_main.GetElementByName("so_up").visible, 600, "the offer arrows");
 		Tap(reminder.GetElementByName("close"));
@@ -519,7 +519,7 @@ public class JobsOffersTests
 		Assert.Empty(OnScreen("banner"));            // nor over a reward window, until it is closed
 		Tap(reward.GetElementByName("button"));
 		SOLRADORScene banner = Shown("banner");
-		Assert.True(WithinPanel(banner, banner));   // its close on its picture, no blank buttons past it
+		Assert.True(WithinPanel(banner));   // its close on its picture, no blank buttons past it
 		Tap(banner.GetElementByName("back"));
 		SOLRADORScene bank = Shown("bank_new");
 		Assert.Equal(GJCommon.FormatInt(cri[1].count * 2) + " " + GJL.CHAR_CRI, Text(bank, "prod_name_1"));
@@ -563,7 +563,7 @@ public class JobsOffersTests
 		Assert.Equal(GJL.L("Q_OO_COINS"), Text(offer, "txt_header"));
 		Assert.Equal(GJL.CHAR_CRI + " 5", Text(offer, "txt_price"));
 		Assert.Equal(GameGUI.FormatTime(p.quests.GetQuest(9).time_left), Text(offer, "txt_timer"));
-		Assert.True(LiesOn(offer, "txt_price", "btn_buy") && WithinPanel(offer, offer));
+		Assert.True(LiesOn(offer, "txt_price", "btn_buy") && WithinPanel(offer));
 
 		// With too few crystals its button opens the bank, whose close brings the offer back.
 		int had = p.resources.cri;

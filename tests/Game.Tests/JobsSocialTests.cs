@@ -54,7 +54,7 @@ public class JobsSocialTests : IClassFixture<GameOnDevice<JobsSocialTests>>
 		StartProgram.Run("type Tester");
 		Leaderboards boards = MainGame.player.leaderbords;
 		Assert.Equal("Tester", boards.cur_leaderbord.nick_name);
-		Assert.True(OnScreen("leaderboard_prize_row_").First(r => r.visible) is var prize && TextDrawn(prize, "txt_header").yMin >= TextDrawn(prize, "txt_desc").yMax && WithinPanel(prize, lb) && WithinPanel(lb, lb));   // a prize's name above its places, not over them
+		Assert.True(OnScreen("leaderboard_prize_row_").First(r => r.visible) is var prize && TextDrawn(prize, "txt_header").yMin >= TextDrawn(prize, "txt_desc").yMax && WithinPanel(prize, lb) && WithinPanel(lb));   // a prize's name above its places, not over them
 
 		// Logged in to Facebook.
 		ServerForgetsFacebookLinks();
@@ -70,11 +70,12 @@ public class JobsSocialTests : IClassFixture<GameOnDevice<JobsSocialTests>>
 		Assert.Equal("Orders", Text(lb, "txt_header"));
 		Assert.EndsWith("Your score: 0", Text(lb, "descr"));
 		SOLRADORScene coins_order = OnScreen("leaderboard_order_").Single(s => s.visible && Text(s, "txt_name") == GJL.L("RES_COINS"));
-		Assert.True(LiesOn(lb, "btn_take_part_txt", "btn_take_part") && LiesOn(coins_order, "txt_button", "button") && Beside(coins_order, "txt_count", "icon") && WithinPanel(coins_order, lb) && WithinPanel(lb, lb));
+		Assert.True(LiesOn(lb, "btn_take_part_txt", "btn_take_part") && LiesOn(coins_order, "txt_button", "button") && Beside(coins_order, "txt_count", "icon") && WithinPanel(coins_order, lb) && WithinPanel(lb));
 		p.resources.coins = 95;
 		Tap(coins_order.GetElementByName("button"));
-		Assert.True(LiesOn(Shown("friend_buy_req"), "txt_invite", "btn_invite") && WithinPanel(Shown("friend_buy_req"), Shown("friend_buy_req")));
-		Tap(Shown("friend_buy_req").GetElementByName("btn_invite"));
+		SOLRADORScene invite = Shown("friend_buy_req");
+		Assert.True(LiesOn(invite, "txt_invite", "btn_invite") && WithinPanel(invite));
+		Tap(invite.GetElementByName("btn_invite"));
 		FramesUntil(() => !OnScreen("friend_buy_req").Any(), 120, "invite closed");
 		Assert.Equal((0, 50, 1), (p.coins, boards.cur_leaderbord.score, p.friend_buy_request.day_request_count));
 
@@ -193,7 +194,7 @@ public class JobsSocialFacebookTests
 		SOLRADORScene social = Shown("social_dialog");
 		Tap(social.GetElementByName("fr_btn_fb"));
 		SOLRADORScene login = Shown("fb_connect");
-		Assert.True(LiesOn(login, "btn_connect_txt", "btn_connect") && LiesOn(login, "btn_later_txt", "btn_later") && WithinPanel(login, login) && new[] { "header", "txt_sub_header", "txt_0", "txt_1", "txt_2", "txt_3", "txt_4", "txt_5" }.Select(n => TextDrawn(login, n)).ToList() is var t && t.All(a => t.Count(b => a.xMin < b.xMax && b.xMin < a.xMax && a.yMin < b.yMax && b.yMin < a.yMax) == 1) && t.Skip(1).All(b => t[0].yMin > b.yMax));   // labels on their buttons, the header over the texts, no two texts over each other
+		Assert.True(LiesOn(login, "btn_connect_txt", "btn_connect") && LiesOn(login, "btn_later_txt", "btn_later") && WithinPanel(login) && new[] { "header", "txt_sub_header", "txt_0", "txt_1", "txt_2", "txt_3", "txt_4", "txt_5" }.Select(n => TextDrawn(login, n)).ToList() is var t && t.All(a => t.Count(b => a.xMin < b.xMax && b.xMin < a.xMax && a.yMin < b.yMax && b.yMin < a.yMax) == 1) && t.Skip(1).All(b => t[0].yMin > b.yMax));   // labels on their buttons, the header over the texts, no two texts over each other
 		for (int i = 0; i < 6; i++)
 			Assert.Equal(GJL.L("FB_LOGIN_DLG_TXT_" + i), Text(login, "txt_" + i));
 		Tap(login.GetElementByName("btn_connect"));
@@ -279,13 +280,15 @@ public class JobsSocialFacebookTests
 		FramesUntil(() => GameGUI.hud_really_visible && !OnScreen("banner").Any(), 120, "banner closed");
 		Tap(GameGUI.scene_main.GetElementByName("main_2"));
 		Tap(Shown("social_dialog").GetElementByName("fr_btn_fb"));
-		Shown("giftitems");
-		Assert.True(OnScreen("gift_item_").Single(s => s.visible && Text(s, "txt_header") == GJL.L("GIFT_BREAD")) is var bread && LiesOn(bread, "txt_timer", "button") && WithinPanel(bread, Shown("giftitems")) && WithinPanel(Shown("giftitems"), Shown("giftitems")));
-		Tap(OnScreen("gift_item_").Single(s => s.visible && Text(s, "txt_header") == GJL.L("GIFT_BREAD")).GetElementByName("button"));
+		SOLRADORScene gifts = Shown("giftitems");
+		SOLRADORScene bread = OnScreen("gift_item_").Single(s => s.visible && Text(s, "txt_header") == GJL.L("GIFT_BREAD"));
+		Assert.True(LiesOn(bread, "txt_timer", "button") && WithinPanel(bread, gifts) && WithinPanel(gifts));
+		Tap(bread.GetElementByName("button"));
 		SOLRADORScene to = Shown("friendselection");
-		Assert.True(OnScreen("gift_friend_").Single(r => r.visible && Text(r, "txt_name") == friend.name) is var to_friend && LiesOn(to_friend, "txt_donate", "btn_donate") && WithinPanel(to_friend, to) && WithinPanel(to, to));
+		SOLRADORScene to_friend = OnScreen("gift_friend_").Single(r => r.visible && Text(r, "txt_name") == friend.name);
+		Assert.True(LiesOn(to_friend, "txt_donate", "btn_donate") && WithinPanel(to_friend, to) && WithinPanel(to));
 		Assert.Equal(GJL.L("SELECT_FRIEND_HDR"), Text(to, "txt_header"));
-		Tap(OnScreen("gift_friend_").Single(r => r.visible && Text(r, "txt_name") == friend.name).GetElementByName("btn_donate"));
+		Tap(to_friend.GetElementByName("btn_donate"));
 		Tap(to.GetElementByName("close"));
 		FramesUntil(() => !OnScreen("friendselection").Any(), 120, "friends window closed");
 		FramesUntil(() => RefFactory.gifts_to_send.Count == 0 && RefFactory.cur_state == RefFactory.OK, 300, "gift sent");
@@ -326,7 +329,7 @@ public class JobsSocialFacebookTests
 		GJSocial.fb_id = string.Empty;
 		FacebookLogin(player_fb);
 		SOLRADORScene help = Shown("friend_request_confirm");
-		Assert.True(LiesOn(help, "txt_accept", "btn_accept") && WithinPanel(help, help));
+		Assert.True(LiesOn(help, "txt_accept", "btn_accept") && WithinPanel(help));
 		Assert.Equal("Test Friend A", Text(help, "txt_name"));
 		Tap(help.GetElementByName("btn_accept"));
 		FramesUntil(() => !OnScreen("friend_request_confirm").Any() && RefFactory.cur_state == RefFactory.OK, 300, "help accepted");

@@ -238,7 +238,7 @@ public class JobsStartSaveTests : IDisposable
 		Assert.Equal(GJL.L("TEXT_EXIT_GAME"), dlg.GetElementByName("text").txt.text);
 		Assert.Equal(GJL.L("EXIT_GAME_SAVED_TEXT"), dlg.GetElementByName("saving_text").txt.text);
 		Assert.True(Play.LiesOn(dlg, "txt_button", "button") && Play.LiesOn(dlg, "txt_button_no", "button_no"));   // "Yes" and "No" on their buttons
-		Assert.True(Play.TextDrawn(dlg, "header").yMin > Play.TextDrawn(dlg, "text").yMax && Play.TextDrawn(dlg, "text").yMin > dlg.GetElementByName("button").spr.GetVisibleWorldRect().yMax && Play.WithinPanel(dlg, dlg));   // the header at the top, the buttons at the bottom
+		Assert.True(Play.TextDrawn(dlg, "header").yMin > Play.TextDrawn(dlg, "text").yMax && Play.TextDrawn(dlg, "text").yMin > dlg.GetElementByName("button").spr.GetVisibleWorldRect().yMax && Play.WithinPanel(dlg));   // the header at the top, the buttons at the bottom
 		Assert.Equal(p.Encode(), PlayerPrefs.GetString(Player.SAVE_KEY));
 		Tap(dlg.GetElementByName("button_no"));
 		FramesUntil(() => OnScreen("delete_co_dlg") == null && GameGUI.hud_really_visible, 5, "exit dialog closed");
@@ -364,7 +364,7 @@ public class JobsStartSaveTests : IDisposable
 		FramesUntil(() => OnScreen("rate_us") != null, 120, "rate dialog");
 		SOLRADORScene dlg = OnScreen("rate_us");
 		Assert.Equal(GJL.L("RATE_HDR"), dlg.GetElementByName("header").txt.text);
-		Play.WaitForAnimation(dlg); Assert.True(Play.LiesOn(dlg, "like_txt", "like_btn") && Play.LiesOn(dlg, "dislike_txt", "dislike_btn") && Play.WithinPanel(dlg, dlg));
+		Play.WaitForAnimation(dlg); Assert.True(Play.LiesOn(dlg, "like_txt", "like_btn") && Play.LiesOn(dlg, "dislike_txt", "dislike_btn") && Play.WithinPanel(dlg));
 		Tap(dlg.GetElementByName("like_btn"));
 		Assert.Equal(AssetsVer.BUILD_VERSION.ToString(), PlayerPrefs.GetString("rate_us"));
 		Assert.Contains(GamePreferences.GAME_STORE_URL, Application.OpenedURLs);
