@@ -79,14 +79,16 @@ public static class StartProgram
 	static GJSprite SpritePrefab(string name, bool tk2d)
 	{
 		var go = new GameObject(name);
-		if (tk2d)
+		// A GUI sprite holds a picture of its own beside its ex2D sprite (a building's shop icon),
+		// on the GUI camera's layer.
+		var child = new GameObject(name + " picture");
+		child.AddComponent<tk2dSprite>();
+		child.transform.parent = go.transform;
+		if (!tk2d)
 		{
-			var child = new GameObject(name + " picture");
-			child.AddComponent<tk2dSprite>();
-			child.transform.parent = go.transform;
-		}
-		else
 			go.AddComponent<exSprite>();
+			child.layer = 10;
+		}
 		go.transform.position = new Vector3(-99999, -99999, 0);
 		return go.AddComponent<GJSprite>();
 	}

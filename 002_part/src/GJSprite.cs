@@ -2,10 +2,12 @@ using UnityEngine;
 
 /// <summary>
 /// One sprite of the game on its own GameObject: a 2D Toolkit sprite (map objects) or an ex2D
-/// sprite (GUI and bubbles), whichever its prefab carries. It keeps the offset of the picture from
-/// the object's position (the top-left corner of the picture, y up), its flip, scale and colour.
-/// When the tk2d sprite sits on a child object, the child is placed so that the picture's corner
-/// lands on that offset.
+/// sprite (GUI and bubbles), whichever its prefab carries. An ex2D sprite's prefab also carries a
+/// tk2d picture of its own (a building's shop icon in a GUI element): then visibility, scale and
+/// offset are the picture's, and the ex2D sprite is left as its element draws it. It keeps the
+/// offset of the picture from the object's position (the top-left corner of the picture, y up),
+/// its flip, scale and colour. When the tk2d sprite sits on a child object, the child is placed so
+/// that the picture's corner lands on that offset.
 /// </summary>
 public class GJSprite : MonoBehaviour
 {
@@ -77,7 +79,7 @@ public class GJSprite : MonoBehaviour
 		float sx = Mathf.Abs(_scale.x) * (flip_x ? -1 : 1);
 		if (tk_spr != null)
 			tk_spr.scale = new Vector3(sx, _scale.y, 1);
-		if (ex_spr != null)
+		else if (ex_spr != null)
 			ex_spr.scale = new Vector2(sx, _scale.y);
 	}
 
@@ -141,7 +143,7 @@ public class GJSprite : MonoBehaviour
 		float w = width * Mathf.Abs(_scale.x);
 		float h = height * Mathf.Abs(_scale.y);
 		float left = flip_x ? -offset.x - w : offset.x;
-		if (ex_spr != null)
+		if (ex_spr != null && tk_spr == null)
 		{
 			ex_spr.anchor = exPlane.Anchor.TopLeft;
 			ex_spr.offset = new Vector2(left, offset.y);
@@ -230,10 +232,10 @@ public class GJSprite : MonoBehaviour
 			return false;
 		}
 		SetSprite(col, col.GetSpriteIdByName(tex, 0));
-		this.scale = Vector3.one * io.shop_icon_scale;
-		// Centred in the element; the caller scales this object by scale.
-		SetOffset(-width * io.shop_icon_scale / 2, height * io.shop_icon_scale / 2, false);
-		transform.localPosition = new Vector3(el.width / 2f / scale, -el.height / 2f / scale, transform.localPosition.z);
+		this.scale = Vector3.one * io.shop_icon_scale * scale;
+		// Centred in the element's sprite.
+		SetOffset((el.width - width * this.scale.x) / 2, (height * this.scale.y - el.height) / 2, false);
+		tk_spr.enabled = true;
 		SetVisible(true);
 		return true;
 	}

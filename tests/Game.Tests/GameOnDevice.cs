@@ -233,10 +233,11 @@ public static class Play
 			|| e.go.GetComponents<exPlane>().All(d => !d.isShown || (d is exSprite s && (s.atlas == null || s.color.a <= 0)) || Inside(d.GetVisibleWorldRect())));
 	}
 
-	/// <summary>Whether a text element is drawn just right of a sprite element, level with it (a count beside its icon).</summary>
+	/// <summary>Whether a text element is drawn just right of a shown sprite element, level with it (a count beside its icon).</summary>
 	public static bool Beside(SOLRADORScene scene, string text, string sprite)
 	{
-		Rect t = TextDrawn(scene, text), s = scene.GetElementByName(sprite).spr.GetVisibleWorldRect();
-		return t.xMin >= s.xMax && t.xMin <= s.xMax + 16 && t.center.y >= s.yMin && t.center.y <= s.yMax;
+		exSprite icon = scene.GetElementByName(sprite).spr;
+		Rect t = TextDrawn(scene, text), s = icon.GetVisibleWorldRect();
+		return icon.isShown && t.xMin >= s.xMax && t.xMin <= s.xMax + 16 && t.center.y >= s.yMin && t.center.y <= s.yMax;
 	}
 }

@@ -371,6 +371,7 @@ public class JobsMapTests
 		SOLRADORScene hint = CityObjectHint.scene;
 		Vector2 house_at = ScreenPoint(house), fasten_at = Play.ScreenPoint(hint.GetElementByName("btn_fasten"));
 		Assert.True(HintOver(house) && Beside(hint, "txt_crist", "crist_fasten"));
+		Assert.True((ListedCentre("map house_idle ") - Play.ScreenPoint(hint.GetElementByName("icon"))).magnitude < 2);   // the cottage's picture in the icon
 		GameScript.win_only = "co_hint_btn";
 		Drag(house_at + new Vector2(0, 150), house_at + new Vector2(-100, 150));
 		Assert.True(house_at.x - ScreenPoint(house).x > 50 && (Play.ScreenPoint(hint.GetElementByName("btn_fasten")) - fasten_at - (ScreenPoint(house) - house_at)).magnitude < 2 && HintOver(house));

@@ -206,6 +206,7 @@ public class JobsProgressTests
 		Assert.Equal(1, p.resources.GetItemsCount(13));
 		SOLRADORScene bubble = (SOLRADORScene)typeof(SideFairyBubble).GetField("scene", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(SideFairyBubble.me);
 		Assert.Equal("Treasure", Text(bubble, "b_head_txt"));
+		Assert.True(Beside(bubble, "b_res_txt_1", "b_res_i_1"));   // the gem's count by its icon
 		Tap(bubble.GetElementByName("b_res_btn"));
 		SOLRADORScene collections = Shown("collection");
 		SOLRADORScene row = OnScreen("collection_obj_").Single();

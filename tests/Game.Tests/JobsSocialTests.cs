@@ -71,6 +71,7 @@ public class JobsSocialTests : IClassFixture<GameOnDevice<JobsSocialTests>>
 		Assert.EndsWith("Your score: 0", Text(lb, "descr"));
 		SOLRADORScene coins_order = OnScreen("leaderboard_order_").Single(s => s.visible && Text(s, "txt_name") == GJL.L("RES_COINS"));
 		Assert.True(LiesOn(lb, "btn_take_part_txt", "btn_take_part") && LiesOn(coins_order, "txt_button", "button") && Beside(coins_order, "txt_count", "icon") && WithinPanel(coins_order, lb) && WithinPanel(lb));
+		Assert.Equal(3, OnScreen("leaderboard_order_").Count(s => s.visible && s != coins_order && Beside(s, "txt_count", "icon")));   // bread, wheat and pie by their icons
 		p.resources.coins = 95;
 		Tap(coins_order.GetElementByName("button"));
 		SOLRADORScene invite = Shown("friend_buy_req");
@@ -283,6 +284,7 @@ public class JobsSocialFacebookTests
 		SOLRADORScene gifts = Shown("giftitems");
 		SOLRADORScene bread = OnScreen("gift_item_").Single(s => s.visible && Text(s, "txt_header") == GJL.L("GIFT_BREAD"));
 		Assert.True(LiesOn(bread, "txt_timer", "button") && WithinPanel(bread, gifts) && WithinPanel(gifts));
+		Assert.True(OnScreen("gift_item_").Where(s => s.visible).All(s => s.GetElementByName("icon").spr.isShown));   // each gift's item icon shown
 		Tap(bread.GetElementByName("button"));
 		SOLRADORScene to = Shown("friendselection");
 		SOLRADORScene to_friend = OnScreen("gift_friend_").Single(r => r.visible && Text(r, "txt_name") == friend.name);
