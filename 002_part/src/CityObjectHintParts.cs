@@ -1,4 +1,6 @@
 using System;
+using System.Collections.Generic;
+using System.Linq;
 using UnityEngine;
 
 /// <summary>
@@ -36,6 +38,10 @@ public partial class CityObjectHint
 		else
 			DrawTimeHint(co);
 
+		// Its shown parts all on the screen, as near the bubble point as the screen allows.
+		List<SOLRADORElement> shown = scene.elements.FindAll(e => e.visible);
+		scene.FastMoveTo(Mathf.Clamp(at.x, -shown.Min(e => e.x), GlobalPrefs.screen_width - shown.Max(e => e.x + e.width)),
+			Mathf.Clamp(at.y, -shown.Min(e => e.y), GlobalPrefs.screen_height - shown.Max(e => e.y + e.height)));
 		scene.AnimateFX(SOLRADORScene.FX_ZOOM_IN, GameGUI.APPEAR_HINT_ZOOM_ANIMATION_TIME, null, false);
 		Sound.Play(Sound.SND_OPEN_PAPER_DIALOG);
 	}

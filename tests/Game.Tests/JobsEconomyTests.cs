@@ -220,6 +220,7 @@ public class JobsEconomyTests : IClassFixture<GameOnDevice<JobsEconomyTests>>, I
 		Tap(GameGUI.scene_main.GetElementByName("castle"));
 		FramesUntil(() => CastleBook.me != null && !CastleBook.me.scene.is_animating_window, 60, "castle book");
 		Assert.True(LiesOn(CastleBook.me.scene, "txt_take_away", "take_away") && LiesOn(CastleBook.me.scene, "txt_expansion", "expansion") && Beside(CastleBook.me.scene, "stor_txt_1", "stor_i_1") && WithinPanel(CastleBook.me.scene));
+		Assert.Equal(GJL.L("CBOOK_STORAGE_HEADER"), Text(CastleBook.me.scene, "stor_header"));   // the storage page's header shows
 		Tap(CastleBook.me.scene.GetElementByName("expansion"));
 		FramesUntil(() => StorageUp.me != null, 30, "storage up");
 		WaitForAnimation(StorageUp.me.scene);

@@ -204,6 +204,7 @@ public class JobsMapTests
 		Tap(GameGUI.scene_main.GetElementByName("edit"));
 		SOLRADORScene menu = OnScreen("move_menu").Single();
 		FramesUntil(() => !menu.is_playing, 60, "edit menu");
+		Assert.True(WithinPanel(menu));                  // the edit bar on the screen, its buttons and close on it
 
 		// Moving: dragged onto the castle, OK is refused; dragged a cell or so aside, OK puts it there.
 		TapBuilding(farm);
@@ -364,13 +365,15 @@ public class JobsMapTests
 		cri = MainGame.player.resources.cri;
 		Quest builder_ach = MainGame.player.achievments.quests.Single(q => q.id == 101);
 		int ach_reward = builder_ach.ach_ready[0] == 0 ? builder_ach.description.objectives[0].obj_reward.cri : 0;
+		Drag(ScreenPoint(house) + new Vector2(0, 150), new Vector2(Screen.width - 100, ScreenPoint(house).y + 150));   // the house near the screen's right edge
 		TapBuilding(house);
 		FramesUntil(() => CityObjectHint.me != null && !CityObjectHint.scene.is_animating_window, 60, "hint");
-		// The hint stands over the house, its price beside the crystal by its button; a drag of the map
+		// The hint stands over the house, all on the screen, its price on its button; a drag of the map
 		// (the tutorial's hold keeps the hint up through it) takes the hint's button along with the house.
 		SOLRADORScene hint = CityObjectHint.scene;
 		Vector2 house_at = ScreenPoint(house), fasten_at = Play.ScreenPoint(hint.GetElementByName("btn_fasten"));
-		Assert.True(HintOver(house) && Beside(hint, "txt_crist", "crist_fasten"));
+		Assert.True(hint.elements.Where(e => e.visible).All(e => hint.x + e.x >= 0 && hint.x + e.x + e.width <= Screen.width && hint.y + e.y >= 0 && hint.y + e.y + e.height <= Screen.height));   // all of the hint on the screen
+		Assert.True(HintOver(house) && LiesOn(hint, "txt_crist", "btn_fasten") && hint.GetElementByName("up_header").is_text_field);   // the price on the button that takes the tap; the upgrade header a text
 		GameScript.win_only = "co_hint_btn";
 		Drag(house_at + new Vector2(0, 150), house_at + new Vector2(-100, 150));
 		Assert.True(house_at.x - ScreenPoint(house).x > 50 && (Play.ScreenPoint(hint.GetElementByName("btn_fasten")) - fasten_at - (ScreenPoint(house) - house_at)).magnitude < 2 && HintOver(house));

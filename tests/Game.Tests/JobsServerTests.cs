@@ -491,6 +491,7 @@ public class JobsOffersTests
 		Assert.True(LiesOn(reminder, "txt_button", "button") && WithinPanel(reminder));
 		// Its close button lies over the HUD's offer arrows, once they show: the window takes the tap.
 		FramesUntil(() => GameGUI.scene_main.GetElementByName("so_up").visible, 600, "the offer arrows");
+		Assert.True(LiesOn(GameGUI.scene_main, "so_c_1", "so_b_1"));   // the HUD offer's time left on its back
 		Tap(reminder.GetElementByName("close"));
 		FramesUntil(() => !OnScreen("cry_reminder").Any(), 120, "the reminder closed");
 		// Then the banner; once it is closed and two days have passed, the next reminder's button opens
