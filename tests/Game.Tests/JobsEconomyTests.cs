@@ -180,7 +180,7 @@ public class JobsEconomyTests : IClassFixture<GameOnDevice<JobsEconomyTests>>, I
 		WaitForAnimation(Scene("simple_window"));
 		Assert.Equal(GJL.L("MINIEVENT_1"), Text(Scene("simple_window"), "item_header"));   // its text and need: 3 food
 		Assert.Equal("3", Text(Scene("simple_window"), "item_name"));
-		Assert.True(Beside(Scene("simple_window"), "item_name", "item_icon") && LiesOn(Scene("simple_window"), "txt_button", "button"));
+		Assert.True(Beside(Scene("simple_window"), "item_name", "item_icon") && LiesOn(Scene("simple_window"), "txt_button", "button") && LiesOn(Scene("simple_window"), "item_name", "item_back"));
 		Assert.Contains(StartProgram.Screenshot().Split('\n'), l => l.StartsWith("sprite res_food ") && l.EndsWith("(GUI item item_icon)"));
 		Tap(Scene("simple_window").GetElementByName("button"));
 		Assert.Equal(food - 5 - 3, p.food);

@@ -81,6 +81,7 @@ public class JobsProgressTests
 		QuestBar.Redraw();
 		TapAt(ScreenPoint(QuestBar.icons.Single(i => i.quest == bake).spr));
 		dlg = Shown("quest");
+		Assert.True(QuestDialog.me.GetItem(1) is var bread && Beside(bread, "txt_progress", "icon") && LiesOn(bread, "txt_price", "btn_buy") && WithinPanel(bread, dlg) && Beside(dlg, "txt_ic_1", "icon_1"));   // the bread's count by its icon, its price on its button, the reward by its icon
 		Func<string> rows = () => string.Join(" ", Enumerable.Range(0, 2).Select(n => QuestDialog.me.GetItem(n).GetElementByName("txt_progress").go.transform.position));
 		string placed = rows();
 		Tap(QuestDialog.me.GetItem(1).GetElementByName("btn_buy"));
@@ -206,6 +207,7 @@ public class JobsProgressTests
 		Assert.Equal(1, p.resources.GetItemsCount(13));
 		SOLRADORScene bubble = (SOLRADORScene)typeof(SideFairyBubble).GetField("scene", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(SideFairyBubble.me);
 		Assert.Equal("Treasure", Text(bubble, "b_head_txt"));
+		Assert.True(LiesOn(bubble, "txt_button", "b_res_btn") && WithinPanel(bubble));   // "Collection sbtn" on its button in one line
 		Tap(bubble.GetElementByName("b_res_btn"));
 		SOLRADORScene collections = Shown("collection");
 		SOLRADORScene row = OnScreen("collection_obj_").Single();
@@ -283,6 +285,7 @@ public class JobsProgressTests
 
 		// A free spin bought (one more a day, and one now): the spin then costs nothing.
 		Tap(wheel.GetElementByName("btn_left"));
+		Assert.True(Shown("simple_window") is var spin && LiesOn(spin, "txt_button", "button") && LiesOn(spin, "item_name", "item_back") && WithinPanel(spin));   // "Buy fw totalspin btn" on its button in one line, the price on its back
 		Tap(Shown("simple_window").GetElementByName("button"));
 		FramesUntil(() => FortuneWheel.me != null && OnScreen("fortune_wheel").Any(s => !s.is_animating_window), 150, "the wheel again");
 		int cri = 10 - MainGame.game_data.fortune_price - MainGame.game_data.fortune_spin_prices[0];
@@ -447,6 +450,7 @@ public class JobsProgressTests
 		FramesUntil(() => p.quests.quest_done.Contains(9), 300, "the offer's quest done");
 
 		// Closing its quest-complete window starts its cut-scene: the picture fades in, the first line shows.
+		Assert.True(Shown("quest_complete") is var paid && Beside(paid, "txt_ic_1", "icon_1") && Beside(paid, "txt_ic_2", "icon_2") && WithinPanel(paid));   // "500" and "20" by their icons
 		Tap(Shown("quest_complete").GetElementByName("close"));
 		FramesUntil(() => BackgroundPictureCS.visible && OnScreen("back_maskot_text").Any(), 120, "the cut-scene");
 		SOLRADORScene cut = OnScreen("back_maskot_text").Single();

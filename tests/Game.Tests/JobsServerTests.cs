@@ -462,6 +462,7 @@ public class JobsOffersTests
 		p.cur_level = 62;                            // the bank offers free crystals from level 62
 		Tap(GameGUI.scene_main.GetElementByName("btn_cri"));
 		SOLRADORScene bank = Shown("bank_new");
+		Assert.True(LiesOn(bank, "txt_sp_offer", "sp_offer") && WithinPanel(bank));   // "Free crystals" on its button in one line
 		Tap(bank.GetElementByName("sp_offer"));     // the wall is shown and closed at once
 
 		// Offers completed on the wall: the wall's poll, 20 s after it opened, credits them once.
