@@ -27,6 +27,7 @@ public partial class FriendsBuyRequestDialog
 
 		prev_global_dim_square = SOLRADORScene.global_dim_square;
 		SOLRADOREngine.SetAllOnscreenScenesInteraction(false);
+		default_z = -5f;
 		DrawScene("friend_buy_req", false);
 		if (scene == null)
 			return;

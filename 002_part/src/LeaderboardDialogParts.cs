@@ -66,6 +66,7 @@ public partial class LeaderboardDialog
 			scene.LinkScene(o);
 			SOLRADOREngine.DrawScene(o, back.x + ORDERS_X + (i % 2) * ORDERS_W, back.y + ORDERS_Y + (i / 2) * ORDERS_H, 0.5f);
 			o.CopyIndexCacheToPrefabScene(order_prefab);
+			o.visible = false;
 			int n = i;
 			o.AddListener("button", new ActionCallable(delegate { OnOrderButtonPressed(n); }));
 			orders_items.Add(o);

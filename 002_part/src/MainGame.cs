@@ -410,6 +410,8 @@ public class MainGame : GJGameEngine {
 		FriendsRequestConfirmDialog.Update ();
 		if (LeaderboardDialog.me != null)
 			LeaderboardDialog.me.Update ();
+		if (MarketDialog.me != null)
+			MarketDialog.me.UpdateLock ();
 		GameShop.Update ();
 		InventoryDialog.Update ();
 		CraftWindow.Update ();

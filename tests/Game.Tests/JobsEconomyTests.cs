@@ -327,6 +327,12 @@ public class JobsEconomyTests : IClassFixture<GameOnDevice<JobsEconomyTests>>, I
 		Tap(Scene("delete_co_dlg").GetElementByName("button_no"));
 		Assert.True(p.resources.GetItemsCount(wheat.item_id) < held);   // "take anyway" sells
 		PopupBy(tile, GJL.L("MRKT_BTN_SOLD"));
+
+		// The sold tile counts down its wait on the market (the storage prompt closed it), then shows its new order.
+		TapBuilding(market);
+		FramesUntil(() => MarketDialog.me != null && OnScreen("marketplace_item_").Any(t => t.GetElementByName("lock_timer").visible && Text(t, "lock_timer").Any(char.IsDigit)), 60, "refresh time on the market");
+		market.orders_list.Single(o => o.timer != -1).timer -= market.data.market_local_time;   // (the wait is over)
+		FramesUntil(() => OnScreen("marketplace_item_").All(t => t.GetElementByName("button").visible), 30, "new order on the open market");
 	}
 
 	/// <summary>A building bought as the shop buys it, OK tapped where it comes.</summary>

@@ -43,6 +43,7 @@ public class JobsSocialTests : IClassFixture<GameOnDevice<JobsSocialTests>>
 		SOLRADORElement crown = new[] { "so_icon_1", "so_icon_2" }.Select(n => GameGUI.scene_main.GetElementByName(n)).Single(e => e.visible && e.spr.gameObject == icon);
 		Tap(crown);
 		SOLRADORScene lb = Shown("leaderboard");
+		Assert.DoesNotContain(OnScreen("leaderboard_order_"), o => o.visible);   // before the join the prizes tab shows no order tile
 
 		// Joining: a nickname shorter than 4 letters is refused with the code's message.
 		Tap(lb.GetElementByName("btn_take_part"));
@@ -55,6 +56,7 @@ public class JobsSocialTests : IClassFixture<GameOnDevice<JobsSocialTests>>
 		Leaderboards boards = MainGame.player.leaderbords;
 		Assert.Equal("Tester", boards.cur_leaderbord.nick_name);
 		Assert.True(OnScreen("leaderboard_prize_row_").First(r => r.visible) is var prize && TextDrawn(prize, "txt_header").yMin >= TextDrawn(prize, "txt_desc").yMax && WithinPanel(prize, lb) && WithinPanel(lb));   // a prize's name above its places, not over them
+		Assert.True(OnScreen("leaderboard_row_").All(r => r.GetElementByName("back").spr.GetWorldRect() is var strip && r.GetElementByName("flag").spr.GetWorldRect() is var flag && strip.xMax <= lb.GetElementByName("back").spr.GetWorldRect().xMax && strip.height <= LeaderboardDialog.ITEMS_INTERVAL && flag.yMin >= strip.yMin && flag.yMax <= strip.yMax));   // the top rows' strips within the board, one row high, each flag within its strip
 
 		// Logged in to Facebook.
 		ServerForgetsFacebookLinks();
@@ -75,6 +77,8 @@ public class JobsSocialTests : IClassFixture<GameOnDevice<JobsSocialTests>>
 		Tap(coins_order.GetElementByName("button"));
 		SOLRADORScene invite = Shown("friend_buy_req");
 		Assert.True(LiesOn(invite, "txt_invite", "btn_invite") && WithinPanel(invite));
+		Assert.True(Beside(invite, "res_txt_1", "res_i_1"));   // what is missing: its count beside its icon
+		Assert.True(invite.elements.Where(e => e.go != null).Max(e => e.go.transform.position.z) < new[] { "leaderboard", "leaderboard_order_", "leaderboard_row_", "leaderboard_prize_row_" }.SelectMany(OnScreen).SelectMany(s => s.elements).Where(e => e.go != null).Min(e => e.go.transform.position.z));   // in front of every part of the board
 		Tap(invite.GetElementByName("btn_invite"));
 		FramesUntil(() => !OnScreen("friend_buy_req").Any(), 120, "invite closed");
 		Assert.Equal((0, 50, 1), (p.coins, boards.cur_leaderbord.score, p.friend_buy_request.day_request_count));
@@ -82,6 +86,7 @@ public class JobsSocialTests : IClassFixture<GameOnDevice<JobsSocialTests>>
 		// The threshold's reward window pays 500 coins on its close.
 		SOLRADORScene rew = Shown("level_up");
 		Assert.Equal(GJL.L("LEADER_REW_SCORE"), Text(rew, "level"));
+		Assert.True(TextDrawn(rew, "level").yMin >= TextDrawn(rew, "txt_2").yMax);   // the score's label above the main text, not into it
 		Tap(rew.GetElementByName("close"));
 		FramesUntil(() => !OnScreen("level_up").Any(), 120, "reward window closed");
 		Assert.Equal(500, p.coins);
