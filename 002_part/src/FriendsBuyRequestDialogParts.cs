@@ -46,6 +46,9 @@ public partial class FriendsBuyRequestDialog
 		if (!dialog_shown)
 			return;
 		DoInvite();
+		// The retried spend may close the window under it (a hand-in's reward closes the
+		// leaderboard), so that window is handed back before, not left without taps.
+		SOLRADOREngine.SetAllOnscreenScenesInteraction(true);
 		ProcessRew();
 	}
 }
