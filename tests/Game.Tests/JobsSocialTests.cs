@@ -97,7 +97,10 @@ public class JobsSocialTests : IClassFixture<GameOnDevice<JobsSocialTests>>
 		LeaderBoardScore top = boards.cur_leaderbord.leaderbord_info.top100[0];
 		Assert.Equal(("Tester", 50, p.unique_id), (top.name, top.score, top.id));
 		Assert.Contains(boards.cur_leaderbord.leaderbord_info.local_score, s => s.IsMe() && s.score == 50);
-		Tap(new[] { "so_icon_1", "so_icon_2" }.Select(n => GameGUI.scene_main.GetElementByName(n)).Last(e => e.visible)); Tap(Shown("leaderboard").GetElementByName("close")); FramesUntil(() => !OnScreen("leaderboard").Any(), 120, "reopened board closed by its close");   // the crown (slot 2 beside an offer) reopens the board closed under the invite, and it takes taps
+		// The crown (slot 2 beside an offer) reopens the board closed under the invite, and it takes taps.
+		Tap(new[] { "so_icon_1", "so_icon_2" }.Select(n => GameGUI.scene_main.GetElementByName(n)).Last(e => e.visible));
+		Tap(Shown("leaderboard").GetElementByName("close"));
+		FramesUntil(() => !OnScreen("leaderboard").Any(), 120, "reopened board closed by its close");
 	}
 }
 
