@@ -240,4 +240,16 @@ public static class Play
 		Rect t = TextDrawn(scene, text), s = icon.GetVisibleWorldRect();
 		return icon.isShown && t.xMin >= s.xMax && t.xMin <= s.xMax + 16 && t.center.y >= s.yMin && t.center.y <= s.yMax;
 	}
+
+	/// <summary>Where an element is drawn: a text's letters, a sprite's picture.</summary>
+	public static Rect Drawn(SOLRADORScene scene, string element)
+	{
+		return scene.GetElementByName(element).go.GetComponent<exSpriteFont>() != null ? TextDrawn(scene, element) : scene.GetElementByName(element).spr.GetVisibleWorldRect();
+	}
+
+	/// <summary>Whether the rectangles leave a gap of at least a pixel between each two.</summary>
+	public static bool Apart(params Rect[] parts)
+	{
+		return Enumerable.Range(0, parts.Length).All(i => parts.Skip(i + 1).All(b => parts[i].xMax + 1 <= b.xMin || b.xMax + 1 <= parts[i].xMin || parts[i].yMax + 1 <= b.yMin || b.yMax + 1 <= parts[i].yMin));
+	}
 }

@@ -344,7 +344,7 @@ public class JobsMapTests
 		Assert.True(house.build_is_in_progress);
 		Assert.Equal(0, MainGame.player.resources.coins);
 		Assert.Equal(cri - price, MainGame.player.resources.cri);
-		Assert.Equal(10, house.GetBuildLeftTime());
+		Assert.InRange(house.GetBuildLeftTime(), 9, 10);   // just started: 10 s, or 9 once a second has turned
 
 		// The scaffolding shows; the builder walks from the castle to it, on screen, and works there.
 		FramesUntil(() => BuildCOWindow.me == null && !OnScreen("build_co").Any() && !OnScreen("sp_bubble_1").Any(), 60, "build window and bubble closed");
