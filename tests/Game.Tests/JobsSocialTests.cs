@@ -56,7 +56,7 @@ public class JobsSocialTests : IClassFixture<GameOnDevice<JobsSocialTests>>
 		Leaderboards boards = MainGame.player.leaderbords;
 		Assert.Equal("Tester", boards.cur_leaderbord.nick_name);
 		Assert.True(OnScreen("leaderboard_prize_row_").First(r => r.visible) is var prize && TextDrawn(prize, "txt_header").yMin >= TextDrawn(prize, "txt_desc").yMax && WithinPanel(prize, lb) && WithinPanel(lb));   // a prize's name above its places, not over them
-		Assert.True(OnScreen("leaderboard_row_").All(r => r.GetElementByName("back").spr.GetWorldRect() is var strip && r.GetElementByName("flag").spr.GetWorldRect() is var flag && strip.xMax <= lb.GetElementByName("back").spr.GetWorldRect().xMax && strip.height <= LeaderboardDialog.ITEMS_INTERVAL && flag.yMin >= strip.yMin && flag.yMax <= strip.yMax));   // the top rows' strips within the board, one row high, each flag within its strip
+		Assert.True(OnScreen("leaderboard_row_").All(r => r.GetElementByName("back").spr.GetWorldRect() is var strip && r.GetElementByName("flag").spr.GetWorldRect() is var flag && strip.xMax <= lb.GetElementByName("back").spr.GetWorldRect().xMax && strip.height <= LeaderboardDialog.ITEMS_INTERVAL && flag.yMin >= strip.yMin && flag.yMax <= strip.yMax && Drawn(r, "back") is var drawn && new[] { "pos", "flag", "nickname", "score" }.Select(n => Drawn(r, n)).All(d => d.xMin >= drawn.xMin && d.xMax <= drawn.xMax && d.yMin >= drawn.yMin && d.yMax <= drawn.yMax)));   // the top rows' strips within the board, one row high, each row's position, flag, name and score within its strip
 
 		// Logged in to Facebook.
 		ServerForgetsFacebookLinks();
@@ -73,7 +73,7 @@ public class JobsSocialTests : IClassFixture<GameOnDevice<JobsSocialTests>>
 		Assert.EndsWith("Your score: 0", Text(lb, "descr"));
 		SOLRADORScene coins_order = OnScreen("leaderboard_order_").Single(s => s.visible && Text(s, "txt_name") == GJL.L("RES_COINS"));
 		Assert.True(LiesOn(lb, "btn_take_part_txt", "btn_take_part") && LiesOn(coins_order, "txt_button", "button") && Beside(coins_order, "txt_count", "icon") && WithinPanel(coins_order, lb) && WithinPanel(lb));
-		Assert.Equal(3, OnScreen("leaderboard_order_").Count(s => s.visible && s != coins_order && Beside(s, "txt_count", "icon")));   // bread, wheat and pie by their icons
+		Assert.Equal(3, OnScreen("leaderboard_order_").Count(s => s.visible && s != coins_order && Beside(s, "txt_count", "icon") && Apart(Drawn(s, "icon"), Drawn(s, "txt_name"), Drawn(s, "txt_tokens"), Drawn(s, "button")) && Apart(Drawn(s, "txt_count"), Drawn(s, "txt_name"), Drawn(s, "txt_tokens"), Drawn(s, "button"))));   // bread, wheat and pie by their icons, icon and count clear of the name, tokens and button
 		p.resources.coins = 95;
 		Tap(coins_order.GetElementByName("button"));
 		SOLRADORScene invite = Shown("friend_buy_req");
