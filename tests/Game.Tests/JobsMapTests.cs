@@ -375,6 +375,7 @@ public class JobsMapTests
 		Assert.True(hint.elements.Where(e => e.visible).All(e => hint.x + e.x >= 0 && hint.x + e.x + e.width <= Screen.width && hint.y + e.y >= 0 && hint.y + e.y + e.height <= Screen.height));   // all of the hint on the screen
 		Assert.True(HintOver(house) && LiesOn(hint, "txt_crist", "btn_fasten") && hint.GetElementByName("up_header").is_text_field);   // the price on the button that takes the tap; the upgrade header a text
 		Assert.True((ListedCentre("map house_idle ") - Play.ScreenPoint(hint.GetElementByName("icon"))).magnitude < 2);   // the cottage's picture in the icon
+		Assert.True(Apart(hint.GetElementByName("icon").spr.GetComponentInChildren<tk2dSprite>().GetWorldRect(), Drawn(hint, "txt_header"), Drawn(hint, "txt_hint_desc")));   // the picture clear of the cottage's name and of the description below
 		GameScript.win_only = "co_hint_btn";
 		Drag(house_at + new Vector2(0, 150), house_at + new Vector2(-100, 150));
 		Assert.True(house_at.x - ScreenPoint(house).x > 50 && (Play.ScreenPoint(hint.GetElementByName("btn_fasten")) - fasten_at - (ScreenPoint(house) - house_at)).magnitude < 2 && HintOver(house));
