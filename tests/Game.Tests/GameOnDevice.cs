@@ -238,7 +238,7 @@ public static class Play
 	{
 		exSprite icon = scene.GetElementByName(sprite).spr;
 		Rect t = TextDrawn(scene, text), s = icon.GetVisibleWorldRect();
-		return icon.isShown && t.xMin >= s.xMax && t.xMin <= s.xMax + 16 && t.center.y >= s.yMin && t.center.y <= s.yMax;
+		return icon.isShown && t.xMin >= s.xMax && t.xMin <= s.xMax + 20 && t.center.y >= s.yMin && t.center.y <= s.yMax;
 	}
 
 	/// <summary>Where an element is drawn: a text's letters, a sprite's picture.</summary>

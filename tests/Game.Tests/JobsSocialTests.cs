@@ -73,7 +73,7 @@ public class JobsSocialTests : IClassFixture<GameOnDevice<JobsSocialTests>>
 		Assert.EndsWith("Your score: 0", Text(lb, "descr"));
 		SOLRADORScene coins_order = OnScreen("leaderboard_order_").Single(s => s.visible && Text(s, "txt_name") == GJL.L("RES_COINS"));
 		Assert.True(LiesOn(lb, "btn_take_part_txt", "btn_take_part") && LiesOn(coins_order, "txt_button", "button") && Beside(coins_order, "txt_count", "icon") && WithinPanel(coins_order, lb) && WithinPanel(lb));
-		Assert.Equal(3, OnScreen("leaderboard_order_").Count(s => s.visible && s != coins_order && Beside(s, "txt_count", "icon") && Apart(Drawn(s, "icon"), Drawn(s, "txt_name"), Drawn(s, "txt_tokens"), Drawn(s, "button")) && Apart(Drawn(s, "txt_count"), Drawn(s, "txt_name"), Drawn(s, "txt_tokens"), Drawn(s, "button"))));   // bread, wheat and pie by their icons, icon and count clear of the name, tokens and button
+		Assert.Equal(3, OnScreen("leaderboard_order_").Count(s => s.visible && s != coins_order && Beside(s, "txt_count", "icon") && Apart(Drawn(s, "icon"), Drawn(s, "txt_count"), Drawn(s, "txt_name"), Drawn(s, "txt_tokens"), Drawn(s, "button"))));   // bread, wheat and pie by their icons, icon, count, name, tokens and button clear of one another
 		p.resources.coins = 95;
 		Tap(coins_order.GetElementByName("button"));
 		SOLRADORScene invite = Shown("friend_buy_req");
