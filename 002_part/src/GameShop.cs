@@ -168,7 +168,7 @@ public class GameShop : BigDialog
 				continue;
 			exSprite g = s.GetElementByName("button").spr;
 			GameGUI.tutorial_arrow_spr.GetComponent<Renderer>().enabled = true;
-			GameGUI.tutorial_arrow_spr.transform.position = g.transform.position + new Vector3(g.width / 2, -g.height / 2 - GameGUI.tutorial_arrow_spr.height, -14);
+			GameGUI.tutorial_arrow_spr.transform.position = g.transform.position + new Vector3(g.width / 2, -g.height / 2, -14);
 			all_items.AddSpriteToClipping(GameGUI.tutorial_arrow_spr);
 			BlackHole.OnTutorialArrowShown();
 			return;

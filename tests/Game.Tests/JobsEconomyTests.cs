@@ -362,7 +362,7 @@ public class JobsEconomyTests : IClassFixture<GameOnDevice<JobsEconomyTests>>, I
 		Assert.Equal(20, bubble.res_to_buy.coins);
 		Assert.Equal(farms, map.map_farm.Count);
 		SOLRADORScene buy = Scene("sp_bubble_1");
-		Assert.True(LiesOn(buy, "b_res_btn_txt", "b_res_btn") && LiesOn(buy, "b_res_cri_txt", "b_res_cri") && Beside(buy, "b_res_txt_1", "b_res_i_1") && WithinPanel(buy));
+		Assert.True(LiesOn(buy, "b_res_btn_txt", "b_res_btn") && LiesOn(buy, "b_res_cri_txt", "b_res_cri") && Beside(buy, "b_res_txt_1", "b_res_i_1") && WithinPanel(buy) && Apart(Drawn(buy, "back"), Drawn(GameGUI.scene_main, "txt_money")));   // the HUD's coin count left in view
 		Tap(buy.GetElementByName("b_res_btn"));
 		Assert.Equal(farms + 1, map.map_farm.Count);
 		Assert.Equal(0, p.coins);

@@ -61,7 +61,7 @@ public class JobsProgressTests
 		Assert.True(GameGUI.tutorial_arrow_spr.GetComponent<Renderer>().enabled);
 		Rect arrow = GameGUI.tutorial_arrow_spr.GetVisibleWorldRect(), button = tile.spr.GetWorldRect();
 		Assert.Equal(GameGUI.tutorial_arrow_spr.GetWorldRect(), arrow);    // whole within the items' clip
-		Assert.True(arrow.center.x == button.center.x && arrow.yMax <= button.yMax, "the arrow on the cottage's tile");
+		Assert.True(arrow.center.x == button.center.x && arrow.yMin >= button.yMin && arrow.yMin <= button.yMax && Apart(arrow, Drawn(OnScreen("shop_item_").Single(s => s.temp_id == 201), "txt_name")), "the arrow's tip on the cottage's button, clear of the bakery's name in the next tile");
 
 		// Placing the cottage does the objective: the reward is paid, the quest-complete window shows it.
 		BuyAndPlace(101);
