@@ -82,6 +82,7 @@ public class JobsProgressTests
 		TapAt(ScreenPoint(QuestBar.icons.Single(i => i.quest == bake).spr));
 		dlg = Shown("quest");
 		Assert.True(QuestDialog.me.GetItem(1) is var bread && Beside(bread, "txt_progress", "icon") && LiesOn(bread, "txt_price", "btn_buy") && WithinPanel(bread, dlg) && Beside(dlg, "txt_ic_1", "icon_1"));   // the bread's count by its icon, its price on its button, the reward by its icon
+		Assert.True(QuestDialog.me.GetItem(0) is var bakery && Apart(Drawn(bakery, "icon"), Drawn(bakery, "txt_progress"), Drawn(bakery, "info"), Drawn(bread, "icon"), Drawn(bread, "txt_progress"), Drawn(bread, "info"), Drawn(bread, "btn_buy"), Drawn(dlg, "txt_header"), Drawn(dlg, "txt_desc"), Drawn(dlg, "icon"), Drawn(dlg, "btn_next"), Drawn(dlg, "btn_prev")) && WithinPanel(bakery, dlg));   // the bakery's 96 px icon, the bread's row, the header and the description each in its own place
 		Func<string> rows = () => string.Join(" ", Enumerable.Range(0, 2).Select(n => QuestDialog.me.GetItem(n).GetElementByName("txt_progress").go.transform.position));
 		string placed = rows();
 		Tap(QuestDialog.me.GetItem(1).GetElementByName("btn_buy"));
