@@ -118,10 +118,10 @@ public class QuestDialog : BigDialog
 		s.temp_id = n;
 		s.GetElementByName("txt").SetText(GJL.L(qo.text));
 		s.GetElementByName("txt_progress").SetText((done ? pr.y : Mathf.Min(pr.x, pr.y)) + "/" + pr.y);
-		SOLRADORElement icon = s.GetElementByName("icon");
 		if (qo.icon_tid != null && qo.icon_tid != string.Empty)
-			icon.SetSprite(qo.icon_tid);
+			s.GetElementByName("icon").SetSprite(qo.icon_tid);
 		// A 64 px item or a 96 px building is drawn at the icon's size, as a 48 px resource, within its row, its count beside it.
+		SOLRADORElement icon = s.GetElementByName("icon");
 		icon.spr.scale = Vector2.one * ((float)icon.width / icon.spr.width);
 		s.GetElementByName("done").visible = done;
 		s.GetElementByName("info").visible = !done;
