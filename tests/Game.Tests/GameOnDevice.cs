@@ -244,7 +244,8 @@ public static class Play
 	/// <summary>Where an element is drawn: a text's letters, a sprite's picture.</summary>
 	public static Rect Drawn(SOLRADORScene scene, string element)
 	{
-		return scene.GetElementByName(element).go.GetComponent<exSpriteFont>() != null ? TextDrawn(scene, element) : scene.GetElementByName(element).spr.GetVisibleWorldRect();
+		SOLRADORElement e = scene.GetElementByName(element);
+		return e.is_text_field ? TextDrawn(scene, element) : e.spr.GetVisibleWorldRect();
 	}
 
 	/// <summary>Whether the rectangles leave a gap of at least a pixel between each two.</summary>

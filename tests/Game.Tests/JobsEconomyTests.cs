@@ -83,8 +83,7 @@ public class JobsEconomyTests : IClassFixture<GameOnDevice<JobsEconomyTests>>, I
 		WaitForAnimation(OrdersWindow.me.scene);
 		SOLRADORScene tile = OnScreen("co_order_item_").Single(t => t.visible && t.temp_id == 1);
 		Assert.True(LiesOn(tile, "txt_button_order", "button_order") && Beside(tile, "txt_income2", "icon_income") && Beside(tile, "price_txt_1", "price_i_1") && WithinPanel(tile, OrdersWindow.me.scene) && WithinPanel(OrdersWindow.me.scene));   // "Start" on its button, the income and the price by their icons
-		Assert.True(Beside(OnScreen("co_order_item_").Single(t => t.visible && Text(t, "txt_name") == GJL.L("ORDER_PIE")), "price_txt_2", "price_i_2"));   // the pie's wheat by its icon
-		Assert.True(OnScreen("co_order_item_").Single(t => t.visible && Text(t, "txt_name") == GJL.L("ORDER_PIE")) is var pie && Apart(Drawn(pie, "price_i_1"), Drawn(pie, "price_txt_1"), Drawn(pie, "price_i_2"), Drawn(pie, "price_txt_2"), Drawn(pie, "price_i_5")));   // the pie's price row: icons, counts and the blank fifth slot apart
+		Assert.True(OnScreen("co_order_item_").Single(t => t.visible && Text(t, "txt_name") == GJL.L("ORDER_PIE")) is var pie && Beside(pie, "price_txt_2", "price_i_2") && Apart(Drawn(pie, "price_i_1"), Drawn(pie, "price_txt_1"), Drawn(pie, "price_i_2"), Drawn(pie, "price_txt_2"), Drawn(pie, "price_i_5")));   // the pie's wheat by its icon; its price row's icons, counts and the blank fifth slot apart
 		Tap(tile.GetElementByName("button_order"));
 		Assert.True(bakery.product_in_progress);
 		Assert.Equal(28, p.food);
