@@ -1,6 +1,7 @@
 using UnityEngine;
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 
 [Serializable]
 public class AssetsVer {
@@ -118,8 +119,8 @@ public class AssetsVer {
                         return;
 
                     if (
-                        (!IGNORE_BUNDLES_IN_EDITOR && (www_new_ver.error == null || www_new_ver.error == string.Empty)) ||
-                        (www_new_ver.isDone && (www_new_ver.text == null || www_new_ver.text.IndexOf("<!DOCTYPE") != -1))
+                        (!IGNORE_BUNDLES_IN_EDITOR && (www_new_ver.error == null || www_new_ver.error == string.Empty)) &&
+                        (www_new_ver.isDone && !(www_new_ver.text == null || www_new_ver.text.IndexOf("<!DOCTYPE") != -1))
                     ) {
                         Debug.Log("Assets: new");
                         new_assets = new AssetsVer();
@@ -344,7 +345,7 @@ public class AssetsVer {
             if (s.Length > 0)
                 s += ";";
 
-            s += ss + ":" + assets[ss];
+            s += ss + ":" + assets[ss].ToString(CultureInfo.InvariantCulture);
         }
         return s;
     }
@@ -380,21 +381,22 @@ public class AssetsVer {
                 str_ver = sspart[1];
                 if (str_ver.Contains("/"))// значит строка должна состоять ТОЛЬКО из версий ассетов и ничего лишнего (может произойти путаница в данных если произошло неправильное распознавание данных в строке)
                     throw new Exception("Wrong character / found!");
-                f_ver = float.Parse(str_ver);
+                f_ver = float.Parse(str_ver, CultureInfo.InvariantCulture);
                 assets.Add(sspart[0], f_ver);
             } catch (Exception e) {
                 Debug.LogError("Error parsing asset version: " + e + ", value = " + sa);
             }
         }
 
-        if (spart.Length < 2)
+        if (spart.Length < 4)
             return;
 
         LAST_BUILD_VERSION = MainGame.VersionToFloat(spart[3]);
         if (spart.Length >= 5)
             ANDROID_DOWNLOAD_LINK = spart[4];
 
-        ADS_VERSION = MainGame.VersionToFloat(spart[10]);
+        if (spart.Length >= 11)
+            ADS_VERSION = MainGame.VersionToFloat(spart[10]);
         Debug.Log("Loaded assets versions: " + LAST_BUILD_VERSION + ", download link: " + ANDROID_DOWNLOAD_LINK + ", spart = " + spart.Length + ", s.Length = " + s.Length);
     }
 
