@@ -184,6 +184,11 @@ public class CityExpansionData
             while (cur_spawn > 0)
             {
                 var new_junk = GenerateJunk();
+                if (RuntimeServices.EqualityOperator(new_junk, null))
+                {
+                    cur_spawn--;
+                    continue;
+                }
                 var proto = GJIsoEngineBase.GetGJIsoObject(new_junk.obj_id);
                 var proto_size = proto.size_x * proto.size_y;
                 // size is a cell budget; each piece costs size_x*size_y cells.
