@@ -190,14 +190,14 @@ public class CloudStorageData
 	}
 
 	/// <summary>
-	/// dataObj must not be null, since ToString is called on it. Numbers are stored as strings, for
+	/// A null dataObj is stored as an empty string, as ToJSON does. Numbers are stored as strings, for
 	/// example xp 1200 becomes "1200".
 	/// </summary>
 	private Dictionary<string, object> constructBucket(string nameId, object dataObj, int access)
 	{
 		Dictionary<string, object> dictionary = new Dictionary<string, object>();
 		dictionary["id"] = nameId;
-		dictionary["data"] = dataObj.ToString();
+		dictionary["data"] = (dataObj == null) ? string.Empty : dataObj.ToString();
 		dictionary["access"] = access;
 		return dictionary;
 	}
