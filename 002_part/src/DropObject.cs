@@ -116,7 +116,7 @@ public partial class DropObject : GJIsoDropObject
 					// Auto-use items are applied at the drop point, shifted by the camera position
 					// divided by the zoom factor. No drop object is created for them.
 					item.AutoUseItem(pos_x - Camera.main.transform.position.x / GJIsoEngine.GetZoomFactor(), pos_y - Camera.main.transform.position.y / GJIsoEngine.GetZoomFactor());
-					return;
+					if (i == item_count - 1) return;
 				}
 			}
 
