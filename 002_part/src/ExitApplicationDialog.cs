@@ -123,10 +123,13 @@ public class ExitApplicationDialog
     }
 
     /// <summary>
-    /// Assumes the scene is still open; this touches scene without a null check.
+    /// Does nothing if the scene has already been closed.
     /// </summary>
     private static void SaveCallback()
     {
+        if (scene == null)
+            return;
+
         scene.GetElementByName("button_disabled").visible = false;
         scene.GetElementByName("saving_text").SetText(GJL.L("EXIT_GAME_SAVED_TEXT"));
         scene.GetElementByName("button").visible = true;
