@@ -249,8 +249,8 @@ public class FortuneWheel : BigDialog
 	public override void Close()
 	{
 		FortuneWheel fortuneWheel = this;
-		// Closing is ignored while the wheel turns, so a result is never dropped unpaid.
-		if (!spin_started)
+		// Closing is ignored while the wheel turns or a crown flies, so a result is never dropped unpaid.
+		if (!spin_started && !flying)
 		{
 			// OnSpinStopped does nothing unless a spin is running, so this call has no effect
 			// given the check above.
