@@ -356,10 +356,13 @@ public partial class FriendSelectDialog : BigDialog
 
 		FacebookFriend fr = fb_friends.FindFriendFromListByIngameID(id);
 
-		Debug.Log("Ingame id: " + fr.name);
-		Debug.Log("Ingame id: " + fr.ingame_id);
-		Debug.Log("Gift id: " + fr.gift_id);
-		Debug.Log("Gift count: " + fr.gift_count);
+		if (fr != null)
+		{
+			Debug.Log("Ingame id: " + fr.name);
+			Debug.Log("Ingame id: " + fr.ingame_id);
+			Debug.Log("Gift id: " + fr.gift_id);
+			Debug.Log("Gift count: " + fr.gift_count);
+		}
 		Debug.Log ("fr: "+fr);
 
 		if (fr != null)
@@ -378,7 +381,7 @@ public partial class FriendSelectDialog : BigDialog
 			
 			// Picking the invite entry closes the dialog and opens the invite flow instead of
 			// sending a gift.
-			if (fr.id == "fake")
+			if (fr != null && fr.id == "fake")
 			{
 				Close();
                 GJSocial.InviteFriends();
