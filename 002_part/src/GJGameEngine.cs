@@ -99,30 +99,35 @@ public class GJGameEngine : MonoBehaviour
 		}
 		int i = 0;
 		bool started_null = false;
+		if (last_update_obj != null && last_update_obj.List != object_need_update)
+		{
+			last_update_obj = null;
+		}
 		if (last_update_obj == null)
 		{
 			last_update_obj = object_need_update.First;
 			started_null = true;
-			if (last_update_obj == null)
-			{
-				Debug.LogError("last_update_obj is null! IMPOSSABLE!");
-				return;
-			}
 		}
 		GJGameObject obj;
 		// At most 1499 objects are updated per frame. The walk resumes where the last frame
 		// stopped and wraps to the head. A walk that began at the head ends after one full pass.
-		while (++i < LIMIT_OBJECTS_UPDATE_NUM)
+		while (last_update_obj != null && ++i < LIMIT_OBJECTS_UPDATE_NUM)
 		{
 			obj = last_update_obj.Value;
 			obj.Update();
 
+			if (last_update_obj.List != object_need_update)
+			{
+				last_update_obj = null;
+				break;
+			}
 			last_update_obj = last_update_obj.Next;
 			if (last_update_obj == null)
 			{
 				last_update_obj = object_need_update.First;
 				if (started_null)
 				{
+					last_update_obj = null;
 					break;
 				}
 			}
