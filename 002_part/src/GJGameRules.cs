@@ -98,9 +98,9 @@ public class R_CORemoveJunk : GJGameRule
 		List<GJGameObject> objects = groups[0].objects;	
 		// Only about a third of the junk (split_parts = 3) is checked per frame, and cur_counter
 		// carries over between frames. With 10 objects, integer division gives 3 per frame, and
-		// the counter wraps to 0 once it passes the end. With fewer than 3 objects, 0 are checked
+		// the counter wraps to 0 once it passes the end. With fewer than 3 objects, 1 is checked
 		// per frame.
-		int count_to_check = cur_counter + objects.Count / split_parts; 
+		int count_to_check = cur_counter + Math.Max(1, objects.Count / split_parts); 
 		while(cur_counter < count_to_check)
 		{
 			if(cur_counter >= objects.Count)
