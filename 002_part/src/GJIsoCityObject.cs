@@ -339,6 +339,9 @@ public class GJIsoCityObject : GJIsoGameObject
 		{
 			UnityEngine.Object.Destroy(bubble_go);
 		}
+		bubble_go_present = false;
+		bubbled_objects.RemoveAll(o => o == this);
+		texted_objects.RemoveAll(o => o == this);
 		// Effects are removed and the object is unregistered before its sprites are destroyed.
 		KillParticleEffects();
 		MainGame.me.RemoveObject(this);
@@ -1096,6 +1099,7 @@ public class GJIsoCityObject : GJIsoGameObject
 				playing_fx = 0;
 				tint = Color.white;
 				SetTendingMode(true);
+				return;
 			}
 			float num6 = num3 / CLICK_BOUNCE_TIME_SECS;
 			// t runs from 0 to 1 over CLICK_BOUNCE_TIME_SECS. The sine argument spans 0.081π to
