@@ -647,6 +647,7 @@ public class GJIsoEngine : GJIsoEngineBase
 					if (g.GetComponent<ParticleEmitter>() != null)
 					{
 						g.GetComponent<ParticleEmitter>().enabled = true;
+						g.GetComponent<ParticleEmitter>().emit = true;
 						g.GetComponent<ParticleEmitter>().Emit();
 					}
 					
