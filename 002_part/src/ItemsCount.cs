@@ -30,9 +30,8 @@ public class ItemsCount {
 	
 	public string icon_name
 	{
-		// Reads the cached _item without resolving it, so it is only set once GetItem or item has
-		// run.
-		get { return _item.icon; }
+		// Resolves the item through GetItem before reading its icon.
+		get { return GetItem ().icon; }
 	}
 	
 	/// <summary>
