@@ -249,8 +249,8 @@ public partial class LeaderboardDialog : BigDialog
 				bool flag = false;
 				if (current_tab == TAB_ORDERS)
 				{
-					// Order slots are fixed at four here and in the other order loops.
-					for (int i = 0; i < 4; i++)
+					// Order slots are at most four here and in the other order loops.
+					for (int i = 0; i < 4 && i < MainGame.player.leaderbords.cur_leaderbord.cur_order_time.Count; i++)
 					{
 						// A time of -1 marks an order not yet exchanged, so there is no cooldown
 						// to count down.
@@ -521,7 +521,7 @@ public partial class LeaderboardDialog : BigDialog
 			int num2 = array.Length;
 			while (num < num2)
 			{
-				if ((current_rew_list == LIST_RANK_REW && array[num].start_place == -1) || (current_rew_list == LIST_PROGR_REW && array[num].start_place != -1))
+				if ((current_rew_list == LIST_RANK_REW && array[num].start_place != -1) || (current_rew_list == LIST_PROGR_REW && array[num].start_place == -1))
 				{
 					rewards_list.Add(array[num]);
 				}
@@ -562,8 +562,7 @@ public partial class LeaderboardDialog : BigDialog
 	}
 
 	/// <summary>
-	/// Picks four distinct orders. It needs at least four entries in lbi.orders or the loop never
-	/// ends.
+	/// Picks four distinct orders, or one per entry when lbi.orders has fewer than four.
 	/// </summary>
 	private List<LeaderOrder> GenerateNewRandomListOfOrders()
 	{
@@ -572,7 +571,7 @@ public partial class LeaderboardDialog : BigDialog
 		int num = lbi.orders.Count;
 		checked
 		{
-			for (int i = 0; i < 4; i++)
+			for (int i = 0; i < 4 && i < num; i++)
 			{
 				while (true)
 				{
