@@ -164,7 +164,7 @@ public class PlayerLeaderbordsInfo
 
     public virtual int GetLeftTimeForOrder(int i)
     {
-        return leaderbord_info.free_refresh_period - (GJCommon.current_timestamp - cur_order_time[i]);
+        return leaderbord_info.free_refresh_period * 60 * 60 - (GJCommon.current_timestamp - cur_order_time[i]);
     }
 
     public virtual Dictionary<string, object> ToEncode()
