@@ -701,8 +701,8 @@ public class MainGame : GJGameEngine {
 		QuestBar.back_atlas = SOLRADOREngine.atlas_dict.GetAtlasForSprite ("hud_icon_quest");
 		QuestBar.back_spr_n = QuestBar.back_atlas.GetIndexByName ("hud_icon_quest");
 		QuestBar.back_atlas2 = SOLRADOREngine.atlas_dict.GetAtlasForSprite ("newhud_icon_quest");
-		// The index is looked up in back_atlas, not back_atlas2.
-		QuestBar.back_spr_n2 = QuestBar.back_atlas.GetIndexByName ("newhud_icon_quest");
+		// The index is looked up in back_atlas2, the atlas that holds this sprite.
+		QuestBar.back_spr_n2 = QuestBar.back_atlas2.GetIndexByName ("newhud_icon_quest");
 		QuestBar.timer_atlas = SOLRADOREngine.atlas_dict.GetAtlasForSprite (QuestBar.TIMER_SPRITE);
 		QuestBar.timer_spr_n = QuestBar.timer_atlas.GetIndexByName (QuestBar.TIMER_SPRITE);
 		Particles.LoadGameParticles ();
