@@ -226,9 +226,9 @@ int y0 = (int)(scene.GetElementByName("back").y+ITEMS_Y);
 scl = co_order_item.Clone();
 scene.LinkScene(scl);
 
-// The first ITEM_ROWS extra items go to the right of the visible columns and the rest to the left,
-// one z step behind the dialog.
-if (i<ITEM_ROWS) SOLRADOREngine.DrawScene(scl,ITEM_WIDTH*ITEM_COLS+this.x0, this.y0+ITEM_HEIGHT*i,scene.scene_z_offset-1); else SOLRADOREngine.DrawScene(scl,-ITEM_WIDTH+this.x0, this.y0+ITEM_HEIGHT*i,scene.scene_z_offset-1);
+// As in SwitchPage and ScrollPane, even extra items go to the right of the visible columns and odd
+// ones to the left, two to a row, one z step behind the dialog.
+if (i%2!=1) SOLRADOREngine.DrawScene(scl,ITEM_WIDTH*ITEM_COLS+this.x0, this.y0+ITEM_HEIGHT*(i/2),scene.scene_z_offset-1); else SOLRADOREngine.DrawScene(scl,-ITEM_WIDTH+this.x0, this.y0+ITEM_HEIGHT*(i/2),scene.scene_z_offset-1);
 
 scl.CopyIndexCacheToPrefabScene(co_order_item);
 
