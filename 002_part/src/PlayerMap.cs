@@ -1767,7 +1767,7 @@ public class PlayerMap {
         CityObject co = null;
 		o.rotation = ( int ) pos.z;
 		if(finish_build) {
-			co = PlaceObject(o, build_step);
+			co = PlaceObject(o, build_step, true, count_trigger);
 			
             if (road_builder != null) {
                 road_builder.BuildAllRoads();
@@ -2300,7 +2300,7 @@ public class PlayerMap {
 		foreach(CityObject c_obj in cos_block.objs.GetArray()) {
 			tobj = ( CityObject ) c_obj;
 			foreach(CityObject second_cty in cos_block.objs.GetArray()) {
-				if(second_cty == tobj) {
+				if(second_cty == tobj || tlist.Contains(second_cty)) {
 					continue;
 				}
 				if(second_cty.x == tobj.x && second_cty.y == tobj.y && tobj.id == second_cty.id) {
