@@ -247,7 +247,7 @@ public class QuestBar
 		if (mouse_down) {
 			// Movement below the threshold keeps this a tap. Once the threshold is passed,
 			// was_dragged stays set until mouse up.
-			if (!(delta.magnitude < GJMouseInput.MOVE_TRESHOLD)) {
+			if (!((delta - new UnityEngine.Vector2(0, ypos.pos)).magnitude < GJMouseInput.MOVE_TRESHOLD)) {
 				was_dragged = true;
 			}
 			if (!was_dragged) {
