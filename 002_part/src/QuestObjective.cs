@@ -452,7 +452,7 @@ public class QuestObjective
 			|| type == ACT_HAVE_UPGRADE
 			|| type == ACT_GET_ACHIVE
 			)
-			MainGame.player.quests.CheckQuestObjective(type, target_id[0]);
+			MainGame.player.quests.CheckQuestObjective(type, (target_id.Count > 0) ? target_id[0] : -1);
 		else if (type == ACT_FINISH_QUEST)
 		{
 			// нужно проверить есть ли вообще выполненый нами квест.
