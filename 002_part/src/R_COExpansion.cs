@@ -14,9 +14,9 @@ public class R_COExpansion : GJGameRule
     public override void Update() {
         List<GJGameObject> list = groups[0].objects;
         // Each frame handles about a sixth of the list, resuming at cur_counter. With 12 objects,
-        // frames cover 0-1, 2-3 and so on. With fewer than 6 objects the step is 0 and the loop
-        // never runs.
-        for (int end = this.cur_counter + list.Count/this.split_parts;this.cur_counter < end;){
+        // frames cover 0-1, 2-3 and so on. With fewer than 6 objects the step is 1, so each
+        // frame handles one object.
+        for (int end = this.cur_counter + Mathf.Max(1, list.Count/this.split_parts);this.cur_counter < end;){
             // Once the end of the list is passed, the counter wraps to 0 and this frame stops
             // early.
             if (this.cur_counter >= list.Count) {
