@@ -986,7 +986,7 @@ public partial class RefFactory
 			{
 				OnRefUseError(response.GetInt("code"));
 				cur_state = OK;
-				
+				isStorageGetWaiting = false;
 				
 				CloudStorage.End();
 			}
@@ -1724,8 +1724,13 @@ public partial class RefFactory
 			{
 				response = ParseResponse(www.text);
 				Debug.Log ("<color=\"#fb0909\">##WAIT_FOR_TOTALS www.error</color>");
-				Totals tot = ParseTotals(response.GetDict("payload"));
-				StatEngine.AddLevelEvent(tot);
+				if(response.GetInt("code")==0)
+				{
+					Totals tot = ParseTotals(response.GetDict("payload"));
+					StatEngine.AddLevelEvent(tot);
+				}
+				else
+					printServerError(response,www);
 				cur_state = OK;
 				www = null;
 			}
