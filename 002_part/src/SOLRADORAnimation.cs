@@ -28,7 +28,8 @@ public class SOLRADORAnimation {
 			return null;
 		}
 		// The new id is checked against the scene's elements, not other animations; rerolls until
-		// free, so a starting id of 0 is also tested.
+		// free, so the first random id is also tested.
+		a.GenerateRandomID();
 		while(scene.GetElementByID(a.id) != null) {
 			a.GenerateRandomID();
         }
