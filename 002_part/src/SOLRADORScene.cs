@@ -233,6 +233,7 @@ public class SOLRADORScene: ScriptableObject {
 	public virtual void ChangeTextureOfElement (string element_name, string texture_name) {
 		SOLRADORElement e = GetElementByName (element_name);
 		e.overload_texture = texture_name;
+		e.atlas_idx = -1;
 		UpdateSpriteForElement (e);
 	}
 
@@ -246,7 +247,7 @@ public class SOLRADORScene: ScriptableObject {
 		SOLRADORElement e = GetElementByName (element_name);
 		e.overload_texture = texture_name;
 		e.overload_atlas = atlas;
-		e.atlas_idx = atlas.GetIndexByName(element_name);
+		e.atlas_idx = atlas.GetIndexByName(texture_name);
 		UpdateSpriteForElement (e);
 	}
 
@@ -368,16 +369,17 @@ public class SOLRADORScene: ScriptableObject {
 
 	public virtual void StopAnimation () {
 		_is_playing = false;
-		if (on_anim_end_listener != null) {
-			// The listener is cleared after it is called, so it fires only once for each
-			// animation.
-			on_anim_end_listener.Call (new object[]{});
-			on_anim_end_listener = null;
-		}
-		// Stores the final offsets after the end listener runs, so the listener sees the state
-		// before they are stored.
+		// Stores the final offsets before the end listener runs, so the listener sees the stored
+		// state.
 		foreach (SOLRADORAnimationElement e in BRISATRO.GetArray<SOLRADORAnimationElement>(cur_animation.objects)) {
 			e.element._StoreAnimDiffs();
+		}
+		if (on_anim_end_listener != null) {
+			// The listener is cleared before it is called, so it fires only once for each
+			// animation.
+			ICallable listener = on_anim_end_listener;
+			on_anim_end_listener = null;
+			listener.Call (new object[]{});
 		}
 	}
 
@@ -1226,13 +1228,14 @@ public class SOLRADORScene: ScriptableObject {
 	public virtual void LinkScene (SOLRADORScene scene) {
 		if (!linked_scenes.Contains (scene))
 			linked_scenes.Add(scene);
-		// Every scene added here is stored in the list, but only the last one is kept as
+		// Every scene added here is stored in the list and keeps this scene as its
 		// linked_to_scene.
-		linked_to_scene = scene;
+		scene.linked_to_scene = this;
 	}
 
 	public virtual void RemoveLinkedScenesFromScreen () {
-		foreach (SOLRADORScene s in BRISATRO.GetArray<SOLRADORScene>(linked_scenes)) {
+		// Each removed scene unlinks itself from this one, so the list is walked as a copy.
+		foreach (SOLRADORScene s in linked_scenes.ToArray()) {
 			SOLRADOREngine.RemoveScene(s);
 		}
 		UnlinkAllScenes();
