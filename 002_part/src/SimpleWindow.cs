@@ -42,9 +42,8 @@ public class SimpleWindow
 		new SimpleWindow("simple_window", header, main_text, button_text, button_listener, show_item, show_hud).on_close_function = on_close_f;
 	}
 
-	public SimpleWindow(string header, string main_text, string button_text, ICallable button_listener, bool show_item, bool show_hud)
+	public SimpleWindow(string header, string main_text, string button_text, ICallable button_listener, bool show_item, bool show_hud) : this("simple_window", header, main_text, button_text, button_listener, show_item, show_hud)
 	{
-		new SimpleWindow("simple_window", header, main_text, button_text, button_listener, show_item, show_hud);
 	}
 
 	public SimpleWindow(string scene_name, string header, string main_text, string button_text, ICallable button_listener, bool show_item, bool show_hud)
@@ -111,14 +110,12 @@ public class SimpleWindow
 		}
 	}
 
-	public SimpleWindow(string header, string main_text, string button_text, ICallable button_listener)
+	public SimpleWindow(string header, string main_text, string button_text, ICallable button_listener) : this(header, main_text, button_text, button_listener, false)
 	{
-		new SimpleWindow(header, main_text, button_text, button_listener, false);
 	}
 
-	public SimpleWindow(string header, string main_text, string button_text, ICallable button_listener, bool show_item)
+	public SimpleWindow(string header, string main_text, string button_text, ICallable button_listener, bool show_item) : this(header, main_text, button_text, button_listener, show_item, false)
 	{
-		new SimpleWindow(header, main_text, button_text, button_listener, show_item, false);
 	}
 
 	protected virtual void HideItem(bool show_item)
