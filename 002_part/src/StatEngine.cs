@@ -374,15 +374,15 @@ public class StatEngine {
 		Match m = null;
 		// A key that is absent leaves its field at the Totals default. Only unsigned digits are
 		// captured.
-		r = new Regex("\"sessionsCount\" *: *([0-9]*)");
+		r = new Regex("\"sessionsCount\" *: *([0-9]+)");
 		m = r.Match(s);
 		if(m.Success)
 			totals.sessions= int.Parse(m.Groups[1].Captures[0].ToString());			
-		r = new Regex("\"paymentsMade\" *: *([0-9]*)");
+		r = new Regex("\"paymentsMade\" *: *([0-9]+)");
 		m = r.Match(s);
 		if(m.Success)
 			totals.paymentsMade= int.Parse(m.Groups[1].Captures[0].ToString());			
-		r = new Regex("\"paidTotal\" *: *([0-9]*)");
+		r = new Regex("\"paidTotal\" *: *([0-9]+)");
 		m = r.Match(s);
 		if(m.Success)
 			totals.paidTotal= int.Parse(m.Groups[1].Captures[0].ToString());	
