@@ -33,10 +33,10 @@ public class WindowStacker
         }
         // While the background picture or cloud storage dialog is visible, new windows are always
         // queued.
-        if (BackgroundPictureCS.visible || CloudStorageDialog.visible)
+        if (CloudStorageDialog.visible)
             opened = true;
 
-        if (!opened)
+        if (!opened && !BackgroundPictureCS.visible)
         {
             Debug.Log("modal_on_close = " + (object) modal_on_close);
             if (modal_on_close != null)
@@ -68,8 +68,9 @@ public class WindowStacker
         if (stack.Count == 0) opened = false;
         else
         {
-            // A window stays open after a queued one starts, so opened remains true and the next
-            // OnClosed pops the following entry.
+            // The queued window counts as open, also when the background's close pops it, so opened
+            // is true and the next OnClosed pops the following entry.
+            opened = true;
             ICallable f = stack.Pop();
             Debug.Log("Processing windows stacker function: " + f);
             // Queued windows are opened through a short timer rather than directly, so they open
