@@ -446,7 +446,7 @@ public class Leaderboards
 	public virtual void ClearLoacalLeaderbords()
 	{
 		UnityEngine.Debug.Log("<color=red>ClearLoacalLeaderbords</color>");
-		if (!RuntimeServices.EqualityOperator(this.cur_leaderbord, null) && !this.cur_leaderbord.leaderbord_info.server_up_to_date)
+		if (!RuntimeServices.EqualityOperator(this.cur_leaderbord, null) && !RuntimeServices.EqualityOperator(this.cur_leaderbord.leaderbord_info, null) && !this.cur_leaderbord.leaderbord_info.server_up_to_date)
 		{
 			this.leaderbords_info.Remove(this.cur_leaderbord.leaderbord_info);
 		}
