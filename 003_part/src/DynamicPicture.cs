@@ -273,13 +273,16 @@ public class DynamicPicture
         {
             try
             {
-                // Unloading can throw for textures that were not loaded from assets, e.g. ones
-                // made with new Texture2D; the exception is swallowed.
-                Resources.UnloadAsset(go.GetComponent<Renderer>().material.mainTexture);
+                // Textures made with new Texture2D are destroyed, as unloading them throws;
+                // any other exception is swallowed.
+                if (loaded_res == null && controller != null)
+                    UnityEngine.Object.Destroy(go.GetComponent<Renderer>().material.mainTexture);
+                else
+                    Resources.UnloadAsset(go.GetComponent<Renderer>().material.mainTexture);
 
                 if (second_texture != null)
                 {
-                    Resources.UnloadAsset(second_texture);
+                    UnityEngine.Object.Destroy(second_texture);
                 }
 
                 Resources.UnloadUnusedAssets();
