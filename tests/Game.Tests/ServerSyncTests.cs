@@ -269,5 +269,10 @@ public class ServerSyncTests : IDisposable
 		RefFactory.UseRef(MainGame.player.ref_code);         // code 21: the player's own code
 		Assert.True(RunUntil(() => RefFactory.cur_state == RefFactory.OK));
 		Assert.Equal(GJL.L("REF_USE_ERROR_TXT_21"), ShownText("text"));
+
+		// The session ended (code 4, no payload): the totals asked at a level up end their wait.
+		RefFactory.token = "ended";
+		RefFactory.RequestTotals();
+		Assert.True(RunUntil(() => RefFactory.cur_state == RefFactory.OK), "totals stopped in state " + RefFactory.cur_state);
 	}
 }
