@@ -270,9 +270,15 @@ public class ServerSyncTests : IDisposable
 		Assert.True(RunUntil(() => RefFactory.cur_state == RefFactory.OK));
 		Assert.Equal(GJL.L("REF_USE_ERROR_TXT_21"), ShownText("text"));
 
-		// The session ended (code 4, no payload): the totals asked at a level up end their wait.
+		// The session ended (code 4, no payload): the totals asked at a level up and a storage get
+		// end their wait, and a later storage get is answered too.
 		RefFactory.token = "ended";
 		RefFactory.RequestTotals();
 		Assert.True(RunUntil(() => RefFactory.cur_state == RefFactory.OK), "totals stopped in state " + RefFactory.cur_state);
+		for (int i = 0; i < 2; i++)
+		{
+			RefFactory.StorageGet();
+			Assert.True(RunUntil(() => RefFactory.cur_state == RefFactory.OK), "storage get stopped in state " + RefFactory.cur_state);
+		}
 	}
 }
