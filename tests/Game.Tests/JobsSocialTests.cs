@@ -58,6 +58,11 @@ public class JobsSocialTests : IClassFixture<GameOnDevice<JobsSocialTests>>
 		Assert.True(OnScreen("leaderboard_prize_row_").First(r => r.visible) is var prize && TextDrawn(prize, "txt_header").yMin >= TextDrawn(prize, "txt_desc").yMax && WithinPanel(prize, lb) && WithinPanel(lb));   // a prize's name above its places, not over them
 		Assert.True(OnScreen("leaderboard_row_").All(r => r.GetElementByName("back").spr.GetWorldRect() is var strip && r.GetElementByName("flag").spr.GetWorldRect() is var flag && strip.xMax <= lb.GetElementByName("back").spr.GetWorldRect().xMax && strip.height <= LeaderboardDialog.ITEMS_INTERVAL && flag.yMin >= strip.yMin && flag.yMax <= strip.yMax && Drawn(r, "back") is var drawn && new[] { "pos", "flag", "nickname", "score" }.Select(n => Drawn(r, n)).All(d => d.xMin >= drawn.xMin && d.xMax <= drawn.xMax && d.yMin >= drawn.yMin && d.yMax <= drawn.yMax)));   // the top rows' strips within the board, one row high, each row's position, flag, name and score within its strip
 
+		// The score prizes' list, shown first, holds the prize for 10 tokens; the rank list the places' prizes.
+		Assert.Equal(new[] { GJL.L("LB_SCORE", 10) }, OnScreen("leaderboard_prize_row_").Where(r => r.visible).Select(r => Text(r, "txt_desc")));
+		Tap(lb.GetElementByName("btn_rew_0"));
+		Assert.Equal(new[] { GJL.L("LB_PRIZE_PLACE", 1), GJL.L("LB_PRIZE_PLACES", "2 - 10") }, OnScreen("leaderboard_prize_row_").Where(r => r.visible).Select(r => Text(r, "txt_desc")).OrderBy(t => t, StringComparer.Ordinal));
+
 		// Logged in to Facebook.
 		ServerForgetsFacebookLinks();
 		GJSocial.InitializeFBSDK();
