@@ -307,6 +307,24 @@ public class JobsProgressTests
 		StartProgram.Frames(60);
 		Assert.Equal(before, Winnings(p));
 		Assert.Equal(0, p.cri);
+
+		// Closed while a won crown flies (the bank closed first): the crown lands and its step is paid; a close then closes.
+		Tap(Shown("bank_new").GetElementByName("close"));
+		FramesUntil(() => !OnScreen("bank_new").Any(), 120, "the bank closed");
+		MainGame.game_data.fortune_wheels[0].items = Enumerable.Repeat(0, 8).ToList();   // a wheel of crowns
+		p.unistorage.SetValue("free_spins", "1");
+		int row = p.fortune_wheel_in_row;
+		Tap(GameGUI.scene_main.GetElementByName("main_3"));
+		wheel = Shown("fortune_wheel");
+		FortuneWheel fw = FortuneWheel.me;
+		FieldInfo flying = typeof(FortuneWheel).GetField("flying", BindingFlags.Instance | BindingFlags.NonPublic);
+		Tap(wheel.GetElementByName("icon"));
+		FramesUntil(() => (bool)flying.GetValue(fw), 900, "a crown flying");
+		Tap(wheel.GetElementByName("close"));
+		FramesUntil(() => !(bool)flying.GetValue(fw), 60, "the crown landed");
+		Assert.Equal((row + 1) % 5, p.fortune_wheel_in_row);
+		Tap(wheel.GetElementByName("close"));
+		FramesUntil(() => FortuneWheel.me == null && !OnScreen("fortune_wheel").Any(), 120, "the wheel closed");
 		Assert.Null(EngineLoop.LastException);
 	}
 
