@@ -89,23 +89,20 @@ public class GJGameEngine : MonoBehaviour
 		int num = 0;
 		bool round = false;
 		// The cursor persists across frames, so a list longer than the cap is updated in slices
-		// that resume where the last frame stopped.
+		// that resume where the last frame stopped. A cursor whose object has left the list
+		// starts again at the head.
+		if(last_update_obj != null && last_update_obj.List != object_need_update)
+			last_update_obj = null;
 		if(last_update_obj == null)
 		{
 			
 			last_update_obj = object_need_update.First;
 			round = true;
-			// With no regular objects in the list, the method logs and returns here every frame.
-			if(last_update_obj == null)
-			{
-				Debug.LogError("last_update_obj is null! IMPOSSABLE!");
-				return;
-			}
 		}
 		GJGameObject o = null;
 		// The pre-increment makes the cap allow at most LIMIT_OBJECTS_UPDATE_NUM - 1 updates per
-		// frame.
-		while((++num) < LIMIT_OBJECTS_UPDATE_NUM)
+		// frame. With no regular objects the loop does not run; smooth objects still do below.
+		while(last_update_obj != null && (++num) < LIMIT_OBJECTS_UPDATE_NUM)
 		{
 			o = last_update_obj.Value;
 			o.Update();
