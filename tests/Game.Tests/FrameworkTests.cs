@@ -64,6 +64,20 @@ public class FrameworkTests
 		Assert.Equal(2, finished);
 		Assert.Equal(20, rule.updates);
 		Assert.Equal(20, obj.updates);
+
+		// An object taken off is updated no more and the others go on; a smooth one runs each
+		// frame, also once no other object is left.
+		var smooth = new CountingObject();
+		engine.AddObjectSmoothUpdate(smooth);
+		engine.RemoveObject(obj);
+		for (int i = 0; i < 5; i++)
+			Frame();
+		engine.RemoveObject(hidden);
+		for (int i = 0; i < 5; i++)
+			Frame();
+		Assert.Equal(20, obj.updates);
+		Assert.Equal(25, hidden.updates);
+		Assert.Equal(10, smooth.updates);
 	}
 
 	static byte[,] Grid(params string[] rows)
