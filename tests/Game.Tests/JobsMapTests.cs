@@ -450,6 +450,22 @@ public class JobsMapTests
 		Assert.True(junk.removing_is_in_progress);
 		Assert.Equal(coins - junk.GetCurBuildPhase().price.coins, MainGame.player.resources.coins);
 		FramesUntil(() => !map.map_junk.Contains(junk), 300, "junk cleared");
+
+		// The town's last junk, the rest cleared before: a tap clears it too (once the window of an
+		// achievement the clearing reached is closed).
+		foreach (SOLRADORScene w in OnScreen("achievement_new").ToList())
+		{
+			WaitForAnimation(w);
+			Tap(w.GetElementByName("btn_share"));
+		}
+		FramesUntil(() => !SOLRADOREngine.IsModal(), 120, "achievement window closed");
+		COJunk last = map.map_junk.OfType<COJunk>().First(j => map.CheckPointBought((int)j.x, (int)j.y));
+		foreach (CityObject other in map.map_junk.Where(j => j != last).ToList())
+			map.RemoveObject(other);
+		last.ScrollMapToMe();
+		StartProgram.Frames(30);
+		TapBuilding(last);
+		FramesUntil(() => !map.map_junk.Contains(last), 300, "last junk cleared");
 		Assert.Null(EngineLoop.LastException);
 	}
 
