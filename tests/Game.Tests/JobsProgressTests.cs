@@ -478,6 +478,8 @@ public class JobsProgressTests
 		Assert.True(cut.GetElementByName("skip_btn").visible);
 		Assert.True(StartProgram.Run("key Escape"));    // the back key opens nothing under the cut-scene
 		Assert.Empty(OnScreen("delete_co_dlg"));
+		new GameRes(0, 0, 0, 0, 0, 0, p.GetNextLevelXP() - p.xp).ProcessDropInvisible();    // a level reached meanwhile waits for the cut-scene's end
+		Assert.Empty(OnScreen("level_up"));
 
 		// The next button brings the next line; skip ends it: the picture goes and the script ends.
 		Tap(cut.GetElementByName("next_btn"));
@@ -485,6 +487,7 @@ public class JobsProgressTests
 		Tap(cut.GetElementByName("skip_btn"));
 		FramesUntil(() => !BackgroundPictureCS.visible && !OnScreen("back_maskot_text").Any(), 120, "the cut-scene's end");
 		Assert.DoesNotContain(script, GameScriptEngine.running);
+		FramesUntil(() => OnScreen("level_up").Any(), 120, "the level up after the cut-scene");
 		Assert.Null(EngineLoop.LastException);
 	}
 }
