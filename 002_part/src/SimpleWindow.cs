@@ -37,9 +37,9 @@ public class SimpleWindow
 		}
 	}
 
-	public SimpleWindow(string header, string main_text, string button_text, ICallable button_listener, bool show_item, bool show_hud, ICallable on_close_f)
+	public SimpleWindow(string header, string main_text, string button_text, ICallable button_listener, bool show_item, bool show_hud, ICallable on_close_f) : this("simple_window", header, main_text, button_text, button_listener, show_item, show_hud)
 	{
-		new SimpleWindow("simple_window", header, main_text, button_text, button_listener, show_item, show_hud).on_close_function = on_close_f;
+		this.on_close_function = on_close_f;
 	}
 
 	public SimpleWindow(string header, string main_text, string button_text, ICallable button_listener, bool show_item, bool show_hud) : this("simple_window", header, main_text, button_text, button_listener, show_item, show_hud)
