@@ -19,7 +19,7 @@ public class AllUsingFriends
 	{
 		List<String> res = new List<String>();
 
-		foreach (FacebookFriend ds in BRISATRO.GetArray(GJSocial.fb_playing_friends.friends))
+		foreach (FacebookFriend ds in CollectionViews.GetArray(GJSocial.fb_playing_friends.friends))
 		{
 			if (!IsUsedFriendWith(ds.id))
 				res.Add(ds.id);
@@ -30,7 +30,7 @@ public class AllUsingFriends
 
 	public virtual bool IsUsedFriendWith(string str)
 	{
-		foreach (RequestedFriend ds in BRISATRO.GetArray(req_friends))
+		foreach (RequestedFriend ds in CollectionViews.GetArray(req_friends))
 		{
 			if (ds.IsFriend(str))
 			{

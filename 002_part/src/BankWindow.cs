@@ -177,7 +177,7 @@ public class BankWindow : BigDialog
             icon.visible = false;
             bonus.visible = false;
         }
-        foreach (GamePresets preset in BRISATRO.GetArray<GamePresets>(MainGame.game_data.GetAllLivePresetOfType(GamePresets.PRESET_TYPE_BBONUS)))
+        foreach (GamePresets preset in CollectionViews.GetArray<GamePresets>(MainGame.game_data.GetAllLivePresetOfType(GamePresets.PRESET_TYPE_BBONUS)))
         {
             SOLRADORElement bonus = scene.GetElementByName("bbonus_" + preset.bbonus_num);
             SOLRADORElement icon = scene.GetElementByName("bbonus_i_" + preset.bbonus_num);

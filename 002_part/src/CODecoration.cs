@@ -46,7 +46,7 @@ public class CODecoration : CityObject
 	/// </summary>
 	public virtual void ShowLinkedObjBonus()
 	{
-		foreach (CityObject c in BRISATRO.GetArray(linked_object))
+		foreach (CityObject c in CollectionViews.GetArray(linked_object))
 		{
 			if (c.income_bonus != 0)
 				c.SetText("+" + c.income_bonus + "%");
@@ -56,7 +56,7 @@ public class CODecoration : CityObject
 
 	public virtual void HideLinkedObjBonus()
 	{
-		foreach (CityObject c in BRISATRO.GetArray(linked_object))
+		foreach (CityObject c in CollectionViews.GetArray(linked_object))
 			c.SetText(string.Empty);
 	}
 
@@ -64,7 +64,7 @@ public class CODecoration : CityObject
 	{
 		if (!is_charmed)
 		{
-			foreach (CityObject c in BRISATRO.GetArray(linked_object))
+			foreach (CityObject c in CollectionViews.GetArray(linked_object))
 				c.income_bonus -= bonus;
 		}
 		base.Charm();
@@ -72,7 +72,7 @@ public class CODecoration : CityObject
 
 	protected override void OnUncharmed()
 	{
-		foreach (CityObject c in BRISATRO.GetArray(linked_object))
+		foreach (CityObject c in CollectionViews.GetArray(linked_object))
 			c.income_bonus += bonus;
 	}
 

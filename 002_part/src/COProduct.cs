@@ -257,7 +257,7 @@ public class COProduct : CityObject
 	public virtual bool CollectReadyCraftOrders()
 	{
 		bool any = false;
-		foreach (ProductionOrder po in BRISATRO.GetArray(craft_orders))
+		foreach (ProductionOrder po in CollectionViews.GetArray(craft_orders))
 		{
 			if (!po.order_is_in_progress || !po.is_ready)
 				continue;

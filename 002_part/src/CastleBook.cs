@@ -350,7 +350,7 @@ public class CastleBook : BigDialog
 	/// </summary>
 	public static Quest GetCastleUpgradeQuest()
 	{
-		IEnumerator enumerator = UnityRuntimeServices.GetEnumerator(BRISATRO.GetArray(MainGame.player.quests.quests));
+		IEnumerator enumerator = UnityRuntimeServices.GetEnumerator(CollectionViews.GetArray(MainGame.player.quests.quests));
 		while (enumerator.MoveNext())
 		{
 			Quest quest = enumerator.Current as Quest;

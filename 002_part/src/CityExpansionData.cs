@@ -105,7 +105,7 @@ public class CityExpansionData
     public virtual void InitSizeOneList()
     {
         junk_size_one.Clear();
-        foreach (Vector2 curJunk in BRISATRO.GetArray(junk_to_spawn))
+        foreach (Vector2 curJunk in CollectionViews.GetArray(junk_to_spawn))
         {
             var tmp_junk = GJIsoEngineBase.GetGJIsoObject((int)curJunk.x);
             if (RuntimeServices.EqualityOperator(tmp_junk.size_x, 1) && RuntimeServices.EqualityOperator(tmp_junk.size_y, 1))
@@ -145,7 +145,7 @@ public class CityExpansionData
         // picked and null comes back.
         var rnd = UnityEngine.Random.Range(0, 100);
         float chanseSumm = 0;
-        foreach (Vector2 curJunk in BRISATRO.GetArray(junk_to_spawn))
+        foreach (Vector2 curJunk in CollectionViews.GetArray(junk_to_spawn))
         {
             chanseSumm += curJunk.y;
             if (rnd <= chanseSumm)

@@ -199,7 +199,7 @@ public class CityObjectData
     /// </summary>
     public virtual CityObjectOrder GetProductOrderDataByID(int order_id)
     {
-        foreach (CityObjectOrder curProductOrder in BRISATRO.GetArray(product_order_list))
+        foreach (CityObjectOrder curProductOrder in CollectionViews.GetArray(product_order_list))
         {
             if (curProductOrder.id == order_id)
             {

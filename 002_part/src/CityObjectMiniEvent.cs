@@ -49,7 +49,7 @@ public class CityObjectMiniEvent
             {
                 result = false;
             }
-            foreach (GameTrigger curStartTrigger in BRISATRO.GetArray(start_triggers))
+            foreach (GameTrigger curStartTrigger in CollectionViews.GetArray(start_triggers))
             {
                 if (use_or_trigers)
                 {

@@ -37,7 +37,7 @@ public partial class CollectionsDialog : BigDialog
 		items.Clear();
 		int i=0;
 		int y =0;
-		foreach(ItemsCollection c in BRISATRO.GetArray<ItemsCollection>(MainGame.game_data.collections))
+		foreach(ItemsCollection c in CollectionViews.GetArray<ItemsCollection>(MainGame.game_data.collections))
 		{
 			DrawItemToPos(i,c);
 			if(c.id == collection_id) y = i;
@@ -52,7 +52,7 @@ public partial class CollectionsDialog : BigDialog
 	/// </summary>
 	public virtual Vector2 GetTutorialItemPos(int id)
 	{
-		foreach(SOLRADORScene s in BRISATRO.GetArray<SOLRADORScene>(items))
+		foreach(SOLRADORScene s in CollectionViews.GetArray<SOLRADORScene>(items))
 		{
 			if(s.temp_id == id) return s.GetElementByName("icon5").spr.transform.position+new Vector3(80,-40)*GlobalPrefs.retina_factor;
 		}
@@ -202,7 +202,7 @@ public partial class CollectionsDialog : BigDialog
 	void ScrollPane(int yy)
 	{		
 		int n=0;
-		foreach(SOLRADORScene s in BRISATRO.GetArray<SOLRADORScene>(items))
+		foreach(SOLRADORScene s in CollectionViews.GetArray<SOLRADORScene>(items))
 		{
 			// With yy=164, row 1 sits at back.y+5 and row 0 scrolls out above it.
 			s.draw_offset_y = (int)(back.y+ITEMS_Y-yy+n*ITEMS_INTERVAL);

@@ -74,7 +74,7 @@ public class DepCrystal
     /// </summary>
     public static void CreateDialog()
     {
-        foreach (DepCrystal curDep in BRISATRO.GetArray(cri_deposit))
+        foreach (DepCrystal curDep in CollectionViews.GetArray(cri_deposit))
         {
             if (!is_open && GJCommon.current_timestamp - curDep.last_pay > 86400)
             {
@@ -132,7 +132,7 @@ public class DepCrystal
     public static List<object> ToEncode()
     {
         List<object> result = new List<object>();
-        foreach (DepCrystal curDep in BRISATRO.GetArray(cri_deposit))
+        foreach (DepCrystal curDep in CollectionViews.GetArray(cri_deposit))
         {
             result.Add(curDep.ToDict());
         }
@@ -178,7 +178,7 @@ public class DepCrystal
     public static string ListToGJCode()
     {
         string result = string.Empty;
-        foreach (DepCrystal curDep in BRISATRO.GetArray(cri_deposit))
+        foreach (DepCrystal curDep in CollectionViews.GetArray(cri_deposit))
         {
             if (result.Length != 0)
             {

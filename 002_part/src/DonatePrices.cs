@@ -55,7 +55,7 @@ public partial class DonatePrices
 
 	public virtual AtomDonatePrice FindProduct(List<AtomDonatePrice> list, string p_id)
 	{
-		foreach (AtomDonatePrice p in BRISATRO.GetArray<AtomDonatePrice>(list))
+		foreach (AtomDonatePrice p in CollectionViews.GetArray<AtomDonatePrice>(list))
 		{
 			if (p.prod_id == p_id) return p;
 		}
@@ -90,17 +90,17 @@ public partial class DonatePrices
 		// "#|a|b". FromGJCode reads this back by skipping empty segments.
 		string s = string.Empty;
 		s += "#";
-		foreach (AtomDonatePrice adp in BRISATRO.GetArray<AtomDonatePrice>(cri_price))
+		foreach (AtomDonatePrice adp in CollectionViews.GetArray<AtomDonatePrice>(cri_price))
 		{
 			if (s.Length != 0) s += "|";
 			s += adp.ToGJCode();
 		}
-		foreach (AtomDonatePrice adp in BRISATRO.GetArray<AtomDonatePrice>(coin_price))
+		foreach (AtomDonatePrice adp in CollectionViews.GetArray<AtomDonatePrice>(coin_price))
 		{
 			if (s.Length != 0) s += "|";
 			s += adp.ToGJCode();
 		}
-		foreach (AtomDonatePrice adp in BRISATRO.GetArray<AtomDonatePrice>(offers_price))
+		foreach (AtomDonatePrice adp in CollectionViews.GetArray<AtomDonatePrice>(offers_price))
 		{
 			if (s.Length != 0) s += "|";
 			s += adp.ToGJCode();

@@ -186,7 +186,7 @@ public partial class DropObject : GJIsoDropObject
 
 	public static void AddDrop(List<ItemsCount> items, float pos_x, float pos_y)
 	{
-		foreach (var item in BRISATRO.GetArray(items))
+		foreach (var item in CollectionViews.GetArray(items))
 		{
 			var it = item.GetItem().id;
 			AddDrop(DO_ITEM, it, pos_x, pos_y, item.count);
@@ -205,7 +205,7 @@ public partial class DropObject : GJIsoDropObject
 
 		List<GameResDescription> res_d = res.GetResourcesDescription();
 
-		foreach (var d in BRISATRO.GetArray(res_d))
+		foreach (var d in CollectionViews.GetArray(res_d))
 		{
 			// Item entries carry the id in item_id and the quantity in need_amount.
 			if (d.type != DO_ITEM)
@@ -224,7 +224,7 @@ public partial class DropObject : GJIsoDropObject
 	{
 		List<GameResDescription> res_d = res.GetResourcesDescription();
 
-		foreach (var d in BRISATRO.GetArray(res_d))
+		foreach (var d in CollectionViews.GetArray(res_d))
 		{
 			if (d.type == GameResDescription.T_ITEM)
 				continue;

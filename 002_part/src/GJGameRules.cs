@@ -29,7 +29,7 @@ public class R_CORemove : GJGameRule
 
 		// Removal is deferred to the second loop so RemoveObject does not change the group while
 		// it is being walked.
-		foreach(GJGameObject obj in BRISATRO.GetArray(groups[0].objects))
+		foreach(GJGameObject obj in CollectionViews.GetArray(groups[0].objects))
 		{
 			CityObject cur_obj = (obj as CityObject);
 			// While another object is being placed or confirmed, clicks on objects are dropped.
@@ -40,7 +40,7 @@ public class R_CORemove : GJGameRule
 
 		if(to_remove.Count != 0)
 		{
-			foreach(CityObject cur_obj in BRISATRO.GetArray(to_remove))
+			foreach(CityObject cur_obj in CollectionViews.GetArray(to_remove))
 				MainGame.player.GetCurrentMap().RemoveObject(cur_obj);
 		}		
 		
@@ -549,7 +549,7 @@ public class SavedPreset
 	{
 		string result = string.Empty;
 		
-		foreach(int id in BRISATRO.GetArray<int>(presets_id))
+		foreach(int id in CollectionViews.GetArray<int>(presets_id))
 		{
 			if(result.Length > 0) result += "|";
 			result += id;
@@ -557,7 +557,7 @@ public class SavedPreset
 		
 	
 		string result2 = string.Empty;
-		foreach(int time in BRISATRO.GetArray<int>(preset_start_time))
+		foreach(int time in CollectionViews.GetArray<int>(preset_start_time))
 		{
 			if(result2.Length > 0) result2 += "|";
 			result2 += time;

@@ -262,7 +262,7 @@ public class GJIsoCityObject : GJIsoGameObject
 		{
 			_flipped = value;
 			flip_sign = !_flipped ? 1 : -1;
-			foreach (GJSprite sprite in BRISATRO.GetArray<GJSprite>(spr))
+			foreach (GJSprite sprite in CollectionViews.GetArray<GJSprite>(spr))
 			{
 				sprite.SetFlipX(_flipped);
 			}
@@ -346,7 +346,7 @@ public class GJIsoCityObject : GJIsoGameObject
 		KillParticleEffects();
 		MainGame.me.RemoveObject(this);
 		GJIsoEngine.RemoveObjOnScene(this);
-		foreach (GameObject item in BRISATRO.GetArray<GameObject>(go))
+		foreach (GameObject item in CollectionViews.GetArray<GameObject>(go))
 		{
 			UnityEngine.Object.Destroy(item);
 		}
@@ -359,7 +359,7 @@ public class GJIsoCityObject : GJIsoGameObject
 	protected override void OnFlippedRotationUpdate()
 	{
 		bool flag = _rotation != 0 || _flipped;
-		foreach (GJSprite sprite in BRISATRO.GetArray<GJSprite>(spr))
+		foreach (GJSprite sprite in CollectionViews.GetArray<GJSprite>(spr))
 		{
 			sprite.SetFlipX(flag);
 		}
@@ -488,7 +488,7 @@ public class GJIsoCityObject : GJIsoGameObject
 	protected override void ResetAnimation()
 	{
 		int num = 0;
-		foreach (GJIsoObjectLayer layer in BRISATRO.GetArray<GJIsoObjectLayer>(anim.anim_link.layers))
+		foreach (GJIsoObjectLayer layer in CollectionViews.GetArray<GJIsoObjectLayer>(anim.anim_link.layers))
 		{
 			anim.layer_frame[num] = (!layer.random_start) ? 0 : UnityEngine.Random.Range(0, anim.layer_frame.Count - 1);
 			num++;
@@ -574,7 +574,7 @@ public class GJIsoCityObject : GJIsoGameObject
 	public override void MoveSprite(Vector2 c)
 	{
 		int num = 0;
-		foreach (GJSprite item in BRISATRO.GetArray<GJSprite>(spr))
+		foreach (GJSprite item in CollectionViews.GetArray<GJSprite>(spr))
 		{
 			Vector3 position = item.transform.position;
 			position.x = c.x;
@@ -775,7 +775,7 @@ public class GJIsoCityObject : GJIsoGameObject
 		my_z = z;
 		int num = 0;
 		int num2 = spr.Count - 1;
-		foreach (GJSprite item in BRISATRO.GetArray<GJSprite>(spr))
+		foreach (GJSprite item in CollectionViews.GetArray<GJSprite>(spr))
 		{
 			// Layers are spaced DIST_BETWEEN_SPR_LAYERS apart. The last layer sits at exactly z
 			// and earlier ones sit further along +z. Example: 3 layers at z = 5 give 5.0002,
@@ -954,7 +954,7 @@ public class GJIsoCityObject : GJIsoGameObject
 			// Only the instance overload passes tend_phase as true, and it supplies this as co.
 			co._particle_fx_enabled = true;
 		}
-		foreach (GJParticleEffectDescription item in BRISATRO.GetArray<GJParticleEffectDescription>(current_rt.particle_fx))
+		foreach (GJParticleEffectDescription item in CollectionViews.GetArray<GJParticleEffectDescription>(current_rt.particle_fx))
 		{
 			GJParticleEffectDescription gJParticleEffectDescription = item;
 			if (RuntimeServices.EqualityOperator(gJParticleEffectDescription, null))
@@ -993,7 +993,7 @@ public class GJIsoCityObject : GJIsoGameObject
 	{
 		if (fxs.Count != 0)
 		{
-			foreach (GJParticleEffect fx in BRISATRO.GetArray<GJParticleEffect>(fxs))
+			foreach (GJParticleEffect fx in CollectionViews.GetArray<GJParticleEffect>(fxs))
 			{
 				// Effects move by the change since cur_coords rather than being set absolutely.
 				// Example: going from (100, 50) to (110, 45) shifts each effect by (+10, -5).
@@ -1020,7 +1020,7 @@ public class GJIsoCityObject : GJIsoGameObject
 
 	public static void KillParticleEffects(List<GJParticleEffect> fxs)
 	{
-		foreach (GJParticleEffect item in BRISATRO.GetArray<GJParticleEffect>(fxs))
+		foreach (GJParticleEffect item in CollectionViews.GetArray<GJParticleEffect>(fxs))
 		{
 			item.Destroy();
 		}
@@ -1142,7 +1142,7 @@ public class GJIsoCityObject : GJIsoGameObject
 		set
 		{
 			Color color = (Color)value;
-			foreach (GJSprite item in BRISATRO.GetArray<GJSprite>(spr))
+			foreach (GJSprite item in CollectionViews.GetArray<GJSprite>(spr))
 			{
 				item.color = new Color(color.r, color.g, color.b, item.color.a);
 			}
@@ -1287,7 +1287,7 @@ public class GJIsoCityObject : GJIsoGameObject
 		{
 			return true;
 		}
-		foreach (GJPolygon item in BRISATRO.GetArray<GJPolygon>(current_rt.hitzone_polygons))
+		foreach (GJPolygon item in CollectionViews.GetArray<GJPolygon>(current_rt.hitzone_polygons))
 		{
 			if (item.IsPointInside(x, y))
 			{
@@ -1317,7 +1317,7 @@ public class GJIsoCityObject : GJIsoGameObject
 		}
 		set
 		{
-			foreach (GJSprite item in BRISATRO.GetArray<GJSprite>(spr))
+			foreach (GJSprite item in CollectionViews.GetArray<GJSprite>(spr))
 			{
 				// Sprites move by the change in offset. Example: going from 10 to 15 shifts them 5
 				// units.
@@ -1338,7 +1338,7 @@ public class GJIsoCityObject : GJIsoGameObject
 		}
 		set
 		{
-			foreach (GJSprite item in BRISATRO.GetArray<GJSprite>(spr))
+			foreach (GJSprite item in CollectionViews.GetArray<GJSprite>(spr))
 			{
 				float num = item.transform.position.y + (value - _y_offset);
 				Vector3 position = item.transform.position;
@@ -1357,7 +1357,7 @@ public class GJIsoCityObject : GJIsoGameObject
 		}
 		set
 		{
-			foreach (GJSprite item in BRISATRO.GetArray<GJSprite>(spr))
+			foreach (GJSprite item in CollectionViews.GetArray<GJSprite>(spr))
 			{
 				Vector3 itemScale = item.scale;
 				itemScale.x = value;
@@ -1374,7 +1374,7 @@ public class GJIsoCityObject : GJIsoGameObject
 		}
 		set
 		{
-			foreach (GJSprite item in BRISATRO.GetArray<GJSprite>(spr))
+			foreach (GJSprite item in CollectionViews.GetArray<GJSprite>(spr))
 			{
 				Vector3 itemScale = item.scale;
 				itemScale.y = value;
@@ -1386,7 +1386,7 @@ public class GJIsoCityObject : GJIsoGameObject
 	public static void UpdateAllBubbledObjects()
 	{
 		Vector2 val = new Vector2(GJIsoEngine.GetZoomFactor(), GJIsoEngine.GetZoomFactor());
-		foreach (GJIsoCityObject bubbled_object in BRISATRO.GetArray<GJIsoCityObject>(bubbled_objects))
+		foreach (GJIsoCityObject bubbled_object in CollectionViews.GetArray<GJIsoCityObject>(bubbled_objects))
 		{
 			GJIsoCityObject gJIsoCityObject = bubbled_object;
 			if (!gJIsoCityObject.bubble_go_present)
@@ -1404,7 +1404,7 @@ public class GJIsoCityObject : GJIsoGameObject
 		{
 			cur_alpha = RuntimeServices.UnboxSingle(value);
 			int num = 0;
-			foreach (GJSprite item in BRISATRO.GetArray<GJSprite>(spr))
+			foreach (GJSprite item in CollectionViews.GetArray<GJSprite>(spr))
 			{
 				GJSprite gJSprite = item;
 				// Applies cur_alpha to the current frames only. TEMPORARY_DISABLED_ALPHA is not
@@ -1419,7 +1419,7 @@ public class GJIsoCityObject : GJIsoGameObject
 	public override void SetVisible(bool value)
 	{
 		base.SetVisible(value);
-		foreach (GJSprite item in BRISATRO.GetArray<GJSprite>(spr))
+		foreach (GJSprite item in CollectionViews.GetArray<GJSprite>(spr))
 		{
 			item.SetVisible(value);
 		}
@@ -1465,11 +1465,11 @@ public class GJIsoCityObject : GJIsoGameObject
 		{
 			// Iterates a copy because HideTutorialArrow removes entries from cur_tutorial_arrow.
 			List<GJIsoCityObject> list = new System.Collections.Generic.List<GJIsoCityObject>();
-			foreach (GJIsoCityObject item in BRISATRO.GetArray<GJIsoCityObject>(cur_tutorial_arrow))
+			foreach (GJIsoCityObject item in CollectionViews.GetArray<GJIsoCityObject>(cur_tutorial_arrow))
 			{
 				list.Add(item);
 			}
-			foreach (GJIsoCityObject item2 in BRISATRO.GetArray<GJIsoCityObject>(list))
+			foreach (GJIsoCityObject item2 in CollectionViews.GetArray<GJIsoCityObject>(list))
 			{
 				item2.HideTutorialArrow();
 			}

@@ -471,7 +471,7 @@ public class GJIsoEngine : GJIsoEngineBase
 	{
 		GJIsoDropObjectTypeDescription iodot;
 		// The items are coerced because the list can hold values of other runtime types.
-		foreach(object item in BRISATRO.GetArray(GetMe().drop_item_types))
+		foreach(object item in CollectionViews.GetArray(GetMe().drop_item_types))
 		{
 			object o = item;
 			if (!(o is GJIsoDropObjectTypeDescription)) o= RuntimeServices.Coerce(o, typeof(GJIsoDropObjectTypeDescription));
@@ -486,7 +486,7 @@ public class GJIsoEngine : GJIsoEngineBase
 	public static GJIsoCOBubbleDescription GetBubbleDescriptionByID(int id)
 	{
 		GJIsoCOBubbleDescription iocod;
-		foreach(object item in BRISATRO.GetArray(GetMe().co_bubble_types))
+		foreach(object item in CollectionViews.GetArray(GetMe().co_bubble_types))
 		{
 			object o = item;
 			if (!(o is GJIsoCOBubbleDescription)) o = RuntimeServices.Coerce(o, typeof(GJIsoCOBubbleDescription));
@@ -502,7 +502,7 @@ public class GJIsoEngine : GJIsoEngineBase
 	public static GJIsoLayerDescription GetLayerDescriptionByID(int id)
 	{
 		GJIsoLayerDescription iold;
-		foreach(object item in BRISATRO.GetArray(GetMe().layers))
+		foreach(object item in CollectionViews.GetArray(GetMe().layers))
 		{
 			object o = item;
 			if (!(o is GJIsoLayerDescription)) o= RuntimeServices.Coerce(o, typeof(GJIsoLayerDescription));

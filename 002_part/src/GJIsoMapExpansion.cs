@@ -69,7 +69,7 @@ public class GJIsoMapExpansion {
 		
 		// Bounds are half-open: x=0 with width 20 covers 0 to 19. Overlapping expansions return
 		// the first match.
-		foreach (GJIsoMapExpansion exp in BRISATRO.GetArray<GJIsoMapExpansion>(active_expansions))
+		foreach (GJIsoMapExpansion exp in CollectionViews.GetArray<GJIsoMapExpansion>(active_expansions))
 			if (x >= exp.x && y >= exp.y && x < (exp.x+exp.width) && y < (exp.y+exp.height))
 				return exp;
 		

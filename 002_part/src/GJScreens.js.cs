@@ -35,7 +35,7 @@ exclipping = go.AddComponent<exClipping>() as exClipping;
 if (exclipping == (null)) Debug.LogError("SOLRADORScenesGroup.SetClipRect error: exclipping is null (couldn\'t fint component?)"); else{
 exclipping.anchor = exPlane.Anchor.TopLeft;
 {
-	var __groups0 = UnityRuntimeServices.GetEnumerator(BRISATRO.GetArray(items));
+	var __groups0 = UnityRuntimeServices.GetEnumerator(CollectionViews.GetArray(items));
 	while (__groups0.MoveNext()) {
 		SOLRADORScene scene = (SOLRADORScene)__groups0.Current;
 		AddSceneToClipping(scene);
@@ -73,7 +73,7 @@ public virtual void Destroy() {
 // planes becomes null after a first Destroy, so a second call returns here.
 if (RuntimeServices.EqualityOperator(planes, null)) return;
 {
-	var __groups0 = UnityRuntimeServices.GetEnumerator(BRISATRO.GetArray(planes));
+	var __groups0 = UnityRuntimeServices.GetEnumerator(CollectionViews.GetArray(planes));
 	while (__groups0.MoveNext()) {
 	exPlane plane = (exPlane)__groups0.Current;
 	exclipping.RemovePlane(plane);
@@ -90,7 +90,7 @@ go = null;
 }
 public virtual void SetLayer(int layer_n) {
 {
-	var __groups0 = UnityRuntimeServices.GetEnumerator(BRISATRO.GetArray(items));
+	var __groups0 = UnityRuntimeServices.GetEnumerator(CollectionViews.GetArray(items));
 	while (__groups0.MoveNext()) {
 	SOLRADORScene item = (SOLRADORScene)__groups0.Current;
 	item.SetLayer(layer_n);
@@ -123,7 +123,7 @@ protected virtual void AddSceneToClipping(SOLRADORScene scene) {
 if (!this._clipping) return;
 if (exclipping == (null)) Debug.LogError("SOLRADORScenesGroup.AddSceneToClipping error: exclipping is null (strange)"); else{
 {
-	var __groups0 = UnityRuntimeServices.GetEnumerator(BRISATRO.GetArray(scene.elements));
+	var __groups0 = UnityRuntimeServices.GetEnumerator(CollectionViews.GetArray(scene.elements));
 	while (__groups0.MoveNext()) {
 		SOLRADORElement element = (SOLRADORElement)__groups0.Current;
 		// Recreates the list in case Destroy nulled it before the group was reused.

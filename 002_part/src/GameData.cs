@@ -384,7 +384,7 @@ public class GameData : ScriptableObject
 		
 		
 		Debug.Log("Banner count "+GamePresets.banners.Count);
-		foreach (GamePresets preset in BRISATRO.GetArray(GamePresets.banners)) {
+		foreach (GamePresets preset in CollectionViews.GetArray(GamePresets.banners)) {
 			if (preset==null) continue;
 			Debug.Log("Start banner with type "+preset.type);
 			preset.LoadBannerIcons();
@@ -413,7 +413,7 @@ public class GameData : ScriptableObject
 
 	public virtual void TryGetBanner(int type) {
 		List<GamePresets> bank_pr=MainGame.game_data.GetAllLivePresetOfType(type);
-		foreach (GamePresets banner in BRISATRO.GetArray(bank_pr)) {
+		foreach (GamePresets banner in CollectionViews.GetArray(bank_pr)) {
 			if (banner==null) continue;
 			if (!banner.IsTargetLocaleOk()) continue;
 			GamePresets.banners.Add(banner);
@@ -428,7 +428,7 @@ public class GameData : ScriptableObject
 	public virtual GamePresets GetLivePresetOfType(int type) {
 		GamePresets newest_pr=null;
 		
-		foreach (GamePresets pr in BRISATRO.GetArray(presets)) {
+		foreach (GamePresets pr in CollectionViews.GetArray(presets)) {
 			if (pr.type==type && pr.is_live) {
 				if (newest_pr==null) {
 					newest_pr=pr;
@@ -444,7 +444,7 @@ public class GameData : ScriptableObject
 
 	public virtual List<GamePresets> GetAllLivePresetOfType(int type) {
 		List<GamePresets> rr=new List<GamePresets>();
-		foreach (GamePresets pr in BRISATRO.GetArray(presets)) {
+		foreach (GamePresets pr in CollectionViews.GetArray(presets)) {
 			if (pr.type==type && pr.is_live) {
 				rr.Add(pr);
 			} 
@@ -456,7 +456,7 @@ public class GameData : ScriptableObject
 
 	public virtual List<GamePresets> GetPresetOfType(int type) {
 		List<GamePresets> rr=new List<GamePresets>();
-		foreach (GamePresets pr in BRISATRO.GetArray(presets)) {
+		foreach (GamePresets pr in CollectionViews.GetArray(presets)) {
 			if (pr.type==type) {
 				rr.Add(pr);
 				
@@ -474,7 +474,7 @@ public class GameData : ScriptableObject
 	public virtual GamePresets GetNearestPresetOfType(int type) {
 		GamePresets newest_pr=null;
 		
-		foreach (GamePresets pr in BRISATRO.GetArray(presets)) {
+		foreach (GamePresets pr in CollectionViews.GetArray(presets)) {
 			if (pr.type==type && GJCommon.current_timestamp<pr.start_date) {
 				if (newest_pr==null) {
 					newest_pr=pr;
@@ -493,7 +493,7 @@ public class GameData : ScriptableObject
 	public virtual SpecialOffer GetNearestSpecialOffer() {
 		SpecialOffer newest_pr=null;
 		
-		foreach (SpecialOffer pr in BRISATRO.GetArray(offers)) {
+		foreach (SpecialOffer pr in CollectionViews.GetArray(offers)) {
 			if (GJCommon.current_timestamp<pr.start_date) {
 				if (newest_pr==null) {
 					newest_pr=pr;
@@ -576,7 +576,7 @@ public class GameData : ScriptableObject
 	}
 
 	public virtual float GetAtomResPrice(int id) {
-		foreach (CityObjectData b in BRISATRO.GetArray(res_pack)) {
+		foreach (CityObjectData b in CollectionViews.GetArray(res_pack)) {
 			if (b.all_id==id) {
 				// Crystal cost of one unit of the resource: a pack costing 10 crystals for 50
 				// units gives 0.2. If no pack matches, the fallback is 0.2.
@@ -588,21 +588,21 @@ public class GameData : ScriptableObject
 	}
 
 	public virtual MarketOrderRew GetMarketReward(int id) {
-		foreach (MarketOrderRew k in BRISATRO.GetArray(market_rew)) {
+		foreach (MarketOrderRew k in CollectionViews.GetArray(market_rew)) {
 			if (k.id==id) return k;
 		}
 		return null;
 	}
 
 	public virtual GiftData GetGiftData(int id) {
-		foreach (GiftData k in BRISATRO.GetArray(gifts)) {
+		foreach (GiftData k in CollectionViews.GetArray(gifts)) {
 			if (k.id==id) return k;
 		}
 		return null;
 	}
 
 	public virtual MarketOrderPrice GetMarketOrder(int id) {
-		foreach (MarketOrderPrice k in BRISATRO.GetArray(market_orders)) {
+		foreach (MarketOrderPrice k in CollectionViews.GetArray(market_orders)) {
 			if (k.id==id) return k;
 		}
 		
@@ -611,7 +611,7 @@ public class GameData : ScriptableObject
 	}
 
 	public virtual LeaderRew GetLeaderRew(int id) {
-		foreach (LeaderRew k in BRISATRO.GetArray(leader_rew)) {
+		foreach (LeaderRew k in CollectionViews.GetArray(leader_rew)) {
 			if (k.id==id) return k;
 		}
 		
@@ -621,7 +621,7 @@ public class GameData : ScriptableObject
 
 	public virtual List<LeaderOrder> GetLeaderOrder(int group_id) {
 		List<LeaderOrder> lord=new List<LeaderOrder>();
-		foreach (LeaderOrder l in BRISATRO.GetArray(leader_order)) {
+		foreach (LeaderOrder l in CollectionViews.GetArray(leader_order)) {
 			if (l.group_id==group_id) { 
 				lord.Add(l);
 				
@@ -632,7 +632,7 @@ public class GameData : ScriptableObject
 
 	public virtual List<MarketOrderPrice> GetAvalMarketOrder() {
 		List <MarketOrderPrice> new_orders=new List<MarketOrderPrice>();
-		foreach (MarketOrderPrice market in BRISATRO.GetArray(market_orders)) {
+		foreach (MarketOrderPrice market in CollectionViews.GetArray(market_orders)) {
 			if (market.unlock_data.IsLocked(MainGame.player)) continue;
 			if (market.is_ready_to_start) { 
 				new_orders.Add(market);
@@ -648,7 +648,7 @@ public class GameData : ScriptableObject
 	/// </summary>
 	public virtual RefData GetRefType(string id) {
 		String all_names=String.Empty;
-		foreach (RefData tt in BRISATRO.GetArray(ref_types)) {
+		foreach (RefData tt in CollectionViews.GetArray(ref_types)) {
 			if (tt.id==id) return tt;
 			
 			all_names+=", "+tt.id;
@@ -666,7 +666,7 @@ public class GameData : ScriptableObject
 		
 		
 		int i=0;
-		foreach (PlayerLevel levs in BRISATRO.GetArray(levels)) {
+		foreach (PlayerLevel levs in CollectionViews.GetArray(levels)) {
 			i++;
 			if (xp<levs.xp) return i;
 		}
@@ -675,7 +675,7 @@ public class GameData : ScriptableObject
 	}
 	//find item by id
 	public virtual bool IsItemPresent(int id) {
-		foreach (GameItem item in BRISATRO.GetArray(items)) {
+		foreach (GameItem item in CollectionViews.GetArray(items)) {
 			if (item.id == id) return true;
 		}
 		
@@ -688,7 +688,7 @@ public class GameData : ScriptableObject
 		if (id>=GameItem.ID_CITY_OBJECT) {
 			GameItem rt=new GameItem(id);
 			//find real price
-			foreach (GameItem item in BRISATRO.GetArray(items)) {
+			foreach (GameItem item in CollectionViews.GetArray(items)) {
 				if (item.id == id) { 
 					rt.buy_res=item.buy_res;
 					break;
@@ -704,15 +704,15 @@ public class GameData : ScriptableObject
 	}
 
 	public virtual GameItem _GetItem_ItemAnyway(int id) {
-		foreach (GameItem item in BRISATRO.GetArray(items)) {
+		foreach (GameItem item in CollectionViews.GetArray(items)) {
 			if (item.id == id) return item;
 		}
 		return null;
 	}
 
 	public virtual ItemsCollection GetCollectionByOneItemId(int id) {
-		foreach (ItemsCollection coll in BRISATRO.GetArray(collections)) {
-			foreach (int it in BRISATRO.GetArray(coll.items)) {
+		foreach (ItemsCollection coll in CollectionViews.GetArray(collections)) {
+			foreach (int it in CollectionViews.GetArray(coll.items)) {
 				if (it==id) return coll;
 			}
 		}
@@ -722,7 +722,7 @@ public class GameData : ScriptableObject
 
 	public virtual CityExpansionData GetExpansionPrice(int id) {
 		CityExpansionData def = null;
-		foreach (CityExpansionData it in BRISATRO.GetArray(expansion_data)) {
+		foreach (CityExpansionData it in CollectionViews.GetArray(expansion_data)) {
 			// An entry with expansion_id -1 is the fallback. An exact match returns at once. If
 			// none matches, the last -1 entry in the list is used.
 			if(it.expansion_id == -1) {
@@ -734,21 +734,21 @@ public class GameData : ScriptableObject
 	}
 
 	public virtual QuestDescription GetQuest(int id) {
-		foreach (QuestDescription quest in BRISATRO.GetArray(quest_description)) {
+		foreach (QuestDescription quest in CollectionViews.GetArray(quest_description)) {
 			if (quest.id == id) return quest;
 		}
 		return null;
 	}
 	
 	public virtual QuestDescription GetAch(int id) {
-		foreach (QuestDescription quest in BRISATRO.GetArray(achievments_desc)) {
+		foreach (QuestDescription quest in CollectionViews.GetArray(achievments_desc)) {
 			if (quest.id == id) return quest;
 		}
 		return null;
 	}
 
 	public virtual WalkingCharData GetWalkingChar(int id) {
-		foreach (WalkingCharData temp in BRISATRO.GetArray(walking_chars)) {
+		foreach (WalkingCharData temp in CollectionViews.GetArray(walking_chars)) {
 			if (temp.id == id) return temp;
 		}
 		Debug.LogWarning("Couldn't find walking char id = "+id);
@@ -758,11 +758,11 @@ public class GameData : ScriptableObject
 	public virtual CityObjectData GetCOD(int id) {
 		// Ids from 10000 to 11000 inclusive are resource packs and are looked up only in res_pack.
 		if (id >= 10000 && id <= 11000) {
-			foreach (CityObjectData temp in BRISATRO.GetArray(res_pack)) {
+			foreach (CityObjectData temp in CollectionViews.GetArray(res_pack)) {
 				if (temp.all_id == id) return temp;
 			}
 		} else {
-			foreach (CityObjectData temp in BRISATRO.GetArray(obj_data)) {
+			foreach (CityObjectData temp in CollectionViews.GetArray(obj_data)) {
 				if (temp.all_id == id) return temp;
 			}
 		}
@@ -770,7 +770,7 @@ public class GameData : ScriptableObject
 	}
 
 	public virtual void InitExpansions() {
-		foreach (CityExpansionData temp in BRISATRO.GetArray(expansion_data))
+		foreach (CityExpansionData temp in CollectionViews.GetArray(expansion_data))
 			temp.InitSizeOneList();
 	}
 
@@ -778,8 +778,8 @@ public class GameData : ScriptableObject
 	/// This matches on offer_id. GetSpecialOfferItemByOfferID below matches on id.
 	/// </summary>
 	public virtual SpecialOfferItem GetSpecialOfferItemByID(string id){
-		foreach (SpecialOffer offer in BRISATRO.GetArray(offers)) {
-			foreach (SpecialOfferItem item in BRISATRO.GetArray(offer.products)) {
+		foreach (SpecialOffer offer in CollectionViews.GetArray(offers)) {
+			foreach (SpecialOfferItem item in CollectionViews.GetArray(offer.products)) {
 				if (item.offer_id == id) return item;
 			}
 		}
@@ -792,7 +792,7 @@ public class GameData : ScriptableObject
 	/// unknown id.
 	/// </summary>
 	public virtual SpecialOffer GetSpecialOfferByID(int id){
-		foreach (SpecialOffer offer in BRISATRO.GetArray(offers)) {
+		foreach (SpecialOffer offer in CollectionViews.GetArray(offers)) {
 			if (offer.id == id) return offer;
 		}
 		Debug.LogWarning("GetSpecialOfferByID no offer with id = "+id);
@@ -800,8 +800,8 @@ public class GameData : ScriptableObject
 	}
 
 	public virtual SpecialOfferItem GetSpecialOfferItemByOfferID(string id){
-		foreach (SpecialOffer offer in BRISATRO.GetArray(offers)) {
-			foreach (SpecialOfferItem item in BRISATRO.GetArray(offer.products)) {
+		foreach (SpecialOffer offer in CollectionViews.GetArray(offers)) {
+			foreach (SpecialOfferItem item in CollectionViews.GetArray(offer.products)) {
 				if (item.id == id) return item;
 			}
 		}
@@ -811,7 +811,7 @@ public class GameData : ScriptableObject
 
 	public virtual SpecialOfferItem GetFirstSpecialOfferItemByOfferID(string offerId){
 		foreach (SpecialOffer offer in offers) {
-			foreach (SpecialOfferItem item in BRISATRO.GetArray(offer.products)) {
+			foreach (SpecialOfferItem item in CollectionViews.GetArray(offer.products)) {
 				if (item.offer_id == offerId) return item;
 			}
 		}
@@ -822,7 +822,7 @@ public class GameData : ScriptableObject
 	public virtual List<SpecialOfferItem> GetAllSpecialOfferItemsByOfferID(string offerId){
 		List<SpecialOfferItem> items = new List<SpecialOfferItem>();
 		foreach (SpecialOffer offer in offers) {
-			foreach (SpecialOfferItem item in BRISATRO.GetArray(offer.products)) 
+			foreach (SpecialOfferItem item in CollectionViews.GetArray(offer.products)) 
 				if (item.offer_id == offerId)
 					items.Add(item);
 		}
@@ -831,8 +831,8 @@ public class GameData : ScriptableObject
 	}
 
 	public virtual SpecialOffer GetSpecialOfferByOfferItemID (string id){
-		foreach (SpecialOffer offer in BRISATRO.GetArray(offers)) {
-			foreach (SpecialOfferItem item in BRISATRO.GetArray(offer.products)) {
+		foreach (SpecialOffer offer in CollectionViews.GetArray(offers)) {
+			foreach (SpecialOfferItem item in CollectionViews.GetArray(offer.products)) {
 				if (item == null) continue;
 				if (item.id == id) return offer;
 			}
@@ -856,7 +856,7 @@ public class GameData : ScriptableObject
 		
 		SpecialOffer result = null;
 		
-		foreach (SpecialOffer offer in BRISATRO.GetArray(soonOffer)) {
+		foreach (SpecialOffer offer in CollectionViews.GetArray(soonOffer)) {
 			// Of the offers with at least 3 hours left, the one with the fewest seconds left wins.
 			if (offer.GetSecondsLeft() < 10800) continue; //если бонус заканчивается менее чем через 3 часа - пропускаем
 			
@@ -894,7 +894,7 @@ public class GameData : ScriptableObject
 	public static bool IsSpecialOfferAvailible(int so_id) {
 		Debug.Log("IsSpecialOfferAvailible = "+so_id);
 		List<SpecialOffer> may_be_avail=GetAvailableSpecialOffers(SpecialOffer.SIMPLE_OFFER);
-		foreach (SpecialOffer available in BRISATRO.GetArray(may_be_avail)) {
+		foreach (SpecialOffer available in CollectionViews.GetArray(may_be_avail)) {
 			Debug.Log("IsSpecialOfferAvailible checking is = "+available.id);
 			if (available.id==so_id) {
 				return true;
@@ -905,7 +905,7 @@ public class GameData : ScriptableObject
 	}
 	
 	public virtual void InitAllTriggersFromData() {
-		foreach (GameTrigger food in BRISATRO.GetArray(all_triggers)) {
+		foreach (GameTrigger food in CollectionViews.GetArray(all_triggers)) {
 			if (MainGame.player.triggers.GetTrigger(food)==null) {
 				// The player gets a clone, so trigger progress never writes back into this asset.
 				// Triggers the player already has are left as they are.
@@ -917,8 +917,8 @@ public class GameData : ScriptableObject
 	}
 	
 	public virtual void InitAllCollections() {
-		foreach (ItemsCollection col in BRISATRO.GetArray(collections)) {
-			foreach (int id in BRISATRO.GetArray(col.items)) {
+		foreach (ItemsCollection col in CollectionViews.GetArray(collections)) {
+			foreach (int id in CollectionViews.GetArray(col.items)) {
 				// This marks the shared item for ordinary ids. For city object ids, GetItem
 				// returns a fresh copy each call.
 				GameItem it=GetItem(id);

@@ -483,7 +483,7 @@ public class GameGUI
 
         Quest q = null;
         // If more than one quest unlocks this expansion, the last one found wins.
-        foreach(Quest tq in BRISATRO.GetArray(MainGame.player.quests.quests))
+        foreach(Quest tq in CollectionViews.GetArray(MainGame.player.quests.quests))
         {
             if(tq.description == null)  
                 continue;
@@ -1662,7 +1662,7 @@ public class GameGUI
         if(MainGame.game_data.offers == null || MainGame.game_data.offers.Count == 0)
             ShowSpecialOffer(false, null);
         else{
-            foreach(SpecialOffer so in BRISATRO.GetArray(MainGame.game_data.offers))
+            foreach(SpecialOffer so in CollectionViews.GetArray(MainGame.game_data.offers))
             {
                 so.CheckLoaded();
             }
@@ -1693,7 +1693,7 @@ public class GameGUI
         if(offers.Count == 0)
             return false;
         
-        foreach(SpecialOffer so in BRISATRO.GetArray(offers)){
+        foreach(SpecialOffer so in CollectionViews.GetArray(offers)){
             if(so == null)
                 all_loaded = false;
             else

@@ -102,9 +102,9 @@ public class GameItem
 	{
 		PlayerMap map = MainGame.player.GetCurrentMap();
 		List<int> makers = new List<int>();
-		foreach (CityObjectData cod in BRISATRO.GetArray(MainGame.game_data.obj_data))
+		foreach (CityObjectData cod in CollectionViews.GetArray(MainGame.game_data.obj_data))
 		{
-			foreach (CityObjectOrder ord in BRISATRO.GetArray(cod.product_order_list))
+			foreach (CityObjectOrder ord in CollectionViews.GetArray(cod.product_order_list))
 			{
 				if (ord.universal_drop != null && ord.universal_drop.GivesItem(id))
 				{

@@ -534,7 +534,7 @@ public class GamePresets{
     /// </summary>
     public static GamePresets GetBankBonusItem(List<GamePresets> b_presets, string prod_id) {
         GamePresets gpp = null;
-        foreach(GamePresets gp in BRISATRO.GetArray(b_presets)) {
+        foreach(GamePresets gp in CollectionViews.GetArray(b_presets)) {
             if(gp.bbonus_n == prod_id) {
                 gpp = gp;
                 break;
@@ -560,7 +560,7 @@ public class GamePresets{
         var rez = true;
         if(use_or_trigers) rez = false;
 
-        foreach(GameTrigger gt in BRISATRO.GetArray(this.start_trigers)) {
+        foreach(GameTrigger gt in CollectionViews.GetArray(this.start_trigers)) {
             if(use_or_trigers){
                 rez = rez || gt.is_on;
             } else {
@@ -616,7 +616,7 @@ public class GamePresets{
             if (MainGame.player.level < 2) {
                 GJTimer.AddTimer(10, new CallableAction(TryGiveQuest));
             } else {
-                foreach (GamePresets preset in BRISATRO.GetArray(presets)) {
+                foreach (GamePresets preset in CollectionViews.GetArray(presets)) {
                     if (!MainGame.player.quests.IsQuestActive(preset.quest_id) && 
                         !MainGame.player.quests.IsQuestComplete(preset.quest_id) &&
 						!MainGame.player.quests.IsQuestExp(preset.quest_id) &&
@@ -664,7 +664,7 @@ public class GamePresets{
     /// True as soon as any one id is among the offers. An empty list gives false.
     /// </summary>
     public virtual bool ProdIDsIsInX3(List<string> sp_id) {
-        foreach(string spp_id in BRISATRO.GetArray(sp_id)){
+        foreach(string spp_id in CollectionViews.GetArray(sp_id)){
             if(offers_list.Contains(spp_id)) return true;
         }
         return false;
@@ -680,7 +680,7 @@ public class GamePresets{
 
         int rez = 1;
 
-        foreach(GamePresets gp in BRISATRO.GetArray(b_presets)) {
+        foreach(GamePresets gp in CollectionViews.GetArray(b_presets)) {
             if(gp.IsOk() && gp.ProdIDIsInX3(prod_id) && gp.bank_multiplyer > rez) {
                 if (gp.preset_live_time != 0) {
                     // The first qualifying query starts the per-preset timer, so asking for the
@@ -708,7 +708,7 @@ public class GamePresets{
     public static GamePresets GetBestLowestTimeLeftPreset(List<string> prod_ids){
         List<GamePresets> b_presets = MainGame.game_data.GetAllLivePresetOfType(PRESET_TYPE_X3);
         GamePresets rez = null;
-        foreach(GamePresets gp in BRISATRO.GetArray(b_presets)) {
+        foreach(GamePresets gp in CollectionViews.GetArray(b_presets)) {
             if(gp.IsOk() && (prod_ids == null || gp.ProdIDsIsInX3(prod_ids) )){
                 if (gp.preset_live_time != 0) {
                     if (!SavedPreset.IsPresetStarted(gp.id)) { //пресет запущен?
@@ -842,7 +842,7 @@ public class GamePresets{
     /// </summary>
     public static void TryShowBanner() {
         if (!ReadyToShowBanner() || WindowStacker.opened || SOLRADOREngine.IsModal() || GameScriptEngine.running.Count > 0) return;
-        foreach (GamePresets b in BRISATRO.GetArray(banners)) {
+        foreach (GamePresets b in CollectionViews.GetArray(banners)) {
             if (b == null || b.baner_was_shown || b.type == PRESET_TYPE_IDLEBANNER || b.type == PRESET_TYPE_IDLEOFFER) continue;
             if (!b.IsOk() || !b.BannerCheckLoaded()) continue;
             b.baner_was_shown = true;

@@ -128,7 +128,7 @@ public class GameRes
 	{
 		if (list == null)
 			return;
-		foreach (ItemsCount ic in BRISATRO.GetArray(list))
+		foreach (ItemsCount ic in CollectionViews.GetArray(list))
 			AddItem(ic.getItemId(), ic.count);
 	}
 
@@ -193,7 +193,7 @@ public class GameRes
 		ore += r.ore;
 		cri += r.cri;
 		xp += r.xp;
-		foreach (ItemsCount ic in BRISATRO.GetArray(r.items))
+		foreach (ItemsCount ic in CollectionViews.GetArray(r.items))
 			AddItem(ic.getItemId(), ic.count);
 		if (!r.is_free)
 			is_free = false;
@@ -213,7 +213,7 @@ public class GameRes
 		ore -= r.ore;
 		cri -= r.cri;
 		xp -= r.xp;
-		foreach (ItemsCount ic in BRISATRO.GetArray(r.items))
+		foreach (ItemsCount ic in CollectionViews.GetArray(r.items))
 			RemoveItem(ic.getItemId(), ic.count, false);
 	}
 

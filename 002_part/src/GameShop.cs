@@ -90,7 +90,7 @@ public class GameShop : BigDialog
 	private void FillObjects()
 	{
 		objs.Clear();
-		foreach (CityObjectData cod in BRISATRO.GetArray(MainGame.game_data.obj_data))
+		foreach (CityObjectData cod in CollectionViews.GetArray(MainGame.game_data.obj_data))
 		{
 			if (cod.all_in_shop)
 				objs.Add(cod);

@@ -13,9 +13,9 @@ public class GameTriggerSystem
 	CheckGameTrigger ( type , -1 ) ; }
 	
 	public virtual void  CheckGameTrigger ( int type , int id  ){
-	// Iterates over BRISATRO.GetArray rather than the list itself, so a trigger's CheckState can
+	// Iterates over CollectionViews.GetArray rather than the list itself, so a trigger's CheckState can
 	// change ingame_trigger without breaking the loop.
-	foreach(GameTrigger gt in BRISATRO.GetArray ( ingame_trigger ))
+	foreach(GameTrigger gt in CollectionViews.GetArray ( ingame_trigger ))
 	{
 		if(gt.IsEqualTo ( type,id ))
 		{
@@ -27,7 +27,7 @@ public class GameTriggerSystem
 	}}
 	
 	public virtual GameTrigger GetTrigger ( GameTrigger gt  ){
-	foreach(GameTrigger i in BRISATRO.GetArray ( ingame_trigger ))
+	foreach(GameTrigger i in CollectionViews.GetArray ( ingame_trigger ))
 	{
 		if(i.IsEqualTo ( gt ))
 		{
@@ -37,7 +37,7 @@ public class GameTriggerSystem
 	return null;}
 	
 	public virtual void  ClearAllTriggersLink (   ){
-	foreach(GameTrigger gt in BRISATRO.GetArray ( ingame_trigger ))
+	foreach(GameTrigger gt in CollectionViews.GetArray ( ingame_trigger ))
 	{
 		gt.linked_quest.Clear (  ) ;
 	}}

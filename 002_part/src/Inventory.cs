@@ -33,7 +33,7 @@ public class Inventory
 	protected virtual int FindItem (int item_id)
 	{
 		int cur_index = 0;
-		foreach (int item in BRISATRO.GetArray (items)) {
+		foreach (int item in CollectionViews.GetArray (items)) {
 			if (item == item_id)
 				return cur_index;
 			cur_index++;

@@ -91,7 +91,7 @@ public class InventoryDialog : BigDialog
 		items.Clear();
 		objs.Clear();
 
-		foreach (ItemsCount ic in BRISATRO.GetArray(MainGame.player.resources.items))
+		foreach (ItemsCount ic in CollectionViews.GetArray(MainGame.player.resources.items))
 		{
 			if (ic.count <= 0)
 				continue;

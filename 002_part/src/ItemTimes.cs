@@ -153,7 +153,7 @@ public class ItemTimes
 		
 		if (resToRemove != null && resToRemove.items.Count > 0) {
 			int _it = -1;
-			foreach (ItemsCount i_c in BRISATRO.GetArray (resToRemove.items)) {
+			foreach (ItemsCount i_c in CollectionViews.GetArray (resToRemove.items)) {
 				_it++;
 				if (i_c.count <= 0)
 					continue;

@@ -171,7 +171,7 @@ public partial class LeaderboardDialog : BigDialog
 		{
 			// my_pos keeps the last match, and keeps its old value when the player is not in the
 			// list.
-			foreach (LeaderBoardScore item in BRISATRO.GetArray(top_items))
+			foreach (LeaderBoardScore item in CollectionViews.GetArray(top_items))
 			{
 				if (item.IsMe())
 				{
@@ -357,7 +357,7 @@ public partial class LeaderboardDialog : BigDialog
 	{
 		checked
 		{
-			foreach (SOLRADORScene item in BRISATRO.GetArray(items))
+			foreach (SOLRADORScene item in CollectionViews.GetArray(items))
 			{
 				item.visible = v;
 			}
@@ -376,7 +376,7 @@ public partial class LeaderboardDialog : BigDialog
 	{
 		checked
 		{
-			foreach (SOLRADORScene orders_item in BRISATRO.GetArray(orders_items))
+			foreach (SOLRADORScene orders_item in CollectionViews.GetArray(orders_items))
 			{
 				orders_item.visible = v;
 			}
@@ -388,7 +388,7 @@ public partial class LeaderboardDialog : BigDialog
 		LeaderboardDialog leaderboardDialog = this;
 		checked
 		{
-			foreach (SOLRADORScene prize_item in BRISATRO.GetArray(prize_items))
+			foreach (SOLRADORScene prize_item in CollectionViews.GetArray(prize_items))
 			{
 				prize_item.visible = v;
 			}
@@ -596,7 +596,7 @@ public partial class LeaderboardDialog : BigDialog
 	{
 		checked
 		{
-			foreach (LeaderOrder item in BRISATRO.GetArray(MainGame.game_data.leader_order))
+			foreach (LeaderOrder item in CollectionViews.GetArray(MainGame.game_data.leader_order))
 			{
 				if (item.id == order_id)
 				{
@@ -775,7 +775,7 @@ public partial class LeaderboardDialog : BigDialog
 				// On the top tab, rows start one spacing lower.
 				num++;
 			}
-			foreach (SOLRADORScene item in BRISATRO.GetArray((current_tab != TAB_TOP) ? prize_items : items))
+			foreach (SOLRADORScene item in CollectionViews.GetArray((current_tab != TAB_TOP) ? prize_items : items))
 			{
 				item.draw_offset_y = (int)(leaderboardDialog.back.y + (float)ITEMS_Y - (float)num5 + (float)num * num3);
 				num++;

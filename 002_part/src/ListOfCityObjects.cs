@@ -21,7 +21,7 @@ public class ListOfCityObjects
         Dictionary<string, System.Object> result = new Dictionary<string, System.Object>();
         // Objects sharing an id are grouped under one key as a list, so duplicate ids keep every
         // entry instead of overwriting.
-        foreach (CityObject obj in BRISATRO.GetArray<CityObject>(objs))
+        foreach (CityObject obj in CollectionViews.GetArray<CityObject>(objs))
         {
             string key = obj.id.ToString();
             if (!result.ContainsKey(key))
@@ -48,7 +48,7 @@ public class ListOfCityObjects
         // identical text: entries separated by "|" and ending with "#", even when empty.
         sb = new StringBuilder();
         bool first = true;
-        foreach (CityObject obj in BRISATRO.GetArray<CityObject>(objs))
+        foreach (CityObject obj in CollectionViews.GetArray<CityObject>(objs))
         {
             if (!first)
             {
@@ -70,7 +70,7 @@ public class ListOfCityObjects
 
     public virtual void RefreshAvailabilityCache()
     {
-        foreach (CityObject obj in BRISATRO.GetArray<CityObject>(objs))
+        foreach (CityObject obj in CollectionViews.GetArray<CityObject>(objs))
         {
             obj.is_object_available = obj.IsObjectAvailable();
         }

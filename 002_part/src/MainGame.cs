@@ -245,7 +245,7 @@ public class MainGame : GJGameEngine {
 	private void InitRoadMask ()
 	{
 		UnityEngine.Debug.Log ("InitRoadMask");
-		foreach (int r_id in BRISATRO.GetArray<int> (game_data.road_id)) {
+		foreach (int r_id in CollectionViews.GetArray<int> (game_data.road_id)) {
 			GJIsoObject c = GJIsoEngineBase.GetGJIsoObject (r_id);
 			if (c == null) {
 				UnityEngine.Debug.LogWarning ("InitRoadMask, c is null, r_id = " + r_id);

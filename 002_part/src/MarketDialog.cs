@@ -107,7 +107,7 @@ public partial class MarketDialog : BigDialog
 			return;
 		}
 		int num = 0;
-		IEnumerator enumerator = UnityRuntimeServices.GetEnumerator(BRISATRO.GetArray(this.items));
+		IEnumerator enumerator = UnityRuntimeServices.GetEnumerator(CollectionViews.GetArray(this.items));
 		while (enumerator.MoveNext())
 		{
 			SOLRADORScene item = (SOLRADORScene)RuntimeServices.Coerce(enumerator.Current, typeof(SOLRADORScene));

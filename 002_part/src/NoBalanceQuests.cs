@@ -20,7 +20,7 @@ public class NoBalanceQuests {
 	/// </summary>
 	public virtual string ToGJCode() {
         string res = string.Empty;
-        foreach (PresetsQuest q in BRISATRO.GetArray<PresetsQuest>(quests))
+        foreach (PresetsQuest q in CollectionViews.GetArray<PresetsQuest>(quests))
         {
             if (res != string.Empty)
             {
@@ -33,7 +33,7 @@ public class NoBalanceQuests {
     public virtual void ToGJCode(StringBuilder sb)
     {
         bool first = true;
-        foreach (PresetsQuest q in BRISATRO.GetArray<PresetsQuest>(quests))
+        foreach (PresetsQuest q in CollectionViews.GetArray<PresetsQuest>(quests))
         {
             if (!first)
             {
@@ -65,7 +65,7 @@ public class NoBalanceQuests {
     }
 	
 	public virtual PresetsQuest GetNBQuest (int id) {
-		foreach (var p in BRISATRO.GetArray<PresetsQuest>(quests))
+		foreach (var p in CollectionViews.GetArray<PresetsQuest>(quests))
         {
             if (p.quest_id == id)
             {
@@ -96,7 +96,7 @@ public class NoBalanceQuests {
 
             }
             else {
-                // Callers iterate a copy from BRISATRO.GetArray, so removing here while AddFromPresets
+                // Callers iterate a copy from CollectionViews.GetArray, so removing here while AddFromPresets
                 // loops over presets does not disturb that loop.
                 quests.Remove(nb_q);
             }
@@ -106,7 +106,7 @@ public class NoBalanceQuests {
 	public virtual void AddFromPresets (List<GamePresets>p_list) {
 		Debug.Log("AddFromPresets");
 		quests_to_start.Clear();
-        foreach (var p in BRISATRO.GetArray<GamePresets>(p_list))
+        foreach (var p in CollectionViews.GetArray<GamePresets>(p_list))
         {
             // Presets for another locale are ignored entirely, neither added nor updated.
             if (!p.IsTargetLocaleOk())

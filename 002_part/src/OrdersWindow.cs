@@ -442,7 +442,7 @@ if (order_only!=-1) return;
     closing_window = false;
 
     // A copy of the list is iterated because removing scenes may change ditems.
-    foreach(SOLRADORScene s in BRISATRO.GetArray(ditems)) {SOLRADOREngine.RemoveScene(s);}
+    foreach(SOLRADORScene s in CollectionViews.GetArray(ditems)) {SOLRADOREngine.RemoveScene(s);}
 
 // The tutorial arrow is detached from clipping before the group is destroyed.
 all_items.RemoveSpriteFromClipping(GameGUI.tutorial_arrow_spr);
@@ -458,7 +458,7 @@ all_items.Destroy();
 public static void ShowTutorialArrowAtOrderID(int id) {
     if (OrdersWindow.me == null || GameGUI.tutorial_arrow_spr == null) return;
 
-    foreach(SOLRADORScene it in BRISATRO.GetArray(OrdersWindow.me.items))
+    foreach(SOLRADORScene it in CollectionViews.GetArray(OrdersWindow.me.items))
     {
         if (it.temp_id==id) {
             GameGUI.tutorial_arrow_spr.GetComponent<Renderer>().enabled = true;

@@ -450,7 +450,7 @@ public class Player
 		food = AddCapped(food, res.food, cap != null ? cap.food : 0, over_cap);
 		amber = AddCapped(amber, res.amber, cap != null ? cap.amber : 0, over_cap);
 		ore = AddCapped(ore, res.ore, cap != null ? cap.ore : 0, over_cap);
-		foreach (ItemsCount ic in BRISATRO.GetArray(res.items))
+		foreach (ItemsCount ic in CollectionViews.GetArray(res.items))
 		{
 			resources.AddItem(ic.getItemId(), ic.count);
 			GameItem it = ic.GetItem();

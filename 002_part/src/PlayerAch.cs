@@ -24,7 +24,7 @@ public class PlayerAch : PlayerQuests {
 	
 	public virtual int ready_ach {get{ 
 		int res = 0;
-        foreach (Quest quest in BRISATRO.GetArray<Quest>(quests))
+        foreach (Quest quest in CollectionViews.GetArray<Quest>(quests))
         {
             if (quest.CheckQuest(MainGame.player))
             {
@@ -35,7 +35,7 @@ public class PlayerAch : PlayerQuests {
 	
 	public virtual void InitAchSystem () {
 		List<QuestDescription>new_achi = new List<QuestDescription>();
-        foreach (var adesc in BRISATRO.GetArray<QuestDescription>(MainGame.game_data.achievments_desc))
+        foreach (var adesc in CollectionViews.GetArray<QuestDescription>(MainGame.game_data.achievments_desc))
         {
             if (!QuestIsAlreadyTake(adesc.id))
             {

@@ -275,7 +275,7 @@ public class Leaderboards
 	/// </summary>
 	private void OnLeaderBordsLoadFromSave(Player from)
 	{
-		IEnumerator temp_enum3 = global::UnityScript.Lang.UnityRuntimeServices.GetEnumerator(BRISATRO.GetArray<PlayerLeaderbordsInfo>(this.player_leaderbords));
+		IEnumerator temp_enum3 = global::UnityScript.Lang.UnityRuntimeServices.GetEnumerator(CollectionViews.GetArray<PlayerLeaderbordsInfo>(this.player_leaderbords));
 		while (temp_enum3.MoveNext())
 		{
 			object temp_item3 = temp_enum3.Current;
@@ -416,7 +416,7 @@ public class Leaderboards
 	/// </summary>
 	public virtual LeaderBoardInfo GetLeaderBordInfoById(int leader_id)
 	{
-		IEnumerator temp_enum4 = global::UnityScript.Lang.UnityRuntimeServices.GetEnumerator(BRISATRO.GetArray<LeaderBoardInfo>(this.leaderbords_info));
+		IEnumerator temp_enum4 = global::UnityScript.Lang.UnityRuntimeServices.GetEnumerator(CollectionViews.GetArray<LeaderBoardInfo>(this.leaderbords_info));
 		while (temp_enum4.MoveNext())
 		{
 			object temp_item4 = temp_enum4.Current;
@@ -486,7 +486,7 @@ public class Leaderboards
 	/// </summary>
 	private LeaderBoardInfo GetStoredLeaderbordInfoOrCreateNew(int id)
 	{
-		IEnumerator temp_enum5 = global::UnityScript.Lang.UnityRuntimeServices.GetEnumerator(BRISATRO.GetArray<LeaderBoardInfo>(this.leaderbords_info));
+		IEnumerator temp_enum5 = global::UnityScript.Lang.UnityRuntimeServices.GetEnumerator(CollectionViews.GetArray<LeaderBoardInfo>(this.leaderbords_info));
 		while (temp_enum5.MoveNext())
 		{
 			object temp_item5 = temp_enum5.Current;
@@ -530,7 +530,7 @@ public class Leaderboards
 			return null;
 		}
 		LeadreBordRew res = null;
-		IEnumerator temp_enum6 = UnityRuntimeServices.GetEnumerator(BRISATRO.GetArray<LeadreBordRew>(this.cur_leaderbord.leaderbord_info.rewards));
+		IEnumerator temp_enum6 = UnityRuntimeServices.GetEnumerator(CollectionViews.GetArray<LeadreBordRew>(this.cur_leaderbord.leaderbord_info.rewards));
 		while (temp_enum6.MoveNext())
 		{
 			object temp_item6 = temp_enum6.Current;
@@ -555,7 +555,7 @@ public class Leaderboards
 	public virtual LeadreBordRew GetCurScoreReward()
 	{
 		LeadreBordRew res = null;
-		IEnumerator temp_enum7 = global::UnityScript.Lang.UnityRuntimeServices.GetEnumerator(BRISATRO.GetArray<LeadreBordRew>(this.cur_leaderbord.leaderbord_info.rewards));
+		IEnumerator temp_enum7 = global::UnityScript.Lang.UnityRuntimeServices.GetEnumerator(CollectionViews.GetArray<LeadreBordRew>(this.cur_leaderbord.leaderbord_info.rewards));
 		while (temp_enum7.MoveNext())
 		{
 			object temp_item7 = temp_enum7.Current;
@@ -582,7 +582,7 @@ public class Leaderboards
 		{
 			return this.cur_leaderbord.leaderbord_info;
 		}
-		IEnumerator temp_enum8 = global::UnityScript.Lang.UnityRuntimeServices.GetEnumerator(BRISATRO.GetArray<LeaderBoardInfo>(this.leaderbords_info));
+		IEnumerator temp_enum8 = global::UnityScript.Lang.UnityRuntimeServices.GetEnumerator(CollectionViews.GetArray<LeaderBoardInfo>(this.leaderbords_info));
 		while (temp_enum8.MoveNext())
 		{
 			object temp_item8 = temp_enum8.Current;

@@ -107,7 +107,7 @@ public class PlayerQuests
 	public virtual void InitQuestSystem()
 	{
 		Player p = MainGame.player;
-		foreach (QuestDescription qd in BRISATRO.GetArray(MainGame.game_data.quest_description))
+		foreach (QuestDescription qd in CollectionViews.GetArray(MainGame.game_data.quest_description))
 			p.triggers.TryToAddTrigerIfItAlreadyExistThenJustLink(qd);
 		foreach (Quest q in new List<Quest>(quests))
 		{
@@ -161,7 +161,7 @@ public class PlayerQuests
 		if (is_achievments)
 			return;
 		bool added = false;
-		foreach (QuestDescription qd in BRISATRO.GetArray(MainGame.game_data.quest_description))
+		foreach (QuestDescription qd in CollectionViews.GetArray(MainGame.game_data.quest_description))
 		{
 			if (CanStart(qd))
 			{
@@ -223,7 +223,7 @@ public class PlayerQuests
 			MainGame.player.achievments.CheckQuestObjective(type, id, amount);
 		bool state = IsStateType(type);
 		bool changed = false;
-		foreach (Quest q in BRISATRO.GetArray(quests))
+		foreach (Quest q in CollectionViews.GetArray(quests))
 		{
 			QuestDescription qd = q.description;
 			if (qd == null || q.is_finished)

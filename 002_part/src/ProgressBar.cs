@@ -61,8 +61,8 @@ public class ProgressBar
 		ProgressBar progressBar = null;
 		// One bar per object: an existing bar on the same object is removed before this one takes
 		// its place, without its listener being called. The loop runs over an array from
-		// BRISATRO.GetArray, not the list Destroy edits.
-		foreach (ProgressBar item in BRISATRO.GetArray(bars))
+		// CollectionViews.GetArray, not the list Destroy edits.
+		foreach (ProgressBar item in CollectionViews.GetArray(bars))
 		{
 			if (object.ReferenceEquals(item.linked_co, co))
 			{

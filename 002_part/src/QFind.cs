@@ -21,7 +21,7 @@ public class QFind
 		// tried against every hint, and the first matching pop house ends both loops.
 		if (!RuntimeServices.EqualityOperator(hints, null) && hints.Count > 0 && hints[0].hint_type == QuestObjectiveHint.HINT_TYPE_CO_MINIEVENT)
 		{
-			System.Collections.IEnumerator enumerator = UnityRuntimeServices.GetEnumerator(BRISATRO.GetArray(target_id));
+			System.Collections.IEnumerator enumerator = UnityRuntimeServices.GetEnumerator(CollectionViews.GetArray(target_id));
 			while (enumerator.MoveNext())
 			{
 				int minieventId = RuntimeServices.UnboxInt32(enumerator.Current);
@@ -31,7 +31,7 @@ public class QFind
 				searching_minievent_id = minieventId;
 				UnityRuntimeServices.Update(enumerator, minieventId);
 				bool found = false;
-				System.Collections.IEnumerator enumerator2 = UnityRuntimeServices.GetEnumerator(BRISATRO.GetArray(hints));
+				System.Collections.IEnumerator enumerator2 = UnityRuntimeServices.GetEnumerator(CollectionViews.GetArray(hints));
 				while (enumerator2.MoveNext())
 				{
 					QuestObjectiveHint hint = (QuestObjectiveHint)RuntimeServices.Coerce(enumerator2.Current, typeof(QuestObjectiveHint));
@@ -60,7 +60,7 @@ public class QFind
 		// here again falls back to a plain lookup of any object with that id.
 		if (RuntimeServices.EqualityOperator(cityObject, null) && !RuntimeServices.EqualityOperator(hints, null))
 		{
-			System.Collections.IEnumerator enumerator = UnityRuntimeServices.GetEnumerator(BRISATRO.GetArray(hints));
+			System.Collections.IEnumerator enumerator = UnityRuntimeServices.GetEnumerator(CollectionViews.GetArray(hints));
 			while (enumerator.MoveNext())
 			{
 				QuestObjectiveHint hint = (QuestObjectiveHint)RuntimeServices.Coerce(enumerator.Current, typeof(QuestObjectiveHint));

@@ -121,7 +121,7 @@ public class Quest
             return;
         }
 
-        foreach (QuestObjective questObjective in BRISATRO.GetArray(_description.objectives))
+        foreach (QuestObjective questObjective in CollectionViews.GetArray(_description.objectives))
         {
             progress.Add(0);
             ach_ready.Add(0);
@@ -224,7 +224,7 @@ public class Quest
         }
         else
         {
-            foreach (QuestObjective questObjective in BRISATRO.GetArray(_description.objectives))
+            foreach (QuestObjective questObjective in CollectionViews.GetArray(_description.objectives))
             {
                 progress.Add(0);
                 ach_ready.Add(0);
@@ -263,7 +263,7 @@ public class Quest
         id = quest_desc.id;
         _description = quest_desc;
         is_achievments = quest_desc.is_achievment;
-        foreach (QuestObjective questObjective in BRISATRO.GetArray(_description.objectives))
+        foreach (QuestObjective questObjective in CollectionViews.GetArray(_description.objectives))
         {
             progress.Add(0);
             ach_ready.Add(0);
@@ -446,7 +446,7 @@ public class Quest
         sb.Append(!is_finished ? "0" : "1");
         sb.Append("^");
         bool flag = true;
-        foreach (int num in BRISATRO.GetArray(progress))
+        foreach (int num in CollectionViews.GetArray(progress))
         {
             if (!flag)
             {
@@ -459,7 +459,7 @@ public class Quest
 
         sb.Append("^");
         flag = true;
-        foreach (bool shown in BRISATRO.GetArray(shown_complete))
+        foreach (bool shown in CollectionViews.GetArray(shown_complete))
         {
             if (!flag)
             {
@@ -474,7 +474,7 @@ public class Quest
         sb.Append(!is_achievments ? "0" : "1");
         sb.Append("^");
         flag = true;
-        foreach (int num2 in BRISATRO.GetArray(ach_ready))
+        foreach (int num2 in CollectionViews.GetArray(ach_ready))
         {
             if (!flag)
             {
@@ -487,7 +487,7 @@ public class Quest
 
         sb.Append("^");
         flag = true;
-        foreach (int num3 in BRISATRO.GetArray(is_send_to_gc))
+        foreach (int num3 in CollectionViews.GetArray(is_send_to_gc))
         {
             if (!flag)
             {
@@ -590,7 +590,7 @@ public class Quest
 
     public virtual void CheckStartObjectives()
     {
-        foreach (QuestObjective questObjective in BRISATRO.GetArray(description.objectives))
+        foreach (QuestObjective questObjective in CollectionViews.GetArray(description.objectives))
         {
             questObjective.CheckMe();
         }

@@ -48,7 +48,7 @@ public class QuestBar
 	private static void ClearIcons ()
 	{
 		prev_icons_id.Clear();
-		foreach (QuestIcon icon in BRISATRO.GetArray<QuestIcon>(icons)) {
+		foreach (QuestIcon icon in CollectionViews.GetArray<QuestIcon>(icons)) {
 			prev_icons_id.Add(icon.quest.id);
 			UnityEngine.Object.Destroy(icon.go);
 			UnityEngine.Object.Destroy(icon.back_go);
@@ -60,7 +60,7 @@ public class QuestBar
 	
 	public static QuestIcon GetIconByQId (int q_id)
 	{
-		foreach (QuestIcon icon in BRISATRO.GetArray<QuestIcon>(icons)) {
+		foreach (QuestIcon icon in CollectionViews.GetArray<QuestIcon>(icons)) {
 			if (icon.quest.id == q_id) {
 				return icon;
 			}
@@ -154,7 +154,7 @@ public class QuestBar
 			// find quests that just appeared.
 			ClearIcons();
 			int count = 0;
-			foreach (Quest quest in BRISATRO.GetArray<Quest>(MainGame.player.quests.quests)) {
+			foreach (Quest quest in CollectionViews.GetArray<Quest>(MainGame.player.quests.quests)) {
 				if (quest.description == null) {
 					continue;
 				} else {
@@ -187,7 +187,7 @@ public class QuestBar
 			// and the text at z-0.002. z then steps by 0.008 so the layers of one icon never
 			// overlap the next.
 			float z = 1.200000f;
-			foreach (QuestIcon icon in BRISATRO.GetArray<QuestIcon>(icons)) {
+			foreach (QuestIcon icon in CollectionViews.GetArray<QuestIcon>(icons)) {
 				icon.back_go = (UnityEngine.GameObject)UnityEngine.Object.Instantiate(GetPrefab(), new UnityEngine.Vector3(0, 0, z + 0.001000f), UnityEngine.Quaternion.Euler(UnityEngine.Vector3.zero));
 				icon.back_spr = (icon.back_go.GetComponent("exSprite") as exSprite);
 				UnityEngine.Vector2 back_offset = UnityEngine.Vector2.zero;
@@ -227,7 +227,7 @@ public class QuestBar
 	private static void ShowNewQuest ()
 	{
 		bool has_new = false;
-		foreach (QuestIcon icon in BRISATRO.GetArray<QuestIcon>(icons)) {
+		foreach (QuestIcon icon in CollectionViews.GetArray<QuestIcon>(icons)) {
 			if (!prev_icons_id.Contains(icon.quest.id)) {
 				icon.tag.ShowNewQuest();
 				has_new = true;
@@ -446,7 +446,7 @@ public class QuestBar
 		// call to it adds another timer chain.
 		GJTimer.AddTimer(Quest.QUEST_REMIND_INTERVAL, new StaticCallable(QuestBarInit));
 		if (!(icons == null) && GameGUI.hud_visible && GameGUI.hud_really_visible) {
-			foreach (QuestIcon icon in BRISATRO.GetArray<QuestIcon>(icons)) {
+			foreach (QuestIcon icon in CollectionViews.GetArray<QuestIcon>(icons)) {
 				if (icon == null) {
 					continue;
 				} else if ((icon.quest.description.subtype & QuestDescription.SUBTYPE_REMINDER) != 0) {

@@ -77,7 +77,7 @@ public class RoadMaskList {
     public virtual void FillRoadMask(GJIsoObject o)
 		{
 			int cur_rot = 0;
-			foreach (GJIsoObjectRotation rot in BRISATRO.GetArray(o.rotations))
+			foreach (GJIsoObjectRotation rot in CollectionViews.GetArray(o.rotations))
 			{
 				AddMask(o.id, cur_rot, rot.data_grid);
 				

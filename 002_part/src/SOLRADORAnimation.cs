@@ -44,7 +44,7 @@ public class SOLRADORAnimation {
 
 		// Each element is deep-copied; the clone keeps the same id and has no parent scene until
 		// SetParentScene is called.
-		foreach(SOLRADORAnimationElement e in BRISATRO.GetArray(objects)) {
+		foreach(SOLRADORAnimationElement e in CollectionViews.GetArray(objects)) {
 			a.objects.Add(e.Clone());
 		}
 
@@ -59,7 +59,7 @@ public class SOLRADORAnimation {
 	public virtual void SetParentScene (SOLRADORScene scene) {
 		this.scene = scene;
 		
-		foreach(SOLRADORAnimationElement e in BRISATRO.GetArray(objects)) {
+		foreach(SOLRADORAnimationElement e in CollectionViews.GetArray(objects)) {
 			e.SetParentScene(scene);
 		}
 	}

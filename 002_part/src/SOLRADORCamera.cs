@@ -55,7 +55,7 @@ public class SOLRADORCamera {
 		
 		while(again) {
 			again = false;
-			foreach(SOLRADORCamera cam in BRISATRO.GetArray(cameras)) {
+			foreach(SOLRADORCamera cam in CollectionViews.GetArray(cameras)) {
 				// Restarts the scan after each bump, so the lowest free layer from 20 up is found
 				// regardless of list order.
 				if(res == cam.layer) {

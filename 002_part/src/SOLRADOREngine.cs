@@ -46,7 +46,7 @@ public class SOLRADOREngine
     }
     public static SOLRADORScene GetSceneByName(string scene_name)
     {
-        foreach(SOLRADORScene scene in BRISATRO.GetArray<SOLRADORScene>(SOLRADOREngine.scenes))
+        foreach(SOLRADORScene scene in CollectionViews.GetArray<SOLRADORScene>(SOLRADOREngine.scenes))
         {
             if(scene.scene_name == scene_name)
             {
@@ -67,7 +67,7 @@ public class SOLRADOREngine
         // Matches are collected first and removed in a second pass, so autoupdate is not changed
         // while it is being walked.
         System.Collections.Generic.List<SOLRADORAutoUpdateElement> to_remove = new System.Collections.Generic.List<SOLRADORAutoUpdateElement>();
-        foreach(SOLRADORAutoUpdateElement element in BRISATRO.GetArray<SOLRADORAutoUpdateElement>(SOLRADOREngine.autoupdate))
+        foreach(SOLRADORAutoUpdateElement element in CollectionViews.GetArray<SOLRADORAutoUpdateElement>(SOLRADOREngine.autoupdate))
         {
             // This assumes every auto-update entry has a non-null el. A null el throws here.
             if(element.el.GetParentScene() == scene)
@@ -76,7 +76,7 @@ public class SOLRADOREngine
             }
         }
         
-        foreach(SOLRADORAutoUpdateElement element in BRISATRO.GetArray<SOLRADORAutoUpdateElement>(to_remove))
+        foreach(SOLRADORAutoUpdateElement element in CollectionViews.GetArray<SOLRADORAutoUpdateElement>(to_remove))
         {
             SOLRADOREngine.autoupdate.Remove(item:  element);
         }
@@ -93,7 +93,7 @@ public class SOLRADOREngine
     public static SOLRADORScene DrawScene(SOLRADORScene scene, float x, float y, float z, bool reuse)
     {
         scene.DrawOnScreen(x, y, z, reuse);
-        foreach(SOLRADORElement element in BRISATRO.GetArray<SOLRADORElement>(scene.elements))
+        foreach(SOLRADORElement element in CollectionViews.GetArray<SOLRADORElement>(scene.elements))
         {
             if(element.is_group == false)
             {
@@ -194,7 +194,7 @@ public class SOLRADOREngine
     {
         if(SOLRADORElement.glown_elemets.Count > 0)
         {
-            foreach(SOLRADORElement element in BRISATRO.GetArray<SOLRADORElement>(SOLRADORElement.glown_elemets))
+            foreach(SOLRADORElement element in CollectionViews.GetArray<SOLRADORElement>(SOLRADORElement.glown_elemets))
             {
                 element.PlayUnGlowEffect();
             }
@@ -231,7 +231,7 @@ public class SOLRADOREngine
     }
     private static SOLRADORAutoUpdateElement FindAutoupdate(SOLRADORElement el)
     {
-        foreach(SOLRADORAutoUpdateElement element in BRISATRO.GetArray<SOLRADORAutoUpdateElement>(SOLRADOREngine.autoupdate))
+        foreach(SOLRADORAutoUpdateElement element in CollectionViews.GetArray<SOLRADORAutoUpdateElement>(SOLRADOREngine.autoupdate))
         {
             if(element.el == el)
             {
@@ -334,7 +334,7 @@ public class SOLRADOREngine
     }
     public static void SetAllOnscreenScenesInteraction(bool v)
     {
-        foreach(SOLRADORScene scene in BRISATRO.GetArray<SOLRADORScene>(SOLRADOREngine.scenes_on_screen))
+        foreach(SOLRADORScene scene in CollectionViews.GetArray<SOLRADORScene>(SOLRADOREngine.scenes_on_screen))
         {
             scene.interactive = v;
         }

@@ -371,7 +371,7 @@ public class SOLRADORScene: ScriptableObject {
 		_is_playing = false;
 		// Stores the final offsets before the end listener runs, so the listener sees the stored
 		// state.
-		foreach (SOLRADORAnimationElement e in BRISATRO.GetArray<SOLRADORAnimationElement>(cur_animation.objects)) {
+		foreach (SOLRADORAnimationElement e in CollectionViews.GetArray<SOLRADORAnimationElement>(cur_animation.objects)) {
 			e.element._StoreAnimDiffs();
 		}
 		if (on_anim_end_listener != null) {
@@ -473,7 +473,7 @@ public class SOLRADORScene: ScriptableObject {
 			// they follow the panel's slide.
 			float dx = scene_anim_x - last_dx, dy = scene_anim_y - last_dy;
 			if (dx != 0 || dy != 0) {
-				foreach (SOLRADORScene s in BRISATRO.GetArray<SOLRADORScene>(linked_scenes)) {
+				foreach (SOLRADORScene s in CollectionViews.GetArray<SOLRADORScene>(linked_scenes)) {
 					linked_scene = s;
 					linked_scene.MoveBy(((int)dx), ((int)dy));
 				}
@@ -540,7 +540,7 @@ public class SOLRADORScene: ScriptableObject {
 		// Element animation time comes from wall-clock ticks since PlayAnimation, not from frame
 		// time.
 		time_elapsed = (System.DateTime.Now.Ticks - last_time) / 10000000.0f;
-		foreach (SOLRADORAnimationElement e1 in BRISATRO.GetArray<SOLRADORAnimationElement>(cur_animation.objects)) {
+		foreach (SOLRADORAnimationElement e1 in CollectionViews.GetArray<SOLRADORAnimationElement>(cur_animation.objects)) {
 			// Each element animates on its own delay and duration. param is below 0 before its
 			// delay and above 1 after its end.
 			float param = (time_elapsed - e1.delay) / e1.time;
@@ -585,7 +585,7 @@ public class SOLRADORScene: ScriptableObject {
 		// element position from the new offset.
 		draw_offset_x += dx;
 		draw_offset_y += dy;
-		foreach (SOLRADORElement e in BRISATRO.GetArray<SOLRADORElement>(elements)) {
+		foreach (SOLRADORElement e in CollectionViews.GetArray<SOLRADORElement>(elements)) {
 			e.MoveBy(dx, dy);
 		}
 		if (scene_on_pos_changed != null)
@@ -595,7 +595,7 @@ public class SOLRADORScene: ScriptableObject {
 	//--------------------------------------------------------------------------------------------------
 	
 	public virtual void UpdatePosition () {
-		foreach (SOLRADORElement e in BRISATRO.GetArray<SOLRADORElement>(elements)) {
+		foreach (SOLRADORElement e in CollectionViews.GetArray<SOLRADORElement>(elements)) {
 			e._UpdatePosition();
 		}
 		if (scene_on_pos_changed != null)
@@ -631,12 +631,12 @@ public class SOLRADORScene: ScriptableObject {
 		stop_time = 0;
 		// Resets every element to full alpha first, so fades from an earlier animation don't carry
 		// over.
-		foreach (SOLRADORElement e in BRISATRO.GetArray<SOLRADORElement>(elements)) {
+		foreach (SOLRADORElement e in CollectionViews.GetArray<SOLRADORElement>(elements)) {
 			e._SetAnimAlpha((float)1);
 		}
 		// stop_time becomes the latest end (delay plus time) among the animated objects. This
 		// throws if the animation lookup returned null.
-		foreach (SOLRADORAnimationElement e in BRISATRO.GetArray<SOLRADORAnimationElement>(cur_animation.objects)) {
+		foreach (SOLRADORAnimationElement e in CollectionViews.GetArray<SOLRADORAnimationElement>(cur_animation.objects)) {
 			if (e.time + e.delay > stop_time)
 				stop_time = e.time + e.delay;
 			e.SetParentScene(this);
@@ -777,7 +777,7 @@ public class SOLRADORScene: ScriptableObject {
 		_is_playing = false;
 		is_on_screen = false;
 		if (elements != null) {
-			foreach (SOLRADORElement e in BRISATRO.GetArray<SOLRADORElement>(elements)) {
+			foreach (SOLRADORElement e in CollectionViews.GetArray<SOLRADORElement>(elements)) {
 				SOLRADOREngine.elements_on_screen.Remove(e);
 				e.blinking = false;
 				// Reused objects are returned under their global id. -1 destroys them without
@@ -802,7 +802,7 @@ public class SOLRADORScene: ScriptableObject {
 		draw_offset_y = (int)y;
 		draw_offset_z = (int)z;
 		float z_offset = scene_z_offset;
-		foreach (SOLRADORElement e in BRISATRO.GetArray<SOLRADORElement>(elements)) {
+		foreach (SOLRADORElement e in CollectionViews.GetArray<SOLRADORElement>(elements)) {
 			if (e.is_group) continue;
 
 			//reset anim diffs
@@ -1142,10 +1142,10 @@ public class SOLRADORScene: ScriptableObject {
 	public virtual SOLRADORScene Clone () {
 		SOLRADORScene source = CreateInstance(typeof(SOLRADORScene)) as SOLRADORScene;
 
-		foreach (SOLRADORElement e in BRISATRO.GetArray<SOLRADORElement>(elements)) {
+		foreach (SOLRADORElement e in CollectionViews.GetArray<SOLRADORElement>(elements)) {
 			source.elements.Add(e.Clone());
 		}
-		foreach (SOLRADORAnimation a in BRISATRO.GetArray<SOLRADORAnimation>(animations)) {
+		foreach (SOLRADORAnimation a in CollectionViews.GetArray<SOLRADORAnimation>(animations)) {
 			source.animations.Add(a.Clone());
 		}
 		// The clone gets a name with "_" added so it differs from the source. It is not drawn and
@@ -1166,7 +1166,7 @@ public class SOLRADORScene: ScriptableObject {
 		set {
 			if (value == _visible)
 				return;
-			foreach (SOLRADORElement e in BRISATRO.GetArray<SOLRADORElement>(elements)) {
+			foreach (SOLRADORElement e in CollectionViews.GetArray<SOLRADORElement>(elements)) {
 				if (e.go != null) {
 					// Child tk2d renderers are always turned off, even when showing the scene.
 					tk2dSprite _spr = (tk2dSprite) e.go.GetComponent(typeof(tk2dSprite));
@@ -1182,7 +1182,7 @@ public class SOLRADORScene: ScriptableObject {
 
 	public virtual void SetGroupVisible (string group_name, bool vis) {
 		RefreshGroupNames();
-		foreach (SOLRADORElement e in BRISATRO.GetArray<SOLRADORElement>(elements)) {
+		foreach (SOLRADORElement e in CollectionViews.GetArray<SOLRADORElement>(elements)) {
 			if (e.cur_group_name != group_name) continue;
 			e.visible = vis;
 		}
@@ -1200,7 +1200,7 @@ public class SOLRADORScene: ScriptableObject {
 	public virtual Rect GetBounds () {
 		// Bounds always include the origin, since the rectangle starts at 0,0,0,0.
 		Rect bounds = new Rect(0, 0, 0, 0);
-		foreach (SOLRADORElement e in BRISATRO.GetArray<SOLRADORElement>(elements)) {
+		foreach (SOLRADORElement e in CollectionViews.GetArray<SOLRADORElement>(elements)) {
 			if (e.x < bounds.xMin) bounds.xMin = e.x;
 			if (e.y < bounds.yMin) bounds.yMin = e.y;
 			if (e.x + e.width > bounds.xMax) bounds.xMax = e.x + e.width;
@@ -1259,7 +1259,7 @@ public class SOLRADORScene: ScriptableObject {
 	//--------------------------------------------------------------------------------------------------
 
 	public virtual void SetLayer (int layer_n) {
-		foreach (SOLRADORElement elem in BRISATRO.GetArray<SOLRADORElement>(elements)) {
+		foreach (SOLRADORElement elem in CollectionViews.GetArray<SOLRADORElement>(elements)) {
 			elem.layer = layer_n;
 		}
 		_layer = layer_n;
@@ -1269,7 +1269,7 @@ public class SOLRADORScene: ScriptableObject {
 		get { return _scale; }
 		set {
 			_scale = value;
-			foreach (SOLRADORElement e in BRISATRO.GetArray<SOLRADORElement>(elements)) {
+			foreach (SOLRADORElement e in CollectionViews.GetArray<SOLRADORElement>(elements)) {
 				e.scale_x = e.scale_y = value;
 			}
 		}
@@ -1280,7 +1280,7 @@ public class SOLRADORScene: ScriptableObject {
 	public virtual void SetCustomOffset (float x, float y) {
 		// Sets an offset on every element, which replaces any animation offsets they had.
 		has_custom_offset = (x != 0) || (y != 0);
-		foreach (SOLRADORElement e in BRISATRO.GetArray<SOLRADORElement>(elements)) {
+		foreach (SOLRADORElement e in CollectionViews.GetArray<SOLRADORElement>(elements)) {
 			e._SetAnimDiff(x, y);
 		}
 		UpdatePosition();
@@ -1292,7 +1292,7 @@ public class SOLRADORScene: ScriptableObject {
 			// Negative alpha is clamped to 0. There is no upper limit.
 			if (value < 0) value = 0;
 			_alpha = value;
-			foreach (SOLRADORElement e in BRISATRO.GetArray<SOLRADORElement>(elements)) {
+			foreach (SOLRADORElement e in CollectionViews.GetArray<SOLRADORElement>(elements)) {
 				e._SetAnimAlpha((float)value);
 			}
 

@@ -424,7 +424,7 @@ public class Sound
         if (sounds_to_be_played_this_frame.Count == 0) return;
         // The queue is copied into an array before the loop, so the list being iterated is never
         // the one that gets cleared.
-        foreach (int snd in BRISATRO.GetArray<int>(sounds_to_be_played_this_frame))
+        foreach (int snd in CollectionViews.GetArray<int>(sounds_to_be_played_this_frame))
             PlaySoundInChannel(snd);
         sounds_to_be_played_this_frame.Clear();
     }

@@ -65,7 +65,7 @@ public class SpecialOffer
     public static SpecialOffer GetSpecialOfferWithBestPriority(List<SpecialOffer> input_list)
     {
         SpecialOffer special_offer = null;
-        var array = BRISATRO.GetArray(input_list);
+        var array = CollectionViews.GetArray(input_list);
         foreach (SpecialOffer special_offer1 in array)
         {
             if (Equals(special_offer, null))
@@ -167,7 +167,7 @@ public class SpecialOffer
                     saved_list.Add(offerSavedData);
             }
         }
-        var array = BRISATRO.GetArray(saved_list);
+        var array = CollectionViews.GetArray(saved_list);
         foreach (SpecialOfferSavedData offerSavedData1 in array)
         {
             if (id == offerSavedData1.so_id)
@@ -183,7 +183,7 @@ public class SpecialOffer
     private void SaveOfferDataList()
     {
         var str1 = string.Empty;
-        var array = BRISATRO.GetArray(saved_list);
+        var array = CollectionViews.GetArray(saved_list);
         foreach (SpecialOfferSavedData specialOfferSavedData in array)
         {
             if (!Equals(str1.Length, string.Empty))
@@ -219,7 +219,7 @@ public class SpecialOffer
         ++loading_specialoffers_n;
         all_loaded = false;
         so.LoadIcon();
-        var array = BRISATRO.GetArray(products);
+        var array = CollectionViews.GetArray(products);
         foreach (SpecialOfferItem specialOfferItem in array)
         {
             specialOfferItem.LoadIcon();
@@ -279,7 +279,7 @@ public class SpecialOffer
                 return true;
             if (use_or_trigers)
                 flag = false;
-            var array = BRISATRO.GetArray(start_triggers);
+            var array = CollectionViews.GetArray(start_triggers);
             foreach (GameTrigger gameTrigger in array)
             {
                 if (use_or_trigers)
@@ -322,7 +322,7 @@ public class SpecialOffer
             Debug.LogError("Icon loaded ok");
             www = null;
         }
-        var array = BRISATRO.GetArray(products);
+        var array = CollectionViews.GetArray(products);
         foreach (SpecialOfferItem soi in array)
         {
             if (Equals(soi, null))

@@ -42,7 +42,7 @@ public class Unistorage
     public virtual void ToGJCode(StringBuilder sb)
     {
         var flag = true;
-        var array = BRISATRO.GetArray(dict.Keys);
+        var array = CollectionViews.GetArray(dict.Keys);
         foreach (string key in array)
         {
             if (!flag)

@@ -24,12 +24,12 @@ public class UniversalDrop
 	public virtual GameRes DropCollItem()
 	{
 		GameRes r = new GameRes();
-		foreach (UniversalDropItem it in BRISATRO.GetArray(items))
+		foreach (UniversalDropItem it in CollectionViews.GetArray(items))
 		{
 			if (UnityEngine.Random.Range(0f, 100f) < it.chance)
 				r.AddItem(it.item_id, it.count);
 		}
-		foreach (SubUniversalDrop sub in BRISATRO.GetArray(sub_drops))
+		foreach (SubUniversalDrop sub in CollectionViews.GetArray(sub_drops))
 		{
 			if (sub == null || sub.item == null || sub.item.Count == 0)
 				continue;

@@ -93,7 +93,7 @@ public class UnlockData
 			}
 		}
 		//проверка наличия домов определённого уровня
-		foreach(Vector2 v in BRISATRO.GetArray(need_house))
+		foreach(Vector2 v in CollectionViews.GetArray(need_house))
 		{
 			// v.x is the object id and v.y is the required count on the current map.
 			if(player.GetCurrentMap().GetObjectCountOnMap((int)v.x) < v.y)
@@ -108,7 +108,7 @@ public class UnlockData
 		//проверка количества предметов
 		if(items.Count > 0)
 		{
-			foreach(int i in BRISATRO.GetArray(items))
+			foreach(int i in CollectionViews.GetArray(items))
 			{
 				// Each listed item only needs to be owned at least once.
 				if(MainGame.player.resources.GetItemsCount(i) == 0)
@@ -179,7 +179,7 @@ public class UnlockData
 		
 		var ret_count = (int)lock_list[0].x;
 		
-		foreach(Vector2 i in BRISATRO.GetArray(lock_list))
+		foreach(Vector2 i in CollectionViews.GetArray(lock_list))
 		{
 			if(i.y <= check_lvl)
 			{

@@ -41,7 +41,7 @@ public class VersionRewardData
 		if(0 == MainGame.player.last_build_version)
 			MainGame.player.last_build_version = MainGame.cfg.build_ver;
 
-		foreach(OneVersionRewData plans in BRISATRO.GetArray<OneVersionRewData>(reward_list))
+		foreach(OneVersionRewData plans in CollectionViews.GetArray<OneVersionRewData>(reward_list))
 		{
 			// Keeps rewards with last build < ver <= current build, e.g. last 5, current 8 gives
 			// versions 6, 7 and 8.

@@ -892,7 +892,7 @@ public class BigDialog
 		// fire only once.
 		scene = null;
 		
-		foreach (Boo.Lang.ICallable lis in BRISATRO.GetArray<Boo.Lang.ICallable>(on_closed))
+		foreach (Boo.Lang.ICallable lis in CollectionViews.GetArray<Boo.Lang.ICallable>(on_closed))
 			lis.Call(new object[0]);
 		
 		GameGUI.current_window_close = null;

@@ -2,7 +2,7 @@ using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 
-public static class BRISATRO
+public static class CollectionViews
 {
 	/// <summary>
 	/// Returns the dictionary's live key view, so later changes to the dictionary show through.
