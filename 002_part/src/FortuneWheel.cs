@@ -148,7 +148,6 @@ public class FortuneWheel : BigDialog
 
 	private void UpdateSpinPriceText()
 	{
-		FortuneWheel fortuneWheel = this;
 		if (MainGame.player.unistorage.GetIntValueOrDefault("free_spins", 0) > 0)
 		{
 			scene.GetElementByName("txt_tape").SetText(GJL.L("FW_FREE_SPINS", MainGame.player.unistorage.GetIntValueOrDefault("free_spins", 0), MainGame.player.unistorage.GetIntValueOrDefault("total_freespins", 1)));
@@ -163,12 +162,11 @@ public class FortuneWheel : BigDialog
 			scene.GetElementByName("txt_tape").SetText(GJL.L("FW_SPIN_PRICE") + text + MainGame.game_data.fortune_price);
 		}
 		scene.GetElementByName("tape_cri").visible = (MainGame.player.unistorage.GetIntValueOrDefault("free_spins", 0) == 0);
-		fortuneWheel.UpdateFreeSpinTimer();
+		this.UpdateFreeSpinTimer();
 	}
 
 	private void OnSpinPressed()
 	{
-		FortuneWheel fortuneWheel = this;
 		if (!spin_started && !flying)
 		{
 			int intValueOrDefault = MainGame.player.unistorage.GetIntValueOrDefault("free_spins", 0);
@@ -177,7 +175,7 @@ public class FortuneWheel : BigDialog
 				// The free spin is used up before the wheel turns, so closing mid-spin cannot
 				// refund it.
 				MainGame.player.unistorage.SetValue("free_spins", checked(intValueOrDefault - 1) + string.Empty);
-				fortuneWheel.UpdateSpinPriceText();
+				this.UpdateSpinPriceText();
 				DoSpin();
 				GJStats.LogCustomEvent("Free_Wheel_Spin");
 				return;
@@ -194,13 +192,12 @@ public class FortuneWheel : BigDialog
 	/// </summary>
 	private int EstimateWheel(float force)
 	{
-		FortuneWheel fortuneWheel = this;
 		float pos = ring_pos.pos;
 		ring_pos.Kick(force);
 		while (ring_pos.Update())
 		{
 		}
-		int currentItem = fortuneWheel.GetCurrentItem();
+		int currentItem = this.GetCurrentItem();
 		// The dry run must leave the wheel idle; DoSpin sets spin_started only after the real
 		// kick.
 		spin_started = false;
@@ -210,9 +207,8 @@ public class FortuneWheel : BigDialog
 
 	private void DoSpin()
 	{
-		FortuneWheel fortuneWheel = this;
 		float num = UnityEngine.Random.Range(8, 20);
-		int num2 = fortuneWheel.EstimateWheel(num);
+		int num2 = this.EstimateWheel(num);
 		// A crown outcome is kept only with the configured chance for the current bonus step;
 		// otherwise the ring is turned one slot before the real kick so it stops elsewhere.
 		if (wheel.items[num2] == 0)
@@ -248,13 +244,12 @@ public class FortuneWheel : BigDialog
 
 	public override void Close()
 	{
-		FortuneWheel fortuneWheel = this;
 		// Closing is ignored while the wheel turns or a crown flies, so a result is never dropped unpaid.
 		if (!spin_started && !flying)
 		{
 			// OnSpinStopped does nothing unless a spin is running, so this call has no effect
 			// given the check above.
-			fortuneWheel.OnSpinStopped();
+			this.OnSpinStopped();
 			FortuneWheel.visible = false;
 			base.Close();
 			FortuneWheel.me = null;
@@ -310,14 +305,13 @@ public class FortuneWheel : BigDialog
 
 	private void OnSpinStopped()
 	{
-		FortuneWheel fortuneWheel = this;
 		if (spin_started)
 		{
 			Sound.StopWheelSound();
 			Debug.Log((object)"OnSpinStopped");
 			spin_started = false;
 			scene.GetElementByName("btn_left").visible = true;
-			int currentItem = fortuneWheel.GetCurrentItem();
+			int currentItem = this.GetCurrentItem();
 			SOLRADORElement solraDorElement = ics_icon[currentItem];
 			Particles.NewQuestIconPuff((solraDorElement.spr.transform.position.x + solraDorElement.width / 2) / GlobalPrefs.retina_factor, (solraDorElement.spr.transform.position.y - solraDorElement.height / 2) / GlobalPrefs.retina_factor);
 			if (wheel.items[currentItem] == 0)
@@ -366,7 +360,6 @@ public class FortuneWheel : BigDialog
 
 	private void DoUpdate()
 	{
-		FortuneWheel fortuneWheel = this;
 		if (scene == null)
 		{
 			FortuneWheel.me = null;
@@ -374,7 +367,7 @@ public class FortuneWheel : BigDialog
 		}
 		else
 		{
-			fortuneWheel.UpdateFreeSpinTimer();
+			this.UpdateFreeSpinTimer();
 			if (flying)
 			{
 				// The flight takes 25 frames, as 25 steps of 0.04 reach 1.
@@ -407,7 +400,7 @@ public class FortuneWheel : BigDialog
 				if (MainGame.player.fortune_wheel_in_row >= 5)
 				{
 					MainGame.player.fortune_wheel_in_row = 0;
-					fortuneWheel.RedrawBottomPrizeLine();
+					this.RedrawBottomPrizeLine();
 				}
 				crown.visible = false;
 				flying = false;
@@ -417,17 +410,17 @@ public class FortuneWheel : BigDialog
 			// result is handled.
 			if (ring_pos.Update())
 			{
-				fortuneWheel.RedrawWheel();
-				if (cur_item != fortuneWheel.GetCurrentItem())
+				this.RedrawWheel();
+				if (cur_item != this.GetCurrentItem())
 				{
-					cur_item = fortuneWheel.GetCurrentItem();
+					cur_item = this.GetCurrentItem();
 					Sound.PlayWheelClick();
 				}
 				return;
 			}
 			if (spin_started)
 			{
-				fortuneWheel.OnSpinStopped();
+				this.OnSpinStopped();
 			}
 		}
 	}

@@ -57,10 +57,9 @@ public partial class FriendsBuyRequestDialog : FacebookFriendDialog
 	/// </summary>
 	public virtual void ProcessRew()
 	{
-		FriendsBuyRequestDialog friendsBuyRequestDialog = this;
 		if (requested_friend != string.Empty)
 		{
-			friendsBuyRequestDialog.BuyRes();
+			this.BuyRes();
 		}
 		Close();
 	}

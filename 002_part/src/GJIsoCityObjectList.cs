@@ -111,9 +111,8 @@ public class GJIsoCityObjectList
 
     public virtual void SortSimple()
     {
-        GJIsoCityObjectList self = this;
         objs.Sort((a, b) => CompareObjectsSimple(a, b));
-        self.SyncronizeLinks();
+        this.SyncronizeLinks();
     }
 
     /// <summary>

@@ -152,7 +152,6 @@ public partial class GiftItemsDialog:BigDialog
 	}
 	private  void SwitchPage(Int32 xshift, Boolean redraw_anyway)
 	{
-		GiftItemsDialog self_ = this;
 		if(!redraw_anyway && xshift == this.xshift)
 			return;
 		// Saves the pixel offset of the chosen page; xshift counts whole item columns.
@@ -188,7 +187,7 @@ public partial class GiftItemsDialog:BigDialog
 					continue;
 				}
 				item.visible = true;
-				self_.DrawGiftItem(objs[pos],item);
+				this.DrawGiftItem(objs[pos],item);
 			}
 		}
 		this.xshift = xshift;
@@ -225,7 +224,6 @@ public partial class GiftItemsDialog:BigDialog
 	/// </summary>
 	private  void ScrollPane(Int32 xx)
 	{
-		GiftItemsDialog self_ = this;
 		int xshift = 0;
 		while(xx >= InventoryDialog.ITEM_WIDTH)
 		{
@@ -238,7 +236,7 @@ public partial class GiftItemsDialog:BigDialog
 			++xshift;
 		}
 		if(xshift != this.xshift)
-			self_.SwitchPage(xshift,false);
+			this.SwitchPage(xshift,false);
 		Int32 left2 = (Int32)(Mathf.Floor((Single)(items.Count / GiftItemsDialog.ITEM_ROWS)) * InventoryDialog.ITEM_WIDTH + this.x0);
 		Int32 left1 = left2 +xx;
 		Int32 i = 0;
@@ -263,7 +261,6 @@ public partial class GiftItemsDialog:BigDialog
 	}
 	public virtual  void OnMouseMove(Single x, Single y)
 	{
-		GiftItemsDialog self_ = this;
 		Vector2 pos = new  Vector2(x,y);
 		// Because mouse_down_pos already has the inertia position subtracted, this delta is the
 		// absolute scroll position.
@@ -276,7 +273,7 @@ public partial class GiftItemsDialog:BigDialog
 				was_dragged = true;
 			if(was_dragged == false)
 				return;
-			self_.ScrollPane( (Int32)drag_delta.x);
+			this.ScrollPane( (Int32)drag_delta.x);
 			xpos.pos = drag_delta.x;
 		}
 	}

@@ -212,13 +212,12 @@ public partial class LeaderboardDialog : BigDialog
 	/// </summary>
 	private void UpdateLBDescription()
 	{
-		LeaderboardDialog leaderboardDialog = this;
 		string text = string.Empty;
 		if (!RuntimeServices.EqualityOperator(MainGame.player.leaderbords.cur_leaderbord, null) && MainGame.player.leaderbords.cur_state != Leaderboards.ST_WAIT_TO_START_LEADERBORD)
 		{
 			text = RuntimeServices.op_Addition(text, RuntimeServices.op_Addition("\n", GJL.L("LB_CUR_STATS", MainGame.player.leaderbords.cur_leaderbord.score)));
 		}
-		scene.GetElementByName("descr").SetText((!leaderboardDialog.IsLeaderboardLoaded() || lbi.locale_strings.Count <= 0) ? GJL.L("LB_LOADING") : RuntimeServices.op_Addition(lbi.locale_strings["description"], text));
+		scene.GetElementByName("descr").SetText((!this.IsLeaderboardLoaded() || lbi.locale_strings.Count <= 0) ? GJL.L("LB_LOADING") : RuntimeServices.op_Addition(lbi.locale_strings["description"], text));
 	}
 
 	/// <summary>
@@ -228,7 +227,6 @@ public partial class LeaderboardDialog : BigDialog
 	/// </summary>
 	private void UpdateTimer()
 	{
-		LeaderboardDialog leaderboardDialog = this;
 		checked
 		{
 			int num = default(int);
@@ -261,7 +259,7 @@ public partial class LeaderboardDialog : BigDialog
 						int num2 = MainGame.player.leaderbords.cur_leaderbord.GetLeftTimeForOrder(i);
 						if (num2 <= 0)
 						{
-							leaderboardDialog.RefreshOneOrder(i);
+							this.RefreshOneOrder(i);
 							flag = true;
 							continue;
 						}
@@ -271,7 +269,7 @@ public partial class LeaderboardDialog : BigDialog
 					// per slot.
 					if (flag)
 					{
-						leaderboardDialog.SwitchTab(TAB_ORDERS);
+						this.SwitchTab(TAB_ORDERS);
 					}
 				}
 			}
@@ -295,8 +293,7 @@ public partial class LeaderboardDialog : BigDialog
 	/// </summary>
 	private void ShowMainBtn(bool show)
 	{
-		LeaderboardDialog leaderboardDialog = this;
-		leaderboardDialog.UpdateTimer();
+		this.UpdateTimer();
 		SOLRADORElement elementByName = scene.GetElementByName("btn_take_part_txt");
 		bool flag = (scene.GetElementByName("btn_take_part").visible = show);
 		elementByName.visible = flag;
@@ -323,10 +320,9 @@ public partial class LeaderboardDialog : BigDialog
 
 	private void OnDoRefreshOrders()
 	{
-		LeaderboardDialog leaderboardDialog = this;
-		leaderboardDialog.DoRefreshOrders();
-		leaderboardDialog.SwitchTab(current_tab);
-		leaderboardDialog.RedrawLeaderboardParticipateButton();
+		this.DoRefreshOrders();
+		this.SwitchTab(current_tab);
+		this.RedrawLeaderboardParticipateButton();
 	}
 
 	/// <summary>
@@ -335,11 +331,10 @@ public partial class LeaderboardDialog : BigDialog
 	/// </summary>
 	private void RedrawLeaderboardParticipateButton()
 	{
-		LeaderboardDialog leaderboardDialog = this;
 		if (MainGame.player.leaderbords.cur_state == Leaderboards.ST_WAIT_TO_START_LEADERBORD || RuntimeServices.EqualityOperator(MainGame.player.leaderbords.cur_leaderbord, null))
 		{
 			scene.GetElementByName("btn_take_part_txt").SetText(GJL.L("LB_TAKE_PART"));
-			leaderboardDialog.ShowMainBtn(true);
+			this.ShowMainBtn(true);
 			return;
 		}
 		int refreshPrice = MainGame.player.leaderbords.cur_leaderbord.leaderbord_info.GetRefreshPrice();
@@ -385,7 +380,6 @@ public partial class LeaderboardDialog : BigDialog
 
 	private void SetPrizesVis(bool v)
 	{
-		LeaderboardDialog leaderboardDialog = this;
 		checked
 		{
 			foreach (SOLRADORScene prize_item in CollectionViews.GetArray(prize_items))
@@ -393,7 +387,7 @@ public partial class LeaderboardDialog : BigDialog
 				prize_item.visible = v;
 			}
 		}
-		leaderboardDialog.SwitchPrizesList(current_rew_list);
+		this.SwitchPrizesList(current_rew_list);
 		if (MainGame.player.leaderbords.cur_state == Leaderboards.ST_WAIT_TO_START_LEADERBORD || RuntimeServices.EqualityOperator(MainGame.player.leaderbords.cur_leaderbord, null))
 		{
 			scene.SetGroupVisible("reward_btns", false);
@@ -416,15 +410,14 @@ public partial class LeaderboardDialog : BigDialog
 	/// </summary>
 	private void SwitchTab(int n)
 	{
-		LeaderboardDialog leaderboardDialog = this;
-		leaderboardDialog.UpdateLBDescription();
+		this.UpdateLBDescription();
 		scene.SetGroupVisible("top", false);
 		if (n == -1)
 		{
 			scene.GetElementByName("txt_header").SetText(GJL.L("LB_LOADING_HDR"));
-			leaderboardDialog.SetTopVis(false);
-			leaderboardDialog.SetPrizesVis(false);
-			leaderboardDialog.SetOrdersVis(false);
+			this.SetTopVis(false);
+			this.SetPrizesVis(false);
+			this.SetOrdersVis(false);
 			return;
 		}
 		string sprite = ((!GlobalPrefs.retina_phone) ? "hint_button" : "i_button_yellow_s_02");
@@ -454,45 +447,45 @@ public partial class LeaderboardDialog : BigDialog
 		scene.GetElementByName("mid_text").visible = false;
 		// Set the top and prize lists first; the branches below may hide them again for players
 		// who have not joined.
-		leaderboardDialog.SetTopVis(n == TAB_TOP);
-		leaderboardDialog.SetPrizesVis(n == TAB_PRIZES);
+		this.SetTopVis(n == TAB_TOP);
+		this.SetPrizesVis(n == TAB_PRIZES);
 		if (n == TAB_ORDERS && RuntimeServices.EqualityOperator(MainGame.player.leaderbords.cur_leaderbord, null))
 		{
 			scene.GetElementByName("mid_text").visible = true;
 			scene.GetElementByName("mid_text").SetText(GJL.L("LB_NO_ORDERS_FOR_NOOBS"));
-			leaderboardDialog.SetOrdersVis(false);
+			this.SetOrdersVis(false);
 		}
 		else if (n == TAB_TOP && RuntimeServices.EqualityOperator(MainGame.player.leaderbords.cur_leaderbord, null))
 		{
 			scene.GetElementByName("mid_text").visible = true;
 			scene.GetElementByName("mid_text").SetText(GJL.L("LB_NO_TOP_FOR_NOOBS"));
-			leaderboardDialog.SetTopVis(false);
+			this.SetTopVis(false);
 		}
 		else if (n != TAB_PRIZES || !RuntimeServices.EqualityOperator(MainGame.player.leaderbords.cur_leaderbord, null))
 		{
-			leaderboardDialog.SetOrdersVis(n == TAB_ORDERS);
+			this.SetOrdersVis(n == TAB_ORDERS);
 			if (n == TAB_PRIZES)
 			{
 				// Scroll range in pixels. Example: 7 rewards with 3 on screen give 120 * (7 - 3) =
 				// 480; lists no longer than the screen give a range whose end is not above zero,
 				// which blocks dragging in OnMouseMove.
 				prize_pos.SetRangeNoPosChange(0f, checked(PRIZE_ITEMS_INTERVAL * (rewards_list.Count - PRIZE_ITEMS_ON_SCREEN)));
-				leaderboardDialog.RefillAllItems();
+				this.RefillAllItems();
 			}
 			else if (n == TAB_ORDERS)
 			{
-				leaderboardDialog.FillOrders();
+				this.FillOrders();
 			}
 			else if (n == TAB_TOP)
 			{
 				top_pos.SetRangeNoPosChange(0f, checked((top_items.Count - ITEMS_ON_SCREEN) * ITEMS_INTERVAL));
-				leaderboardDialog.RefillAllItems();
+				this.RefillAllItems();
 			}
 		}
 		// The header key is "LB_HDR_" followed by the tab number.
 		scene.GetElementByName("txt_header").SetText(GJL.L(RuntimeServices.op_Addition("LB_HDR_", n)));
-		leaderboardDialog.RedrawLeaderboardParticipateButton();
-		leaderboardDialog.OnWindowMoved();
+		this.RedrawLeaderboardParticipateButton();
+		this.OnWindowMoved();
 	}
 
 	/// <summary>
@@ -504,7 +497,6 @@ public partial class LeaderboardDialog : BigDialog
 	{
 		checked
 		{
-			LeaderboardDialog leaderboardDialog = this;
 			string sprite = ((!GlobalPrefs.retina_phone) ? "hint_button" : "i_button_yellow_s_02");
 			string sprite2 = ((!GlobalPrefs.retina_phone) ? "hint_button_down" : "i_button_pink_s_02");
 			scene.GetElementByName(RuntimeServices.op_Addition("btn_rew_", current_rew_list)).SetSprite(sprite);
@@ -528,10 +520,10 @@ public partial class LeaderboardDialog : BigDialog
 				num++;
 			}
 			prize_pos.SetRangeNoPosChange(0f, PRIZE_ITEMS_INTERVAL * (rewards_list.Count - PRIZE_ITEMS_ON_SCREEN));
-			leaderboardDialog.pos.SetPosImmidiate(0f);
+			this.pos.SetPosImmidiate(0f);
 			prize_pos.SetPosImmidiate(0f);
-			leaderboardDialog.ScrollPane(0);
-			leaderboardDialog.RefillAllItems();
+			this.ScrollPane(0);
+			this.RefillAllItems();
 		}
 	}
 
@@ -610,7 +602,6 @@ public partial class LeaderboardDialog : BigDialog
 
 	private void FillOrders()
 	{
-		LeaderboardDialog leaderboardDialog = this;
 		Debug.LogWarning("FillOrders");
 		checked
 		{
@@ -626,7 +617,7 @@ public partial class LeaderboardDialog : BigDialog
 				solraDorScene.visible = true;
 				if (MainGame.player.leaderbords.cur_leaderbord.cur_order_time[i] != -1 && MainGame.player.leaderbords.cur_leaderbord.GetLeftTimeForOrder(i) < 0)
 				{
-					leaderboardDialog.RefreshOneOrder(i);
+					this.RefreshOneOrder(i);
 				}
 				LeaderOrder leaderOrderByID = LeaderboardDialog.GetLeaderOrderByID(MainGame.player.leaderbords.cur_leaderbord.cur_orders[i]);
 				if (RuntimeServices.EqualityOperator(leaderOrderByID, null))
@@ -639,7 +630,7 @@ public partial class LeaderboardDialog : BigDialog
 					Debug.LogError("Order reward is null, order #" + leaderOrderByID.id);
 					continue;
 				}
-				leaderboardDialog.DrawOrderItem(i, leaderOrderByID);
+				this.DrawOrderItem(i, leaderOrderByID);
 			}
 		}
 	}
@@ -664,37 +655,34 @@ public partial class LeaderboardDialog : BigDialog
 
 	public virtual void OnMouseDown()
 	{
-		LeaderboardDialog leaderboardDialog = this;
 		if (!closing)
 		{
 			Vector2 position = SOLRADOREngine.MousePos();
 			if (click_area.Contains(position))
 			{
-				Debug.LogWarning("Ach Down in area, pos " + leaderboardDialog.pos.pos);
+				Debug.LogWarning("Ach Down in area, pos " + this.pos.pos);
 				mouse_down = (mouse_down_items = true);
 				// The stored y subtracts the current scroll so later moves give an absolute scroll
 				// value.
-				mouse_down_pos = new Vector2(Input.mousePosition.x, Input.mousePosition.y - leaderboardDialog.pos.pos);
+				mouse_down_pos = new Vector2(Input.mousePosition.x, Input.mousePosition.y - this.pos.pos);
 			}
 		}
 	}
 
 	public virtual void OnMouseUp()
 	{
-		LeaderboardDialog leaderboardDialog = this;
 		mouse_down_items = (mouse_down = false);
 		was_dragged = false;
-		leaderboardDialog.pos.MouseUp();
+		this.pos.MouseUp();
 	}
 
 	public virtual void OnMouseMove(float x, float y)
 	{
-		LeaderboardDialog leaderboardDialog = this;
 		if (!closing && current_tab != TAB_ORDERS)
 		{
 			Vector2 v = new Vector2(x, y);
 			Vector2 vector = v - mouse_down_pos;
-			Vector2 range = leaderboardDialog.pos.GetRange();
+			Vector2 range = this.pos.GetRange();
 			// No drag when the content fits on screen or the press started outside the list.
 			if (!(range.x < range.y) || !mouse_down_items)
 			{
@@ -706,15 +694,14 @@ public partial class LeaderboardDialog : BigDialog
 			}
 			if (was_dragged)
 			{
-				leaderboardDialog.ScrollPane((int)vector.y);
-				leaderboardDialog.pos.pos = vector.y;
+				this.ScrollPane((int)vector.y);
+				this.pos.pos = vector.y;
 			}
 		}
 	}
 
 	private void OnWindowMoved()
 	{
-		LeaderboardDialog leaderboardDialog = this;
 		checked
 		{
 			int num = ((current_tab != TAB_TOP) ? PRIZE_ITEMS_INTERVAL : ITEMS_INTERVAL);
@@ -725,13 +712,13 @@ public partial class LeaderboardDialog : BigDialog
 			int num3 = ((current_tab != TAB_TOP) ? 0 : ITEMS_INTERVAL);
 			if (current_tab == TAB_TOP)
 			{
-				leaderboardDialog.items_area = new Rect((float)(-GlobalPrefs.screen_width / 2), leaderboardDialog.back.go.transform.position.y - (float)ITEMS_Y - (float)num3, GlobalPrefs.screen_width, num2 * num - 10 - num3);
+				this.items_area = new Rect((float)(-GlobalPrefs.screen_width / 2), this.back.go.transform.position.y - (float)ITEMS_Y - (float)num3, GlobalPrefs.screen_width, num2 * num - 10 - num3);
 			}
 			else
 			{
-				leaderboardDialog.items_area = new Rect((float)(-GlobalPrefs.screen_width / 2), leaderboardDialog.back.go.transform.position.y - (float)ITEMS_Y - (float)num3, GlobalPrefs.screen_width, num2 * num - 10 - num3);
+				this.items_area = new Rect((float)(-GlobalPrefs.screen_width / 2), this.back.go.transform.position.y - (float)ITEMS_Y - (float)num3, GlobalPrefs.screen_width, num2 * num - 10 - num3);
 			}
-			leaderboardDialog.all_items.ChangeClipRect(leaderboardDialog.items_area);
+			this.all_items.ChangeClipRect(this.items_area);
 		}
 	}
 
@@ -741,7 +728,6 @@ public partial class LeaderboardDialog : BigDialog
 	/// </summary>
 	private void ScrollPane(int yy)
 	{
-		LeaderboardDialog leaderboardDialog = this;
 		checked
 		{
 			if (current_tab == TAB_TOP)
@@ -755,19 +741,19 @@ public partial class LeaderboardDialog : BigDialog
 			int num4 = (int)Mathf.Floor((float)yy * 1f / num3);
 			if (current_tab == TAB_TOP)
 			{
-				leaderboardDialog.item_offset = num4;
+				this.item_offset = num4;
 			}
 			else
 			{
-				leaderboardDialog.prize_item_offset = num4;
+				this.prize_item_offset = num4;
 			}
-			if (leaderboardDialog.item_offset < 0)
+			if (this.item_offset < 0)
 			{
-				leaderboardDialog.item_offset = 0;
+				this.item_offset = 0;
 			}
-			if (leaderboardDialog.prize_item_offset < 0)
+			if (this.prize_item_offset < 0)
 			{
-				leaderboardDialog.prize_item_offset = 0;
+				this.prize_item_offset = 0;
 			}
 			int num5 = (int)((float)yy - (float)((current_tab != TAB_TOP) ? prize_item_offset : item_offset) * num3);
 			if (current_tab == TAB_TOP)
@@ -777,14 +763,14 @@ public partial class LeaderboardDialog : BigDialog
 			}
 			foreach (SOLRADORScene item in CollectionViews.GetArray((current_tab != TAB_TOP) ? prize_items : items))
 			{
-				item.draw_offset_y = (int)(leaderboardDialog.back.y + (float)ITEMS_Y - (float)num5 + (float)num * num3);
+				item.draw_offset_y = (int)(this.back.y + (float)ITEMS_Y - (float)num5 + (float)num * num3);
 				num++;
 				item.UpdatePosition();
 			}
 			scene.UpdatePosition();
 			if (num4 != num2)
 			{
-				leaderboardDialog.RefillAllItems();
+				this.RefillAllItems();
 			}
 		}
 	}
@@ -800,7 +786,6 @@ public partial class LeaderboardDialog : BigDialog
 
 	public virtual void FillItem(int n, int real_n)
 	{
-		LeaderboardDialog leaderboardDialog = this;
 		checked
 		{
 			if (RuntimeServices.EqualityOperator(lbi.rewards, null))
@@ -879,7 +864,7 @@ public partial class LeaderboardDialog : BigDialog
 				solraDorScene.visible = true;
 				LeaderBoardScore leaderBoardScore = top_items[real_n];
 				solraDorScene.GetElementByName("nickname").SetText(leaderBoardScore.name);
-				leaderboardDialog.SetFlag(leaderBoardScore.country, solraDorScene);
+				this.SetFlag(leaderBoardScore.country, solraDorScene);
 				solraDorScene.GetElementByName("pos").SetText(leaderBoardScore.position + string.Empty);
 				solraDorScene.GetElementByName("score").SetText(leaderBoardScore.score + string.Empty);
 				exSprite spr = solraDorScene.GetElementByName("back").spr;
@@ -899,7 +884,7 @@ public partial class LeaderboardDialog : BigDialog
 					{
 						LeaderBoardScore leaderBoardScore2 = local_top_items[real_n - 7 + local_top_offset];
 						solraDorScene.GetElementByName("nickname").SetText(leaderBoardScore2.name);
-						leaderboardDialog.SetFlag(leaderBoardScore2.country, solraDorScene);
+						this.SetFlag(leaderBoardScore2.country, solraDorScene);
 						solraDorScene.GetElementByName("pos").SetText(leaderBoardScore2.position + string.Empty);
 						solraDorScene.GetElementByName("score").SetText(leaderBoardScore2.score + string.Empty);
 						exSprite spr2 = solraDorScene.GetElementByName("back").spr;
@@ -938,7 +923,6 @@ public partial class LeaderboardDialog : BigDialog
 	/// </summary>
 	private void OnOrderExchangePressed(int i)
 	{
-		LeaderboardDialog leaderboardDialog = this;
 		Debug.Log(RuntimeServices.op_Addition("OnOrderExchangePressed: ", i));
 		checked
 		{
@@ -946,8 +930,8 @@ public partial class LeaderboardDialog : BigDialog
 			MainGame.player.leaderbords.cur_leaderbord.cur_order_time[i] = GJCommon.current_timestamp;
 			MainGame.player.quests.CheckQuestObjective(QuestObjective.ACT_MAKEORDER_LEADER, leaderOrderByID.id);
 			MainGame.player.leaderbords.AddScore(leaderOrderByID.rew_tokens);
-			leaderboardDialog.UpdateLBDescription();
-			leaderboardDialog.SwitchTab(current_tab);
+			this.UpdateLBDescription();
+			this.SwitchTab(current_tab);
 		}
 	}
 
@@ -982,10 +966,9 @@ public partial class LeaderboardDialog : BigDialog
 
 	protected virtual void OnTop100Redraw()
 	{
-		LeaderboardDialog leaderboardDialog = this;
 		if (current_tab == TAB_TOP)
 		{
-			leaderboardDialog.SwitchTab(current_tab);
+			this.SwitchTab(current_tab);
 		}
 	}
 
@@ -1004,12 +987,11 @@ public partial class LeaderboardDialog : BigDialog
 
 	private void DoRefreshOrders()
 	{
-		LeaderboardDialog leaderboardDialog = this;
 		// Rebuilds both lists together so index i in cur_orders and cur_order_time refers to the
 		// same slot.
 		MainGame.player.leaderbords.cur_leaderbord.cur_orders.Clear();
 		MainGame.player.leaderbords.cur_leaderbord.cur_order_time.Clear();
-		List<LeaderOrder> list = leaderboardDialog.GenerateNewRandomListOfOrders();
+		List<LeaderOrder> list = this.GenerateNewRandomListOfOrders();
 		checked
 		{
 			for (int i = 0; i < list.Count; i++)
@@ -1022,32 +1004,31 @@ public partial class LeaderboardDialog : BigDialog
 
 	protected override void ShowDone()
 	{
-		LeaderboardDialog leaderboardDialog = this;
 		base.ShowDone();
 		if (waiting)
 		{
-			leaderboardDialog.SwitchTab(-1);
+			this.SwitchTab(-1);
 			MainGame.ShowWaitingCircle(true);
 			return;
 		}
 		// Opens the top tab once to scroll to the player's row, then returns to the saved tab so
 		// its scroll position is ready later.
-		int myTopScrollPos = leaderboardDialog.GetMyTopScrollPos();
+		int myTopScrollPos = this.GetMyTopScrollPos();
 		if (current_tab != TAB_TOP)
 		{
 			int num = current_tab;
-			leaderboardDialog.SwitchTab(TAB_TOP);
+			this.SwitchTab(TAB_TOP);
 			if (myTopScrollPos != -1)
 			{
 				top_pos.SetPosImmidiate(myTopScrollPos);
-				leaderboardDialog.ScrollPane((int)top_pos.pos);
+				this.ScrollPane((int)top_pos.pos);
 			}
-			leaderboardDialog.SwitchTab(num);
+			this.SwitchTab(num);
 		}
 		if (current_tab == TAB_TOP && myTopScrollPos != -1)
 		{
 			top_pos.SetPosImmidiate(myTopScrollPos);
-			leaderboardDialog.ScrollPane((int)top_pos.pos);
+			this.ScrollPane((int)top_pos.pos);
 		}
 	}
 
@@ -1074,7 +1055,6 @@ public partial class LeaderboardDialog : BigDialog
 
 	protected virtual void OnKeyboardOK()
 	{
-		LeaderboardDialog leaderboardDialog = this;
 		if (!CheckNickname(input_code))
 		{
 			// On a bad nickname, closing the message reopens the leaderboard so the player can try
@@ -1088,10 +1068,10 @@ public partial class LeaderboardDialog : BigDialog
 		else
 		{
 			MainGame.player.leaderbords.StartLeaderbord(lbi, input_code);
-			leaderboardDialog.DoRefreshOrders();
+			this.DoRefreshOrders();
 			MainGame.player.leaderbords.RequestNearTop();
-			leaderboardDialog.RedrawLeaderboardParticipateButton();
-			leaderboardDialog.SwitchTab(current_tab);
+			this.RedrawLeaderboardParticipateButton();
+			this.SwitchTab(current_tab);
 		}
 	}
 
@@ -1116,15 +1096,14 @@ public partial class LeaderboardDialog : BigDialog
 
 	public virtual void Update()
 	{
-		LeaderboardDialog leaderboardDialog = this;
 		if (!visible)
 		{
 			return;
 		}
-		leaderboardDialog.update_counter += 1;
-		if (leaderboardDialog.update_counter % 10 == 0)
+		this.update_counter += 1;
+		if (this.update_counter % 10 == 0)
 		{
-			leaderboardDialog.UpdateTimer();
+			this.UpdateTimer();
 		}
 		// Inertia scrolling runs only while the list is not held down.
 		if (!me.mouse_down_items && me.pos.Update())
@@ -1134,24 +1113,23 @@ public partial class LeaderboardDialog : BigDialog
 		if (waiting)
 		{
 			Debug.Log("IsLeaderboardLoaded?");
-			if (leaderboardDialog.IsLeaderboardLoaded())
+			if (this.IsLeaderboardLoaded())
 			{
 				Debug.Log("IsLeaderboardLoaded");
 				Debug.Log("Switch to prizes");
 				MainGame.ShowWaitingCircle(false);
-				leaderboardDialog.SwitchTab(TAB_PRIZES);
+				this.SwitchTab(TAB_PRIZES);
 				waiting = false;
 			}
 		}
-		leaderboardDialog.UpdateInputString();
+		this.UpdateInputString();
 	}
 
 	public virtual void OpenOrdersTab()
 	{
-		LeaderboardDialog leaderboardDialog = this;
 		if (current_tab != TAB_ORDERS)
 		{
-			leaderboardDialog.SwitchTab(TAB_ORDERS);
+			this.SwitchTab(TAB_ORDERS);
 		}
 	}
 }

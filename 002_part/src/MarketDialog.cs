@@ -46,7 +46,6 @@ public partial class MarketDialog : BigDialog
 	}
 	public virtual void FillOrder(SOLRADORScene item, MarketOrder order)
 	{
-		MarketDialog marketDialog = this;
 		order.need_redraw = false;
 		bool flag = false;
 		// A timer other than -1 means the order is waiting for refresh: the lock overlay is shown
@@ -75,7 +74,7 @@ public partial class MarketDialog : BigDialog
 		GameRes realPrice = order.GetRealPrice();
 		gameRes.DrawOnItemInfo(item, delegate
 		{
-			marketDialog.Close();
+			this.Close();
 		});
 		List<GameResDescription> resourcesDescription = realPrice.GetResourcesDescription();
 		// Only the first price entry is drawn; icon_1 is hidden when the price has none.
@@ -91,7 +90,7 @@ public partial class MarketDialog : BigDialog
 				resourcesDescription[i].DrawOnInterface(item, "icon_" + (i + 1), "txt_ic_" + (i + 1));
 			}
 		}
-		marketDialog.SetRandomItemIcons(item, order.rew.icon_chance);
+		this.SetRandomItemIcons(item, order.rew.icon_chance);
 	}
 	public override void Close()
 	{

@@ -108,18 +108,16 @@ public partial class OneTimeOfferDialog : BigDialog
 	}
 	public virtual void UberClose()
 	{
-		OneTimeOfferDialog oneTimeOfferDialog = this;
-		oneTimeOfferDialog.RemoveQuest();
+		this.RemoveQuest();
 		OneTimeOfferDialog.me = null;
 		// close_anyway is reset here so the next offer asks for confirmation again.
 		OneTimeOfferDialog.close_anyway = false;
 	}
 	protected override void CloseDone()
 	{
-		OneTimeOfferDialog oneTimeOfferDialog = this;
 		if (!do_not_remove)
 		{
-			oneTimeOfferDialog.RemoveQuest();
+			this.RemoveQuest();
 			OneTimeOfferDialog.me = null;
 		}
 		base.CloseDone();

@@ -163,7 +163,6 @@ public class PlayerIncome : object
 
 	public virtual void ShowIncome()
 	{
-		PlayerIncome playerIncome = this;
 		Debug.LogWarning("ShowIncome");
 		GJInstagram.waiting_token = false;
 		if (income_list.Count == 0)
@@ -187,7 +186,7 @@ public class PlayerIncome : object
 			if (cur_inc.atr.ContainsKey("accessToken"))
 			{
 				GJInstagram.SetToken(cur_inc.atr["accessToken"]);
-				playerIncome.GiveIncomeRew();
+				this.GiveIncomeRew();
 			}
 		}
 		else if (num == PlayerIncomeInfo.TYPE_ITEM)
@@ -198,11 +197,11 @@ public class PlayerIncome : object
 		}
 		else if (num == PlayerIncomeInfo.TYPE_HIDDEN_ITEM)
 		{
-			playerIncome.GiveIncomeRew();
+			this.GiveIncomeRew();
 		}
 		else if (num == PlayerIncomeInfo.TYPE_QUEST || num == PlayerIncomeInfo.TYPE_QUEST_2)
 		{
-			playerIncome.GiveIncomeRew();
+			this.GiveIncomeRew();
 		}
 		else if (num == PlayerIncomeInfo.TYPE_RES)
 		{

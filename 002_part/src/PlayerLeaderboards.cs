@@ -155,7 +155,6 @@ public class Leaderboards
 	/// </summary>
 	public virtual void ToDecode(Dictionary<string, object> table, Player from)
 	{
-		Leaderboards gthis = this;
 		// A missing key means that list was empty when saved.
 		if (table.ContainsKey("pl"))
 		{
@@ -191,7 +190,7 @@ public class Leaderboards
 		}
 		// The current entry is re-linked only after both lists are filled, because the lookup
 		// needs leaderbords_info.
-		gthis.OnLeaderBordsLoadFromSave(from);
+		this.OnLeaderBordsLoadFromSave(from);
 	}
 
 	/// <summary>
@@ -231,7 +230,6 @@ public class Leaderboards
 	/// </summary>
 	public virtual void FromGJCode(string s, Player from)
 	{
-		Leaderboards gthis = this;
 		if (s.Length > 0)
 		{
 			string[] big = s.Split(new char[] { '#' });
@@ -260,13 +258,12 @@ public class Leaderboards
 				k++;
 			}
 		}
-		gthis.OnLeaderBordsLoadFromSave(from);
+		this.OnLeaderBordsLoadFromSave(from);
 	}
 
 	private void OnLeaderBordsLoadFromSave()
 	{
-		Leaderboards gthis = this;
-		gthis.OnLeaderBordsLoadFromSave(MainGame.player);
+		this.OnLeaderBordsLoadFromSave(MainGame.player);
 	}
 
 	/// <summary>
@@ -335,7 +332,6 @@ public class Leaderboards
 	/// </summary>
 	public virtual void StartLeaderbord(LeaderBoardInfo leaderbord, string name)
 	{
-		Leaderboards gthis = this;
 		MainGame.player.quests.CheckQuestObjective(QuestObjective.ACT_TAKEPART_LEADER, leaderbord.id);
 		this.cur_leaderbord = new PlayerLeaderbordsInfo();
 		this.cur_leaderbord.nick_name = name;
@@ -346,7 +342,7 @@ public class Leaderboards
 		this.cur_leaderbord.position = -1;
 		this.player_leaderbords.Add(this.cur_leaderbord);
 		MainGame.player.triggers.CheckGameTrigger(GameTrigger.TR_LEADERBOARD_ACTIVE, this.cur_leaderbord.leader_id);
-		gthis.OnOK();
+		this.OnOK();
 	}
 
 	/// <summary>
@@ -356,7 +352,6 @@ public class Leaderboards
 	/// </summary>
 	public virtual void OnLeaderBordsLoadFromServer()
 	{
-		Leaderboards gthis = this;
 		// A stored "1" means the competition screen has not been opened yet.
 		if (PlayerPrefs.HasKey("leaderbord_was_not_open"))
 		{
@@ -398,7 +393,7 @@ public class Leaderboards
 					}
 					else
 					{
-						gthis.OnOK();
+						this.OnOK();
 					}
 				}
 				else
@@ -605,7 +600,6 @@ public class Leaderboards
 	/// </summary>
 	public virtual void ReadCurLeaderbords(Dictionary<string, object> payload)
 	{
-		Leaderboards gthis = this;
 		if (RuntimeServices.EqualityOperator(payload, null))
 		{
 			return;
@@ -647,7 +641,7 @@ public class Leaderboards
 					continue;
 				}
 			}
-			li = gthis.GetStoredLeaderbordInfoOrCreateNew(item.GetInt("id"));
+			li = this.GetStoredLeaderbordInfoOrCreateNew(item.GetInt("id"));
 			global::UnityScript.Lang.UnityRuntimeServices.Update(temp_enum9, item);
 			// A new setup is added only here, with its server id. Stored setups are updated in
 			// place.
@@ -737,7 +731,6 @@ public class Leaderboards
 	/// </summary>
 	public virtual void ReadTop100(Dictionary<string, object> payload)
 	{
-		Leaderboards gthis = this;
 		if (RuntimeServices.EqualityOperator(payload, null))
 		{
 			return;
@@ -772,7 +765,7 @@ public class Leaderboards
 			global::UnityScript.Lang.UnityRuntimeServices.Update(temp_enum10, item);
 			this.cur_leaderbord.leaderbord_info.top100.Add(lbs);
 		}
-		gthis.OnOK();
+		this.OnOK();
 		LeaderboardDialog.OnLeaderboardTopReceived();
 	}
 
@@ -787,7 +780,6 @@ public class Leaderboards
 	/// </summary>
 	public virtual void ReadNear100(Dictionary<string, object> payload)
 	{
-		Leaderboards gthis = this;
 		if (RuntimeServices.EqualityOperator(payload, null))
 		{
 			return;
@@ -822,7 +814,7 @@ public class Leaderboards
 			global::UnityScript.Lang.UnityRuntimeServices.Update(temp_enum11, item);
 			this.cur_leaderbord.leaderbord_info.local_score.Add(lbs);
 		}
-		gthis.OnOK();
+		this.OnOK();
 		MainGame.player.leaderbords.RequestTop();
 	}
 
@@ -832,14 +824,13 @@ public class Leaderboards
 	/// </summary>
 	public virtual void OnGetScore(Dictionary<string, object> payload)
 	{
-		Leaderboards gthis = this;
 		int position = payload.GetInt("position");
 		int score = payload.GetInt("score");
 		if (this.cur_leaderbord.leaderbord_info.IsFinished())
 		{
 			this.cur_leaderbord.score = score;
 			this.cur_leaderbord.position = position;
-			gthis.GiveLeaderbordReward();
+			this.GiveLeaderbordReward();
 		}
 		else
 		{
@@ -849,12 +840,12 @@ public class Leaderboards
 			if (this.cur_leaderbord.score > score)
 			{
 				this.cur_state = Leaderboards.ST_WAIT_SUBMIT_LEADERBORD;
-				RefFactory.LeaderSubmit(gthis.CreateSubmit(this.cur_leaderbord.score - score));
+				RefFactory.LeaderSubmit(this.CreateSubmit(this.cur_leaderbord.score - score));
 			}
 			else
 			{
 				this.cur_leaderbord.position = position;
-				gthis.OnOK();
+				this.OnOK();
 				LeaderboardDialog.OnScoreSubmitted();
 			}
 		}
@@ -881,7 +872,6 @@ public class Leaderboards
 	/// </summary>
 	public virtual void ReadLeaderbordsInfo(Dictionary<string, object> payload)
 	{
-		Leaderboards gthis = this;
 		if (RuntimeServices.EqualityOperator(payload, null))
 		{
 			return;
@@ -921,7 +911,7 @@ public class Leaderboards
 					continue;
 				}
 			}
-			li = gthis.GetStoredLeaderbordInfoOrCreateNew(item.GetInt("id"));
+			li = this.GetStoredLeaderbordInfoOrCreateNew(item.GetInt("id"));
 			global::UnityScript.Lang.UnityRuntimeServices.Update(temp_enum12, item);
 			if (li.id == -1)
 			{
