@@ -18,12 +18,12 @@ public class WindowStacker
 
     public static void OpenWindow(ICallable open_function)
     {
-        Debug.Log("<color=\"#88ff88\">WindowStacker.OpenWindow</color>, stack.Count = " + (object) stack.Count + ", opened = " + (object) opened + ", f = " + open_function);
+        Debug.Log("<color=\"#88ff88\">WindowStacker.OpenWindow</color>, stack.Count = " + stack.Count + ", opened = " + opened + ", f = " + open_function);
 
         if (MainGame.player.GetCurrentMap() != null && MainGame.player.GetCurrentMap().road_builder != null)
             GameGUI.OnCancelRoad();
 
-        Debug.Log("GameGUI.cinematic_view_value = " + GameGUI.cinematic_view_value + ", BackgroundPictureCS.visible = " + (object) BackgroundPictureCS.visible + ", CloudStorageDialog.visible = " + (object) CloudStorageDialog.visible);
+        Debug.Log("GameGUI.cinematic_view_value = " + GameGUI.cinematic_view_value + ", BackgroundPictureCS.visible = " + BackgroundPictureCS.visible + ", CloudStorageDialog.visible = " + CloudStorageDialog.visible);
         // During a cinematic view the window is queued instead of opened, and a flag asks for
         // OnClosed once the fade ends.
         if (!opened && GameGUI.cinematic_view_value != 0)
@@ -38,7 +38,7 @@ public class WindowStacker
 
         if (!opened && !BackgroundPictureCS.visible)
         {
-            Debug.Log("modal_on_close = " + (object) modal_on_close);
+            Debug.Log("modal_on_close = " + modal_on_close);
             if (modal_on_close != null)
             {
                 // The pending close callback runs once, before the next window opens, then is
@@ -64,7 +64,7 @@ public class WindowStacker
     {
         // While paused, closes neither pop the queue nor clear opened.
         if (paused) return;
-        Debug.Log("<color=\"#88ff88\">WindowStacker.OnClosed</color>, stack.Count = " + (object) stack.Count);
+        Debug.Log("<color=\"#88ff88\">WindowStacker.OnClosed</color>, stack.Count = " + stack.Count);
         if (stack.Count == 0) opened = false;
         else
         {
