@@ -29,10 +29,10 @@ public class GJIsoCityObjectList
 
         if (!empty )
         {
-            // Links to the last array slot, which matches the chain tail only while nothing has
-            // been inserted or reordered.
-            obj.prev = objs[_count - 1];
-            objs[_count - 1].next = obj;
+            // Links to the chain tail, which after an insert or a sort need not be the last array
+            // slot.
+            obj.prev = last;
+            last.next = obj;
             
         }            
         else        
@@ -170,8 +170,8 @@ public class GJIsoCityObjectList
     private static int CompareObjectsByPos(GJIsoCityObject a, GJIsoCityObject b)
     {
         // Weights y by 500000 so y decides first and x only breaks ties, as long as x stays below
-        // 500000; equal positions return -1.
-        return ((a._y*500000+a._x) >= (b._y*500000+b._x))?-1:1;     
+        // 500000; equal positions compare equal.
+        return (b._y*500000+b._x).CompareTo(a._y*500000+a._x);     
     }
 
     public virtual int Count

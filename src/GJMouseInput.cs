@@ -142,8 +142,8 @@ OnMouseMove(Input.mousePosition.x, Input.mousePosition.y);
 mouse_last_pos = Input.mousePosition;
 } else OnMouseDidntMove();
 }
-if (!Input.GetButton("Fire1")) ignore_mouse_up = false;
 }
+if (!Input.GetButton("Fire1")) ignore_mouse_up = false;
 }
 }
 protected virtual void OnMouseDidntMove() {

@@ -173,6 +173,16 @@ public class FrameworkGuiTests : IDisposable
 		Tap(new Vector2(500, H - 500));
 		Assert.Equal(2, taps.Count);
 		Assert.False(map_tapped);
+		// Two fingers down and up where the last tap was: the next tap is a tap again.
+		Input.BeginTouch(0, new Vector2(500, H - 500));
+		Input.BeginTouch(1, new Vector2(600, H - 500));
+		EngineLoop.RunFrame();
+		Input.EndTouch(0);
+		Input.EndTouch(1);
+		EngineLoop.RunFrame();
+		EngineLoop.RunFrame();
+		Tap(new Vector2(275, H - 175));
+		Assert.Equal(new List<string> { "front", "back", "front" }, taps);
 		Assert.Null(EngineLoop.LastException);
 	}
 
@@ -242,6 +252,12 @@ public class FrameworkGuiTests : IDisposable
 
 		Tap(PixelOf(300, -100));
 		Assert.Equal(2, tapped.Count);
+
+		// The front house moved behind it, then a third one built: the first still takes its tap.
+		front.MoveTo(8, 8);
+		PlaceHouse(20, 20);
+		Tap(PixelOf(20, -215));
+		Assert.Equal(new List<GJIsoCityObject> { front, back, back }, tapped);
 		Assert.Null(EngineLoop.LastException);
 	}
 
