@@ -58,7 +58,7 @@ public class GJGameObject
 		{
 			return _need_update_call;
 		}
-		// Always adds to or removes from the regular list, even when smooth_update is set.
+		// Adds to or removes from the smooth list when smooth_update is set, else the regular one.
 		set
 		{
 			if(_need_update_call == value)
@@ -66,10 +66,11 @@ public class GJGameObject
 			
 			_need_update_call = value;
 			
+			LinkedList<GJGameObject> list = smooth_update ? GJGameEngine.object_need_smooth_update : GJGameEngine.object_need_update;
 			if(_need_update_call)
-				GJGameEngine.object_need_update.AddLast(this);
+				list.AddLast(this);
 			else
-				GJGameEngine.object_need_update.Remove(this);
+				list.Remove(this);
 		}
 	}
 	

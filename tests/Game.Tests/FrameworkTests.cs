@@ -78,6 +78,13 @@ public class FrameworkTests
 		Assert.Equal(20, obj.updates);
 		Assert.Equal(25, hidden.updates);
 		Assert.Equal(10, smooth.updates);
+
+		// A smooth object switched off waits; switched on again it runs once a frame.
+		smooth.need_update_call = false;
+		Frame();
+		smooth.need_update_call = true;
+		Frame();
+		Assert.Equal(11, smooth.updates);
 	}
 
 	static byte[,] Grid(params string[] rows)
