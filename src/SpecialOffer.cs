@@ -22,7 +22,7 @@ public class SpecialOffer
     public int priotity;
     [NonSerialized] private bool load_started;
     [NonSerialized] public bool all_loaded;
-    [NonSerialized] public List<SpecialOfferSavedData> saved_list;
+    [NonSerialized] public static List<SpecialOfferSavedData> saved_list;
     public List<int> pay_groups;
     private WWW www;
     [NonSerialized] public static int loading_specialoffers_n;

@@ -76,6 +76,7 @@ public partial class BankWindowNew : BigDialog
 		TryGetNewOffer(); //новая проверка получения оффера
 
 		SpecialOfferItem item = null;
+		offer = null;
 		
 		if (special_offer != null && special_offer.all_loaded)
 		{

@@ -144,6 +144,25 @@ public class JobsServerTests : IClassFixture<GameOnDevice<JobsServerTests>>, IDi
 		Assert.Equal("1.99", Text(bank, "prod_price_of"));
 		Assert.True(LiesOn(bank, "prod_price_0", "btn_0") && LiesOn(bank, "txt_tab_cri", "tab_cri") && LiesOn(bank, "btn_txt_of", "btn_of") && Beside(bank, "prod_name_of", "prod_ic_of") && WithinPanel(bank));
 
+		// Two bank offers ranked above it, with a lifetime instead of dates, read as GameData reads
+		// them while an earlier window is saved, their icons not loaded: the bank drawn again waits
+		// for the first, each fixes its window, and both windows are kept.
+		PlayerPrefs.SetString("saved_offers_data", new SpecialOfferSavedData { so_id = 7, start_date = GJCommon.current_timestamp, end_date = GJCommon.current_timestamp + 60 }.ToGjString());
+		var lifetime = new[] { 8, 9 }.Select(id => new SpecialOffer { id = id, type = SpecialOffer.BANK_OFFR, priotity = 5, lifetime_sec = 3600 }).ToList();
+		foreach (SpecialOffer o in lifetime)
+		{
+			o.GetOfferSavedData(o.id);
+			o.pay_groups.AddRange(PaymentFlag.ALL_FLAGS);
+			o.products.Add(new SpecialOfferItem());
+		}
+		MainGame.game_data.offers.AddRange(lifetime);
+		BankWindowNew.me.DrawOffer();
+		Assert.Equal(GJL.L("OFFER_WAITING"), Text(bank, "prod_price_of"));
+		Assert.All(lifetime, o => Assert.NotNull(new SpecialOffer().GetOfferSavedData(o.id)));
+		MainGame.game_data.offers.RemoveAll(lifetime.Contains);
+		BankWindowNew.me.DrawOffer();
+		Assert.Equal("1.99", Text(bank, "prod_price_of"));
+
 		Tap(bank.GetElementByName("btn_of"));
 		FramesUntil(() => SpecialOfferDialog.me != null && SpecialOfferDialog.me.scene != null, 60, "offer dialog");
 		WaitForAnimation(SpecialOfferDialog.me.scene);
