@@ -85,11 +85,12 @@ public class GJBitmap
     {
         Color[] t2d_data = t2d.GetPixels();
 
-        float r = Mathf.Cos(-rotation / 180 * Mathf.PI);
-        float s = Mathf.Sin(-rotation / 180 * Mathf.PI);
+        float r = Mathf.Cos(-rotation / 180 * Mathf.PI) * scale;
+        float s = Mathf.Sin(-rotation / 180 * Mathf.PI) * scale;
 
-        // The four corners are rotated about the texture centre by the negative angle to find the
-        // destination bounding box; integer halves mean an odd width of 5 uses a centre of 2.
+        // The four corners are rotated about the texture centre by the negative angle and scaled to
+        // find the destination bounding box; integer halves mean an odd width of 5 uses a centre
+        // of 2.
         int nx1 = (int)(x + t2d.width / 2 + Mathf.Round(r * (-t2d.width / 2) - s * (-t2d.height / 2))); //LT
         int ny1 = (int)(y + t2d.height / 2 + Mathf.Round(s * (-t2d.width / 2) + r * (-t2d.height / 2)));
 
@@ -108,9 +109,9 @@ public class GJBitmap
         int maxy = Mathf.Max(ny1, ny2, ny3, ny4);
 
         // Inside the loop each destination pixel is mapped back into the texture with the opposite
-        // rotation, so every covered pixel is sampled once and no holes appear.
-        r = Mathf.Cos(rotation / 180 * Mathf.PI);
-        s = Mathf.Sin(rotation / 180 * Mathf.PI);
+        // rotation and scale, so every covered pixel is sampled once and no holes appear.
+        r = Mathf.Cos(rotation / 180 * Mathf.PI) / scale;
+        s = Mathf.Sin(rotation / 180 * Mathf.PI) / scale;
 
 
         int dby, dbx, y0, x0;
@@ -191,15 +192,14 @@ public class GJBitmap
                 for (int y = 0; y < tile_size; y++)
                 {
                     int ii = tile_size * y;
-                    // bi walks row y of tile (tx, ty) in data; it assumes width and height are
-                    // multiples of tile_size, otherwise the last tiles read past the row or the
-                    // buffer.
+                    // bi walks row y of tile (tx, ty) in data; the part of the last tiles that
+                    // lies past the bitmap's width or height is left transparent.
                     int bi = (tx * tile_size) + ((ty * tile_size + y) * _w);
 
 
                     for (int i = 0; i < tile_size; i++)
                     {
-                        tmp[ii++] = data[bi++];
+                        tmp[ii++] = (tx * tile_size + i < _w && ty * tile_size + y < _h) ? data[bi++] : new Color(0, 0, 0, 0);
                         if (!notempty && tmp[ii - 1].a != 0)
                             notempty = true;
                     }
@@ -254,9 +254,8 @@ public class GJBitmap
         tiles_need_update[xt, yt] = true;
         tiles_tx[xt, yt].SetPixel(xp, yp, c);
 
-        // Unlike the texture draws, this writes mask without checking _use_mask, so a bitmap built
-        // without a mask cannot use the pixel and line methods.
-        mask[x, y] = mask_value;
+        if (_use_mask)
+            mask[x, y] = mask_value;
 
     }
 
@@ -293,7 +292,8 @@ public class GJBitmap
 
             t2d.SetPixel(xp, yp, c);
 
-            mask[x, y] = mask_value;
+            if (_use_mask)
+                mask[x, y] = mask_value;
             x++;
             xp++;
 
