@@ -190,7 +190,7 @@ public class CityObjectData
     {
         get
         {
-            return RuntimeServices.EqualityOperator(all_unlock_data, null) ? false : false;
+            return RuntimeServices.EqualityOperator(all_unlock_data, null) ? false : all_unlock_data.IsLocked(MainGame.player);
         }
     }
 
