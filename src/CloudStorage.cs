@@ -175,7 +175,7 @@ public class CloudStorage
 			UnityEngine.Debug.Log("[CloudStorage] OnMyStorageGet2: id == id");
 			// Only a save chosen from the game's storage commits the link here. A GPGS choice just
 			// ends.
-			if (!CloudStorage.isGGStorage)
+			if (CloudStorage.isGGStorage)
 			{
 				RefFactory.LinkCommit(true, CloudStorage.GetID(CloudStorage.cur_processing_type), CloudStorage.cur_processing_type, CloudStorage.GetToken(CloudStorage.cur_processing_type));
 			}
@@ -460,7 +460,7 @@ public class CloudStorage
 		}
 		else
 		{
-			RefFactory.StoragePut(CloudStorage.storage_data, RefFactory.AFTER_STORAGE_PUT_DO_NOTHING);
+			RefFactory.StoragePut(data, RefFactory.AFTER_STORAGE_PUT_DO_NOTHING);
 		}
 	}
 
