@@ -18,7 +18,7 @@ using System.IO;
 using System.Net;
 using System.Net.Sockets;
 using System.Text;
-using System.Threading.Tasks;
+using System.Threading;
 
 namespace Server
 {
@@ -49,7 +49,9 @@ namespace Server
 			while (true)
 			{
 				TcpClient client = listener.AcceptTcpClient();
-				Task.Run(() => Serve(client));
+				// A thread of its own: a kept-alive connection blocks it while waiting for its next
+				// request, which on the thread pool would hold up the game's own requests.
+				new Thread(() => Serve(client)) { IsBackground = true }.Start();
 			}
 		}
 
